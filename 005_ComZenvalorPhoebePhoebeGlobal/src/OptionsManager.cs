@@ -28,8 +28,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         public static string s_defaultProxy_Password = "";
         public static string s_defaultProxy_Domain = "";
 
-        public static AuthType s_defaultUpload_DefaultAlbumProperty = AuthType.ANONYMOUS;
-        public static UploadPhotoType s_defaultUpload_DefaultType = UploadPhotoType.QuickNormalUpload;
+        public static AuthType s_defaultUpload_DefaultAlbumProperty = AuthType.Public;
+        public static UploadPhotoType s_defaultUpload_DefaultType = UploadPhotoType.COMMON;
 
         /// <summary>
         /// Evaluated once at type initialisation. For example, a Pictures folder of
@@ -39,7 +39,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         public static string s_defaultDownload_DefaultPath = System.Environment.GetFolderPath(Environment.SpecialFolder.MyPictures) + "\\" + "Phoebe";
         public static string s_defaultDownload_DefaultPath_Sync = System.Environment.GetFolderPath(Environment.SpecialFolder.MyPictures) + "\\" + "Phoebe";
 
-        public static LocalShowTypes s_defaultLocalShowType = LocalShowTypes.ParallelView;
+        public static LocalShowTypes s_defaultLocalShowType = LocalShowTypes.Parallel;
         public static AlbumType s_defaultDefaultSelectAlbum_AlbumType = AlbumType.Local;
         public static int s_defaultDefaultSelectAlbum_Index = 0;
         public static string s_defaultDefaultSelectAlbum_FolderGuid = "";
@@ -241,7 +241,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
             Sock5Proxy_Domain = s_defaultProxy_Domain;
 
             Upload_DefaultAlbumProperty = s_defaultUpload_DefaultAlbumProperty;
-            // The setter ignores QuickPrintUpload. So if this default were ever changed to that
+            // The setter ignores PRINT. So if this default were ever changed to that
             // value, the stored type would stay unchanged.
             Upload_DefaultType = s_defaultUpload_DefaultType;
 
@@ -822,7 +822,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
             }
         }
         /// <summary>
-        /// QuickPrintUpload is dropped without notice: neither the field nor the file changes, and
+        /// PRINT is dropped without notice: neither the field nor the file changes, and
         /// the getter keeps returning the earlier type.
         /// </summary>
         public static UploadPhotoType Upload_DefaultType
@@ -833,7 +833,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
             }
             set
             {
-                if (value != UploadPhotoType.QuickPrintUpload)
+                if (value != UploadPhotoType.PRINT)
                 {
                     s_Upload_DefaultType = value;
                     SetXmlAttributeValue(s_xmlUploadOptions, "Type", ((int)s_Upload_DefaultType).ToString());

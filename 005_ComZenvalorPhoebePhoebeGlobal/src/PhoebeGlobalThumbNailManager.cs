@@ -10,7 +10,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using System.Windows.Controls;
 using System.Drawing;
-using Com.Zenvalor.Phoebe.PhoebeGlobal.Dialog;
 using System.Web.Security;
 using Microsoft.Win32;
 
