@@ -83,7 +83,7 @@ namespace UpdatePhoebe
             this.tipTextBlock.Text = GaloblManager.GetStringByID("CHS_UpdatePhoebeProcessWin_UpdatingTip");
             updateProgressBar.Value = (double)iCompleteNum / (double)iTotalNum * 100;
             
-            string filePath = UpdateProcess.GetAppPath()+"\\"+sfileName;
+            string filePath = sfileName;
             DetailListView.Items.Add(filePath);
         }
 

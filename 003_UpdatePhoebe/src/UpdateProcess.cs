@@ -16,6 +16,8 @@ namespace UpdatePhoebe
         public delegate void UpdateCompleteDelegate(bool bRetcode, string sDetailDisp);
         public UpdatingDelegate m_updatingDelegate;      
         public UpdateCompleteDelegate m_updateCompleteDelegate;   
+        // The UI thread that makes this object; progress and the result are posted to it.
+        private Dispatcher m_dispatcher = Dispatcher.CurrentDispatcher;
         //
         public readonly string m_sProLoadedXML = PhoebeGlobalUtil.GetPublicAppDataPath() + @"\Update\ProgramDownloaded.xml";
         public readonly string m_sResLoadedXML = PhoebeGlobalUtil.GetPublicAppDataPath() + @"\Update\ResourceDownloaded.xml";
@@ -376,7 +378,7 @@ namespace UpdatePhoebe
             {
                 if (programOrResource)
                 {
-                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send, new NoArgDelegate(delegate()
+                    m_dispatcher.BeginInvoke(DispatcherPriority.Send, new NoArgDelegate(delegate()
                     {
                         m_updateCompleteDelegate(false, "");
                     }));
@@ -454,7 +456,7 @@ namespace UpdatePhoebe
                             } 
                             if (programOrResource)
                             {
-                                Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new NoArgDelegate(delegate()
+                                m_dispatcher.BeginInvoke(DispatcherPriority.Normal, new NoArgDelegate(delegate()
                                 {
                                     m_updatingDelegate(i, filePaths.Length, fileName);
                                 }));
@@ -554,7 +556,7 @@ namespace UpdatePhoebe
                 this.Delete(programOrResource);
                 if (programOrResource)
                 {
-                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send, new NoArgDelegate(delegate()
+                    m_dispatcher.BeginInvoke(DispatcherPriority.Send, new NoArgDelegate(delegate()
                     {
                         m_updateCompleteDelegate(false, "");
                     }));
@@ -614,7 +616,7 @@ namespace UpdatePhoebe
                     startProgram = UpdateInterpreter.StartProgram.UpdatePhoebe;
                 }
                  
-                Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send, new NoArgDelegate(delegate()
+                m_dispatcher.BeginInvoke(DispatcherPriority.Send, new NoArgDelegate(delegate()
                 {
                     m_updateCompleteDelegate(true,"");//通知升级成功
                 }));
