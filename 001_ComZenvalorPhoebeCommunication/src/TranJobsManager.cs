@@ -187,7 +187,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         if (Analysis.UniqueInstance.DownloadAmount != 0)
                         {
-                            Analysis.UniqueInstance.PostUserMessage(PostMessageType.StatDownload, Analysis.UniqueInstance.DownloadAmount.ToString());
+                            Analysis.UniqueInstance.PostUserMessage(PostMessageType.Download, Analysis.UniqueInstance.DownloadAmount.ToString());
                             Analysis.UniqueInstance.DownloadAmount = 0;
                         }
                     }
@@ -195,7 +195,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         if (Analysis.UniqueInstance.UploadAmount != 0)
                         {                          
-                            Analysis.UniqueInstance.PostUserMessage(PostMessageType.StatUpload, Analysis.UniqueInstance.UploadAmount.ToString());
+                            Analysis.UniqueInstance.PostUserMessage(PostMessageType.UserUpload, Analysis.UniqueInstance.UploadAmount.ToString());
                             Analysis.UniqueInstance.UploadAmount = 0;
                         }
                     }

@@ -36,8 +36,8 @@ namespace Com.Zenvalor.Phoebe
         public static NEAnimation g_ShowBigPhotoGridAnimation = null;
         public static DisplayPhotoCollection g_DisplayPhotoCollection = null;
 
-        public static Com.Zenvalor.PhoebeGlobalUI.SuperficialWindow g_UploadSuperficialWindow = null;
-        public static Com.Zenvalor.PhoebeGlobalUI.SuperficialWindow g_DownloadSuperficialWindow = null;
+        public static Com.Zenvalor.Phoebe.PhoebeGlobalUI.SuperficialWindow g_UploadSuperficialWindow = null;
+        public static Com.Zenvalor.Phoebe.PhoebeGlobalUI.SuperficialWindow g_DownloadSuperficialWindow = null;
         public static NetAlbumManage g_NetAlbumManage = null;
         public static ChoseAlbumManage g_ChoseAlbumManage = null;
         public static LocalFolderManage g_LocalFolderManage = null;

@@ -259,7 +259,7 @@ namespace Com.Zenvalor.Phoebe
                 ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_Public_CallBrowserError"), registryZenvalor);
             }
             // The click is reported whether or not the browser opened.
-            Analysis.UniqueInstance.PostUserMessage(PostMessageType.RegisterZenvalor);
+            Analysis.UniqueInstance.PostUserMessage(PostMessageType.HOME_REGISTER);
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_Public_CallBrowserError"), getBackPassword);
             }
-            Analysis.UniqueInstance.PostUserMessage(PostMessageType.GetPasswordAgain);
+            Analysis.UniqueInstance.PostUserMessage(PostMessageType.HOME_FINDPASSWORD);
         }
 
         /// <summary>

@@ -13,7 +13,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Xml;
 using System.Windows.Threading;
-using Com.Zenvalor.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.CustomWnd;
 using Com.Zenvalor.Phoebe.PhotoEdit;
@@ -222,7 +221,7 @@ namespace Com.Zenvalor.Phoebe
 
         private void SuperficailWindowAccessPhoebe(SuperficialWindowAccessPhoebeEnum accessPhobebEnum)
         {
-            if (accessPhobebEnum == SuperficialWindowAccessPhoebeEnum.FromToolBar)
+            if (accessPhobebEnum == SuperficialWindowAccessPhoebeEnum.BringMainWindowTop)
             {
                 if (LockPhoebeAssistant.UniqueInstance.lockInfo.LockState == LockState.UNLOCKOK)
                 {

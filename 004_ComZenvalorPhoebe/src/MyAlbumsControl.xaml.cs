@@ -545,7 +545,7 @@ namespace Com.Zenvalor.Phoebe
             }
             // The sign-up page is logged even when opening the browser fails and the error tip is
             // shown.
-            Analysis.UniqueInstance.PostUserMessage(PostMessageType.openRegPage);
+            Analysis.UniqueInstance.PostUserMessage(PostMessageType.HOME_REGISTER);
         }
 
         /// <summary>

@@ -130,7 +130,7 @@ namespace Com.Zenvalor.Phoebe
                         FManagerDatas.s_PhotosBasketDataSource.AddPhotoToBasket(new BasketPhoto(item.PhotoProperty));
                     }
 					//分析数据
-					Analysis.UniqueInstance.PostUserMessage(PostMessageType.AddPhotosToBasketViaSelectAllButton);
+					Analysis.UniqueInstance.PostUserMessage(PostMessageType.TOOLBARCLICK_ADDALL2BASKET);
                 } : delegate { })();
             }
         }

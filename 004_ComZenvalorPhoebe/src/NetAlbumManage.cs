@@ -575,7 +575,7 @@ namespace Com.Zenvalor.Phoebe
                 ChoseAlbumDataOperations.MaintainChoseAlbumSynState(sChoseGuid);
                 NetAlbumDataOperations.MaintainNetAlbumSynState(albumID);
             }
-            Analysis.UniqueInstance.PostUserMessage(PostMessageType.Message_SynAnalysis);
+            Analysis.UniqueInstance.PostUserMessage(PostMessageType.Syn);
         }
 
         /// <summary>
@@ -621,7 +621,7 @@ namespace Com.Zenvalor.Phoebe
             NetAlbumDataOperations.ModifyAlbumSynState(albumID, SyncStatesEnum.NotBegin);
             AlbumsSynHelper.Add(new AlbumSynInfo(albumID, folderID));
             NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(albumID, sFolderPath, OperationType.Download_Syn_ToLocalFolder, folderGuidByFullPath);
-            Analysis.UniqueInstance.PostUserMessage(PostMessageType.Message_SynAnalysis);
+            Analysis.UniqueInstance.PostUserMessage(PostMessageType.Syn);
         }
 
         /// <summary>
@@ -772,7 +772,7 @@ namespace Com.Zenvalor.Phoebe
                     // new Guid throws if the stored folder guid is not in guid form.
                     AlbumsSynHelper.Add(new AlbumSynInfo(netAlbumID, new Guid(folderGuid)));
                     NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(photoURLs, OperationType.Download_Syn_ToLocalFolder, netAlbumID, photoIDs, folderPath, folderGuid.ToString());
-                    Analysis.UniqueInstance.PostUserMessage(PostMessageType.Message_SynAnalysis);
+                    Analysis.UniqueInstance.PostUserMessage(PostMessageType.Syn);
                 }
                 photoIDs.Clear();
                 photoURLs.Clear();

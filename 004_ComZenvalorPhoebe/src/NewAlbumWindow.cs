@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.ComponentModel;
-using Com.Zenvalor.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;

@@ -280,7 +280,7 @@ namespace Com.Zenvalor.Phoebe
             // runs but shows a low-disk notice.
             if (!PhoebeGlobalUtil.IsDiskAvailableFreeSpaceEnough(314572800))
             {
-                Zenvalor.PhoebeGlobalUI.SuperficialWindowController.UniqueInstance.DiskNotEnoughSupWin();
+                PhoebeGlobalUI.SuperficialWindowController.UniqueInstance.DiskNotEnoughSupWin();
             }
           
         }

@@ -12,7 +12,7 @@ using Com.Zenvalor.Phoebe;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.Update;
 using System.Windows.Media.Animation;
-using Com.Zenvalor.PhoebeGlobalUI;
+using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 namespace Com.Zenvalor.Phoebe
 {
     /// <summary>

@@ -139,3 +139,82 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         Err_UploadFilePhotoCountLimit
     }
 }
+
+namespace Com.Zenvalor.Phoebe.PhoebeGlobal
+{
+    /// <summary>
+    /// The icon a message box shows.
+    /// </summary>
+    public enum MsgBoxWindowType
+    {
+        Information = 0,
+        Warning = 1,
+        Error = 2
+    }
+
+    /// <summary>
+    /// Which of a message box's buttons closed it, counted from the left.
+    /// </summary>
+    public enum MsgBoxWindowResults
+    {
+        None = 0,
+        RESULT_BUTTON_ONE = 1,
+        RESULT_BUTTON_TWO = 2,
+        RESULT_BUTTON_THREE = 3
+    }
+
+    public enum MsgBoxWindowFocusBtnIndex
+    {
+        FB_BUTTON_ONE = 1,
+        FB_BUTTON_TWO = 2,
+        FB_BUTTON_THREE = 3
+    }
+}
+
+namespace Com.Zenvalor.Phoebe.PhoebeGlobal
+{
+    /// <summary>
+    /// The print sizes; FullSix is the 6-inch print without borders.
+    /// </summary>
+    public enum PhotoSize
+    {
+        Type_None = 0,
+        Type_SixInch = 1,
+        Type_FullSixInch = 2,
+        Type_SevenInch = 3,
+        Type_EightInch = 4,
+        Type_TenInch = 5
+    }
+}
+
+namespace Com.Zenvalor.Phoebe.PhoebeGlobal
+{
+    /// <summary>
+    /// The usage events the statistics report; each value is the index of its name in
+    /// Analysis.operationMessage, so the numbers must follow that array.
+    /// </summary>
+    public enum PostMessageType
+    {
+        START = 0,
+        LOGIN = 1,
+        StartPrint = 2,
+        SwitchPages = 5,
+        UserUpload = 6,
+        Download = 7,
+        UploadCount = 8,
+        DownloadAmount = 9,
+        Syn = 12,
+        主界面_选中平行化浏览 = 13,
+        主界面_选中树形化浏览 = 14,
+        OpenPhotosBasket = 15,
+        pagehome = 16,
+        HOME_REGISTER = 17,
+        HOME_FINDPASSWORD = 18,
+        PointDeleteContainsPixelNotEnoughWindowShow = 19,
+        TOOLBARCLICK_ADDALL2BASKET = 20,
+        LockAlbum = 21,
+        EDIT_PRINTPROJECT = 23,
+        PROJECT_CHECKSTATUS = 24,
+        FRIEND_CLICKNETALBUM_RIGHTMENU = 25
+    }
+}

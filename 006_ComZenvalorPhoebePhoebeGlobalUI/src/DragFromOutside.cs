@@ -289,27 +289,27 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             return false;
         }
         /// <summary>
-        /// Unknown list names fall back to the Six size.
+        /// Unknown list names fall back to the 6-inch size.
         /// </summary>
         static private PhoebeGlobal.PhotoSize GetPhotoSizebyListName(string name)
         {
-            PhoebeGlobal.PhotoSize pSize = PhotoSize.Six;
+            PhoebeGlobal.PhotoSize pSize = PhotoSize.Type_SixInch;
             switch (name)
             {
                 case "PART_Six_photosItemsControl":
-                    pSize = PhoebeGlobal.PhotoSize.Six;
+                    pSize = PhoebeGlobal.PhotoSize.Type_SixInch;
                     break;
                 case "PART_quanjin_Six_photosItemsControl":
-                    pSize = PhoebeGlobal.PhotoSize.Quanjin_Six;
+                    pSize = PhoebeGlobal.PhotoSize.Type_FullSixInch;
                     break;
                 case "PART_Seven_photosItemsControl":
-                    pSize = PhoebeGlobal.PhotoSize.Seven;
+                    pSize = PhoebeGlobal.PhotoSize.Type_SevenInch;
                     break;
                 case "PART_Eight_photosItemsControl":
-                    pSize = PhoebeGlobal.PhotoSize.Eight;
+                    pSize = PhoebeGlobal.PhotoSize.Type_EightInch;
                     break;
                 case "PART_Ten_photosItemsControl":
-                    pSize = PhoebeGlobal.PhotoSize.Ten;
+                    pSize = PhoebeGlobal.PhotoSize.Type_TenInch;
                     break;
                 default:
                     break;

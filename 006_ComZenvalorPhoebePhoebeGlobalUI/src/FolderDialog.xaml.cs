@@ -229,7 +229,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             {
                 MsgBoxWindow tempwindow = new MsgBoxWindow(PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_MesBox_ExceedDownloadFolderLengthHead"), PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_MesBox_ExceedDownloadFolderLengthTip"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                 tempwindow.Owner = Application.Current.MainWindow;
-                tempwindow.SetMsgBoxIcon(MsgBoxWindowType.MsgNote);
+                tempwindow.SetMsgBoxIcon(MsgBoxWindowType.Information);
                 tempwindow.ShowMsgBox(true);
                 return;
             }
@@ -636,7 +636,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             #region 文件操作确认提示框
             MsgBoxWindow confirmMessageBox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_FolderDialog_DeleteFolder_Caption") + pathBlock.Text, PhoebeGlobalUtil.GetStringByID("SID_FolderDialog_DeleteFolder_Confirm_Head") + pathBlock.Text + PhoebeGlobalUtil.GetStringByID("SID_FolderDialog_DeleteFolder_Confirm_End"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             confirmMessageBox.Owner = this;
-            confirmMessageBox.SetMsgBoxIcon(MsgBoxWindowType.MsgNote);
+            confirmMessageBox.SetMsgBoxIcon(MsgBoxWindowType.Information);
             bool? result = confirmMessageBox.ShowMsgBox(true);
             // Only an explicit false cancels; a null result goes on to delete.
             if (result != null && (bool)result == false)

@@ -123,15 +123,15 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         /// </summary>
         public void SetMsgBoxIcon(MsgBoxWindowType type)
         {
-            if (type == MsgBoxWindowType.MSGBOXTYPE_TIP)
+            if (type == MsgBoxWindowType.Information)
             {
                 this.MsgBoxIcon.Source = System.Windows.Application.Current.Resources["MsgBoxWinIcon_Tip"] as System.Windows.Media.ImageSource;
             }
-            else if (type == MsgBoxWindowType.MSGBOXTYPE_WARN)
+            else if (type == MsgBoxWindowType.Warning)
             {
                 this.MsgBoxIcon.Source = System.Windows.Application.Current.Resources["MsgBoxWinIcon_Warn"] as System.Windows.Media.ImageSource;
             }
-            else if (type == MsgBoxWindowType.MSGBOXTYPE_ERROR)
+            else if (type == MsgBoxWindowType.Error)
             {
                 this.MsgBoxIcon.Source = System.Windows.Application.Current.Resources["MsgBoxWinIcon_Error"] as System.Windows.Media.ImageSource;
             }
