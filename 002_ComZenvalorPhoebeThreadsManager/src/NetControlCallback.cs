@@ -82,7 +82,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
             {
                 // For transfer types, ECH_OK arriving here is handled as the trigger for a retry,
                 // not as success.
-                if (errorCode == ErrorCode.ECH_OK)
+                if (errorCode == ErrorCode.Error_None)
                 {
                     if (((requestData.TransportType == TransType.UploadFile ||
                         requestData.TransportType == TransType.InitMultiUpload ||
@@ -121,10 +121,10 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                         // reported as ECH_MGR_STOPED.
                         IsTrying = false;
                         m_clThreadSleep.Set();
-                        m_callback.ExecuteErrorDelegate(guid, ErrorCode.ECH_MGR_STOPED, requestData);
+                        m_callback.ExecuteErrorDelegate(guid, ErrorCode.Error_CancelTrying, requestData);
                     }
                 }
-                else if (errorCode == ErrorCode.ECH_TIMEOUT)
+                else if (errorCode == ErrorCode.Error_NetWorkDisconnect)
                 {
                     // Outside a retry pause a transfer timeout is ignored and never reported.
                     if (IsTrying)
@@ -139,7 +139,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                     m_callback.ExecuteErrorDelegate(guid, errorCode, requestData);
                 }
             }
-            else if(errorCode != ErrorCode.ECH_TIMEOUT)
+            else if(errorCode != ErrorCode.Error_NetWorkDisconnect)
             {
                 // TryAgain limits the requeue to once per request; a second ECH_BUSSINESS on the
                 // same request is reported.

@@ -290,17 +290,17 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 int iOutThreadNum = 0;
                 int iOutHeightResolution = 0;
                 int iOutWidthResolution = 0;
-                ErrorCode encodeErro = ErrorCode.ThumbnailErrorNo;
+                ErrorCode encodeErro = ErrorCode.RET_OK;
                 WaterMarkParam watermarkParam = new WaterMarkParam();
                 string[] sOutFileNames = null;
                 // Only the text watermark type produces a new sample file.
                 if (this.AddWaterMarkTypeProperty == AddTextWaterMarkEnum.TextWaterMark)
                 {
-                    watermarkParam.WatermarkType = WATERMARKTYPE.WTM_ADDWORD;
+                    watermarkParam.WatermarkType = WATERMARKTYPE.WORD;
                     watermarkParam.WordOrPicPath = this.WaterMarkText;
                     sOutFileNames = ToThumbnailImage.EncodeThumbnailImages(Guid.NewGuid(), this.WaterMarkExampleImagePath, PhoebeGlobalUtil.GetAppDataPath() + "\\temp\\", encodeSizeArray_New1, out iOutEncodeImagesNum, out iOutThreadNum, out iOutHeightResolution, out iOutWidthResolution, out encodeErro, false, watermarkParam, true, ref sErrParam);
                 }
-                if (encodeErro == ErrorCode.ThumbnailErrorNo)
+                if (encodeErro == ErrorCode.RET_OK)
                 {
                     // File.Move fails when the target exists, so the old sample is deleted first.
                     // Both failures are only logged, and the preview then shows whatever file is

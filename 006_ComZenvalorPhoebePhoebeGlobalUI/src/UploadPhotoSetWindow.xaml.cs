@@ -398,7 +398,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         {
             #region 处理上传选择界面
             //获取默认的上传方式
-            if (OptionsManager.Upload_DefaultType == UploadPhotoType.Quick)
+            if (OptionsManager.Upload_DefaultType == UploadPhotoType.COMMON)
             {
                 this.QuickradioButton.IsChecked = true;//快速模式
             }

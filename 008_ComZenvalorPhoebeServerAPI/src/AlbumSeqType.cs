@@ -51,6 +51,27 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
 		/// 使用用户定义的图片顺序
 		/// </summary>
 		UserDefined = 8,
+
+		// The names the callers use for the orders above.
+		ASC_Time = TimeAsc,
+		DESC_Time = TimeDesc,
+		ASC_Count = NumberAsc,
+		DESC_Count = NumberDesc,
+		ASC_Name = NameAsc,
+		DESC_Name = NameDesc,
+		ASC_UploadTiem = LastestUploadTimeAsc,
+		DESC_UploadTime = LastestUploadTimeDesc,
+
+		/// <summary>
+		/// 按照片拍摄时间升序、降序
+		/// </summary>
+		OriginalTakenTime = 9,
+		OriginalTakenTimeReverse = 10,
+
+		/// <summary>
+		/// 好友的相册：保持服务器给出的顺序
+		/// </summary>
+		FriendAlbum = 100,
 	}
 
 }
