@@ -441,7 +441,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else
             {
-                PhoebeGlobalTrace.WriteMsgLog("get photoID by filePath errors when Move photo to other album");
+                PhoebeGlobalTrace.WriteMsgLog("get photoID by filePath errors when Move photo to other album", false);
             }
         }
         /// <summary>
@@ -1125,7 +1125,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 catch (Exception e)
                 {
-                    PhoebeGlobalTrace.WriteMsgLog("DoPaste error: " + e.Message);
+                    PhoebeGlobalTrace.WriteMsgLog("DoPaste error: " + e.Message, false);
                     // A failed copy or move is recorded and the loop goes on with the next file.
                     failFilePathes.Add(dataExt[i]);
                 }
@@ -1285,7 +1285,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 catch (Exception ex)
                 {
-                    PhoebeGlobalTrace.WriteMsgLog("DoPaste error: " + ex.Message);
+                    PhoebeGlobalTrace.WriteMsgLog("DoPaste error: " + ex.Message, false);
                     failFilePathes.Add(dataExt[i]);
                 }
             }
@@ -1465,7 +1465,7 @@ namespace Com.Zenvalor.Phoebe
                 long album_ID = PhoebeGlobalUtil.StringToLong(XmlHelper.GetAttributeValue(parentNode,XmlConstStringDefine.sNet_AlbumElement_AlbumIDAttribute));
                 if(string.IsNullOrEmpty(url))
                 {
-                    PhoebeGlobalTrace.WriteMsgLog("Download MFURL is empty");
+                    PhoebeGlobalTrace.WriteMsgLog("Download MFURL is empty", false);
                     return;
                 }
                 NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(url, OperationType.NA_DownSingle, album_ID, SetWallpaperNetAlbumPhotoHelper.UniqueInstance.m_SetWallpaperPhoto.PhotoIDProperty, Cache, string.Empty);
@@ -1503,7 +1503,7 @@ namespace Com.Zenvalor.Phoebe
                     }
                     catch (Exception ex)
                     {
-                        PhoebeGlobalTrace.WriteMsgLog("See NetAlbum error: " + ex.Message);
+                        PhoebeGlobalTrace.WriteMsgLog("See NetAlbum error: " + ex.Message, false);
                     }
                 }
             }
@@ -1531,7 +1531,7 @@ namespace Com.Zenvalor.Phoebe
                     }
                     catch (Exception ex)
                     {
-                        PhoebeGlobalTrace.WriteMsgLog("See NetAlbum error: " + ex.Message);
+                        PhoebeGlobalTrace.WriteMsgLog("See NetAlbum error: " + ex.Message, false);
                     }
                 }
             }

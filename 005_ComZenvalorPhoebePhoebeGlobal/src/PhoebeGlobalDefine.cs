@@ -91,7 +91,9 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         Recycle,
         LockAlbum,
         FriendAndShareAlbum,
-        PaipaiALbum
+        PaipaiALbum,
+        Root,
+        AnnualRingAlbum
     }
 
     public enum WATERMARKTYPE
@@ -174,16 +176,31 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
 namespace Com.Zenvalor.Phoebe.PhoebeGlobal
 {
     /// <summary>
-    /// The print sizes; FullSix is the 6-inch print without borders.
+    /// A print size. The first five follow the type numbers of PrintParam.xml (0 six inch ... 4 ten inch).
     /// </summary>
     public enum PhotoSize
     {
-        Type_None = 0,
-        Type_SixInch = 1,
-        Type_FullSixInch = 2,
-        Type_SevenInch = 3,
-        Type_EightInch = 4,
-        Type_TenInch = 5
+        Type_None = -1,
+        Type_SixInch = 0,
+        Type_FullSixInch = 1,
+        Type_SevenInch = 2,
+        Type_EightInch = 3,
+        Type_TenInch = 4,
+        Ruly_20x20 = 5,
+        BlankPaper = 6
+    }
+
+    /// <summary>
+    /// A PaiPai subject (picture class); the int is the class type the server and the subject list keep.
+    /// </summary>
+    public enum PicType
+    {
+        Scenery = 0,
+        People = 1,
+        Travel = 2,
+        Food = 3,
+        Pet = 4,
+        Life = 5
     }
 }
 

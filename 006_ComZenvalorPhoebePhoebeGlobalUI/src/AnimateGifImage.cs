@@ -148,7 +148,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 m_nFrameCount = 0;
                 m_CurrentFrame = 0;
                 //active msg
-                PhoebeGlobalTrace.WriteMsgLog("[ERROR][When Begin Gif Animation]: " + e.Message);
+                PhoebeGlobalTrace.WriteMsgLog("[ERROR][When Begin Gif Animation]: " + e.Message, false);
 
                 return false;
             }
@@ -210,7 +210,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             catch(Exception e)
             {
                 //active msg
-                PhoebeGlobalTrace.WriteMsgLog("[ERROR][When Begin Gif Animation]: " + e.Message);
+                PhoebeGlobalTrace.WriteMsgLog("[ERROR][When Begin Gif Animation]: " + e.Message, false);
                 return false;
             }
 
@@ -235,7 +235,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             catch(Exception e)
             {
                 //active msg
-                PhoebeGlobalTrace.WriteMsgLog("[ERROR][When Stop Gif Animation]: " + e.Message);
+                PhoebeGlobalTrace.WriteMsgLog("[ERROR][When Stop Gif Animation]: " + e.Message, false);
             }
             finally
             {
@@ -339,7 +339,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             }
             catch(Exception e)
             {
-                PhoebeGlobalTrace.WriteMsgLog("[ERROR][When Update Gif Image]: " + e.Message);
+                PhoebeGlobalTrace.WriteMsgLog("[ERROR][When Update Gif Image]: " + e.Message, false);
                 return false;
             }
 

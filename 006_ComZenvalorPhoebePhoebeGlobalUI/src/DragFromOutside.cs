@@ -81,7 +81,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                             // collections are bound to the view.
                             PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Normal, new ThreadStart(delegate
                             {
-                                BasketPhoto p = new BasketPhoto(file, AlbumType.NormalAlbum);
+                                BasketPhoto p = new BasketPhoto(file, AlbumType.Local);
                                 CropPhoto d = new CropPhoto(p.PhotoProperty, GetPhotoSizebyListName(listviewname),"");
                                 // The duplicate check runs on the UI thread just before the add,
                                 // so files queued twice in one drag are still added only once.
@@ -135,7 +135,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                             {
                                 // Dropped files are created with 2 and files found in folders with
                                 // 0 as the second RightShowPhoto argument.
-                                RightShowPhoto d = new RightShowPhoto(file, 2, AlbumType.NormalAlbum);
+                                RightShowPhoto d = new RightShowPhoto(file, 2, AlbumType.Local);
                                 if (!IsPhotoInCollection(file))
                                 {
                                     m_collection.Add(d);
@@ -192,7 +192,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                             {
                                 PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Normal, new ThreadStart(delegate
                                 {
-                                    Photo d = new Photo(file, AlbumType.NormalAlbum);
+                                    Photo d = new Photo(file, AlbumType.Local);
                                     CropPhoto pp = new CropPhoto(d, GetPhotoSizebyListName(listname), "");
                                     if (!IsPhotoInCollection(file))
                                     {
@@ -244,7 +244,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                             {
                                 PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Normal, new ThreadStart(delegate
                                 {
-                                    RightShowPhoto d = new RightShowPhoto(file, 0, AlbumType.NormalAlbum);
+                                    RightShowPhoto d = new RightShowPhoto(file, 0, AlbumType.Local);
                                     if (!IsPhotoInCollection(file))
                                     {
                                         m_collection.Add(d);

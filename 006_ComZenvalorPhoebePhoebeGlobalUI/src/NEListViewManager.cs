@@ -348,7 +348,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             // cleared just above, so this runs after any rubber band or drag has ended.
             if ((sender as FrameworkElement).Name == "photosItemsControl"
                    && FManagerDatas.s_PhotosBasketDataSource != null
-                   && FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.PBS_CLOSED
+                   && FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.Collapsed
                    && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Root
                    && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Recycle)
             {
@@ -478,7 +478,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 int nSelection = InnerListView.SelectedItems.Count;
                 //For the basket, if change the click to add\remove
                 if (lv.Name == "photosItemsControl" && FManagerDatas.s_PhotosBasketDataSource != null
-            && FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.PBS_CLOSED
+            && FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.Collapsed
             && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Root)
                 {
                     RightShowPhoto photo = m_currentType as RightShowPhoto;

@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 
-using Com.Zenvalor.Phoebe.FileManager.Implement;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 
 namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI

@@ -6,8 +6,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
     /// <summary>
     /// P/Invoke signatures for native image routines. Each call takes a raw pixel buffer with its
     /// byte size, width in pixels and bits per pixel; these must describe the same buffer, since
-    /// the native code cannot check them. Most return false on failure. The Clip import names a
-    /// different library from the others.
+    /// the native code cannot check them. Most return false on failure.
     /// </summary>
     public class AlgorithmImportWrapper
     {
@@ -57,7 +56,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
         #region Edit
         //剪切图像操作:剪切出目标图像
-        [DllImport("NEImageLib")]
+        [DllImport("NEImageLibrary")]
         public static extern bool Clip(IntPtr srcBuf,Int32 size,Int32 widthPixels,Int32 bitCount,
             IntPtr detBuf,Int32 detSize,Int32 detWidthPixels,Int32 startX,Int32 startY);
         #endregion

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Phoebe.Tests
 {
+    [Collection("AppDataFolder")]
     public class PhoebeGlobalTests
     {
         // The program's data folders, pointed at a temp folder for the tests.

@@ -142,7 +142,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
             }
             catch (System.Exception ex)
             {
-                PhoebeGlobalTrace.WriteMsgLog(ex.Message);
+                PhoebeGlobalTrace.WriteMsgLog(ex.Message, false);
                 return;
             }
         }
@@ -426,7 +426,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
             }
             catch (System.Exception ex)
             {
-                PhoebeGlobalTrace.WriteMsgLog(ex.Message);
+                PhoebeGlobalTrace.WriteMsgLog(ex.Message, false);
             }
         }
 

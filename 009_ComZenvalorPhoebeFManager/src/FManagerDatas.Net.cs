@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace Com.Zenvalor.Phoebe.FManager
+{
+    /// <summary>
+    /// The shared data of the net side: the loaded NetAlbum.xml, the online album list, friends and print sizes.
+    /// </summary>
+    public static partial class FManagerDatas
+    {
+        public static NetAlbumXMLManage m_NetAlbumXMLManage = new NetAlbumXMLManage();
+        public static NetAlbumDataCollection s_NetAlbumDataSource = null;
+        public static FriendsPhotoList s_FriendsPhotoList = new FriendsPhotoList();
+        public static MyFriendsDataSource s_MyFriendDataSource = new MyFriendsDataSource();
+        public static List<PhotoPrintParamItem> sg_PhotoPrintParamItemList = null;
+    }
+}

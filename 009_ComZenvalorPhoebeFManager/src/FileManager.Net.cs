@@ -1,0 +1,49 @@
+namespace Com.Zenvalor.Phoebe.FManager
+{
+    /// <summary>
+    /// The net-side data sources FileManager holds; the views hand them over at start.
+    /// </summary>
+    public partial class FileManager
+    {
+        public RecoverTranJobDataManager m_RecoverTranJobDataManager = new RecoverTranJobDataManager();
+
+        // The PaiPai subject list is the one PaipaiSubjectDataOperations fills.
+        public PaipaiSubjectsAreaDataSource PaipaiSubjectsDataSource
+        {
+            get
+            {
+                return PaipaiSubjectDataOperations.UniqueInstance.SubjectsDataSource;
+            }
+            set
+            {
+                PaipaiSubjectDataOperations.UniqueInstance.SubjectsDataSource = value;
+            }
+        }
+
+        // The friends list is one object, shared with FManagerDatas.s_MyFriendDataSource.
+        public MyFriendsDataSource FriendDataSource
+        {
+            get
+            {
+                return FManagerDatas.s_MyFriendDataSource;
+            }
+            set
+            {
+                FManagerDatas.s_MyFriendDataSource = value;
+            }
+        }
+
+        // The online album list is one object, shared with FManagerDatas.s_NetAlbumDataSource.
+        public NetAlbumDataCollection NetAlbumDataSource
+        {
+            get
+            {
+                return FManagerDatas.s_NetAlbumDataSource;
+            }
+            set
+            {
+                FManagerDatas.s_NetAlbumDataSource = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows.Threading;
+
+namespace Com.Zenvalor.Phoebe.FManager
+{
+    /// <summary>
+    /// Bound collections are changed on the thread that made them (the UI thread for the ones
+    /// XAML creates). A source made on a thread that has ended, e.g. the start-up thread, is
+    /// changed on the application's thread, or in place when there is no application.
+    /// </summary>
+    internal static class OwnerThread
+    {
+        public static void Run(Dispatcher dispatcher, Action action)
+        {
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action();
+                return;
+            }
+            if (!dispatcher.Thread.IsAlive || dispatcher.HasShutdownStarted)
+            {
+                Dispatcher appDispatcher = null;
+                try
+                {
+                    appDispatcher = GetApplicationDispatcher();
+                }
+                catch (Exception)
+                {
+                    // No WPF application here (e.g. under Mono).
+                }
+                if (appDispatcher == null || appDispatcher.CheckAccess() || !appDispatcher.Thread.IsAlive)
+                {
+                    action();
+                    return;
+                }
+                dispatcher = appDispatcher;
+            }
+            dispatcher.Invoke(DispatcherPriority.Normal, action);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static Dispatcher GetApplicationDispatcher()
+        {
+            System.Windows.Application app = System.Windows.Application.Current;
+            return app == null ? null : app.Dispatcher;
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Xml;
+
+namespace Com.Zenvalor.Phoebe.FManager
+{
+    /// <summary>
+    /// Small helpers over XmlDocument used by the catalogues and by callers that read
+    /// PrintParam.xml. A missing attribute reads as an empty string.
+    /// </summary>
+    public static class XmlHelper
+    {
+        /// <summary>
+        /// Loads path into xmlDoc; false when the file is missing or not well formed.
+        /// </summary>
+        public static bool LoadXmlDocument(XmlDocument xmlDoc, string path)
+        {
+            if (xmlDoc == null || string.IsNullOrEmpty(path) || !File.Exists(path))
+            {
+                return false;
+            }
+            try
+            {
+                xmlDoc.Load(path);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static string GetAttributeValue(XmlNode node, string name)
+        {
+            if (node == null || node.Attributes == null)
+            {
+                return string.Empty;
+            }
+            XmlAttribute attr = node.Attributes[name];
+            if (attr == null)
+            {
+                return string.Empty;
+            }
+            return attr.Value;
+        }
+
+        public static void SetAttributeValue(XmlNode node, string name, string value)
+        {
+            XmlElement element = node as XmlElement;
+            if (element == null)
+            {
+                return;
+            }
+            element.SetAttribute(name, value == null ? string.Empty : value);
+        }
+
+        public static XmlNodeList GetNodeList(XmlElement element, string name)
+        {
+            if (element == null)
+            {
+                return null;
+            }
+            return element.GetElementsByTagName(name);
+        }
+    }
+}

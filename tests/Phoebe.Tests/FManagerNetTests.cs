@@ -1,0 +1,276 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using Com.Zenvalor.Phoebe.FManager;
+using Com.Zenvalor.Phoebe.PhoebeGlobal;
+using Xunit;
+
+namespace Phoebe.Tests
+{
+    // Tests that point the program's data folder at a temp folder share one collection, so
+    // they never run at the same time.
+    [Collection("AppDataFolder")]
+    public class FManagerNetTests : IDisposable
+    {
+        private string m_sDataPath;
+
+        public FManagerNetTests()
+        {
+            m_sDataPath = Path.Combine(Path.GetTempPath(), "fmnet_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_sDataPath);
+            // GetAppDataPath keeps the folder it found first; the test sets that cache.
+            typeof(PhoebeGlobalUtil).GetField("s_AppDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_sDataPath);
+        }
+
+        public void Dispose()
+        {
+            FManagerDatas.m_NetAlbumXMLManage.SetXmlDocumentNull();
+            try
+            {
+                Directory.Delete(m_sDataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private string UserDir(string user)
+        {
+            return Path.Combine(Path.Combine(m_sDataPath, "Users"), user);
+        }
+
+        [Fact]
+        public void NetAlbumCache_AlbumsAndPhotosComeBackAfterReload()
+        {
+            NetAlbumDataOperations.LoadXMLToInitNetAlbumDataSource("alice");
+            Assert.True(NetAlbumDataOperations.AddNetAlbumNode(11, "Trip", "summer", (int)AuthType.Public, 0, "", 1000, 2000, 1));
+            Assert.True(NetAlbumDataOperations.AddNetAlbumNode(22, "Home", "", (int)AuthType.Private, 0, "", 3000, 4000, 1));
+            NetAlbumDataOperations.AddPhoto(11, 501, SyncStatesEnum.SYNC_STATE_SYNCED, "beach", "o1", "m1", "s1", "", "", "", 800, 600, "t1", "q1", 5000);
+            NetAlbumDataOperations.AddPhoto(11, 502, SyncStatesEnum.NotSync, "sea", "o2", "m2", "s2", "", "", "", 1024, 768, "t2", "q2", 6000);
+            NetAlbumDataOperations.ModifyNetAlbumPhotoNodeAttribute(502, XmlConstStringDefine.sNet_PhotoElement_MFCACHEAttribute, @"C:\cache\502.jpg");
+            NetAlbumDataOperations.ModifyAlbumPhotoCount(11);
+            NetAlbumObjectManager manager = FManagerDatas.m_NetAlbumXMLManage.GetNetAlbumObjectManager();
+            manager.InsertSortAlbumID(22, 0);
+            manager.GetNetAlbumObject(11).InsertSortPhotoID(502, 0);
+            NetAlbumDataOperations.SaveNetAlbumXML();
+            FManagerDatas.m_NetAlbumXMLManage.SetXmlDocumentNull();
+
+            Assert.True(File.Exists(Path.Combine(UserDir("alice"), "NetAlbum.xml")));
+            NetAlbumDataOperations.LoadXMLToInitNetAlbumDataSource("alice");
+
+            NetAlbumDataCollection albums = FManagerDatas.s_NetAlbumDataSource;
+            Assert.Equal(2, albums.DataSource.Count);
+            Assert.Equal(22, albums.DataSource[0].NetAlbumIDProperty);
+            Assert.Equal("Trip", albums.DataSource[1].NetAlbumNameProperty);
+            Assert.Equal(2, albums.DataSource[1].PhotosCountProperty);
+            Assert.Equal((int)AuthType.Private, NetAlbumDataOperations.GetAlbumAuth(22));
+            Assert.Equal(11, NetAlbumDataOperations.GetAlbumIDByPhotoID(502));
+            Assert.Equal(@"C:\cache\502.jpg", NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(502, XmlConstStringDefine.sNet_PhotoElement_MFCACHEAttribute));
+            Assert.Equal("800", NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(11, 501, XmlConstStringDefine.sNet_PhotoElement_OPWidthAttribute));
+            Assert.Equal(new List<long> { 502, 501 }, FManagerDatas.m_NetAlbumXMLManage.GetNetAlbumNodeByAlbumID(11).SortPhotoIDListAttribute);
+            Assert.Equal("1", NetAlbumDataOperations.GetXmlVersion());
+        }
+
+        [Fact]
+        public void NetAlbumCache_OldVersionFileIsUpgradedAndKeepsItsAlbums()
+        {
+            string dir = UserDir("bob");
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, "NetAlbum.xml");
+            File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-8\"?><NetAlbum><album id=\"7\" name=\"Old\"><photo id=\"70\" desc=\"kept\" /></album></NetAlbum>");
+
+            // The steps of 004's XmlUpdateProgressMananger: check, then write version 1.
+            NetAlbumDataOperations.SetNetAlbumXMLSavePath(dir);
+            FManagerDatas.m_NetAlbumXMLManage.LoadNetAlbum(path);
+            Assert.True(PhoebeGlobalUtil.StringToDouble(NetAlbumDataOperations.GetXmlVersion()) < 1);
+            Assert.Equal(1, FManagerDatas.m_NetAlbumXMLManage.RootNode.ChildNodes.Count);
+            FManagerDatas.m_NetAlbumXMLManage.SetXmlDocumentNull();
+            FManagerDatas.m_NetAlbumXMLManage.LoadNetAlbum(path);
+            FManagerDatas.m_NetAlbumXMLManage.SetXmlVersion("1");
+            FManagerDatas.m_NetAlbumXMLManage.SetXmlDocumentNull();
+
+            FManagerDatas.m_NetAlbumXMLManage.LoadNetAlbum(path);
+            Assert.Equal("1", NetAlbumDataOperations.GetXmlVersion());
+            Assert.Equal("Old", NetAlbumDataOperations.GetNetAlbumNodeAttribute(7, XmlConstStringDefine.sNet_AlbumElement_NameAttribute));
+            Assert.Equal("kept", NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(70, XmlConstStringDefine.sNet_PhotoElement_DescAttribute));
+        }
+
+        [Fact]
+        public void NetAlbumSync_BindingAndStateFollowThePhotos()
+        {
+            NetAlbumDataOperations.LoadXMLToInitNetAlbumDataSource("carol");
+            NetAlbumDataOperations.AddNetAlbumNodeSyn(5, "Synced", "", 0, "folder-guid", SyncStatesEnum.Synchronizating, 1, 1, 1);
+            NetAlbumDataOperations.AddNetAlbumNode(6, "Free", "", 0, 0, "", 1, 1, 1);
+            NetAlbumDataOperations.AddPhoto(5, 51, SyncStatesEnum.SYNC_STATE_SYNCED, "", "", "", "", "", "", "", 1, 1, "", "", 1);
+            NetAlbumDataOperations.AddPhoto(5, 52, SyncStatesEnum.NotSync, "", "", "", "", "", "", "", 1, 1, "", "", 1);
+
+            string folderGuid;
+            string choseGuid;
+            Assert.Equal(NetSynTo.LOCAL, NetAlbumDataOperations.NetAlbumSynToWhichAlbum(5, out folderGuid, out choseGuid));
+            Assert.Equal("folder-guid", folderGuid);
+            Assert.Equal(NetSynTo.NONE, NetAlbumDataOperations.NetAlbumSynToWhichAlbum(6));
+
+            NetAlbumDataOperations.MaintainNetAlbumSynState(5);
+            Assert.Equal((int)SyncStatesEnum.NotSync, NetAlbumDataOperations.GetAlbumSynState(5));
+            NetAlbumDataOperations.ModifyPhotoSynState(52, SyncStatesEnum.SYNC_STATE_SYNCED);
+            NetAlbumDataOperations.MaintainNetAlbumSynState(5);
+            Assert.Equal((int)SyncStatesEnum.SYNC_STATE_SYNCED, NetAlbumDataOperations.GetAlbumSynState(5));
+
+            NetAlbumDataOperations.MovePhoto(5, 6, new List<long> { 52 });
+            Assert.Equal(6, NetAlbumDataOperations.GetAlbumIDByPhotoID(52));
+            Assert.Equal(new List<long> { 51 }, FManagerDatas.m_NetAlbumXMLManage.GetNetAlbumNodeByAlbumID(5).SortPhotoIDListAttribute);
+        }
+
+        [Fact]
+        public void TranJobs_UnfinishedJobsAreReadBackAfterRestart()
+        {
+            RecoverTranJobDataManager jobs = new RecoverTranJobDataManager();
+            jobs.LoadTranJobDocumentObject("alice");
+            Guid opGuid = Guid.NewGuid();
+            Guid folderGuid = Guid.NewGuid();
+            jobs.AddUploadTranJobElement("up-1", opGuid.ToString(), @"C:\pics\a.jpg", 3, 11, 1, 0, folderGuid.ToString(), 1600, 1200, -1, "");
+            jobs.AddUploadTranJobElement("up-2", opGuid.ToString(), @"C:\pics\b.jpg", 3, 11, 1, 0, folderGuid.ToString(), 800, 600, 0, "mark");
+            jobs.AddDownloadTranJobElement("down-1", 22, @"C:\target\", @"C:\target\p.jpg", 7, "http://photo.example/p.jpg", 901, "tag");
+            jobs.DeleteTranJob("up-1");
+            jobs.SaveTranJobXML();
+            Assert.True(File.Exists(Path.Combine(UserDir("alice"), "TranJob.xml")));
+
+            RecoverTranJobDataManager restarted = new RecoverTranJobDataManager();
+            restarted.LoadTranJobDocumentObject("alice");
+            Assert.Equal(2, restarted.GetTranJobCount());
+            restarted.InitNETranJob("alice");
+            List<NERecorverUploadTranJobData> uploads = restarted.GetRecorverUploadTranJobData();
+            List<NERecorverDownloadTranJobData> downloads = restarted.GetRecorverDownloadTranJobData();
+            Assert.Single(uploads);
+            Assert.Equal("up-2", uploads[0].TranJobGuid);
+            Assert.Equal(opGuid, uploads[0].OperationGuid);
+            Assert.Equal(folderGuid, uploads[0].FolderGuid);
+            Assert.Equal(@"C:\pics\b.jpg", uploads[0].FilePath);
+            Assert.Equal(3, uploads[0].OperationType);
+            Assert.Equal(800, uploads[0].iWidth);
+            Assert.Equal(0, uploads[0].m_iWaterMarkType);
+            Assert.Equal("mark", uploads[0].m_sAddWaterMark);
+            Assert.Single(downloads);
+            Assert.Equal(22, downloads[0].AlbumID);
+            Assert.Equal(7, downloads[0].OperationType);
+            Assert.Equal(901, downloads[0].PhotoID);
+            Assert.Equal("http://photo.example/p.jpg", downloads[0].URL);
+
+            restarted.DeleteAllTranJob();
+            restarted.SaveTranJobXML();
+            RecoverTranJobDataManager third = new RecoverTranJobDataManager();
+            third.LoadTranJobDocumentObject("alice");
+            Assert.Equal(0, third.GetTranJobCount());
+        }
+
+        [Fact]
+        public void PrintProject_PhotosSizesCountsAndStateSurviveReload()
+        {
+            PhotoPrintParamItem six = new PhotoPrintParamItem();
+            six.Type = 0;
+            six.PrintParamPhotoSize = PhotoSize.Type_SixInch;
+            six.PriceFuji = 0.5;
+            six.PixelWidth = 1200;
+            six.PixelHeight = 800;
+            PhotoPrintParamItem eight = new PhotoPrintParamItem();
+            eight.Type = 3;
+            eight.PrintParamPhotoSize = PhotoSize.Type_EightInch;
+            eight.PriceFuji = 2;
+            FManagerDatas.sg_PhotoPrintParamItemList = new List<PhotoPrintParamItem> { six, eight };
+
+            PrintProjectOperationManager store = new PrintProjectOperationManager();
+            store.AddPrintPhoto("prj-1", @"C:\pics\a.jpg", 0, AlbumType.Local, 3000, 2000, PhotoSize.Type_SixInch, "alice");
+            store.AddPrintPhoto("prj-1", @"C:\pics\a.jpg", 0, AlbumType.Local, 3000, 2000, PhotoSize.Type_SixInch, "alice");
+            store.AddPrintPhoto("prj-1", @"C:\pics\b.jpg", 0, AlbumType.Local, 3000, 2000, PhotoSize.Type_EightInch, "alice");
+            store.UpdatePrintProjectName("prj-1", "Holiday");
+            store.UpdatePrintProjectExcuteState("prj-1", PrintProjectExecuteStates.UploadZenvalorAddress);
+
+            PrintProjectOperationManager reloaded = new PrintProjectOperationManager();
+            PrintProjectXML project = reloaded.GetProjectByID("prj-1");
+            Assert.NotNull(project);
+            Assert.Equal("Holiday", project.Name);
+            Assert.Equal("alice", project.NetUserName);
+            Assert.Equal(PrintProjectExecuteStates.UploadZenvalorAddress, reloaded.GetUpdateState("prj-1"));
+            Assert.Equal(((int)PrintProjectExecuteStates.UploadZenvalorAddress).ToString(), project.ExcuteState);
+            Assert.Equal(2, project.TotalProductCount);
+            Assert.Equal(3, project.TotalPrintCount);
+            Assert.Equal(3.0, project.TotalPrice, 2);
+            Assert.Equal(2, project.Carts.Length);
+            PrintPhotoProduct sixProduct = project.Carts[0].m_printphotoproducts[0];
+            Assert.Equal((int)PhotoSize.Type_SixInch, project.Carts[0].size);
+            Assert.Equal(2, sixProduct.count);
+            Assert.Equal(1200, sixProduct.info.pages.pageinfo.Width);
+            Assert.Equal(3000, sixProduct.info.pages.pageinfo.image.Pixwidth);
+            Assert.Single(reloaded.printprojectDS.ProjectsData);
+            Assert.Equal(PrintProjectExecuteStates.UploadZenvalorAddress, reloaded.printprojectDS.ProjectsData[0].State);
+
+            reloaded.DeletePrintProject("prj-1");
+            Assert.Null(new PrintProjectOperationManager().GetProjectByID("prj-1"));
+        }
+
+        [Fact]
+        public void Friends_AddedFriendAndTheirAlbumsAreKept()
+        {
+            MyFriendDataOperaion friends = MyFriendDataOperaion.UniqueInstance;
+            friends.Init("alice");
+            Assert.True(friends.AddFriend("alice", "bob"));
+            FriendAlbumData album = new FriendAlbumData();
+            album.m_lAlbumID = 300;
+            album.m_sAlbumName = "Bob's trip";
+            album.PhotoCount = 2;
+            friends.AddFriendAlbum("bob", album);
+            FriendPhotoData p1 = new FriendPhotoData();
+            p1.m_lPhotoID = 31;
+            p1.m_sMFURL = "m31";
+            p1.m_sPhotoDesc = "first";
+            FriendPhotoData p2 = new FriendPhotoData();
+            p2.m_lPhotoID = 32;
+            friends.AddFriendPhoto("bob", 300, new List<FriendPhotoData> { p1, p2 });
+            string cache = friends.GetFriendCachesPath("alice", "bob") + "31.jpg";
+            friends.ModifyFriendPhotoAttribute("bob", 300, 31, XmlConstStringDefine.sFriAlbum_PhotoElement_MFCACHEAttribute, cache);
+
+            // The photo list is fetched again: the cache of a photo still there is kept.
+            friends.AddFriendPhoto("bob", 300, new List<FriendPhotoData> { p1 });
+
+            friends.Init("alice");
+            Assert.Equal(false, FManagerDatas.s_MyFriendDataSource.GetFriendLoginLoadedStatus("bob"));
+            Assert.Null(FManagerDatas.s_MyFriendDataSource.GetFriendLoginLoadedStatus("nobody"));
+            friends.InitFriendAlbum("bob", "alice");
+            Assert.Equal(new List<long> { 300 }, friends.GetExistAlbumIDList("bob"));
+            List<FriendPhotoShowRightData> shown = friends.GetFriendAlbumShowData("bob", 300);
+            Assert.Single(shown);
+            Assert.Equal(31, shown[0].m_PhotoID);
+            Assert.Equal(cache, shown[0].m_sMFCache);
+            Assert.Equal("first", friends.GetFriendPhotoAttribute("bob", 300, 31, XmlConstStringDefine.sFriAlbum_PhotoElement_DescAttribute));
+
+            friends.RemoveFriend("bob");
+            friends.Init("alice");
+            Assert.Null(FManagerDatas.s_MyFriendDataSource.GetFriendLoginLoadedStatus("bob"));
+        }
+
+        [Fact]
+        public void PaiPai_SubscribedSubjectIsListedAfterRestart()
+        {
+            PaipaiSubjectDataOperations subjects = new PaipaiSubjectDataOperations();
+            subjects.Init();
+            subjects.UpdatePaiPaiSubjectState(PicType.Travel, true);
+
+            PaipaiSubjectDataOperations restarted = new PaipaiSubjectDataOperations();
+            restarted.Init();
+            int followed = 0;
+            foreach (PaipaiSubjectInfo info in restarted.SubjectsDataSource.SubjectsCollection)
+            {
+                if (info.IsChoosed)
+                {
+                    followed++;
+                    Assert.Equal("Travel", info.SubjectName);
+                }
+            }
+            Assert.Equal(1, followed);
+            Assert.Equal((int)PicType.Travel, restarted.paipaiSubjectXMLManage.GetClassTypeByName("Travel"));
+            Assert.Equal(-1, restarted.paipaiSubjectXMLManage.GetClassTypeByName("No such subject"));
+        }
+    }
+}
