@@ -325,7 +325,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 return;
             }
 
-            if (ErrorCode.Err_Succeed == uploadPhotoResult.Status)
+            if (ServerAPIStatus.SUCCESS == uploadPhotoResult.Status)
             {
                 AnonymityUploadProcessTranJobUI(GID, uploadPhotoResult, args);
                 this.UploadProcessUI();

@@ -14,7 +14,6 @@ using Com.Zenvalor.Phoebe;
 using System.Windows.Threading;
 using Com.Zenvalor.Phoebe.ServerAPI;
 using System.Windows.Interop;
-using Com.Zenvalor.Phoebe.FileManager;
 using Com.Zenvalor.Phoebe.ThreadsManager;
 
 namespace Com.Zenvalor.Phoebe.Communication
@@ -79,9 +78,9 @@ namespace Com.Zenvalor.Phoebe.Communication
 
         public void SetMsgBoxIcon(MsgBoxWindowType type)
         {
-            if (type == MsgBoxWindowType.Tip)
+            if (type == MsgBoxWindowType.Information)
                 this.MsgBoxIcon.Source = Application.Current.Resources[@"MsgBoxWinIcon_Tip"] as ImageSource;
-            else if (type == MsgBoxWindowType.Warn)
+            else if (type == MsgBoxWindowType.Warning)
                 this.MsgBoxIcon.Source = Application.Current.Resources[@"MsgBoxWinIcon_Warn"] as ImageSource;
             else if (type == MsgBoxWindowType.Error)
                 this.MsgBoxIcon.Source = Application.Current.Resources[@"MsgBoxWinIcon_Error"] as ImageSource;

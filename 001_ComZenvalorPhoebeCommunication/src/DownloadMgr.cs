@@ -228,7 +228,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             }
             else if (operationType == OperationType.ShowRightNotExist)
             {
-                requestData.TransportType = NetLink.TransType.RightShowAdditionalNodeAPI;
+                requestData.TransportType = NetLink.TransType.TRANS_MULTIPLE_THUMBNAIL_DOWNLOAD;
             }
 
             // Only cover images go through OtherAPI. Every other operation, including ones with no
@@ -356,9 +356,9 @@ namespace Com.Zenvalor.Phoebe.Communication
             // Disk-full is handled before the per-operation branches. It cancels every pending
             // ShowRightNotExist download and marks the album load FAIL, and no operation-specific
             // handler runs.
-            if (errCode == ErrorCode.DiskFull)
+            if (errCode == ErrorCode.Error_DiskFullSpace)
             {
-                ThreadsManager.ThreadsManager.CancleAllTasks(NetLink.TransType.RightShowAdditionalNodeAPI);
+                ThreadsManager.ThreadsManager.CancleAllTasks(NetLink.TransType.TRANS_MULTIPLE_THUMBNAIL_DOWNLOAD);
                 PhoebeGlobalUtil.SendDiskFullMessage(11006, 0);
 
                 // State changes are marshalled to the WPF dispatcher. When there is no
@@ -367,7 +367,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 {
                     PhoebeGlobalUtil.Invoke_s(System.Windows.Application.Current.Dispatcher, System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.ThreadStart(() =>
                     {
-                        FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(FManager.LoadNetAlbumStateEnum.FAIL);
+                        FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(FManager.LoadNetAlbumStateEnum.LoadFailed);
                     }));
                 }
                 return;
@@ -516,13 +516,13 @@ namespace Com.Zenvalor.Phoebe.Communication
             // Read on the calling thread before the dispatcher work, and captured into the
             // delegate.
             int synState = NetAlbumDataOperations.GetPhotoNodeSynByPhotoID(data.m_lPhotoID);
-            if (FManagerDatas.s_lstPhotosShow.ID == data.m_lAlbumID.ToString() && (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.COMMON || FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.TOPPINNED))
+            if (FManagerDatas.s_lstPhotosShow.ID == data.m_lAlbumID.ToString() && (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum || FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.TOPPINNED))
             {
                 if (System.Windows.Application.Current != null )
                 {
                     System.Threading.ThreadStart addDelegate = () =>
                         {
-                            RightShowPhoto photoItem = new RightShowPhoto(sDownloadPhotoPath, synState, AlbumType.COMMON, data.m_lPhotoID);
+                            RightShowPhoto photoItem = new RightShowPhoto(sDownloadPhotoPath, synState, AlbumType.NetAlbum, data.m_lPhotoID);
                             // The insert position follows the album's stored photo order, not the
                             // order downloads finish in.
                             int photoIndex = FManagerDatas.m_NetAlbumXMLManage.GetNetAlbumObjectManager().GetPhotoIndex(data.m_lAlbumID, data.m_lPhotoID);
@@ -539,12 +539,12 @@ namespace Com.Zenvalor.Phoebe.Communication
                             // gives PARTLYFAIL.
                             if (FManagerDatas.s_lstPhotosShow.Count == count)
                             {
-                                FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(FManager.LoadNetAlbumStateEnum.OK);
+                                FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(FManager.LoadNetAlbumStateEnum.CompletedLoadNetAlbum);
                                 TranJobsManager.UniqueInstanceDown.TranJobs_Background.Clear();
                             }
                             else if(FManagerDatas.s_lstPhotosShow.Count > count)
                             {
-                                FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(FManager.LoadNetAlbumStateEnum.ERROR);
+                                FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(FManager.LoadNetAlbumStateEnum.LoadFailed);
                                 TranJobsManager.UniqueInstanceDown.TranJobs_Background.Clear();
                             }
                             else

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Com.Zenvalor.Phoebe.ServerAPI;
-using Com.Zenvalor.Phoebe.RemotePrintAgent;
-using Com.Zenvalor.Phoebe.FloatingDialog;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.NetLink;
 using System.Windows;
@@ -580,7 +578,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                                                                                     PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgbw.Owner = System.Windows.Application.Current.MainWindow;
 
-                msgbw.SetMsgBoxIcon(MsgBoxWindowType.Question);
+                msgbw.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 if (msgbw.ShowMsgBox(true).GetValueOrDefault())
                 {
                     if (!IsRightAccountLogin(username,authType))
@@ -604,7 +602,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     msgbw.Owner = System.Windows.Application.Current.MainWindow;
                     msgbw.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                     msgbw.ShowMsgBox(true);
-                    if (msgbw.ResultInDetail == MsgBoxWindowResults.Left)
+                    if (msgbw.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_ONE)
                     {
                         /*1.注销已经登陆的用户
                          * 2.用新用户登陆*/

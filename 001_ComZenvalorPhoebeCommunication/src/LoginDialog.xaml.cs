@@ -435,7 +435,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     LoginAssistant.SetAutoLogin(false);
                 }
 
-                CommunicationAccessPhoebe.m_LoginNetEasyButtonEnableDelegate(true);
+                CommunicationAccessPhoebe.m_LoginObbeTiaButtonEnableDelegate(true);
 
                 // DialogResult may only be set on a modal window, so it is set only when modal.
                 // The print completion callback runs only after a successful sign-in.
@@ -607,7 +607,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 return;
             }
-            if (ServerAPIStatus.STATUS_ACCOUNT_HAS_LOGINED == loginDoneResponseCallbackArgs.m_status)
+            if (ServerAPIStatus.SUCCESS == loginDoneResponseCallbackArgs.m_status)
             {
                 m_iLoginState = 1;
                 LoginSuccess();

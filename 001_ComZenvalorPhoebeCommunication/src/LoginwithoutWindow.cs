@@ -2,8 +2,7 @@ using System.Windows;
 using System.Threading;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.FManager;
-using Com.Zenvalor.Phoebe.CommonTools;
-using Com.Zenvalor.Phoebe.ServiceAPI;
+using Com.Zenvalor.Phoebe.ServerAPI;
 using System.Windows.Controls;
 using System.Windows.Threading;
 

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Com.Zenvalor.Phoebe.Instantiation;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.ImageAndMeta;
-using Com.Zenvalor.Phoebe.CommunicationUI;
 using Com.Zenvalor.Phoebe.Communication;
-using ZenvaLorContacts;
 using System.Windows;
 using Com.Zenvalor.Phoebe.FManager;
 using System.Web;

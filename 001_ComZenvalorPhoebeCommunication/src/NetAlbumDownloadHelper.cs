@@ -337,8 +337,8 @@ namespace Com.Zenvalor.Phoebe.Communication
         private void ProcessDownloadOF(Guid photoGuid, DownloadRequestToResponseData data, string sDownLoadPhotoPath)
         {
             NetAlbumDataOperations.ModifyNetAlbumPhotoNodeAttribute( data.m_lPhotoID, XmlConstStringDefine.sNet_PhotoElement_OFCACHEAttribute, sDownLoadPhotoPath);
-            LocalFolderDataOperations.AddFileToLocal( data.m_sTag, data.m_lPhotoID, sDownLoadPhotoPath, SyncStatesEnum.SyncOver);
-            NetAlbumDownloadHelperBase.DownloadToLocalAddPhotoToRight(data.m_lAlbumID, data.m_sTag, sDownLoadPhotoPath, (int)SyncStatesEnum.SyncOver, data.m_lPhotoID);
+            LocalFolderDataOperations.AddFileToLocal( data.m_sTag, data.m_lPhotoID, sDownLoadPhotoPath, SyncStatesEnum.SYNC_STATE_SYNCED);
+            NetAlbumDownloadHelperBase.DownloadToLocalAddPhotoToRight(data.m_lAlbumID, data.m_sTag, sDownLoadPhotoPath, (int)SyncStatesEnum.SYNC_STATE_SYNCED, data.m_lPhotoID);
 
         }
         private void ProcessNetAlbumSynToLocalFolder(Guid photoGuid, DownloadRequestToResponseData data, string sDownLoadPhotoPath)
@@ -513,7 +513,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         }
         private void DownRightDownLoadToLocalFolder(DownloadRequestToResponseData data, string sDownloadPhotoPath)
         {
-           NetAlbumDownloadHelperBase.DownloadToLocalAddPhotoToRight(data.m_lAlbumID, data.m_sTag, sDownloadPhotoPath, (int)SyncStatesEnum.SyncOver, data.m_lPhotoID);
+           NetAlbumDownloadHelperBase.DownloadToLocalAddPhotoToRight(data.m_lAlbumID, data.m_sTag, sDownloadPhotoPath, (int)SyncStatesEnum.SYNC_STATE_SYNCED, data.m_lPhotoID);
            NetAlbumDataOperations.ModifyNetAlbumPhotoNodeAttribute( data.m_lPhotoID, XmlConstStringDefine.sNet_PhotoElement_OFCACHEAttribute,sDownloadPhotoPath);
            LocalFolderDataOperations.AddFileToLocal( data.m_sTag, sDownloadPhotoPath,false);
          
@@ -527,7 +527,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 Guid folderGuid = Guid.Empty;
                 try
                 {
-                    folderGuid = new Guid(LocalFolderDataOperations.AddLocalFolder(targetPath, "", true, albumID, SyncStatesEnum.SyncOver));
+                    folderGuid = new Guid(LocalFolderDataOperations.AddLocalFolder(targetPath, "", true, albumID, SyncStatesEnum.SYNC_STATE_SYNCED));
                 }
                 catch (Exception)
                 {

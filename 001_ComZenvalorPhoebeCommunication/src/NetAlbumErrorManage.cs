@@ -193,7 +193,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                                                             PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                 tipWindow.Owner = Application.Current.MainWindow;
                 PhoebeGlobalUtil.AdjustWindowStartUpLocation(tipWindow);
-                tipWindow.SetMsgBoxIcon(MsgBoxWindowType.error);
+                tipWindow.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 tipWindow.ShowMsgBox(true);
             });
         }
@@ -508,7 +508,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 var errorWin = new MsgBoxWindow(errorHead,errorInfo,errorTip, "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                 errorWin.Owner = Application.Current.MainWindow;
-                errorWin.SetMsgBoxIcon(MsgBoxWindowType.error);
+                errorWin.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 errorWin.ShowMsgBox(true);
             });
         }
@@ -532,7 +532,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 var errorWin = new MsgBoxWindow(errorHead, errorInfo, errorTipContent, "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                 errorWin.Owner = Application.Current.MainWindow;
-                errorWin.SetMsgBoxIcon(MsgBoxWindowType.error);
+                errorWin.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 errorWin.ShowMsgBox(true);
             });
         }

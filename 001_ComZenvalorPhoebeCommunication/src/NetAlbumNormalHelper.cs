@@ -391,7 +391,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 // The result records whether the album now on screen is still among the server's
                 // albums.
-                if (FManagerDatas.s_lstPhotosShow.ID == albumListResult.AlbumInfos[i].Id.ToString() && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbumAlbum)
+                if (FManagerDatas.s_lstPhotosShow.ID == albumListResult.AlbumInfos[i].Id.ToString() && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
                 {
                     ret = true;
                 }
@@ -441,7 +441,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                             continue;
                         }
 
-                        if (FManagerDatas.s_lstPhotosShow.ID == albumIDSortArray[i] && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbumAlbum)
+                        if (FManagerDatas.s_lstPhotosShow.ID == albumIDSortArray[i] && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
                         {
                             currentShowAlbum = true;
                         }
@@ -470,7 +470,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         albumID = PhoebeGlobalUtil.StringToLong(albumIDSortArray[i]);
 
-                        if (FManagerDatas.s_lstPhotosShow.ID == albumIDSortArray[i] && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbumAlbum)
+                        if (FManagerDatas.s_lstPhotosShow.ID == albumIDSortArray[i] && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
                         {
                             currentShowAlbum = true;
                         }
@@ -550,7 +550,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// </summary>
         private void GetPhotoJSURLByAlbum(AlbumInfo info)
         {
-            if (info.Au == (int)AuthType.FRIEND || info.Au == (int)AuthType.PASSWORD)
+            if (info.Au == (int)AuthType.Private || info.Au == (int)AuthType.Password)
             {
                 GetPrivateAndPassAlbumJSURL(info.Id);
             }
@@ -761,7 +761,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         {
             GetPhotoListArgs args = responseData.DataRequestToResponse as GetPhotoListArgs;
             NetAlbumObject albumObje = FManagerDatas.m_NetAlbumXMLManage.GetNetAlbumObjectManager().GetNetAlbumObject(args.m_lAlbumID);
-            PhotoSeqType seqType = PhotoSeqType.Default;
+            PhotoSeqType seqType = PhotoSeqType.BY_UPLOAD_TIME;
             if (albumObje != null)
             {
                 // The album's stored photo order is used to decode the list. An unknown stored
@@ -790,23 +790,23 @@ namespace Com.Zenvalor.Phoebe.Communication
 
         private PhotoSeqType TranslateIntToPhotoSeqType(int seqType)
         {
-            if (seqType == (int)PhotoSeqType.UploadTime)
+            if (seqType == (int)PhotoSeqType.BY_UPLOAD_TIME)
             {
-                return PhotoSeqType.UploadTime;
+                return PhotoSeqType.BY_UPLOAD_TIME;
             }
             if (seqType == (int)PhotoSeqType.TakenTime)
             {
                 return PhotoSeqType.TakenTime;
             }
-            if (seqType == (int)PhotoSeqType.HandSorted)
+            if (seqType == (int)PhotoSeqType.CUSTOM_MOVE)
             {
-                return PhotoSeqType.HandSorted;
+                return PhotoSeqType.CUSTOM_MOVE;
             }
             if (seqType == (int)PhotoSeqType.Desc)
             {
                 return PhotoSeqType.Desc;
             }
-            return PhotoSeqType.Default;
+            return PhotoSeqType.BY_UPLOAD_TIME;
         }
 
         /// <summary>
@@ -869,7 +869,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             }
 
             // The UI is refreshed only when the album being indexed is the one on screen.
-            if (args.m_lAlbumID.ToString() == FManagerDatas.s_lstPhotosShow.ID && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbumAlbum)
+            if (args.m_lAlbumID.ToString() == FManagerDatas.s_lstPhotosShow.ID && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
             {
                 //购物车相关
                 if (args.m_OperationType == OperationType.BasketUploadPhoto)
@@ -883,7 +883,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Normal, () =>
                         {
                             CommunicationAccessPhoebe.m_ClearPhotoShowDelegate(new DelegateClearPhotoShowArgs(new CleanPhotosShowArgs(false)));
-                            FManagerDatas.s_lstPhotosShow.AlbumType = AlbumType.NetAlbumAlbum;
+                            FManagerDatas.s_lstPhotosShow.AlbumType = AlbumType.NetAlbum;
                             FManagerDatas.s_lstPhotosShow.ID = args.m_lAlbumID.ToString();
                         });
                     }
@@ -1531,7 +1531,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             NetSynTo netSynAlbmState = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(albumID, out sNetSameLocalGuid, out state);
             // The description is copied to the local folder only when the album is synced to a
             // folder with a known GUID.
-            if (netSynAlbmState == NetSynTo.SYN_ALBUM && !string.IsNullOrEmpty(sNetSameLocalGuid))
+            if (netSynAlbmState == NetSynTo.LOCAL && !string.IsNullOrEmpty(sNetSameLocalGuid))
             {
                 LocalFolderDataOperations.ModifyFolderNodeAttribute(sNetSameLocalGuid, XmlConstStringDefine.sLocal_FolderElement_DescAttribute, desc);
             }
@@ -1780,7 +1780,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             NetSynTo netToLocal = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(albumID, out sNetSameLocalGuid, out state);
             // A destination album synced to a local folder is marked as syncing local-to-net on
             // both sides, because it now holds photos the folder lacks.
-            if (netToLocal == NetSynTo.SYN_ALBUM)
+            if (netToLocal == NetSynTo.LOCAL)
             {
                 NetAlbumDataOperations.ModifyAlbumSynState(albumID, SyncStatesEnum.SYNC_STATE_SYNCING_LOCAL_TO_NET);
                 LocalFolderDataOperations.ModifyFolderNoderSynInfo(sNetSameLocalGuid, albumID, SyncStatesEnum.SYNC_STATE_SYNCING_LOCAL_TO_NET, false);
@@ -2225,7 +2225,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     for (int i = tag.Length - 1; i >= 0; i--)
                     {
                         NetAlbumDataOperations.DelPhoto(args.m_lAlbumID, PhoebeGlobalUtil.StringToLong(tag[i]));
-                        if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbumAlbum && args.m_lAlbumID == PhoebeGlobalValue.g_NetAlbumID)
+                        if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum && args.m_lAlbumID == PhoebeGlobalValue.g_NetAlbumID)
                         {
                             FManagerDatas.s_lstPhotosShow.DeletePhotoByPhotoID(tag[i]);
                         }
@@ -2248,7 +2248,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             string folderGuid = string.Empty;
             SyncStatesEnum syncState = SyncStatesEnum.SYNC_STATE_SYNCED;
             NetSynTo netSynTo = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(albumID, out folderGuid, out syncState);
-            if (netSynTo == NetSynTo.SYN_ALBUM)
+            if (netSynTo == NetSynTo.LOCAL)
             {
                 CommunicationUtil.BeginSynMaintain(() =>
                     {

@@ -311,7 +311,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 				return;
 			}
 			// Status 999 is the success code here; any other status goes to server-error handling.
-			if( result.Status == 999 )
+			if( (int)result.Status == 999 )
 			{
 				if( stag == "FolderSynToNet" )
 					SynAddPhotoToAlbumByNewAlbum( result.Id , argsResult , GID );
@@ -558,7 +558,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 				{
 					MsgBoxWindow msgbox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_UploadPhoto_FileNotExitTip"), PhoebeGlobalUtil.GetStringByID("SID_UploadPhoto_AllFileNotExit"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
 					msgbox.Owner = Application.Current.MainWindow;
-					msgbox.SetMsgBoxIcon(MsgBoxWindowType.IC_WARNING);
+					msgbox.SetMsgBoxIcon(MsgBoxWindowType.Warning);
 					msgbox.ShowMsgBox(true);
 				});
 			}
@@ -581,7 +581,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 					{
 						MsgBoxWindow msgbox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_UploadPhotoDialog_MaxPhotoHead"), PhoebeGlobalUtil.GetStringByID("SID_UploadPhotoDialog_MaxPhotoInfo"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
 						msgbox.Owner = Application.Current.MainWindow;
-						msgbox.SetMsgBoxIcon(MsgBoxWindowType.IC_WARNING);
+						msgbox.SetMsgBoxIcon(MsgBoxWindowType.Warning);
 						msgbox.ShowMsgBox(true);
 					});
 				}
@@ -836,7 +836,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         MsgBoxWindow msgbox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_UploadPhoto_FileNotExitTip"), PhoebeGlobalUtil.GetStringByID("SID_UploadPhoto_AllFileNotExit"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                         msgbox.Owner = Application.Current.MainWindow;
-                        msgbox.SetMsgBoxIcon(MsgBoxWindowType.IC_WARNING);
+                        msgbox.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                         msgbox.ShowMsgBox(true);
                     });
                 }
@@ -1403,7 +1403,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 				return;
 			}
 
-			if (999 == result.Status)
+			if (999 == (int)result.Status)
 			{
 				AddPhotoProcess(GID, responseData , result , uploadPhotoArg , stag);
 				return;
@@ -1675,7 +1675,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         {
             AddPhotoXMLElement(args.m_albumID
                 , photoUpdateResult.Id
-                , SyncStatesEnum.SYNING
+                , SyncStatesEnum.Synchronizating
                 , Path.GetFileNameWithoutExtension(args.m_sUploadFilePath)
                 , photoUpdateResult.Ourl
                 , photoUpdateResult.Murl
@@ -1697,7 +1697,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             string sFolderGuid = NetAlbumDataOperations.GetNetAlbumNodeAttribute(args.m_albumID, XmlConstStringDefine.sNet_AlbumElement_SynLocalGuidAttribute);
             if (!string.IsNullOrEmpty(sFolderGuid))
             {
-                LocalFolderDataOperations.ModifyFolderNoderSynInfo(sFolderGuid, args.m_albumID, SyncStatesEnum.SYNING, true);
+                LocalFolderDataOperations.ModifyFolderNoderSynInfo(sFolderGuid, args.m_albumID, SyncStatesEnum.Synchronizating, true);
             }
 
             UpdatePhotoToRight(args.m_albumID, sMFCache, 2, photoUpdateResult.Id, args.m_iPhotoSeqIndex);
@@ -1934,7 +1934,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 				return;
 			}
 
-			if (999 == result.Status)
+			if (999 == (int)result.Status)
 			{
 				SynModifyPhotoProcessSuccess(GID , result , uploadPhotoArg);
 				return;
@@ -2080,9 +2080,9 @@ namespace Com.Zenvalor.Phoebe.Communication
 		{
 			string sFilePath = LocalFolderDataOperations.GetFolderNodeAttribute(args.m_sFolderGuid, XmlConstStringDefine.sLocal_FolderElement_FullPathAttribute);
 
-			NetAlbumDataOperations.AddNetAlbumNodeSyn(albumID, args.m_sAlbumName, args.m_sDesc, args.m_Auth, args.m_sFolderGuid, SyncStatesEnum.SYNING, PhoebeGlobalUtil.GetTimeToLong(), PhoebeGlobalUtil.GetTimeToLong() , 1);
-			LocalFolderDataOperations.ModifyFolderNoderSynInfo(args.m_sFolderGuid, albumID, SyncStatesEnum.SYNING, true);
-			SynCommonUtil.UpdateSynCheck(args.m_sFolderGuid, AlbumType.SYNALBUM);
+			NetAlbumDataOperations.AddNetAlbumNodeSyn(albumID, args.m_sAlbumName, args.m_sDesc, args.m_Auth, args.m_sFolderGuid, SyncStatesEnum.Synchronizating, PhoebeGlobalUtil.GetTimeToLong(), PhoebeGlobalUtil.GetTimeToLong() , 1);
+			LocalFolderDataOperations.ModifyFolderNoderSynInfo(args.m_sFolderGuid, albumID, SyncStatesEnum.Synchronizating, true);
+			SynCommonUtil.UpdateSynCheck(args.m_sFolderGuid, AlbumType.Local);
 			NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumID, args.m_sDesc, ModifyAlbumDescEnum.OpSynModify);
 
 			AlbumsSynHelper.Add(new AlbumSynInfo(albumID, new Guid(args.m_sFolderGuid)));
@@ -2102,7 +2102,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 					{
 						MsgBoxWindow msgbox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_UploadPhotoDialog_MaxPhotoHeadByCreateAlbum"), PhoebeGlobalUtil.GetStringByID("SID_UploadPhotoDialog_MaxPhotoInfoByCreateAlbum"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
 						msgbox.Owner = Application.Current.MainWindow;
-						msgbox.SetMsgBoxIcon(MsgBoxWindowType.IC_INFO);
+						msgbox.SetMsgBoxIcon(MsgBoxWindowType.Information);
 						msgbox.ShowMsgBox(true);
 					});
 				}
@@ -2149,7 +2149,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 		{
 			// The visible list is re-sorted only while a network album is shown. The photo id
 			// order is updated in every case.
-			if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NETALBUM )
+			if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum )
 			{
 				SortUploadPhotoHelper.UniqueInstance.SortSingleUploadPhoto(albumID, photoID, photoPath, syn , photoIndex);
 			}
@@ -2198,7 +2198,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 					photo = basketphoto as BasketPhoto;
 					// The watermark sample is the first local, non-GIF photo. If there is none, an
 					// empty path is passed.
-					if ((photo.PhotoProperty.AlbumTypeProperty != AlbumType.NETALBUM) && (Path.GetExtension(photo.PhotoProperty.FilePath).ToLower() != ".gif"))
+					if ((photo.PhotoProperty.AlbumTypeProperty != AlbumType.NetAlbum) && (Path.GetExtension(photo.PhotoProperty.FilePath).ToLower() != ".gif"))
 					{
 						sExamplePhoto = photo.PhotoProperty.FilePath;
 						break;
@@ -2212,7 +2212,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 for (int i = 0; i < photoList.Count; i++)
                 {
                     photo = photoList[i] as RightShowPhoto;
-					if ((null != photo) && (photo.PhotoProperty.AlbumTypeProperty != AlbumType.NETALBUM) && (Path.GetExtension(photo.PhotoProperty.FilePath).ToLower() != ".gif"))
+					if ((null != photo) && (photo.PhotoProperty.AlbumTypeProperty != AlbumType.NetAlbum) && (Path.GetExtension(photo.PhotoProperty.FilePath).ToLower() != ".gif"))
 					{
 						sExamplePhoto = photo.PhotoProperty.FilePath;
 						break;
@@ -2273,7 +2273,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 			{
 				foreach (BasketPhoto basketphoto in photoList)
 				{
-					if (basketphoto.PhotoProperty.AlbumTypeProperty == AlbumType.NETALBUM)
+					if (basketphoto.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
 					{
                         lAlbumid = NetAlbumDataOperations.GetAlbumIDFromPhotoID(basketphoto.PhotoProperty.PhotoIDProperty);
 						// Network photos already in the target album are skipped. Those from other
@@ -2302,7 +2302,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 			{
 				foreach (RightShowPhoto rightPhoto in photoList)
 				{
-					if (rightPhoto.PhotoProperty.AlbumTypeProperty == AlbumType.NETALBUM)
+					if (rightPhoto.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
 					{
                         lAlbumid = NetAlbumDataOperations.GetAlbumIDFromPhotoID(rightPhoto.PhotoProperty.PhotoIDProperty);
 						if (albumID != lAlbumid)

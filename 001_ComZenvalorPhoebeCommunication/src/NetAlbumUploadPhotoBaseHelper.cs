@@ -340,15 +340,15 @@ namespace Com.Zenvalor.Phoebe.Communication
             // group.
             if (readAuth == 0)
             {
-                obj.authType = AuthType.all;
+                obj.authType = AuthType.Public;
             }
             else if (readAuth == 2)
             {
-                obj.authType = AuthType.friend;
+                obj.authType = AuthType.Private;
             }
             else
             {
-                obj.authType = AuthType.group;
+                obj.authType = AuthType.Group;
             }
             obj.sAlbumName = NetAlbumDataOperations.GetNetAlbumNodeAttribute(albumID, XmlConstStringDefine.sNet_AlbumElement_NameAttribute);
 
@@ -477,7 +477,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             }
             // Only print uploads are tracked per operation; normal uploads have no print operation
             // to notify.
-            if (upTranJob.m_UploadTranDataInfo.UploadOperationTypeProperty == UploadOperationType.Normal)
+            if (upTranJob.m_UploadTranDataInfo.UploadOperationTypeProperty == UploadOperationType.NormalUpload)
             {
 
                 return;
@@ -602,7 +602,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         protected void SendErrorMessageToPrint(UploadTranJob currentTranJob)
         {
             // Only print-type jobs have a print task photo to delete.
-            if (currentTranJob.IsPrintProperty == (int)PrintType.PRT)
+            if (currentTranJob.IsPrintProperty == (int)UploadOperationType.PrintUpload)
 			{
 				 TaskManager.UniqueInstance.DeleteUploadPhoto(currentTranJob.FilePathProperty);
             }

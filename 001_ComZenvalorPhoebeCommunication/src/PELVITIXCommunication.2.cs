@@ -288,7 +288,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 
                     requestData.DataRequestToResponse = commucallback;
                     //加入传输队列
-                    PrintProjectOperationManager.UniqueInstance.UpdatePrintProjectExcuteState(printProjectXML.guid.ToString(), PrintProjectExecuteStates.GetPurchaseStateWaiting);
+                    PrintProjectOperationManager.UniqueInstance.UpdatePrintProjectExcuteState(printProjectXML.guid.ToString(), PrintProjectExecuteStates.OrderWaitPuchase);
                     ThreadsManager.ThreadsManager.AssistantTrans(requestData);
                 }
             } 
@@ -465,7 +465,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     //返回0表示获取失败
                     if (sRes.Equals("0"))
                     {
-                        GetPurchaseURLerrorDisp(PELVITIXTag.sGuid, PrintProjectPurchaseURLerrorType.ScriptDataError, PrintProjectExecuteStates.GetPurchaseStateError);
+                        GetPurchaseURLerrorDisp(PELVITIXTag.sGuid, PrintProjectPurchaseURLerrorType.ScriptDataError, PrintProjectExecuteStates.Error);
                         return;
                     }
 
@@ -581,23 +581,23 @@ namespace Com.Zenvalor.Phoebe.Communication
 
             switch (errCode)
             {
-                case ErrorCode.Success:
+                case ErrorCode.RET_OK:
                     sConcreteDes = "";
                     break;
-                case ErrorCode.Failure:
+                case ErrorCode.NetWorkDisable:
                     sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_NetErrorInfo_Tip");
                     break;
-                case ErrorCode.ResourceInUse:
+                case ErrorCode.IOError:
                     sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_TranJobError_FileUsedError");
                     break;
-                case ErrorCode.OutOfDiskSpace:
+                case ErrorCode.Error_DiskFullSpace:
                     sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_DiskSpace_TranDiskSpaceNotEnough");
                     break;
-                case ErrorCode.NetworkFailureOrDownloadFailure:
+                case ErrorCode.Err_DataProcessError:
                     sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_TranJobError_ServerError");
                     break;
 
-                case ErrorCode.InvalidParam:
+                case ErrorCode.NotFound:
                     sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_PrintTransError_LocalFileNotFound");
                     break;
                 default:
@@ -612,16 +612,16 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         MsgBoxWindow msgbox = new MsgBoxWindow("", sErrorDes, sConcreteDes, "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                         msgbox.Owner = Application.Current.MainWindow;
-                        msgbox.SetMsgBoxIcon(MsgBoxWindowType.Other);
-                        msgbox.ShowMsgBox();
+                        msgbox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
+                        msgbox.ShowMsgBox(true);
                     }
                     else
                     {
                         MsgBoxWindow msgbox = new MsgBoxWindow("", sErrorDes, sConcreteDes, "", "",PhoebeGlobalUtil.GetStringByID("SID_Public_Retry"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                         msgbox.Owner = Application.Current.MainWindow;
-                        msgbox.SetMsgBoxIcon(MsgBoxWindowType.Other);
+                        msgbox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                         bool? bRes = false;
-                        bRes = msgbox.ShowMsgBox();
+                        bRes = msgbox.ShowMsgBox(true);
                     }
                 }));
             }
@@ -721,8 +721,8 @@ namespace Com.Zenvalor.Phoebe.Communication
                 {
                     MsgBoxWindow msgbox = new MsgBoxWindow("", "", sDes, "", "",PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                     msgbox.Owner = Application.Current.MainWindow;
-                    msgbox.SetMsgBoxIcon(MsgBoxWindowType.Other);
-                    msgbox.ShowMsgBox();
+                    msgbox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
+                    msgbox.ShowMsgBox(true);
                 }));
             }
         }
@@ -739,11 +739,11 @@ namespace Com.Zenvalor.Phoebe.Communication
         //通过纸张大小和纸张材质进行转换
         public int GetProductTypebyPaperType(PhotoSize size, PaperType papertype)
         {
-            if (papertype == PaperType.PAPER_SHINY_PHOTO)
+            if (papertype == PaperType.Type_Fuji)
             {
                 return (int)size;
             }
-            else if (PaperType.PAPER_OFF_PRINT == papertype)
+            else if (PaperType.Type_Kodak == papertype)
             {
                 return (int)size+10;
             }
@@ -777,7 +777,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         //从响应状态转化。
         private PrintProjectExecuteStates GetProjectStatebyResponse(string sRes)
         {
-            PrintProjectExecuteStates tempState = PrintProjectExecuteStates.Null;
+            PrintProjectExecuteStates tempState = PrintProjectExecuteStates.NoExcute;
 
             switch (sRes)
             {
@@ -808,7 +808,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     }
                 case ("4"):
                     {
-                        tempState = PrintProjectExecuteStates.OrderComplete;
+                        tempState = PrintProjectExecuteStates.OrderCompletePurchase;
                         break;
                     }
                 case ("5"):
@@ -823,17 +823,17 @@ namespace Com.Zenvalor.Phoebe.Communication
                     }
                 case ("7"):
                     {
-                        tempState = PrintProjectExecuteStates.OrderPrintError;
+                        tempState = PrintProjectExecuteStates.Error;
                         break;
                     }
                 case ("8"):
                     {
-                        tempState = PrintProjectExecuteStates.OrderDebited;
+                        tempState = PrintProjectExecuteStates.OrderCompletePurchase;
                         break;
                     }
                 case ("15"):
                     {
-                        tempState = PrintProjectExecuteStates.OrderComplete;
+                        tempState = PrintProjectExecuteStates.OrderCompletePurchase;
                         break;
                     }
                 case ("17"):

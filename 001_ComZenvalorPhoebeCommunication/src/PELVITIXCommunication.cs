@@ -1,15 +1,10 @@
 using System;
 using Com.Zenvalor.Phoebe.NetLink;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.ImageAndMeta;
-using Com.Zenvalor.Phoebe.Instantiation;
-using Com.Zenvalor.Phoebe.CommunicationUI;
 using Com.Zenvalor.Phoebe.ServerAPI;
 using Com.Zenvalor.Phoebe.ThreadsManager;
-using System.ServiceProcess;
 using Com.Zenvalor.Phoebe.FManager;
 using System.Windows.Controls;
-using ZenvaLorContacts;
 
 namespace Com.Zenvalor.Phoebe.Communication
 {

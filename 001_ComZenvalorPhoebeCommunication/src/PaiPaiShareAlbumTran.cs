@@ -17,7 +17,6 @@ using Com.Zenvalor.Phoebe.PhoebeGlobal;
 
 using Com.Zenvalor.Phoebe.FManager;
 
-using Com.Zenvalor.Phoebe.Util;
 
 
 

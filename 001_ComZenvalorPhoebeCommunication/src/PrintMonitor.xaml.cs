@@ -596,7 +596,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     MsgBoxWindow msg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_PrintProject_TranMonitorWindow_DeletePhotoTitle"), 
                         PhoebeGlobalUtil.GetStringByID("SID_PrintProject_TranMonitorWindow_DeletePhotoTip"), "","", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     msg.Owner = System.Windows.Application.Current.MainWindow;
-                    msg.SetMsgBoxIcon(MsgBoxWindowType.Question);
+                    msg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                     if (msg.ShowMsgBox(true) != true)
                         return;
                 }
@@ -689,7 +689,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         PhoebeGlobalUtil.GetStringByID("SID_TranJobsMonitor_StopDownloadConfirm_Descript"),
                         "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     msg.Owner = System.Windows.Application.Current.MainWindow;
-                    msg.SetMsgBoxIcon(MsgBoxWindowType.Question);
+                    msg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                     if (msg.ShowMsgBox(true) != true)
                         return;
 
@@ -712,7 +712,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         "",
                         "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     msg.Owner = System.Windows.Application.Current.MainWindow;
-                    msg.SetMsgBoxIcon(MsgBoxWindowType.Question);
+                    msg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                     if (msg.ShowMsgBox(true) != true)
                         return;
 

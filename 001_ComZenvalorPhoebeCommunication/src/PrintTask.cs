@@ -13,7 +13,6 @@ using System.Runtime.InteropServices;
 
 using Com.Zenvalor.Phoebe.ServerAPI;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.PhoebeGlobal.XPSFile;
 using Com.Zenvalor.Phoebe.NetLink;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using System.Net.Sockets;
@@ -179,7 +178,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     // step as a logged-in user, even if no one is logged in.
                     if (m_UploadPhotoPathList.Count > 0)
                     {
-                        if (m_printSetupWinData.printUploadDest == PrintUploadDest.NoUpload)
+                        if (m_printSetupWinData.printUploadDest == PrintUploadDest.QU_DONT_UPLOAD)
                         {
                             AnonymityUploadPhotoHelper.UniqueInstance.AnonymityUploadPhoto(new System.Guid(taskName),
                                 m_PrepareToUploadPhotoList,
@@ -188,7 +187,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                                 new AnonymityUploadPhotoCallBack(AnonymityUploadFinished));
 
                         }
-                        else if (PrintUploadDest.Create == m_printSetupWinData.printUploadDest)
+                        else if (PrintUploadDest.QU_NEWALBUM == m_printSetupWinData.printUploadDest)
                         {
                             NetAlbumUploadHelper.UniqueInstance.CreateAlbum(
                                 m_printSetupWinData.AlbumName,
@@ -200,7 +199,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                                 new GlobalDelegateWithPostArgs(AddAlbumFinished),
                                 new GlobalDelegateWithPostArgs(AddAlbumError));
                         }
-                        else if (PrintUploadDest.ExistAlbum == m_printSetupWinData.printUploadDest)
+                        else if (PrintUploadDest.QU_EXISTALBUM == m_printSetupWinData.printUploadDest)
                         {
                             NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(new System.Guid(taskName),
                                 m_PrepareToUploadPhotoList,
@@ -320,7 +319,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <param name="commuData"></param>
         private void UploadPreviewPhotobyAnony(PELVITIXCommunicationParam commuData)
         {
-            m_printphotolist.isAnonyCommuniwithPELVITIX = ((int)CommunicationUserType.NoLogin).ToString();
+            m_printphotolist.isAnonyCommuniwithPELVITIX = ((int)AnonyNetUser.YES).ToString();
 
             PELVITIXCommunication.UniqueInstance.UploadPreviewPhotobyAnony(new NetCallBackDelegate_Response(UploadPreviewPhotobyAnony_Response),
                                                                       new NetCallBackDelegate_Error(UploadPreviewPhotobyAnony_DealError), commuData);
@@ -332,7 +331,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <param name="commuData"></param>
         private void UploadPreviewPhotobyUser(PELVITIXCommunicationParam commuData)
         {
-            m_printphotolist.isAnonyCommuniwithPELVITIX = ((int)CommunicationUserType.Login).ToString();
+            m_printphotolist.isAnonyCommuniwithPELVITIX = ((int)AnonyNetUser.NO).ToString();
             m_printphotolist.NetUserName = AccountInfo.m_sFullusername;
 
             PELVITIXCommunication.UniqueInstance.UploadPreviewPhotobyUser(new NetCallBackDelegate_Response(UploadPreviewPhotobyUser_Response),
@@ -399,7 +398,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     // or a missing project falls through, stops the timer and finishes the task.
                     if (printProject.ExcuteState.Equals(((int)PrintProjectExecuteStates.UploadZenvalorAddress).ToString()) && m_tTotalTimeSpan >= 0)
                     {
-                        PELVITIXCommunication.UniqueInstance.GetPrintProjectState(printProject,m_sToken, GetPrintProjectStateOpType.Timer);
+                        PELVITIXCommunication.UniqueInstance.GetPrintProjectState(printProject,m_sToken, GetPrintProjectStateOpType.AutoGetState);
                         // Start is called again on a timer that is already running;
                         // DispatcherTimer's Start restarts the interval, so the next tick comes a
                         // full interval later.
@@ -679,7 +678,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 
             // Anonymous uploads return no server id, so ids are handed out from a local counter
             // that starts at 0 and goes up by one per successful photo.
-            if ((int)ServerAPIStatus.PhotoOK == (int)anonyUploadPhotoResult.Status)
+            if ((int)ServerAPIStatus.SUCCESS == (int)anonyUploadPhotoResult.Status)
             { 
                 FillImageURLInfo(args.m_sUploadFilePath, 
                                         anonyUploadPhotoResult.Ourl, 
@@ -729,7 +728,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 return;
             }
 
-            if ((int)ServerAPIStatus.PhotoOK == (int)uploadPhotoResult.Status)
+            if ((int)ServerAPIStatus.SUCCESS == (int)uploadPhotoResult.Status)
             { 
                 FillImageURLInfo(args.m_sUploadFilePath, 
                                     uploadPhotoResult.Ourl,
@@ -804,7 +803,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             // error removes it, so the task can still reach the sending step.
             switch (errCode)
             {
-                case ErrorCode.Err_NetError:
+                case ErrorCode.NetWorkDisable:
                     break;
                 case ErrorCode.Err_UploadFilePhotoLocked:
                     {
@@ -885,7 +884,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 sURL = string.Format(m_GotoUrlbyAnony, sPphoto, sendTag.sToken);
 
                 //设置打印工程的访问地址
-                m_printphotolist.isAnonyCommuniwithPELVITIX = ((int)CommunicationUserType.NoLogin).ToString();
+                m_printphotolist.isAnonyCommuniwithPELVITIX = ((int)AnonyNetUser.YES).ToString();
                 m_excuteState = PrintProjectExecuteStates.UploadZenvalorAddress;
                 m_printphotolist.pphoto = sPphoto;
                 PrintProjectOperationManager.UniqueInstance.UpdatePrintProjectPphoto(m_printphotolist.guid, sPphoto);
@@ -943,7 +942,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 sURL = string.Format(m_GotoUrlbyUser, sendTag.sUserName, sendTag.sUserName, sPphoto, sendTag.sToken);
 
                 //设置打印工程的访问地址
-                m_printphotolist.isAnonyCommuniwithPELVITIX = ((int)CommunicationUserType.Login).ToString();
+                m_printphotolist.isAnonyCommuniwithPELVITIX = ((int)AnonyNetUser.NO).ToString();
                 m_excuteState = PrintProjectExecuteStates.UploadZenvalorAddress;
                 m_printphotolist.pphoto = sPphoto;
                 PrintProjectOperationManager.UniqueInstance.UpdatePrintProjectPphoto(m_printphotolist.guid, sPphoto);
@@ -1004,23 +1003,23 @@ namespace Com.Zenvalor.Phoebe.Communication
 
             switch (errCode)
             {
-                case ErrorCode.Err_Success:
+                case ErrorCode.RET_OK:
                     {
                         sConcreteDes = "";
                         break;
                     }
-                case ErrorCode.Err_FileUsed:
+                case ErrorCode.IOError:
                     {
                         sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_TranJobError_FileUsedError");
 
                         break;
                     }
-                case ErrorCode.Err_NoSpaceCode:
+                case ErrorCode.Error_DiskFullSpace:
                     {
                         sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_DiskSpace_TranDiskSpaceNotEnough");
                         break;
                     }
-                case ErrorCode.Err_NetError:
+                case ErrorCode.NetWorkDisable:
                     {
                         sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_NetErrorInfo_Tip");
                         break;
@@ -1030,7 +1029,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_TranJobError_ServerError");
                         break;
                     }
-                case ErrorCode.Err_DataErrorCode:
+                case ErrorCode.NotFound:
                     {
                         sConcreteDes = PhoebeGlobalUtil.GetStringByID("SID_PrintTransError_LocalFileNotFound");
                         break;
@@ -1054,7 +1053,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                                                 "");
 
                         wndMsgBox.Owner = Application.Current.MainWindow;
-                        wndMsgBox.SetMsgBoxIcon(MsgBoxWindowType.PrintIcon);
+                        wndMsgBox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                         wndMsgBox.ShowMsgBox(true);
                     }
                     else
@@ -1066,7 +1065,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                                         PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
 
                         wndMsgBox.Owner = Application.Current.MainWindow;
-                        wndMsgBox.SetMsgBoxIcon(MsgBoxWindowType.PrintIcon);
+                        wndMsgBox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                         bool? bRet = wndMsgBox.ShowMsgBox(true);
                         if (bRet == true)
                         {
@@ -1205,7 +1204,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 
                     //PrintPhoto模式下，大图不需要压缩，小图压成大图尺寸，这样对于用户体验比较好，
                     //但是对于扩印结果将是和小图一致，相当于不分模式都压，这样可以最多减小一半的数据量
-                    if (uploadtype == UploadPhotoType.LittlePhoto
+                    if (uploadtype == UploadPhotoType.COMMON
                         && (photoItem.info.pages.pageinfo.image.Pixwidth > photoItem.info.pages.pageinfo.Width
                         && photoItem.info.pages.pageinfo.image.Pixheight > photoItem.info.pages.pageinfo.Height)
                         )
@@ -1279,7 +1278,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 // In LittlePhoto mode the photo is removed from the original project one item at a
                 // time, which keeps the pixel sizes that were not shrunk. Otherwise the whole
                 // original is overwritten from the final project.
-                if (m_printSetupWinData.UploadOriPhoto == UploadPhotoType.LittlePhoto)
+                if (m_printSetupWinData.UploadOriPhoto == UploadPhotoType.COMMON)
                 {
                     foreach (PrintPhotoCart cartItem in m_printphotolist.Carts)
                     {

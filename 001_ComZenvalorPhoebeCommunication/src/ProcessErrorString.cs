@@ -46,7 +46,7 @@ namespace Com.Zenvalor.Phoebe.Communication
           return PhoebeGlobalUtil.GetStringByID("SID_UploadPhotoError_Caption_DiskIOError");
         case ErrorCode.ImageFormatError:
           return PhoebeGlobalUtil.GetStringByID("SID_UploadPhotoError_Caption_FormatError");
-        case ErrorCode.ServerError:
+        case ErrorCode.Err_DataProcessError:
           if (type == TranType.Upload)
             return PhoebeGlobalUtil.GetStringByID("SID_UploadPhotoError_Caption_NoramlError");
           else
@@ -85,7 +85,7 @@ namespace Com.Zenvalor.Phoebe.Communication
           IsRetry = TranJobStatus.Completed;
           empty = PhoebeGlobalUtil.GetStringByID("SID_TranJobError_FileUsedError");
           break;
-        case ErrorCode.DiskSpaceInsufficient:
+        case ErrorCode.Error_DiskFullSpace:
           IsRetry = TranJobStatus.Completed;
           empty = PhoebeGlobalUtil.GetStringByID("SID_DiskSpace_TranDiskSpaceNotEnough");
           break;
@@ -104,7 +104,7 @@ namespace Com.Zenvalor.Phoebe.Communication
           IsRetry = TranJobStatus.Completed;
           empty = PhoebeGlobalUtil.GetStringByID("SID_UploadPhotoError_SizeTooSmall");
           break;
-        case ErrorCode.ServerError:
+        case ErrorCode.Err_DataProcessError:
           IsRetry = TranJobStatus.Completed;
           empty = PhoebeGlobalUtil.GetStringByID("SID_TranJobError_ServerError");
           break;
@@ -523,7 +523,7 @@ namespace Com.Zenvalor.Phoebe.Communication
           if (ProcessErrorString.errorMesWindow == null)
           {
             ProcessErrorString.errorMesWindow = new SigletonWindow(Guid.NewGuid(), sTitle, sBoldText, PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), sizeLimited);
-            ProcessErrorString.errorMesWindow.SetMsgBoxIcon(MsgBoxWindowType.ERROR);
+            ProcessErrorString.errorMesWindow.SetMsgBoxIcon(MsgBoxWindowType.Error);
             ProcessErrorString.ShowErrorMsgWindow();
           }
           else
@@ -545,7 +545,7 @@ namespace Com.Zenvalor.Phoebe.Communication
     {
       NESingleManager.UniqueInstance.AddWindowGuid(ProcessErrorString.errorMesWindow.GuidFlagProperty);
       ProcessErrorString.errorMesWindow.Owner = Application.Current.MainWindow;
-      ProcessErrorString.errorMesWindow.SetMsgBoxIcon(MsgBoxWindowType.ERROR);
+      ProcessErrorString.errorMesWindow.SetMsgBoxIcon(MsgBoxWindowType.Error);
       PhoebeGlobalUtil.AdjustWindowStartUpLocation((Window) ProcessErrorString.errorMesWindow);
       ProcessErrorString.errorMesWindow.Visibility = Visibility.Visible;
       ProcessErrorString.errorMesWindow.IsShowProperty = true;

@@ -4,8 +4,6 @@ using System.Windows;
 
 namespace Com.Zenvalor.Phoebe.Communication
 {
-    public delegate void ProgressEventHandler(int percent);//进度条
-    public delegate void AddLogEventHandler(string text);//添加日志
 
     public abstract class Task
     {

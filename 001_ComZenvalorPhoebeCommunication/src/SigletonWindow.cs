@@ -193,11 +193,11 @@ namespace Com.Zenvalor.Phoebe.Communication
         {
             
             // Any other type leaves the current icon unchanged.
-            if (type == MsgBoxWindowType.Tip)
+            if (type == MsgBoxWindowType.Information)
             {
                 MsgBoxIcon.Source = Application.Current.Resources["MsgBoxWinIcon_Tip"] as System.Windows.Media.ImageSource;
             }
-            else if (type == MsgBoxWindowType.Warn)
+            else if (type == MsgBoxWindowType.Warning)
             {
                 MsgBoxIcon.Source = Application.Current.Resources["MsgBoxWinIcon_Warn"] as System.Windows.Media.ImageSource;
             }

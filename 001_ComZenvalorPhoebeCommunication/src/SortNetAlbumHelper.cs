@@ -5,7 +5,6 @@ using Com.Zenvalor.Phoebe.FManager;
 using Microsoft.JScript;
 using Com.Zenvalor.Phoebe.ServerAPI;
 using System.Windows.Controls;
-using Com.Zenvalor.Phoebe.CommunicationUI;
 namespace Com.Zenvalor.Phoebe.Communication
 {
     /// <summary>
@@ -13,7 +12,7 @@ namespace Com.Zenvalor.Phoebe.Communication
     /// </summary>
     public class SortNetAlbumHelper
     {
-        public static AlbumSeqType m_AlbumSeqType = AlbumSeqType.ASC_UploadTiem;
+        public static AlbumSeqType m_AlbumSeqType = AlbumSeqType.LastestUploadTimeAsc;
         /// <summary>
         /// 对上传的相册按当前排序方式进行移动
         /// 由于不能排序上传，因此对上传相册列表根据排序方式进行移动
@@ -21,19 +20,19 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <param name="albumID"></param>
         public static void UploadSortNetAlbum(Int64 albumID)
         {
-            if (m_AlbumSeqType == AlbumSeqType.ASC_Count)
+            if (m_AlbumSeqType == AlbumSeqType.NumberAsc)
             {
                 SortAlbumCount(albumID, true);
             }
-            else if (m_AlbumSeqType == AlbumSeqType.DESC_Count)
+            else if (m_AlbumSeqType == AlbumSeqType.NumberDesc)
             {
                 SortAlbumCount(albumID, false);
             }
-            else if (m_AlbumSeqType == AlbumSeqType.ASC_UploadTiem)
+            else if (m_AlbumSeqType == AlbumSeqType.LastestUploadTimeAsc)
             {
                 SortAlbumUploadTime(albumID, true);
             }
-            else if (m_AlbumSeqType == AlbumSeqType.DESC_UploadTime)
+            else if (m_AlbumSeqType == AlbumSeqType.LastestUploadTimeDesc)
             {
                 SortAlbumUploadTime(albumID, false);
             }
@@ -47,28 +46,28 @@ namespace Com.Zenvalor.Phoebe.Communication
         {
             switch (m_AlbumSeqType)
             {
-                case AlbumSeqType.ASC_UploadTiem:
+                case AlbumSeqType.LastestUploadTimeAsc:
                     SortAlbumUploadTime(albumID, true);
                     break;
-                case AlbumSeqType.DESC_UploadTime:
+                case AlbumSeqType.LastestUploadTimeDesc:
                     SortAlbumUploadTime(albumID, false);
                     break;
-                case AlbumSeqType.ASC_Name:
+                case AlbumSeqType.NameAsc:
                     SortAlbumName(albumID, true);
                     break;
-                case AlbumSeqType.DESC_Name:
+                case AlbumSeqType.NameDesc:
                     SortAlbumName(albumID, false);
                     break;
-                case AlbumSeqType.ASC_Count:
+                case AlbumSeqType.NumberAsc:
                     SortAlbumCount(albumID, true);
                     break;
-                case AlbumSeqType.DESC_Count:
+                case AlbumSeqType.NumberDesc:
                     SortAlbumCount(albumID, false);
                     break;
-                case AlbumSeqType.ASC_Time:
+                case AlbumSeqType.TimeAsc:
                     SortAlbumTime(albumID, true);
                     break;
-                case AlbumSeqType.DESC_Time:
+                case AlbumSeqType.TimeDesc:
                     SortAlbumTime(albumID, false);
                     break;
                 default:

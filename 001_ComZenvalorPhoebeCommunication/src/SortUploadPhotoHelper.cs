@@ -67,7 +67,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 
             // BY_DATE, CUSTOM_TIME, CUSTOM_LARGE and any unknown order append to the shown list;
             // only BY_UPLOAD_TIME puts the photo in front.
-            if (seqType == PhotoSeqType.BY_DATE) //按日期排 尾插
+            if (seqType == PhotoSeqType.TakenTime) //按日期排 尾插
             {
                 AddPhotoToLast(albumID, photoID, photoPath, syn);//添加到相册后尾
                 return;
@@ -77,7 +77,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 AddPhotoToFirst(albumID, photoID, photoPath, syn);//添加到相册前
                 return;
             }
-            else if (seqType == PhotoSeqType.CUSTOM_TIME)
+            else if (seqType == PhotoSeqType.Desc)
             {
                 AddPhotoToLast(albumID, photoID, photoPath, syn);//添加到相册后尾
                 return;
@@ -107,7 +107,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     // that moment receives the photo; uploads to other albums change no list.
                     if (albumID == PhoebeGlobalValue.g_NetAlbumID)
                     {
-                        RightShowPhoto rightPhoto = new RightShowPhoto(photoPath, syn, AlbumType.netalbum, photoID);
+                        RightShowPhoto rightPhoto = new RightShowPhoto(photoPath, syn, AlbumType.NetAlbum, photoID);
                         FManagerDatas.s_lstPhotosShow.AddPhoto(rightPhoto);
                     }
                 });
@@ -123,7 +123,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                  {
                      if (albumID == PhoebeGlobalValue.g_NetAlbumID)
                      {
-                         RightShowPhoto rightPhoto = new RightShowPhoto(photoPath, syn, AlbumType.netalbum, photoID);
+                         RightShowPhoto rightPhoto = new RightShowPhoto(photoPath, syn, AlbumType.NetAlbum, photoID);
                          // Index 0 makes the newest upload appear first, matching upload-time
                          // order.
                          FManagerDatas.s_lstPhotosShow.InsertPhoto(rightPhoto, 0);
@@ -188,7 +188,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     albumObj.InsertSortPhotoID(photoIDList[i], 0);
                 }
             }
-            else if (seqType == PhotoSeqType.BY_DATE || seqType == PhotoSeqType.CUSTOM_TIME
+            else if (seqType == PhotoSeqType.TakenTime || seqType == PhotoSeqType.Desc
                 || seqType == PhotoSeqType.CUSTOM_LARGE)//按日期排 ||按照自定义时间排 || 按照自定义大图排序 尾插
             {
                 foreach (Int64 photoID in photoIDList)
@@ -257,7 +257,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         private void ModifyPhotoSeqResponseCallback(Guid GID, ResponseData responseData, string stag)
         {
             ServerAPIStatus status = ServerAPILib.DecodeModifyPhotosSeq(responseData);
-            if (status != ServerAPIStatus.API_OK)
+            if (status != ServerAPIStatus.SUCCESS)
             {
                 PhoebeGlobalTrace.WriteMsgLog("ModifyPhotoSeqResponseCallback decode error status is " + ((ServerAPIStatus)status).ToString(), true);
             }

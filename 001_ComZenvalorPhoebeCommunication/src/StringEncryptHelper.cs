@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Security.Cryptography;
 using System.Web;
-using Mi.Beehive.Util;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 namespace Com.Zenvalor.Phoebe.Communication
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Com.Zenvalor.Phoebe.FileManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 
 namespace Com.Zenvalor.Phoebe.Communication

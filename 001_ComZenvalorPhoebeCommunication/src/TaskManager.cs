@@ -132,7 +132,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 {
                     foreach (PrintTask task in ProcessingTasks)
                     {
-                        if (task.PrintTaskExcuteState <= PrintTask.TaskExcuteState.DownflowStart)
+                        if (task.PrintTaskExcuteState <= FManager.PrintProjectExecuteStates.UploadPrintPhoto)
                         {
                             task.DeletePhotobyUser(path);
                         }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.Network;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Windows.Threading;

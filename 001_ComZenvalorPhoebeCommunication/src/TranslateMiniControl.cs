@@ -293,7 +293,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgWindow.Owner = Application.Current.MainWindow;
 
-                msgWindow.SetMsgBoxIcon(MsgBoxWindowType.Tip);
+                msgWindow.SetMsgBoxIcon(MsgBoxWindowType.Information);
                 bool? result = msgWindow.ShowMsgBox(true);
                 // Only an explicit false aborts; a null result is treated as confirmation.
                 if (null != result && false == result)
@@ -331,7 +331,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgWindow.Owner = Application.Current.MainWindow;
 
-                msgWindow.SetMsgBoxIcon(MsgBoxWindowType.Tip);
+                msgWindow.SetMsgBoxIcon(MsgBoxWindowType.Information);
                 bool? result = msgWindow.ShowMsgBox(true);
                 if (null != result && false == result)
                 {

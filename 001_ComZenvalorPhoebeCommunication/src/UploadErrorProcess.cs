@@ -5,7 +5,6 @@ using Com.Zenvalor.Phoebe.NetLink;
 using Com.Zenvalor.Phoebe.ServerAPI;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.PhoebeGlobal.Model;
 using Com.Zenvalor.Phoebe.ThreadsManager;
 using System.Windows;
 using System.Threading;

@@ -78,7 +78,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                 requestData.TransportType == TransType.InitMultiUploadBase64 ||
                 requestData.TransportType == TransType.DoMultiUploadBase64 ||
                 requestData.TransportType == TransType.CompleteMultiUploadBase64 ||
-                requestData.TransportType == TransType.DownloadFile))
+                requestData.TransportType == TransType.Download))
             {
                 // For transfer types, ECH_OK arriving here is handled as the trigger for a retry,
                 // not as success.
@@ -91,7 +91,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                         requestData.TransportType == TransType.InitMultiUploadBase64 ||
                         requestData.TransportType == TransType.DoMultiUploadBase64 ||
                         requestData.TransportType == TransType.CompleteMultiUploadBase64) && m_bUploadTry) ||
-                        (requestData.TransportType == TransType.DownloadFile && m_bDownloadTry))
+                        (requestData.TransportType == TransType.Download && m_bDownloadTry))
                     {
                         // Marks a retry as pending so a later ECH_TIMEOUT for a transfer is
                         // reported and wakes this wait; timeouts that arrive while no retry is
@@ -105,7 +105,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                         // another call, such as a stop or a timeout while retrying, ends the wait
                         // early and the request is still requeued.
                         m_clThreadSleep.WaitOne(30000, false);
-                        if (requestData.TransportType == TransType.DownloadFile)
+                        if (requestData.TransportType == TransType.Download)
                         {
                             ThreadsManager.m_clDownloadThreadsPool.QueueAdd(requestData, true);
                         }
@@ -156,7 +156,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                         requestData.TryAgain = true;
                         ThreadsManager.m_clOtherAPIThreadsPool.QueueAdd(requestData, true);
                     }
-                    else if (requestData.TransportType == TransType.DownloadFile)
+                    else if (requestData.TransportType == TransType.Download)
                     {
                         requestData.TryAgain = true;
                         ThreadsManager.m_clDownloadThreadsPool.QueueAdd(requestData, true);

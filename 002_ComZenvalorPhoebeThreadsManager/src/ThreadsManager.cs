@@ -394,7 +394,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
             int count = 0;
             try
             {
-                if (transType == TransType.TRANS_UPLOAD)
+                if (transType == TransType.Upload)
                 {
                     lock (m_clEncodeThreadsPool.m_clTasksQueue.SyncRoot)
                     {
@@ -407,7 +407,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                         m_clUploadThreadsPool.m_clTasksQueue.Clear();
                     }
                 }
-                else if (transType == TransType.TRANS_DOWNLOAD)
+                else if (transType == TransType.Download)
                 {
                     lock (m_clDownloadThreadsPool.m_clTasksQueue.SyncRoot)
                     {

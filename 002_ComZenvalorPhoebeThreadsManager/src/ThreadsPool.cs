@@ -195,7 +195,7 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                 }
                 else if (IsTryAgain ||
                          clRequestData.TransportType == TransType.TRans_ANONYMUES_UPLOAD_ENCODE ||
-                         clRequestData.TransportType == TransType.TRANS_DOWNLOAD ||
+                         clRequestData.TransportType == TransType.Download ||
                          clRequestData.TransportType == TransType.TRANS_HEAD_DOWNLOAD ||
                          clRequestData.TransportType == TransType.TRANS_HEAD_DOWNLOAD_TRY_AGAIN ||
                          clRequestData.TransportType == TransType.TRANS_PHOTO_DOWNLOAD ||

@@ -97,7 +97,7 @@ namespace Com.Zenvalor.Phoebe{
 
             #region 判断右侧当前显示的是什么文件
             //当右侧显示的是本地文件夹时
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LOCALFOLDER)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
                 foreach (RightShowPhoto p_rsp in p_ls_PhotoList)
                 {
@@ -129,7 +129,7 @@ namespace Com.Zenvalor.Phoebe{
 
 
 
-                if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.CHOSE)
+                if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.ChoseAlbum)
                 {
                     // Dropping a selection's photos back onto that same selection does nothing.
                     // Otherwise the add-then-delete below would remove them.
@@ -160,7 +160,7 @@ namespace Com.Zenvalor.Phoebe{
                     }
 
                 }
-                else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NETALBUM)
+                else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
                 {
                 
                     // Online photos are downloaded into a "Phoebe" folder under My Pictures, then
@@ -189,7 +189,7 @@ namespace Com.Zenvalor.Phoebe{
 
                             p_msgBoxWindow.Owner = Application.Current.MainWindow;
 
-                            p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.ERROR);
+                            p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.Error);
                             p_msgBoxWindow.ShowMsgBox(false);
 
                             return;
@@ -254,7 +254,7 @@ namespace Com.Zenvalor.Phoebe{
                 return;
             }
 
-            MyAlbumsAssistant.UniqueInstance.SetIDInPhotoShow(p_chGuid, AlbumType.CHOSE);
+            MyAlbumsAssistant.UniqueInstance.SetIDInPhotoShow(p_chGuid, AlbumType.ChoseAlbum);
             ChoseAlbumDataOperations.MaintainChoseAlbumSynState(albumInfo.ChoseAlbumGuid);
             ShowChoseAlbumOnRight(albumInfo);
         }//func_end
@@ -407,7 +407,7 @@ namespace Com.Zenvalor.Phoebe{
             }
             #endregion
 
-            CommonUtil.SetRightNameAndImage(AlbumType.CHOSE, (item as ChoseAlbumDataInfo).ChoseAlbumNameProperty);
+            CommonUtil.SetRightNameAndImage(AlbumType.ChoseAlbum, (item as ChoseAlbumDataInfo).ChoseAlbumNameProperty);
             ChoseAlbumDataOperations.MaintainChoseAlbumSynState(albumId);
 
             // Import and scan threads are cancelled while the selection's photos are loaded into
@@ -471,7 +471,7 @@ namespace Com.Zenvalor.Phoebe{
                             , PhoebeGlobalUtil.GetStringByID("SID_Public_No"));
 
                         p_msgBoxWindow.Owner = Application.Current.MainWindow;
-                        p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.QUESTION);
+                        p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                         bool? p_bDialogResult = p_msgBoxWindow.ShowMsgBox(true);
 
                         // Answering No restores the old name and leaves edit mode without saving.
@@ -503,7 +503,7 @@ namespace Com.Zenvalor.Phoebe{
                     //如果已确认解除绑定
                     if (p_bSynState && p_relatedAlbumId > 0)
                     {
-                        SynCommonUtil.ReleaseSynBindingRelation(p_relatedAlbumId, p_chInfo.ChoseAlbumGuid, NetSynTo.CHOSE2NET);
+                        SynCommonUtil.ReleaseSynBindingRelation(p_relatedAlbumId, p_chInfo.ChoseAlbumGuid, NetSynTo.CHOOSED);
                     }
                 }//else
             }//if(p_lbox!=null)
@@ -537,7 +537,7 @@ namespace Com.Zenvalor.Phoebe{
                         , "");
 
                 p_msgBoxWindow.Owner = Application.Current.MainWindow;
-                p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.INFOMATION);
+                p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.Information);
                 p_msgBoxWindow.ShowMsgBox(true);
 
                 return;
@@ -653,7 +653,7 @@ namespace Com.Zenvalor.Phoebe{
                         , "");
 
                 p_msgBoxWindow.Owner = Application.Current.MainWindow;
-                p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.INFOMATION);
+                p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.Information);
                 p_msgBoxWindow.ShowMsgBox(true);
 
                 return;
@@ -686,7 +686,7 @@ namespace Com.Zenvalor.Phoebe{
                 p_msgBoxWindow.Control_CheckBoxOne.IsChecked = !OptionsManager.SynReminds_ChoseToNetModify;
 
                 p_msgBoxWindow.Owner = Application.Current.MainWindow;
-                p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.QUESTION);
+                p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 bool? p_bDialogResult = p_msgBoxWindow.ShowMsgBox(true);
 
                 if (p_bDialogResult.HasValue && !p_bDialogResult.Value)
@@ -700,7 +700,7 @@ namespace Com.Zenvalor.Phoebe{
                 if (!NetAlbumUploadHelper.UniqueInstance.IsAlbumExist(albumId, false))
                 {
                     ChoseAlbumDataOperations.ModifyChoseAlbumNodeSyn(
-                        choseGuid, 0, SyncStatesEnum.NotSynced, true);
+                        choseGuid, 0, SyncStatesEnum.NotSync, true);
                     this.NotExistSynChoseAlbumToNetAlbum(choseGuid);
 
                     return;
@@ -796,7 +796,7 @@ namespace Com.Zenvalor.Phoebe{
                 , XmlConstStringDefine.sNet_AlbumElement_SynChoseGuidAttribute
                 , choseGuid.ToString());
 
-            SynCommonUtil.UpdateSynCheck(choseGuid, AlbumType.CHOSE);
+            SynCommonUtil.UpdateSynCheck(choseGuid, AlbumType.ChoseAlbum);
             ChoseAlbumDataOperations.MaintainChoseAlbumSynState(choseGuid);
         }//func_end
     }//public partial class ChoseAlbumManage

@@ -355,7 +355,7 @@ namespace Com.Zenvalor.Phoebe
                             // Online photos use the OP width and height attributes instead of the
                             // loaded pixel size. They are shown at that size when it fits inside
                             // the rectangle in both dimensions, and are scaled to fit otherwise.
-                            if(m_ShowPhoto.AlbumTypeProperty == AlbumType.NET)
+                            if(m_ShowPhoto.AlbumTypeProperty == AlbumType.NetAlbum)
                             {
 					            double iConvertedImageWidth = 
 						            PhoebeGlobalUtil.StringToDouble(PhotoCombinObjectManager.UniqueInstance.GetAttributeValue(photo,XmlConstStringDefine.sNet_PhotoElement_OPWidthAttribute));
@@ -444,8 +444,8 @@ namespace Com.Zenvalor.Phoebe
 
         private void SetDeleteButtonVisibility()
         {
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.FOLDER 
-                || FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NET)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local 
+                || FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
             {
                 DeletePhotoButton.Visibility = Visibility.Visible;
             }
@@ -904,9 +904,9 @@ namespace Com.Zenvalor.Phoebe
 	        ShowDownloadBorder(false,DisplayPhotoControl.sDownloadingMFString);
 
             // Online photos qualify both in an online album and when they appear in a local album.
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NET
-                  || (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LOCAL
-                      && GlobalManager.g_DisplayPhotoCollection.PhotoCollection[iIndex].AlbumTypeProperty == AlbumType.NET))
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum
+                  || (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local
+                      && GlobalManager.g_DisplayPhotoCollection.PhotoCollection[iIndex].AlbumTypeProperty == AlbumType.NetAlbum))
             {
                 if (photoSize.Height < 250 && photoSize.Width < 250)
                 {
@@ -1105,7 +1105,7 @@ namespace Com.Zenvalor.Phoebe
 		        PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Normal,
 			        (ThreadStart)delegate()
 			        {
-				        if(FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NET)
+				        if(FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
 				        {
 					        this.Part_DownPhotoTextBlock.Text = sText;
 					        if(IsShow)
@@ -1443,7 +1443,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else
             {
-                if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NET)
+                if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
                 {
                     DeleteNetAlbumPhoto();
                     return;
@@ -1451,7 +1451,7 @@ namespace Com.Zenvalor.Phoebe
                 
                 // Deletion is refused when the album is neither a folder nor online, and when the
                 // user cancels.
-                if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.FOLDER || !DeleteLocalFolderFile())
+                if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Local || !DeleteLocalFolderFile())
                 {
                     return;
                 }
@@ -1492,7 +1492,7 @@ namespace Com.Zenvalor.Phoebe
 
             msgBox.Owner = Application.Current.MainWindow;
 
-            msgBox.SetMsgBoxIcon(MsgBoxWindowType.Question);
+            msgBox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
             msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.ConfirmBtn);
             bool? result = msgBox.ShowMsgBox(true);
 
@@ -1563,7 +1563,7 @@ namespace Com.Zenvalor.Phoebe
                 PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Normal,
                     (ThreadStart)delegate()
                     {
-                        if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NET)
+                        if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
                         {
                             this.Part_DeletePhotoTextBlock.Text = sText;
                             if (IsShow)
@@ -1608,7 +1608,7 @@ namespace Com.Zenvalor.Phoebe
 
             msgBox.Owner = Application.Current.MainWindow;
 
-            msgBox.SetMsgBoxIcon(MsgBoxWindowType.Question);
+            msgBox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
             msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.CancelBtn);
             msgBox.ShowMsgBox(true);
             

@@ -63,7 +63,7 @@ namespace Com.Zenvalor.Phoebe
             PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Normal, new ThreadStart(() =>
             {
                 FManagerDatas.s_lstPhotosShow.RemoveAll(args);
-                FManagerDatas.s_lstPhotosShow.AlbumType = AlbumType.AlbumType_None;
+                FManagerDatas.s_lstPhotosShow.AlbumType = AlbumType.NONE;
                 FManagerDatas.s_lstPhotosShow.ID = "";
 
                 g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.NONE;

@@ -26,7 +26,7 @@ namespace Com.Zenvalor.Phoebe
             int nPhotoSynState = (int)value;
 
             // Net and local albums use separate icon sets for the same state.
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NET)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
             {
                 if (nPhotoSynState == (int)SyncState.SYNCED)
                 {
@@ -43,7 +43,7 @@ namespace Com.Zenvalor.Phoebe
                     return Application.Current.Resources["Image_noneicon"] as ImageSource;
                 }
             }
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LOCAL)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
                 if (nPhotoSynState == (int)SyncState.SYNCED)
                 {
@@ -84,7 +84,7 @@ namespace Com.Zenvalor.Phoebe
             // Like the icon converter, the result depends on the shared
             // FManagerDatas.s_lstPhotosShow as well as the bound state.
             int nPhotoSynState = (int)value;
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NET)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
             {
                 // A net album's ID is stored as a string; a result of 0 is taken to mean there is
                 // no usable id, so no lookup is made.

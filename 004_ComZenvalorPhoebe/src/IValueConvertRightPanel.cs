@@ -42,12 +42,12 @@ namespace Com.Zenvalor.Phoebe
                     {
                         return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_PhotoView_PhotoEmptyTip_NetAlbum");
                     }
-                    else if (netstate == LoadNetAlbumStateEnum.EXCEPTION ||
-                             netstate == LoadNetAlbumStateEnum.GETLIST || netstate == LoadNetAlbumStateEnum.DOWNLOAD)//刷新列表出错
+                    else if (netstate == LoadNetAlbumStateEnum.LoadFailed ||
+                             netstate == LoadNetAlbumStateEnum.LoadFailed || netstate == LoadNetAlbumStateEnum.LoadFailed)//刷新列表出错
                     {
                         return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_PhotoView_PhotoEmptyTip_ErrorDownloadPhoto");
                     }
-                    else if (netstate == LoadNetAlbumStateEnum.INIT || netstate == LoadNetAlbumStateEnum.DOWNLOADING)//判断是否有可用的网络服务提示+正在加载提示
+                    else if (netstate == LoadNetAlbumStateEnum.LoadNetAlbum_Init || netstate == LoadNetAlbumStateEnum.DOWNLOADING)//判断是否有可用的网络服务提示+正在加载提示
                     {
                         return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_PhotoView_PhotoEmptyTip_DownloadPhotoLoading");
                     }
@@ -127,12 +127,12 @@ namespace Com.Zenvalor.Phoebe
                     {
                         return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_PhotoView_PhotoEmptyTip_NetAlbum_Descript");
                     }
-                    else if (netstate == LoadNetAlbumStateEnum.EXCEPTION ||
-                             netstate == LoadNetAlbumStateEnum.GETLIST || netstate == LoadNetAlbumStateEnum.DOWNLOAD)//刷新列表出错
+                    else if (netstate == LoadNetAlbumStateEnum.LoadFailed ||
+                             netstate == LoadNetAlbumStateEnum.LoadFailed || netstate == LoadNetAlbumStateEnum.LoadFailed)//刷新列表出错
                     {
                         return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_PhotoView_PhotoEmptyTip_ErrorDownloadPhotoDescript");
                     }
-                    else if (netstate == LoadNetAlbumStateEnum.INIT || netstate == LoadNetAlbumStateEnum.DOWNLOADING)//判断是否有可用的网络服务提示+正在加载提示
+                    else if (netstate == LoadNetAlbumStateEnum.LoadNetAlbum_Init || netstate == LoadNetAlbumStateEnum.DOWNLOADING)//判断是否有可用的网络服务提示+正在加载提示
                     {
                         return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_PhotoView_PhotoEmptyTip_DownloadPhotoLoadingDescript");
                     }
@@ -189,7 +189,7 @@ namespace Com.Zenvalor.Phoebe
 
             // The album type comes from the shared FManagerDatas.s_lstPhotosShow and is checked
             // before the bound values, so these views stay collapsed whatever the basket state is.
-            if ((FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NONE) || (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.PrintProject)) // 未选择相册与打印工程
+            if ((FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NONE) || (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.PRINTPROJECT)) // 未选择相册与打印工程
             {
                 // Not show
                 return Visibility.Collapsed;

@@ -21,15 +21,15 @@ namespace Com.Zenvalor.Phoebe
                 return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_MW_AlbumStateLabel_BeginLoad");
             else if (state == FManager.LoadNetAlbumStateEnum.CompletedLoadNetAlbum)
                 return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_MW_AlbumStateLabel_CompletedLoad");
-            else if (state == FManager.LoadNetAlbumStateEnum.FailedLoadNetAlbum)
+            else if (state == FManager.LoadNetAlbumStateEnum.LoadFailed)
                 return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_MW_AlbumStateLabel_BigFailedLoad");
-            else if (state == FManager.LoadNetAlbumStateEnum.LoadingNetAlbum)
+            else if (state == FManager.LoadNetAlbumStateEnum.DOWNLOADING)
                 return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_MW_AlbumStateLabel_Loading");
-            else if (state == FManager.LoadNetAlbumStateEnum.NetFailedLoadNetAlbum)
+            else if (state == FManager.LoadNetAlbumStateEnum.NETALBUM)
                 return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_MW_AlbumStateLabel_NetFailedLoad");
-            else if (state == FManager.LoadNetAlbumStateEnum.SmallFailLoadNetAlbum)
+            else if (state == FManager.LoadNetAlbumStateEnum.PARTLYFAIL)
                 return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_MW_AlbumStateLabel_SmallFailedLoad");
-            else if (state == FManager.LoadNetAlbumStateEnum.FailedLoadNetAlbum_DiskFull)
+            else if (state == FManager.LoadNetAlbumStateEnum.DISKFULLSPACE)
                 return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_MW_AlbumStateLabel_DiskFullSpace");
             else
                 return string.Empty;

@@ -47,7 +47,7 @@ namespace Com.Zenvalor.Phoebe
             m_ImportLocalButton.PreviewMouseLeftButtonUp += ImportLocalFolder_Button_PreviewMouseLeftButtonUp;
             // The initial check state comes from the saved option; any value other than
             // ParallelStyle falls back to the tree view.
-            if (PhoebeGlobal.OptionsManager.LocalShowType == LocalShowTypes.ParallelStyle)
+            if (PhoebeGlobal.OptionsManager.LocalShowType == LocalShowTypes.Parallel)
             {
                 m_ParallelStyleButton.IsChecked = true;
             }
@@ -65,7 +65,7 @@ namespace Com.Zenvalor.Phoebe
         protected override void OnRender(DrawingContext drawingContext)
         {
             base.OnRender(drawingContext);
-            if (PhoebeGlobal.OptionsManager.LocalShowType == LocalShowTypes.ParallelStyle)
+            if (PhoebeGlobal.OptionsManager.LocalShowType == LocalShowTypes.Parallel)
             {
                 if (Visibility == Visibility.Visible)
                 {
@@ -140,7 +140,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 // The window switches view first, then both radio pairs are forced to match. The
                 // usage statistic is posted last, once per click.
-                window.TreeParallelChange(LocalShowTypes.ParallelStyle);
+                window.TreeParallelChange(LocalShowTypes.Parallel);
                 LocalAlbumFirstLevelHeaderButton.EnterButton(m_ParallelStyleButton, m_TreeStyleButton);
                 if (m_ShadowHeader != null && m_ShadowHeader.m_ParallelStyleButton != null)
                 {
@@ -150,7 +150,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else
             {
-                window.TreeParallelChange(LocalShowTypes.TreeStyle);
+                window.TreeParallelChange(LocalShowTypes.Tree);
                 LocalAlbumFirstLevelHeaderButton.EnterButton(m_TreeStyleButton, m_ParallelStyleButton);
                 // Only the shadow's parallel button is null-checked here, but EnterButton itself
                 // also returns early on null.

@@ -190,7 +190,7 @@ namespace Com.Zenvalor.Phoebe
                 return -1;
             }
 
-            if (OptionsManager.LocalShowType == LocalShowTypes.ListBox)
+            if (OptionsManager.LocalShowType == LocalShowTypes.Parallel)
             {
                 // The current selection is cleared first, so that only the folder with this GUID
                 // ends up selected.
@@ -317,7 +317,7 @@ namespace Com.Zenvalor.Phoebe
         {
             bool? bIsSure = false;
 
-            if (OptionsManager.LocalShowType == LocalShowTypes.ListBox)
+            if (OptionsManager.LocalShowType == LocalShowTypes.Parallel)
             {
                 //「从公安移除」
                 MsgBoxWindow msgBox =
@@ -360,13 +360,13 @@ namespace Com.Zenvalor.Phoebe
         {
             bool? bIsSure = false;
 
-            if (OptionsManager.LocalShowType == LocalShowTypes.ListBox)
+            if (OptionsManager.LocalShowType == LocalShowTypes.Parallel)
             {
                 MsgBoxWindow msgBox =
                     new MsgBoxWindow(string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_DelFolderFromDisk_Confirm_Descript"), string.Empty
                     , string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_ThroughToRecycleBin"), PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_CompletelyDelete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgBox.Owner = Application.Current.MainWindow;
-                msgBox.SetMsgBoxIcon(MsgBoxWindowType.Stop);
+                msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom2);
 
                 msgBox.ShowMsgBox(true);
@@ -383,7 +383,7 @@ namespace Com.Zenvalor.Phoebe
                     new MsgBoxWindow(string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_DelFolderFromDisk_Confirm_Descript_Tree"), string.Empty
                     , string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_ThroughToRecycleBin"), PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_CompletelyDelete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgBox.Owner = Application.Current.MainWindow;
-                msgBox.SetMsgBoxIcon(MsgBoxWindowType.Stop);
+                msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom2);
 
                 msgBox.ShowMsgBox(true);
@@ -484,7 +484,7 @@ namespace Com.Zenvalor.Phoebe
                 // the catalog entry is gone.
                 if (albumId > 0)
                 {
-                    SynCommonUtil.ReleaseSynBindingRelation(albumId, id, NetSynTo.ByLocalFolder);
+                    SynCommonUtil.ReleaseSynBindingRelation(albumId, id, NetSynTo.LOCAL);
                 }
             }
 
@@ -492,7 +492,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 GlobalManager.StopLoad();
                 GlobalManager.CleanPhotosShow(new CleanPhotosShowArgs(true));
-                if (OptionsManager.LocalShowType == LocalShowTypes.ListBox)
+                if (OptionsManager.LocalShowType == LocalShowTypes.Parallel)
                 {
                     var folderListbox = GlobalManager.g_MainWindow.PART_MyAlbumsControl.LocalFolderListBox;
                     // The old index is clamped to the shortened list. For example, with index 4
@@ -612,7 +612,7 @@ namespace Com.Zenvalor.Phoebe
 
                 if (albumId > 0)
                 {
-                    SynCommonUtil.ReleaseSynBindingRelation(albumId, id, NetSynTo.ByLocalFolder);
+                    SynCommonUtil.ReleaseSynBindingRelation(albumId, id, NetSynTo.LOCAL);
                 }
             }
 
@@ -620,7 +620,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 GlobalManager.StopLoad();
                 GlobalManager.CleanPhotosShow(new CleanPhotosShowArgs(true));
-                if (OptionsManager.LocalShowType == LocalShowTypes.ListBox)
+                if (OptionsManager.LocalShowType == LocalShowTypes.Parallel)
                 {
                     var folderListbox = GlobalManager.g_MainWindow.PART_MyAlbumsControl.LocalFolderListBox;
                     if (index + 1 > folderListbox.Items.Count)
@@ -684,7 +684,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 // When the placement target is not a list item, only the tree view layout is
                 // handled.
-                if (OptionsManager.LocalShowType == LocalShowTypes.TreeView)
+                if (OptionsManager.LocalShowType == LocalShowTypes.Tree)
                 {
                     LocalTreeViewData item1 = GlobalManager.g_MainWindow.PART_MyAlbumsControl.LocalFolderTreeView.SelectedItem as LocalTreeViewData;
                     if (item1 == null)
@@ -958,7 +958,7 @@ namespace Com.Zenvalor.Phoebe
                     // The loop stops at the first selected folder that is not fully synced. So the
                     // upload entry is disabled only when every selected folder is in the
                     // SyncSuccess state.
-                    if (item.SynStateProperty != (int)SyncStatesEnum.SyncSuccess)
+                    if (item.SynStateProperty != (int)SyncStatesEnum.SYNC_STATE_SYNCED)
                     {
                         break;
                     }
@@ -1032,7 +1032,7 @@ namespace Com.Zenvalor.Phoebe
                     if (folder != null && !folder.IsLocked)
                     {
                         GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.LOCKALBUMPSWVERI;
-                        LockAlbumOperations.LockAlbum(folder.GuidFolderData.ToString(), AlbumType.LocalFolder);
+                        LockAlbumOperations.LockAlbum(folder.GuidFolderData.ToString(), AlbumType.Local);
                     }
                 }
                 Analysis.UniqueInstance.PostUserMessage(PostMessageType.LockAlbum, GlobalManager.g_MainWindow.PART_MyAlbumsControl.LocalFolderListBox.SelectedItems.Count.ToString());
@@ -1040,7 +1040,7 @@ namespace Com.Zenvalor.Phoebe
             else
             {
                 GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.LOCKALBUMPSWVERI;
-                LockAlbumOperations.LockAlbum(((item as TreeViewItem).Header as LocalTreeViewData).FolderGuid.ToString(), AlbumType.LocalFolder);
+                LockAlbumOperations.LockAlbum(((item as TreeViewItem).Header as LocalTreeViewData).FolderGuid.ToString(), AlbumType.Local);
                 Analysis.UniqueInstance.PostUserMessage(PostMessageType.LockAlbum, "1");
             }
 
@@ -1102,7 +1102,7 @@ namespace Com.Zenvalor.Phoebe
 
             string id = string.Empty;
 
-            if (OptionsManager.LocalShowType == LocalShowTypes.ListBox)
+            if (OptionsManager.LocalShowType == LocalShowTypes.Parallel)
             {
                 // With nothing selected there is nothing to sync. More than one selected item
                 // moves to the batch path.
@@ -1178,7 +1178,7 @@ namespace Com.Zenvalor.Phoebe
 
             foreach (var folder in selectFolderLists)
             {
-                if (folder != null && folder.SynStateProperty != (int)SyncStatesEnum.SyncSuccess)
+                if (folder != null && folder.SynStateProperty != (int)SyncStatesEnum.SYNC_STATE_SYNCED)
                 {
                     int fileCount = LocalFolderDataOperations.GetFileCountByFolderGuid(folder.GuidFolderData);
                     if (fileCount == 0)
@@ -1451,7 +1451,7 @@ namespace Com.Zenvalor.Phoebe
                 //后台维护后再检查
                 albumState = LocalFolderDataOperations.GetFolderToAlbumSynState(folderGuid, out albumID);
 
-                if (albumState == (int)SyncStatesEnum.SyncSuccess)
+                if (albumState == (int)SyncStatesEnum.SYNC_STATE_SYNCED)
                 {
                     return;
                 }
@@ -1490,7 +1490,7 @@ namespace Com.Zenvalor.Phoebe
                     // hence the negation.
                     msgBox.Control_CheckBoxOne.IsChecked = !OptionsManager.SynReminds_LocalToNetModify;
                     msgBox.Owner = Application.Current.MainWindow;
-                    msgBox.SetMsgBoxIcon(MsgBoxWindowType.Stop);
+                    msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
                     bool? bIsSure = msgBox.ShowMsgBox(true);
                     // As elsewhere, only an explicit No cancels.
                     if (bIsSure.HasValue == true && !bIsSure.Value)
@@ -1602,7 +1602,7 @@ namespace Com.Zenvalor.Phoebe
 
             //add 2011-06-21, to set folder's syn checked with current selected album type
             //如果不添加这一行代码，文件夹列表发生变化，并且选中当前的文件夹，同步面板中选中的相册类型会发生变化
-            SynCommonUtil.UpdateSynCheck(folderGuid, AlbumType.LocalFolder);
+            SynCommonUtil.UpdateSynCheck(folderGuid, AlbumType.Local);
 
             //同步完成后维护一次同步状态
             CommunicationUtil.BeginSynMaintain(new System.Threading.ThreadStart(()
@@ -1691,7 +1691,7 @@ namespace Com.Zenvalor.Phoebe
             LocalTreeViewData treeview = (VisualTreeHelper.GetParent(sender as DependencyObject) as TreeViewItem).DataContext as LocalTreeViewData;
             if (treeview == null) return;
 
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LocalFolder)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
                 int index;
                 // Dropping photos onto the folder they are already shown from does nothing,
@@ -1768,7 +1768,7 @@ namespace Com.Zenvalor.Phoebe
                 return;
             }
 
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LocalFolder)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
                 int index;
                 if (FManagerDatas.s_lstPhotosShow.ID == folder.GuidFolderData.ToString())
@@ -2078,7 +2078,7 @@ namespace Com.Zenvalor.Phoebe
             MsgBoxWindow msgBox = new MsgBoxWindow(string.Empty, PhoebeGlobalUtil.GetStringByID("SID_ChoseAlbum_DelPhoto_Confirm"), PhoebeGlobalUtil.GetStringByID("SID_ChoseAlbum_DelPhoto_Confirm_Descript"),
                 string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Public_Delete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             msgBox.Owner = Application.Current.MainWindow;
-            msgBox.SetMsgBoxIcon(MsgBoxWindowType.Stop);
+            msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
             msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom1);
             bool? result = msgBox.ShowMsgBox(true);
             // A closed dialog returns null, which is treated the same as cancel.
@@ -2093,7 +2093,7 @@ namespace Com.Zenvalor.Phoebe
                 RightShowPhoto curPhoto = items.GetValue(index) as RightShowPhoto;
                 // Only the catalog entry is removed for local folders and chosen albums; the file
                 // itself stays on disk. For other album types only the shown list is changed.
-                if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LocalFolder)
+                if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
                 {
                     //add 2011-06-02 update folder sync state
                     CommunicationUtil.BeginSynMaintain(new System.Threading.ThreadStart(()
@@ -2126,7 +2126,7 @@ namespace Com.Zenvalor.Phoebe
                 new MsgBoxWindow(string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_DelPhotoFromDisk_Confirm_Descript"), string.Empty
                 , string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_ThroughToRecycleBin"), PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_CompletelyDelete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             msgBox.Owner = Application.Current.MainWindow;
-            msgBox.SetMsgBoxIcon(MsgBoxWindowType.Stop);
+            msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
             msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom2);
             msgBox.ShowMsgBox(true);
             // The detail result tells the three buttons apart: Yes is the recycle bin, No is a
@@ -2205,7 +2205,7 @@ namespace Com.Zenvalor.Phoebe
                         }
 
                         // Update database and memory.
-                        if (type == AlbumType.LocalFolder)
+                        if (type == AlbumType.Local)
                         {
                             LocalFolderDataOperations.DelFileFromLocal(id, sFilePath);
                         }
@@ -2222,7 +2222,7 @@ namespace Com.Zenvalor.Phoebe
 
             // Any delete attempt marks a bound net album as not synced, even when every file
             // failed. The album ID must be positive for this to apply.
-            if (type == AlbumType.LocalFolder)
+            if (type == AlbumType.Local)
             {
                 //the think is that after delete excutution ,local folder's syn state should be changed.
                 //add here the judgement and syn with delete from web operation

@@ -29,7 +29,7 @@ namespace Com.Zenvalor.Phoebe
         /// <summary>
         /// This default is replaced in init by the upload option setting.
         /// </summary>
-        private UploadPhotoType m_iUpdateTpe = UploadPhotoType.UNCOMPRESSED;
+        private UploadPhotoType m_iUpdateTpe = UploadPhotoType.ORIGINAL;
         /// <summary>
         /// 密码
         /// </summary>
@@ -52,7 +52,7 @@ namespace Com.Zenvalor.Phoebe
         private void SynButton_Click(object sender, RoutedEventArgs e)
         {
             //判断是否权限为密码权限 && 密码不匹配即返回
-            if (AuthProperty == AuthType.AUTH_PASSWORD)
+            if (AuthProperty == AuthType.Password)
             {
                 // The empty check runs first, so an empty first box shows the "enter password" tip
                 // and never the mismatch tip.
@@ -97,17 +97,17 @@ namespace Com.Zenvalor.Phoebe
                 m_iAuth = value;
                 // Unknown values fall back to public and are stored as public, so the getter never
                 // returns anything outside the three known values.
-                if (m_iAuth == AuthType.AUTH_PUBLIC)
+                if (m_iAuth == AuthType.Public)
                 {
                     this.AccessWay.Content = PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Auth_Public");
                     DoPublicOrPrivateStoryboard();
                 }
-                else if (m_iAuth == AuthType.AUTH_PASSWORD)
+                else if (m_iAuth == AuthType.Password)
                 {
                     this.AccessWay.Content = PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Auth_Password");
                     DoPasswordAccessStoryboard();
                 }
-                else if (m_iAuth == AuthType.AUTH_PRIVATE)
+                else if (m_iAuth == AuthType.Private)
                 {
                     this.AccessWay.Content = PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Auth_Private");
                     DoPublicOrPrivateStoryboard();
@@ -115,7 +115,7 @@ namespace Com.Zenvalor.Phoebe
                 else
                 {
                     this.AccessWay.Content = PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Auth_Public");
-                    m_iAuth = AuthType.AUTH_PUBLIC;
+                    m_iAuth = AuthType.Public;
                     DoPublicOrPrivateStoryboard();
 
                 }
@@ -184,11 +184,11 @@ namespace Com.Zenvalor.Phoebe
             {
                 m_iUpdateTpe = value;
                 // Other values update the field but leave the label unchanged.
-                if (m_iUpdateTpe == UploadPhotoType.COMPRESSED)
+                if (m_iUpdateTpe == UploadPhotoType.COMMON)
                 {
                     this.UpdateWay.Content = PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Upload_Compress");
                 }
-                else if (m_iUpdateTpe == UploadPhotoType.UNCOMPRESSED)
+                else if (m_iUpdateTpe == UploadPhotoType.ORIGINAL)
                 {
                     this.UpdateWay.Content = PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Upload_Uncompress");
                 }

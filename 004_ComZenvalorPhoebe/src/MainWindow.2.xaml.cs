@@ -151,12 +151,12 @@ namespace Com.Zenvalor.Phoebe
             AlbumTypeToButtonIsEnable = type;
             // If the lock panel is still showing while another kind of album is picked, it is
             // hidden and the title is restored to normal.
-            if (type != AlbumType.AT_LockedAlbum && this.PhotoViewEncrypt_EnterGrid.Visibility == Visibility.Visible)
+            if (type != AlbumType.LockAlbum && this.PhotoViewEncrypt_EnterGrid.Visibility == Visibility.Visible)
             {
                 GlobalManager.g_MainWindow.ShowImageTitleInfo = ShowImageTitleInfoEnum.Normal;
                 PhotoViewEncrypt_EnterGrid.BeginStoryboard(m_SB_HideLockPanel);
             }
-            if (type != AlbumType.AT_Print)
+            if (type != AlbumType.PRINTPROJECT)
             {
                 PrintProjectManager.HidePrintProjectInfoBar();
             }
@@ -165,11 +165,11 @@ namespace Com.Zenvalor.Phoebe
             OptionsManager.DefaultSelectAlbum_AlbumType = type;
             switch (type)
             {
-                case AlbumType.AT_NetAlbum:
+                case AlbumType.NetAlbum:
                     FManagerDatas.s_lstPhotosShow.AlbumType = type;
                     MyAlbumsAssistant.UniqueInstance.UpdateNetImageToRight(selectedItems[0] as NetAlbumDataInfo);
                     break;
-                case AlbumType.AT_LocalFolder:
+                case AlbumType.Local:
                     FManagerDatas.s_lstPhotosShow.AlbumType = type;
                     // For local folders the list index is remembered and the folder guid is
                     // cleared, so the index is the value that identifies the default selection.
@@ -184,13 +184,13 @@ namespace Com.Zenvalor.Phoebe
                     }
                     MyAlbumsAssistant.UniqueInstance.UpdateLocalImageToRight(selectedItems[0] as LocalFolderDataInfo);
                     break;
-                case AlbumType.AT_LockedAlbum:
+                case AlbumType.LockAlbum:
                     MyAlbumsAssistant.UniqueInstance.UpdateLockAlbumImageToRight(selectedItems[0] as LockedAlbumData);
                     break;
-                case AlbumType.AT_Print:
+                case AlbumType.PRINTPROJECT:
                     PrintProjectManager.ShowToRight(selectedItems[0] as PrintProject, GetPrintProjectStateOpType.Not_Change);
                     break;
-                case AlbumType.AT_ChoseAlbum:
+                case AlbumType.ChoseAlbum:
                     break;
                 default:
                     break;
@@ -205,19 +205,19 @@ namespace Com.Zenvalor.Phoebe
             AlbumType type = FManagerDatas.s_lstPhotosShow.AlbumType;
             switch (type)
             {
-                case AlbumType.AT_NetAlbum:
+                case AlbumType.NetAlbum:
                     GlobalManager.CleanPhotosShow(new CleanPhotosShowArgs(false));
                     // Net album IDs are kept as strings in the shared list and converted to long
                     // here.
                     GlobalManager.g_NetAlbumManage.ShowNetAlbumOnRight(PhoebeGlobalUtil.StringToLong(id));
                     break;
 
-                case AlbumType.AT_LocalFolder:
+                case AlbumType.Local:
                     GlobalManager.CleanPhotosShow(new CleanPhotosShowArgs(false));
                     MyAlbumsAssistant.UniqueInstance.UpdateLocalImageToRight(id);
                     break;
 
-                case AlbumType.AT_Print:
+                case AlbumType.PRINTPROJECT:
 
                     // Print and locked albums are reloaded from the list box selection, so nothing
                     // is reloaded if nothing is selected there.
@@ -231,7 +231,7 @@ namespace Com.Zenvalor.Phoebe
                     }
                     break;
 
-                case AlbumType.AT_LockedAlbum:
+                case AlbumType.LockAlbum:
                     if (PART_MyAlbumsControl.LockedAlbumListBox.SelectedItem != null)
                     {
                         GlobalManager.CleanPhotosShow(new CleanPhotosShowArgs(false));
@@ -239,7 +239,7 @@ namespace Com.Zenvalor.Phoebe
                     }
                     break;
 
-                case AlbumType.AT_ChoseAlbum:
+                case AlbumType.ChoseAlbum:
                     break;
                 default:
                     break;
@@ -512,7 +512,7 @@ namespace Com.Zenvalor.Phoebe
             // written depends on the type of album currently shown.
             GlobalManager.g_MainWindow.DescriptionTextBlock.IsHitTestVisible = true;
             GlobalManager.g_MainWindow.DescriptionTextBlock.Visibility = Visibility.Visible;
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.AT_NetAlbum)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
             {
                 textBox.Visibility = Visibility.Collapsed;
                 long albumID = GlobalManager.g_NetAlbumManage.SelectedAlbumID;
@@ -527,7 +527,7 @@ namespace Com.Zenvalor.Phoebe
                     // folder or chosen album it is synced with. The value copied is the one read
                     // back from the net album node, not the text typed in the box.
                     NetSynTo syncState = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(albumID, out localFolderGuid, out choseAlbumGuid);
-                    if (syncState == NetSynTo.NetSyncToLocal)
+                    if (syncState == NetSynTo.LOCAL)
                     {
                         if (!string.IsNullOrEmpty(localFolderGuid))
                         {
@@ -538,7 +538,7 @@ namespace Com.Zenvalor.Phoebe
                         XmlConstStringDefine.sNet_AlbumElement_DescAttribute));
                         }
                     }
-                    else if (syncState == NetSynTo.NetSyncToChose)
+                    else if (syncState == NetSynTo.CHOOSED)
                     {
                         ChoseAlbumDataOperations.ModifyChoseAlbumNodeAttribute(
                             choseAlbumGuid,
@@ -549,7 +549,7 @@ namespace Com.Zenvalor.Phoebe
                 }
 
             }
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.AT_ChoseAlbum)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.ChoseAlbum)
             {
                 textBox.Visibility = Visibility.Collapsed;
                 this.ShowAlbumDescription(textBox.Text);
@@ -570,7 +570,7 @@ namespace Com.Zenvalor.Phoebe
                     }
                 }
             }
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.AT_LocalFolder)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
                 textBox.Visibility = Visibility.Collapsed;
                 String localFolderGuid = GlobalManager.g_LocalFolderManage.GetSelectedFolderGuid();
@@ -602,7 +602,7 @@ namespace Com.Zenvalor.Phoebe
                 }
             }
 
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.AT_LockedAlbum)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LockAlbum)
             {
                 textBox.Visibility = Visibility.Collapsed;
                 ListBox lockedAlbumListBox = GlobalManager.g_MainWindow.PART_MyAlbumsControl.LockedAlbumListBox;
@@ -827,7 +827,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else
             {
-                FManagerDatas.s_lstPhotosShow.AlbumType = AlbumType.AT_NoAlbum;
+                FManagerDatas.s_lstPhotosShow.AlbumType = AlbumType.NONE;
                 GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.NONE;
                 FManagerDatas.s_lstPhotosShow.ID = "0";
                 FManagerDatas.s_lstPhotosShow.Count = 0;

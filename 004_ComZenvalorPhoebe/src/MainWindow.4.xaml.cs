@@ -317,7 +317,7 @@ namespace Com.Zenvalor.Phoebe
         {
             // While the basket is expanded, this click only calls OpenPhotosBasket and returns.
             // Printing starts on a later click.
-            if (PhotosBasketStates.Expand == FManagerDatas.s_PhotosBasketDataSource.ExpandState)
+            if (PhotosBasketStates.Expanded == FManagerDatas.s_PhotosBasketDataSource.ExpandState)
             {
                 OpenPhotosBasket();             //收缩状态，展开两边按钮
                 return;
@@ -483,7 +483,7 @@ namespace Com.Zenvalor.Phoebe
                     PhoebeGlobalUtil.GetStringByID("SID_Print_GiveupAddPhoto_Des"), "", "",
                     PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 win.Owner = System.Windows.Application.Current.MainWindow;
-                win.SetMsgBoxIcon(MsgBoxWindowType.Waring);
+                win.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                 win.SetFocusBtn(MsgBoxWindowFocusBtnIndex.RightBtn);
                 if (true == win.ShowMsgBox(true))
                 {
@@ -546,7 +546,7 @@ namespace Com.Zenvalor.Phoebe
         private void SetPrintProjectFocus(string sId)
         {
             GlobalManager.g_MainWindow.PART_MyAlbumsControl.PrintProjectsListBox.UnselectAll();
-            MyAlbumsAssistant.UniqueInstance.SetIDInPhotoShow(sId, AlbumType.Print);
+            MyAlbumsAssistant.UniqueInstance.SetIDInPhotoShow(sId, AlbumType.PRINTPROJECT);
         }
 
         /// <summary>

@@ -140,11 +140,11 @@ namespace Com.Zenvalor.Phoebe
         {
             // Syncs the left-hand folder list or tree with the album shown on the right. It does
             // nothing unless a local album with a non-empty ID is showing.
-            if (type == LocalShowTypes.Localfolder)
+            if (type == LocalShowTypes.Parallel)
             {
                 LocalFolderDataInfo selectedFolderData = null;
                 String guidString = "";
-                if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.LocalAlbum)
+                if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Local)
                 {
                     return;
                 }
@@ -182,7 +182,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 LocalTreeViewData selectedFolderData = null;
                 String guidString = "";
-                if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.LocalAlbum)
+                if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Local)
                 {
                     return;
                 }
@@ -483,13 +483,13 @@ namespace Com.Zenvalor.Phoebe
             // Paipai albums and while printing. Locked album photos are never added; a tip is
             // shown instead.
             if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.PaipaiALbum
-             && FManagerDatas.s_PhotosBasketDataSource.PrintState == PhotosBasketPrintStates.NotPrinting)
+             && FManagerDatas.s_PhotosBasketDataSource.PrintState == PhotosBasketPrintStates.NONE)
             {
                 ArrayList selectedPhotos = NEListViewManager<RightShowPhoto>.ListViewUniqueInstance.GetSelectedItemData();
                 if (selectedPhotos != null
                     && selectedPhotos.Count > 0)
                 {
-                    if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LockedAlbum)
+                    if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LockAlbum)
                     {
                         ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_Basket_LockedPhoto"), PART_PhotosBasketButton, PART_PhotosBasketButton.ToolTip, TimeSpan.FromSeconds(1.5), ErrorTipPositions.BottomRight);
                     }
@@ -560,7 +560,7 @@ namespace Com.Zenvalor.Phoebe
                 return;
             }
             if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.PaipaiALbum
-                && FManagerDatas.s_PhotosBasketDataSource.PrintState == PhotosBasketPrintStates.NotPrinting)
+                && FManagerDatas.s_PhotosBasketDataSource.PrintState == PhotosBasketPrintStates.NONE)
             {
                 ArrayList selectedPhotos = NEListViewManager<RightShowPhoto>.ListViewUniqueInstance.GetSelectedItemData();
                 if (selectedPhotos != null

@@ -25,7 +25,7 @@ namespace Com.Zenvalor.Phoebe
     public partial class MainWindow : Window
     {
         #region dependency properties
-        private static readonly DependencyProperty AlbumTypeToButtonIsEnableProperty = DependencyProperty.Register("AlbumTypeToButtonIsEnable", typeof(AlbumType), typeof(MainWindow), new FrameworkPropertyMetadata(AlbumType.WEBALBUM));
+        private static readonly DependencyProperty AlbumTypeToButtonIsEnableProperty = DependencyProperty.Register("AlbumTypeToButtonIsEnable", typeof(AlbumType), typeof(MainWindow), new FrameworkPropertyMetadata(AlbumType.NetAlbum));
         private static readonly DependencyProperty ShowImageTitleInfoProperty = DependencyProperty.Register("ShowImageTitleInfo", typeof(ShowImageTitleInfoEnum), typeof(MainWindow), new FrameworkPropertyMetadata(ShowImageTitleInfoEnum.Normal));
         private static readonly DependencyProperty MainWindowRightShowTypeProperty = DependencyProperty.Register("MainWindowRightShowType", typeof(MainWindowRightShowTypeEnum), typeof(MainWindow), new FrameworkPropertyMetadata(MainWindowRightShowTypeEnum.LOCALALBUM));
         public static readonly DependencyProperty ShowRightAlbumTypeProperty = DependencyProperty.Register("ShowRightAlbumType", typeof(ShareAlbumShowEnum), typeof(MainWindow), new PropertyMetadata(ShareAlbumShowEnum.PaiPaiSubject));
@@ -46,7 +46,7 @@ namespace Com.Zenvalor.Phoebe
             string strName = "";
             // For net albums the stored description takes the place of the file name, and file
             // size is hidden. Only local files show a size.
-            if (photo.PhotoProperty.AlbumTypeProperty == AlbumType.NETALBUM)
+            if (photo.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
             {
                 strName = NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(nCurrentAlbumID, photo.PhotoProperty.PhotoIDProperty, XmlConstStringDefine.sNet_PhotoElement_DescAttribute);
                 if (!string.IsNullOrEmpty(strName))
@@ -75,7 +75,7 @@ namespace Com.Zenvalor.Phoebe
                 strBitmapPath = PhoebeGlobalThumbNailManager.SaveThumbnailData(photo.PhotoProperty.FilePath, FileManager.s_DecoderHeight, true, true, true);
             }
             Size size = new Size();
-            if (photo.PhotoProperty.AlbumTypeProperty == AlbumType.NETALBUM)
+            if (photo.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
             {
                 // Unlike the name and date lookups, these dimension lookups pass only the photo ID
                 // and no album ID.
@@ -88,7 +88,7 @@ namespace Com.Zenvalor.Phoebe
             }
             // Negative dimensions are shown as 0, so a failed lookup never prints a negative size.
             PicInfo_Size.Text = string.Format("{0}x{1}", (size.Width < 0) ? 0 : size.Width, (size.Height < 0) ? 0 : size.Height);
-            if (photo.PhotoProperty.AlbumTypeProperty == AlbumType.NETALBUM)
+            if (photo.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
             {
                 // Net album photos show their upload date when it is stored. Otherwise, and for
                 // all local photos, the file's last write time is shown as yyyy-MM-dd.
@@ -124,7 +124,7 @@ namespace Com.Zenvalor.Phoebe
             // is cleared only when the basket becomes empty; a non-empty, expanded basket keeps
             // whatever highlight it had.
             if (FManagerDatas.s_PhotosBasketDataSource.PhotosData.Count > 0
-                && FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.COLLAPSE
+                && FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.Collapsed
                 && !PART_PrintButton.IsHighLight)
             {
                 PART_PrintButton.IsHighLight = true;
@@ -150,7 +150,7 @@ namespace Com.Zenvalor.Phoebe
                 // basket plus 2 selected, one already in it, shows 4. Web, recycle and trash
                 // albums never add to the count.
                 if (FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.NORMAL &&
-                    FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.WEBALBUM && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.RECYCLEALBUM && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.TRASHALUM)
+                    FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.NetAlbum && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Recycle && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Recycle)
                 {
                     var photos = this.photosItemsControl.SelectedItems;
                     RightShowPhoto temp = null;
@@ -229,9 +229,9 @@ namespace Com.Zenvalor.Phoebe
             var curAlbum = FManagerDatas.s_lstPhotosShow;
             // Web, recycle and trash albums are never added to the basket, matching the count rule
             // in UpdateBasketButtonNum.
-            if (curAlbum.AlbumType == AlbumType.WEBALBUM ||
-                curAlbum.AlbumType == AlbumType.RECYCLEALBUM ||
-                curAlbum.AlbumType == AlbumType.TRASHALUM)
+            if (curAlbum.AlbumType == AlbumType.NetAlbum ||
+                curAlbum.AlbumType == AlbumType.Recycle ||
+                curAlbum.AlbumType == AlbumType.Recycle)
                 return;
             if (curAlbum.Count > 0)
             {

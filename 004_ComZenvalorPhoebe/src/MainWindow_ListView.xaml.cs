@@ -45,7 +45,7 @@ namespace Com.Zenvalor.Phoebe
                 return;
             }
 
-            if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.LOCAL)
+            if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.Local)
             {
                 // Local folders not marked as watched get no menu. The attribute is compared with
                 // false.ToString(), which is "False".
@@ -95,7 +95,7 @@ namespace Com.Zenvalor.Phoebe
             //根据photolist类型更新menu
             switch ((FManagerDatas.s_lstPhotosShow).AlbumType)
             {
-                case AlbumType.NETWORK:
+                case AlbumType.NetAlbum:
                     (menu.Items[1] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[10] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[11] as MenuItem).Visibility = Visibility.Visible;
@@ -132,7 +132,7 @@ namespace Com.Zenvalor.Phoebe
                     }
 
                     break;
-                case AlbumType.CHOSE:
+                case AlbumType.ChoseAlbum:
                     (menu.Items[4] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[12] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[13] as MenuItem).Visibility = Visibility.Visible;
@@ -143,7 +143,7 @@ namespace Com.Zenvalor.Phoebe
 
                     (menu.Items[29] as MenuItem).Visibility = Visibility.Visible;
                     break;
-                case AlbumType.LOCAL:
+                case AlbumType.Local:
                     (menu.Items[4] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[18] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[19] as MenuItem).Visibility = Visibility.Visible;
@@ -180,13 +180,13 @@ namespace Com.Zenvalor.Phoebe
             }
             // Curated albums get no sync-entry check here; local folders and online albums refresh
             // it after the switch.
-            if ((FManagerDatas.s_lstPhotosShow).AlbumType != AlbumType.CHOSE)
+            if ((FManagerDatas.s_lstPhotosShow).AlbumType != AlbumType.ChoseAlbum)
             {
-                if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.LOCAL)
+                if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.Local)
                 {
                     ShowLocalFolderSynToNetAlbumMenu(menu);
                 }
-                else if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.NETWORK)
+                else if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.NetAlbum)
                 {
                     NetAlbumMenuUpdate(menu.Items[10] as MenuItem);
                     NetAlbumMenuUpdate(menu.Items[11] as MenuItem);
@@ -322,14 +322,14 @@ namespace Com.Zenvalor.Phoebe
             //修改菜单显示与否
             if (bUpdate == false)
             {
-                if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.NETWORK)
+                if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.NetAlbum)
                 {
-                    if (to == NetSynTo.CHOSEALBUM)
+                    if (to == NetSynTo.CHOOSED)
                     {
                         (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
                         (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
                     }
-                    else if (to == NetSynTo.NORMALALBUM)
+                    else if (to == NetSynTo.NONE)
                     {
                         (menu.Items[2] as MenuItem).Visibility = Visibility.Visible;
                         (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
@@ -542,7 +542,7 @@ namespace Com.Zenvalor.Phoebe
 
                     // For online-album photos the stored width and height are swapped too, so
                     // tooltips show the turned size.
-                    if (photo.PhotoProperty.AlbumTypeProperty == AlbumType.NETWORK)
+                    if (photo.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
                     {
                         ExchangeWidthAndHeight(photo.PhotoProperty.PhotoIDProperty);
                     }
@@ -691,11 +691,11 @@ namespace Com.Zenvalor.Phoebe
             (sender as MenuItem).PointToScreen(new System.Windows.Point(0, 0));
             string name = "";
 
-            if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.LOCAL)
+            if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.Local)
             {
                 name = GlobalManager.g_LocalFolderManage.GetSelectedFolderName();
             }
-            else if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.CHOSE)
+            else if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.ChoseAlbum)
             {
                 name = GlobalManager.g_ChoseAlbumManage.GetSelectedChoseAlbumName();
             }
@@ -803,7 +803,7 @@ namespace Com.Zenvalor.Phoebe
         {
             // In the normal basket state the selected photos are added to the basket; in any other
             // state the basket is opened instead.
-            if (FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.Normal)
+            if (FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.NORMAL)
             {
                 ArrayList arrShow = NEListViewManager<RightShowPhoto>.ListViewUniqueInstance.GetSelectedItemData();
                 if (arrShow != null && arrShow.Count > 0)
@@ -1414,7 +1414,7 @@ namespace Com.Zenvalor.Phoebe
 
             // Online photos may need their full-size file first, so the helper keeps the photo and
             // a callback that runs when the download ends.
-            if (m_photoOnClick.PhotoProperty.AlbumTypeProperty == AlbumType.NETWORK)
+            if (m_photoOnClick.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
             {
                 SetWallpaperNetAlbumPhotoHelper.UniqueInstance.m_SetWallpaperPhoto = m_photoOnClick.PhotoProperty;
                 SetWallpaperNetAlbumPhotoHelper.UniqueInstance.m_DelegateSetWallpaperDownloadMF = new GlobalDelegateWithNoArgs(SetWallPapaerWithMF);
@@ -1495,7 +1495,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 string strPhotoId = tempItem.PhotoProperty.PhotoIDProperty.ToString();
 
-                if (AlbumType.NETWORK == (FManagerDatas.s_lstPhotosShow).AlbumType)
+                if (AlbumType.NetAlbum == (FManagerDatas.s_lstPhotosShow).AlbumType)
                 {
                     try
                     {
@@ -1523,7 +1523,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 string strPhotoId = tempItem.PhotoProperty.PhotoIDProperty.ToString();
 
-                if ((AlbumType.NETWORK == (FManagerDatas.s_lstPhotosShow).AlbumType))
+                if ((AlbumType.NetAlbum == (FManagerDatas.s_lstPhotosShow).AlbumType))
                 {
                     try
                     {
@@ -1567,11 +1567,11 @@ namespace Com.Zenvalor.Phoebe
                 PhoebeGlobalUI.ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_Upload_SelectFirst"), sender as FrameworkElement, (sender as FrameworkElement).ToolTip);
                 return;
             }
-            if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.LOCAL)
+            if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.Local)
             {
                 LocalPhotoRightSynToNetAlbum();
             }
-            else if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.CHOSE)
+            else if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.ChoseAlbum)
             {
                 ChosePhotoRightSynToNetAlbum();
             }
@@ -1594,7 +1594,7 @@ namespace Com.Zenvalor.Phoebe
                     localNote = PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_MesBox_SynTraning");
                     MsgBoxWindow msgTip = new MsgBoxWindow("", localNote, "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                     msgTip.Owner = Application.Current.MainWindow;
-                    msgTip.SetMsgBoxIcon(MsgBoxWindowType.Info);
+                    msgTip.SetMsgBoxIcon(MsgBoxWindowType.Information);
                     msgTip.ShowMsgBox(true);
                     return;
                 }
@@ -1632,7 +1632,7 @@ namespace Com.Zenvalor.Phoebe
                 string[] arrString = new string[uploadPhotos.Count];
                 uploadPhotos.CopyTo(arrString);
 
-                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(arrString, albumID, OperationType.NA_UploadPhotosSyn, UploadPhotoType.Web, new Guid(guidstring), new AddWaterMarkArgs(false), false);
+                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(arrString, albumID, OperationType.NA_UploadPhotosSyn, UploadPhotoType.COMMON, new Guid(guidstring), new AddWaterMarkArgs(false), false);
             }
             if (synPhotos.Count > 0)
             {
@@ -1674,7 +1674,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 string[] arrString = new string[uploadPhotos.Count];
                 uploadPhotos.CopyTo(arrString);
-                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(arrString, albumID, OperationType.NA_UploadFoldersSyn, UploadPhotoType.Web, new Guid(guidstring), new AddWaterMarkArgs(false), false);
+                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(arrString, albumID, OperationType.NA_UploadFoldersSyn, UploadPhotoType.COMMON, new Guid(guidstring), new AddWaterMarkArgs(false), false);
             }
             if (synPhotos.Count > 0)
             {
@@ -1713,7 +1713,7 @@ namespace Com.Zenvalor.Phoebe
 
         private void listView_KeyDown(object sender, KeyEventArgs e)
         {
-            if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.LOCAL)
+            if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.Local)
             {
                 // Modifiers must be exactly Control, so Ctrl+Shift+C and similar combinations do
                 // nothing. The shortcuts work only in local folders.
@@ -1754,7 +1754,7 @@ namespace Com.Zenvalor.Phoebe
                                 thumbfilepath = PhoebeGlobalThumbNailManager.SaveThumbnailData(item.PhotoProperty.FilePath, FileManager.s_DecoderHeight, true, true, true);
                             }
 
-                            if (item.PhotoProperty.AlbumTypeProperty == AlbumType.NETWORK)
+                            if (item.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
                             {
                                 size.Width = PhoebeGlobalUtil.StringToDouble(NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(item.PhotoProperty.PhotoIDProperty
                                                                     , XmlConstStringDefine.sNet_PhotoElement_OPWidthAttribute));
@@ -1781,7 +1781,7 @@ namespace Com.Zenvalor.Phoebe
                                 const int ConstDescriptionLen = 42;
 
                                 long tempID = PhoebeGlobalUtil.StringToLong((FManagerDatas.s_lstPhotosShow).ID);
-                                if (item.PhotoProperty.AlbumTypeProperty == AlbumType.NETWORK)
+                                if (item.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
                                 {
                                     //获取图片描述信息
                                     string photoDesc = NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(tempID, item.PhotoProperty.PhotoIDProperty, XmlConstStringDefine.sNet_PhotoElement_DescAttribute);
@@ -1832,12 +1832,12 @@ namespace Com.Zenvalor.Phoebe
 
                                 // File size is shown only for local photos; online photos show the
                                 // upload date, falling back to the local file's last write date.
-                                if (item.PhotoProperty.AlbumTypeProperty != AlbumType.NETWORK)
+                                if (item.PhotoProperty.AlbumTypeProperty != AlbumType.NetAlbum)
                                 {
                                     promptInfo = promptInfo + PhoebeGlobalUtil.GetStringByID("SID_MW_RightPart_PicSize") + PhoebeGlobalString.GetFileSizeString((ulong)item.PhotoProperty.FileSize) + "\n";
                                 }
 
-                                if (item.PhotoProperty.AlbumTypeProperty == AlbumType.NETWORK)
+                                if (item.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
                                 {
                                     string strPhotoDate = NetAlbumDataOperations.GetPhotoUploadDate(tempID,item.PhotoProperty.PhotoIDProperty);
                                     if (!string.IsNullOrEmpty(strPhotoDate))

@@ -46,10 +46,10 @@ namespace Com.Zenvalor.Phoebe
                 case AlbumType.Local:
                     GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.LOCALALBUM;
                     break;
-                case AlbumType.NetHalf:
+                case AlbumType.NetAlbum:
                     GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.NETALBUM;
                     break;
-                case AlbumType.Print:
+                case AlbumType.PRINTPROJECT:
                     GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.PRINTALBUM;
                     break;
                 case AlbumType.LockAlbum:
@@ -74,7 +74,7 @@ namespace Com.Zenvalor.Phoebe
             GlobalManager.g_NetAlbumManage.SelectedAlbumID = albumInfo.NetAlbumIDProperty;
             // The online album ID is stored as a string so it can be compared with local folder
             // GUIDs.
-            SetIDInPhotoShow(albumInfo.NetAlbumIDProperty.ToString(), AlbumType.NetHalf);
+            SetIDInPhotoShow(albumInfo.NetAlbumIDProperty.ToString(), AlbumType.NetAlbum);
             GlobalManager.g_NetAlbumManage.ShowNetAlbumOnRight(albumInfo);
         }
 
@@ -160,7 +160,7 @@ namespace Com.Zenvalor.Phoebe
                 long folderSize ;
                 int synState = LocalFolderDataOperations.GetFolderToAlbumSynState(folderGuid,out folderSize);
                 // The folder's sync state is refreshed only when the last sync did not succeed.
-                if(synState != (int)SyncStatesEnum.SyncSucceed)
+                if(synState != (int)SyncStatesEnum.SYNC_STATE_SYNCED)
                 {
                     LocalFolderDataOperations.MaintainLocalFolderSynState(folderGuid);
                 }
@@ -207,7 +207,7 @@ namespace Com.Zenvalor.Phoebe
                             RightShowPhoto newphoto = new RightShowPhoto(photoinfo.Path, AlbumType.Local);
                             // A sync state is set only when it is not a success, so synced photos
                             // keep the default state.
-                            if (photoinfo.SyncState != SyncStatesEnum.SyncSucceed)
+                            if (photoinfo.SyncState != SyncStatesEnum.SYNC_STATE_SYNCED)
                             {
                                 newphoto.SynStateProperty = (int)photoinfo.SyncState;
                             }
@@ -239,7 +239,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 ShowLockAlbumOnRight(albumInfo);
             }
-            else if (albumInfo.AlbumType == AlbumType.NetHalf)
+            else if (albumInfo.AlbumType == AlbumType.NetAlbum)
             {
                 long albumID = PhoebeGlobalUtil.StringToLong(albumInfo.ID);
                 // 0 means the ID could not be parsed, so nothing is shown.

@@ -327,7 +327,7 @@ namespace Com.Zenvalor.Phoebe
                     PART_NetAlbum.IsExpanded = true;
                     items = NetAlbumListBox.SelectedItems;
                     //选中phtots相册类型
-                    GlobalManager.g_MainWindow.UpdateLeftToRigth(items,AlbumType.NETALBUM);
+                    GlobalManager.g_MainWindow.UpdateLeftToRigth(items,AlbumType.NetAlbum);
 
                 }
                 else if (LocalFolderListBox.SelectedItems.Count > 0)
@@ -338,7 +338,7 @@ namespace Com.Zenvalor.Phoebe
                     FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.LoadNetAlbum_Init);
                     //选中phtots相册类型
                     items = LocalFolderListBox.SelectedItems;
-                    GlobalManager.g_MainWindow.UpdateLeftToRigth(items,AlbumType.LOCALFOLDER);
+                    GlobalManager.g_MainWindow.UpdateLeftToRigth(items,AlbumType.Local);
                 }
                 else if (LockedAlbumListBox.SelectedItems.Count > 0)
                 {
@@ -346,7 +346,7 @@ namespace Com.Zenvalor.Phoebe
                     FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.LoadNetAlbum_Init);
                     //选中phtots相册类型
                     items = LockedAlbumListBox.SelectedItems;
-                    GlobalManager.g_MainWindow.UpdateLeftToRigth(items,AlbumType.LOCKALBUM);
+                    GlobalManager.g_MainWindow.UpdateLeftToRigth(items,AlbumType.LockAlbum);
                 }
                 else if (PrintProjectsListBox.SelectedItems.Count > 0)
                 {
@@ -356,18 +356,18 @@ namespace Com.Zenvalor.Phoebe
                     GlobalManager.g_MainWindow.UpdateLeftToRigth(items, AlbumType.PRINTPROJECT);
                 }
             }
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LOCALFOLDER)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
                 if (1 == LocalFolderListBox.SelectedItems.Count)
                 {
-                    GlobalManager.g_MainWindow.UpdateLeftToRigth(LocalFolderListBox.SelectedItems, AlbumType.LOCALFOLDER);
+                    GlobalManager.g_MainWindow.UpdateLeftToRigth(LocalFolderListBox.SelectedItems, AlbumType.Local);
                 }
             }
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NETALBUM)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
             {
                 if (1 == NetAlbumListBox.SelectedItems.Count)
                 {
-                    GlobalManager.g_MainWindow.UpdateLeftToRigth(NetAlbumListBox.SelectedItems, AlbumType.NETALBUM);
+                    GlobalManager.g_MainWindow.UpdateLeftToRigth(NetAlbumListBox.SelectedItems, AlbumType.NetAlbum);
                 }
             }
             else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.PRINTPROJECT)
@@ -487,7 +487,7 @@ namespace Com.Zenvalor.Phoebe
             //清理全局打印作品信息栏状态
             PrintProjectManager.HidePrintProjectInfoBar();
             //记录本次用户选择相册类型
-            OptionsManager.DefaultSelectAlbum_AlbumType = AlbumType.LOCALFOLDER;
+            OptionsManager.DefaultSelectAlbum_AlbumType = AlbumType.Local;
             //记录本次用户选择相册的Guid
             OptionsManager.DefaultSelectAlbum_FolderGuid = (e.NewValue as LocalTreeViewData).FolderGuid;
             //记录本次用户选择相册的索引号
@@ -513,7 +513,7 @@ namespace Com.Zenvalor.Phoebe
                 // For a locked or unwatched folder, the right pane is cleared only when it is
                 // showing a different album type. If it already shows local-folder photos, they
                 // stay.
-                if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.LOCALFOLDER)
+                if (FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Local)
                 {
                     //设置当前显示状态，以隐藏topBar
                     GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.NONE;

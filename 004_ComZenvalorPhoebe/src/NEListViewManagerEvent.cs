@@ -112,14 +112,14 @@ namespace Com.Zenvalor.Phoebe
             // the basket in Middle state, and outside search results, print projects and shared
             // albums.
             if (lv != null && lv.Name == "photosItemsControl" &&
-				FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.Middle &&
+				FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.NORMAL &&
 				FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.SearchResult &&
 				FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.PrintProjectAlbumBrowser && 
 				FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.ShareAlbumBrowser)
             {
                 MsgBoxWindow mwin = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_PhotosBasket_AddAllToBasket"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "", PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 mwin.Owner = Application.Current.MainWindow;
-                mwin.SetMsgBoxIcon(MsgBoxWindowType.Question);
+                mwin.SetMsgBoxIcon(MsgBoxWindowType.Normal);
 
                 (mwin.ShowMsgBox(true) == true ? (Action)delegate()
                 {
@@ -170,7 +170,7 @@ namespace Com.Zenvalor.Phoebe
                             NetAlbumManage.DeleteAlbumPhoto();
                         }
 						else if (AlbumType.AlbumBrowser == FManagerDatas.s_lstPhotosShow.AlbumType || 
-							 AlbumType.LocalAlbum == FManagerDatas.s_lstPhotosShow.AlbumType)
+							 AlbumType.Local == FManagerDatas.s_lstPhotosShow.AlbumType)
 						{
 							 if (GlobalManager.g_MainWindow.RightDisplayPhotoControl.Visibility != Visibility.Collapsed)
                             {

@@ -108,14 +108,14 @@ namespace Com.Zenvalor.Phoebe
             string albumName = NetAlbumDataOperations.GetNetAlbumNodeAttribute(netAlbumID, XmlConstStringDefine.sNet_AlbumElement_NameAttribute);
             // Both branches show the same confirmation. delOrigin stays false either way, so the
             // delete request always carries "False".
-            if (syncTarget != NetSynTo.NoBindLocalFolder)
+            if (syncTarget != NetSynTo.NONE)
             {
                 // Album names over 6 characters are shortened to their first 6 plus "..." so the
                 // message stays short.
                 MsgBoxWindow window = new MsgBoxWindow(PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DelPhoto_Caption"), PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DelPhoto_BeginInfo") + ((albumName.Length > 6) ? (albumName.Substring(0, 6) + "...") : albumName) + PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DelPhoto_EndInfo"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel")) {
                     Owner = Application.Current.MainWindow
                 };
-                window.SetMsgBoxIcon(MsgBoxWindowType.Type_UnKown);
+                window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 window.SetFocusBtn(MsgBoxWindowFocusBtnIndex.RightBtn);
                 result = window.ShowMsgBox(new bool?(true));
                 delOrigin = false;
@@ -125,7 +125,7 @@ namespace Com.Zenvalor.Phoebe
                 MsgBoxWindow confirmWindow = new MsgBoxWindow(PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DelPhoto_Caption"), PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DelPhoto_BeginInfo") + ((albumName.Length > 6) ? (albumName.Substring(0, 6) + "...") : albumName) + PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DelPhoto_EndInfo"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel")) {
                     Owner = Application.Current.MainWindow
                 };
-                confirmWindow.SetMsgBoxIcon(MsgBoxWindowType.Type_UnKown);
+                confirmWindow.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 confirmWindow.SetFocusBtn(MsgBoxWindowFocusBtnIndex.RightBtn);
                 result = confirmWindow.ShowMsgBox(new bool?(true));
             }
@@ -155,7 +155,7 @@ namespace Com.Zenvalor.Phoebe
             string downloadDialogSelectedPath = NetAlbumDownloadHelper.GetDownloadDialogSelectedPath();
             if (!string.IsNullOrEmpty(downloadDialogSelectedPath))
             {
-                string folderGuid = LocalFolderDataOperations.AddLocalFolder(downloadDialogSelectedPath, "", true, 0L, SyncStatesEnum.NoSync);
+                string folderGuid = LocalFolderDataOperations.AddLocalFolder(downloadDialogSelectedPath, "", true, 0L, SyncStatesEnum.NotSync);
                 long albumID = 0L;
                 string ofURL = "";
                 // Sized for every photo, but only local photos are stored. Slots after index stay
@@ -218,7 +218,7 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         public void DownLoadPhoto(bool isDownloadSF, long albumID, string savePath)
         {
-            string folderGuid = LocalFolderDataOperations.AddLocalFolder(savePath, "", true, 0L, SyncStatesEnum.NoSync);
+            string folderGuid = LocalFolderDataOperations.AddLocalFolder(savePath, "", true, 0L, SyncStatesEnum.NotSync);
             NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(albumID, savePath, OperationType.Download_NewFolder_FromOperationArea_NetAlbum, folderGuid.ToString());
             GlobalManager.g_LocalFolderManage.SelectedAlbumItem(folderGuid);
         }
@@ -237,7 +237,7 @@ namespace Com.Zenvalor.Phoebe
                     Owner = Application.Current.MainWindow
                 };
                 window.SetFocusBtn(MsgBoxWindowFocusBtnIndex.LeftBtn);
-                window.SetMsgBoxIcon(MsgBoxWindowType.Type_Error);
+                window.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 window.ShowMsgBox(new bool?(true));
                 return string.Empty;
             }
@@ -258,7 +258,7 @@ namespace Com.Zenvalor.Phoebe
                 MsgBoxWindow window = new MsgBoxWindow(PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_MesBox_ExceedDownloadFolderLengthHead"), PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_MesBox_ExceedDownloadFolderLengthTip"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "") {
                     Owner = Application.Current.MainWindow
                 };
-                window.SetMsgBoxIcon(MsgBoxWindowType.Type_UnKown);
+                window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 window.ShowMsgBox(new bool?(true));
                 return string.Empty;
             }
@@ -334,7 +334,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow window = new MsgBoxWindow(string.Empty, PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_MesBox_SynTraning"), string.Empty, string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), string.Empty) {
                         Owner = Application.Current.MainWindow
                     };
-                    window.SetMsgBoxIcon(MsgBoxWindowType.Type_Warn);
+                    window.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                     window.ShowMsgBox(new bool?(true));
                     return true;
                 }
@@ -357,7 +357,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow window = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_ToolTip_NetAlbum_SyncState_UnlockLocalFolder"), PhoebeGlobalUtil.GetStringByID("SID_ToolTip_NetAlbum_SyncState_UnlockLocalFolderTip"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "") {
                         Owner = Application.Current.MainWindow
                     };
-                    window.SetMsgBoxIcon(MsgBoxWindowType.Type_Warn);
+                    window.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                     window.ShowMsgBox(new bool?(true));
                     return true;
                 }
@@ -421,11 +421,11 @@ namespace Com.Zenvalor.Phoebe
                     // A local binding is stored as a folder path, so it is mapped back to the
                     // folder guid. A picked-selection binding already carries its guid.
                     NetSynTo syncTarget = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(albumID, out dstLocalFolderName, out choseGuid);
-                    if (NetSynTo.LocalFolder == syncTarget)
+                    if (NetSynTo.LOCAL == syncTarget)
                     {
                         SynCommonUtil.ReleaseSynBindingRelation(albumID, LocalFolderDataOperations.GetFolderGuidByFullPath(dstLocalFolderName), syncTarget);
                     }
-                    else if (NetSynTo.ChoseAlbum == syncTarget)
+                    else if (NetSynTo.CHOOSED == syncTarget)
                     {
                         SynCommonUtil.ReleaseSynBindingRelation(albumID, choseGuid, syncTarget);
                     }
@@ -534,7 +534,7 @@ namespace Com.Zenvalor.Phoebe
                     Owner = Application.Current.MainWindow
                 };
                 window.Control_CheckBoxOne.IsChecked = new bool?(!OptionsManager.SynReminds_NetToChoseModify);
-                window.SetMsgBoxIcon(MsgBoxWindowType.Type_UnKown);
+                window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 bool? result = window.ShowMsgBox(new bool?(true));
                 if (!result.GetValueOrDefault() || !result.HasValue)
                 {
@@ -601,7 +601,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 LocalFolderDataOperations.RemoveLocalFolder(folderGuidByFullPath);
             }
-            folderGuidByFullPath = LocalFolderDataOperations.AddLocalFolder(sFolderPath, string.Empty, true, albumID, SyncStatesEnum.NotBegin);
+            folderGuidByFullPath = LocalFolderDataOperations.AddLocalFolder(sFolderPath, string.Empty, true, albumID, SyncStatesEnum.NotSync);
             Guid folderID = Guid.Empty;
             try
             {
@@ -618,7 +618,7 @@ namespace Com.Zenvalor.Phoebe
             // The album is only marked bound and registered as syncing after the guid is known to
             // be valid, so a failed add leaves the album unbound.
             NetAlbumDataOperations.ModifyNetAlbumNodeAttribute(albumID, XmlConstStringDefine.sNet_AlbumElement_SynLocalGuidAttribute, folderGuidByFullPath);
-            NetAlbumDataOperations.ModifyAlbumSynState(albumID, SyncStatesEnum.NotBegin);
+            NetAlbumDataOperations.ModifyAlbumSynState(albumID, SyncStatesEnum.NotSync);
             AlbumsSynHelper.Add(new AlbumSynInfo(albumID, folderID));
             NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(albumID, sFolderPath, OperationType.Download_Syn_ToLocalFolder, folderGuidByFullPath);
             Analysis.UniqueInstance.PostUserMessage(PostMessageType.Syn);
@@ -651,7 +651,7 @@ namespace Com.Zenvalor.Phoebe
                 return;
             }
             CommunicationUtil.BeginSynMaintain(delegate {
-                SynCommonUtil.UpdateSynCheck(folderGuid, AlbumType.LocalFolder);
+                SynCommonUtil.UpdateSynCheck(folderGuid, AlbumType.Local);
                 LocalFolderDataOperations.MaintainLocalFolderSynState(folderGuid);
                 NetAlbumDataOperations.MaintainNetAlbumSynState(albumId);
             });
@@ -740,7 +740,7 @@ namespace Com.Zenvalor.Phoebe
                         MsgBoxWindow window = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_MesBox_SynTraning"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "") {
                             Owner = Application.Current.MainWindow
                         };
-                        window.SetMsgBoxIcon(MsgBoxWindowType.Type_Warn);
+                        window.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                         window.ShowMsgBox(new bool?(true));
                         return;
                     }
@@ -801,7 +801,7 @@ namespace Com.Zenvalor.Phoebe
         {
             if (item is NetAlbumDataInfo)
             {
-                FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.Loading);
+                FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.DOWNLOADING);
                 // Assigns the field directly, so g_NetAlbumID is not updated here.
                 this.m_lSelectedAlbumID = (item as NetAlbumDataInfo).NetAlbumIDProperty;
                 long albumPhotoCount = NetAlbumDataOperations.GetAlbumPhotoCount(this.m_lSelectedAlbumID);
@@ -839,7 +839,7 @@ namespace Com.Zenvalor.Phoebe
             ArrayList lstPhotosExistLocalID;
             ArrayList syns;
             NetAlbumBackgroundDownloadHelper.DownloadSFErrorCount = 0;
-            FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.Loading_Manual);
+            FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.DOWNLOADING);
             ArrayList photoLocalPath = NetAlbumDataOperations.GetPhotoLocalPath(albumID, out lstWrongPhotoIDs, out lstPhotosExistLocalID, out syns);
             if (photoLocalPath == null)
             {
@@ -883,12 +883,12 @@ namespace Com.Zenvalor.Phoebe
                 // Earlier background tasks are cancelled so only this album's downloads run.
                 if (lstWrongPhotoIDs.Count > 0)
                 {
-                    ThreadsManager.ThreadsManager.CancleAllTasks(TransType.TT_DownloadBackground);
+                    ThreadsManager.ThreadsManager.CancleAllTasks(TransType.TRANS_MULTIPLE_THUMBNAIL_DOWNLOAD);
                     NetAlbumBackgroundDownloadHelper.DownloadNotExist(albumID, lstWrongPhotoIDs);
                 }
                 else
                 {
-                    FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.Loaded);
+                    FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.CompletedLoadNetAlbum);
                     GlobalManager.g_MainWindow.ProcessFileInfoBorderMargin();
                 }
                 GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.BEGIN_IMPORTTHREAD_SCANTHREAD);
@@ -971,7 +971,7 @@ namespace Com.Zenvalor.Phoebe
                     Owner = Application.Current.MainWindow
                 };
                 window.Control_CheckBoxOne.IsChecked = new bool?(!OptionsManager.SynReminds_NetToLocalModify);
-                window.SetMsgBoxIcon(MsgBoxWindowType.Type_UnKown);
+                window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 bool? result = window.ShowMsgBox(new bool?(true));
                 if ((!result.GetValueOrDefault() || !result.HasValue) || !result.Value)
                 {
@@ -996,7 +996,7 @@ namespace Com.Zenvalor.Phoebe
         public void UploadPhotoFromBasket(ArrayList photoList, bool isFromBasket)
         {
             string albumName = "";
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.LocalFolder)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
                 albumName = GlobalManager.g_LocalFolderManage.GetSelectedFolderName();
             }

@@ -178,7 +178,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 MsgBoxWindow msgbox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_Public_CallBrowserError"), PhoebeGlobalUtil.GetStringByID("SID_Public_OpenBrowserError"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                 msgbox.Owner = Application.Current.MainWindow;
-                msgbox.SetMsgBoxIcon(MsgBoxWindowType.ErrorType);
+                msgbox.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 msgbox.ShowMsgBox(true);
             }
         }

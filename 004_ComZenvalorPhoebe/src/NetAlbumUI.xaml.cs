@@ -160,7 +160,7 @@ namespace Com.Zenvalor.Phoebe
                     //本身是从本地文件夹同步到相册里的，就不能再次同步菜单项没有
                     return;
                 }
-                else if (NetSynTo.Local == nst)
+                else if (NetSynTo.LOCAL == nst)
                 {
                     //第一个菜单项:打开同步文件夹
                     (menu.Items[0] as MenuItem).Visibility = Visibility.Visible;
@@ -608,7 +608,7 @@ namespace Com.Zenvalor.Phoebe
             m_SelectedAlbumID = GetSelectedAlbumID();
             GlobalManager.g_NetAlbumManage.Refresh();
             // Marks the photo pane as showing a net album. NetAlbum_Drop branches on this value.
-            FManagerDatas.s_lstPhotosShow.AlbumType = AlbumType.NETALBUM;
+            FManagerDatas.s_lstPhotosShow.AlbumType = AlbumType.NetAlbum;
         }
 
         /// <summary>
@@ -1041,7 +1041,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 UploadDragFileToAlbum(data, album.NetAlbumIDProperty);
             }
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NETALBUM)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
             {
                 // The source album is the manager's selected album. Dropping onto that same album
                 // does nothing.
@@ -1110,7 +1110,7 @@ namespace Com.Zenvalor.Phoebe
                     if (waterMarkDlg.m_IsAddWaterMark)
                     {
                         addWaterMarkArgs.m_IsAddWaterMark = true;
-                        addWaterMarkArgs.m_WaterMarkParam.WatermarkType = PhoebeGlobal.WATERMARKTYPE.TYPE_TEXT;
+                        addWaterMarkArgs.m_WaterMarkParam.WatermarkType = PhoebeGlobal.WATERMARKTYPE.WORD;
                         addWaterMarkArgs.m_WaterMarkParam.WordOrPicPath = waterMarkDlg.m_sAddWaterMarkStr;
                     }
                 }

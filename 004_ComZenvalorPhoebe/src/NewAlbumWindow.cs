@@ -311,13 +311,13 @@ namespace Com.Zenvalor.Phoebe
                     // 当前位置
                     string path = NetAlbumDataOperations.GetNetAlbumNodeAttribute(AlbumIDProperty, XmlConstStringDefine.sNet_AlbumElement_NameAttribute);
 
-                    if (syn == NetSynTo.sLocal)
+                    if (syn == NetSynTo.LOCAL)
                     {
                         MsgBoxWindow m = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Rename_ChoseBolderInfo"),
                                       PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Rename_ChoseFirstInfo"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_Yes"), PhoebeGlobalUtil.GetStringByID("SID_Public_No"));
 
                         m.Owner = Application.Current.MainWindow;
-                        m.SetMsgBoxIcon(MsgBoxWindowType.ExclamationMark);
+                        m.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                         // Answering No returns before HideWindowAnimation, so the dialog stays
                         // open and IsReleaseSynRelation stays false.
                         if (m.ShowMsgBox(true) == false)
@@ -336,7 +336,7 @@ namespace Com.Zenvalor.Phoebe
                                       PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_Rename_LocalFirstInfo"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_Yes"), PhoebeGlobalUtil.GetStringByID("SID_Public_No"));
 
                         m.Owner = Application.Current.MainWindow;
-                        m.SetMsgBoxIcon(MsgBoxWindowType.ExclamationMark);
+                        m.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                         if (m.ShowMsgBox(true) == false)
                         {
                             return;

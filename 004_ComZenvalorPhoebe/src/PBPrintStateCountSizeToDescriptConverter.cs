@@ -27,12 +27,12 @@ namespace Com.Zenvalor.Phoebe
             PhotoSize ps = (PhotoSize)values[2];
 
             // Only the SelectedPR state gets a description; every other state shows empty text.
-            if (pbps == PhotosBasketPrintStates.SelectedPR)
+            if (pbps == PhotosBasketPrintStates.Printing)
             {
                  // An unknown size shows the advice-size text in place of a size description, with
                  // the count as the second format argument.
                  return String.Format(PhoebeGlobalUtil.GetStringByID("SID_PhotosBasket_Descrip_PrintAdd"),
-                     ps == PhotoSize.P_UnKnown ? PhoebeGlobalUtil.GetStringByID("SID_PhotosBasket_AdviceSize") : PrintCommunicatewithPELVITIX.UniqueInstance.GetRulyDesbyPhotoSize(ps),
+                     ps == PhotoSize.Type_None ? PhoebeGlobalUtil.GetStringByID("SID_PhotosBasket_AdviceSize") : PrintCommunicatewithPELVITIX.UniqueInstance.GetRulyDesbyPhotoSize(ps),
                      count);
             }
             else

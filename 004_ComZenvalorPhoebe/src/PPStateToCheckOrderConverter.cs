@@ -16,7 +16,7 @@ namespace Com.Zenvalor.Phoebe
             // Relies on the enum's numeric order: every state ranked after Printing shows the
             // check-order label, and Printing itself and all earlier states show the pay-order
             // label.
-            if ((int)pps > (int)PrintProjectExecuteStates.Printing)
+            if ((int)pps > (int)PrintProjectExecuteStates.OrderPrinting)
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_CheckOrder");
             else
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_PayOrder");
@@ -24,7 +24,7 @@ namespace Com.Zenvalor.Phoebe
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Always yields Unorder, whatever text comes back.
-            return PrintProjectExecuteStates.Unorder;
+            return PrintProjectExecuteStates.NoExcute;
         }
     }
 }

@@ -117,7 +117,7 @@ namespace Com.Zenvalor.Phoebe
             for (int i = NEListViewManager<BasketPhoto>.BasketListViewUniqueInstance.itemsSource.Count - 1; i >= 0; i--)
             {
                 BasketPhoto Photo_instance = NEListViewManager<BasketPhoto>.BasketListViewUniqueInstance.itemsSource[i];
-                if (Photo_instance.PhotoProperty.AlbumTypeProperty == AlbumType.ZenvaLor_Web)
+                if (Photo_instance.PhotoProperty.AlbumTypeProperty == AlbumType.NetAlbum)
                 {
                     must_remove_photos.Add(Photo_instance);
                 }

@@ -368,11 +368,11 @@ namespace Com.Zenvalor.Phoebe
         /// <returns></returns>
         public  int GetProductTypebyPaperType(PhotoSize size, PaperType papertype)
         {
-            if(PaperType.PaperType_Color == papertype)
+            if(PaperType.Type_Fuji == papertype)
             {
                 return (int)size;
             }
-            else if(PaperType.PaperType_White == papertype)
+            else if(PaperType.Type_Kodak == papertype)
             {
                 return (int)size + 10;
             }
@@ -407,33 +407,33 @@ namespace Com.Zenvalor.Phoebe
         /// <returns></returns>
         private static PrintProjectExecuteStates GetProjectStatebyResponse(string sRes)
         {
-            PrintProjectExecuteStates s_PrintProjectState = PrintProjectExecuteStates.Init;
+            PrintProjectExecuteStates s_PrintProjectState = PrintProjectExecuteStates.NoExcute;
 
             switch (sRes)
             { 
                 case "-1": // 已取消
-                    s_PrintProjectState = PrintProjectExecuteStates.Cancel;
+                    s_PrintProjectState = PrintProjectExecuteStates.OrderCanceled;
                     break;
                 case "0":// 订单没有支付
-                    s_PrintProjectState = PrintProjectExecuteStates.NonePurchase;
+                    s_PrintProjectState = PrintProjectExecuteStates.NoExcute;
                     break;
                 case "1": // 在线支付
-                    s_PrintProjectState = PrintProjectExecuteStates.Purchased;
+                    s_PrintProjectState = PrintProjectExecuteStates.OrderCompletePurchase;
                     break;
                 case "2": // 银联支付
-                    s_PrintProjectState = PrintProjectExecuteStates.Purchased;
+                    s_PrintProjectState = PrintProjectExecuteStates.OrderCompletePurchase;
                     break;
                 case "3": // 柜台支付
-                    s_PrintProjectState = PrintProjectExecuteStates.Purchased;
+                    s_PrintProjectState = PrintProjectExecuteStates.OrderCompletePurchase;
                     break;
                 case "4": // 订单生成待上传
                     s_PrintProjectState = PrintProjectExecuteStates.Delete;
                     break;
                 case "5": // 订单审核中
-                    s_PrintProjectState = PrintProjectExecuteStates.OrderChecking;
+                    s_PrintProjectState = PrintProjectExecuteStates.OrderTransFiniWaitPrint;
                     break;
                 case "6": // 订单已审核
-                    s_PrintProjectState = PrintProjectExecuteStates.OrderChecked;
+                    s_PrintProjectState = PrintProjectExecuteStates.OrderCompletePurchase;
                     break;
                 case "7": // 订单打印中
                     s_PrintProjectState = PrintProjectExecuteStates.OrderPrinting;
@@ -445,7 +445,7 @@ namespace Com.Zenvalor.Phoebe
                     s_PrintProjectState = PrintProjectExecuteStates.Delete;
                     break;
                 case "17": // 订单预下载
-                    s_PrintProjectState = PrintProjectExecuteStates.OrderPrePurchase;
+                    s_PrintProjectState = PrintProjectExecuteStates.OrderWaitPuchase;
                     break;
                 default:
                     s_PrintProjectState = PrintProjectExecuteStates.Error;

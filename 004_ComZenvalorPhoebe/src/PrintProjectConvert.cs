@@ -29,50 +29,50 @@ namespace Com.Zenvalor.Phoebe
             // A null order number is still formatted, as an empty slot.
             string orderNum = (string)values[1];
 
-            if (executeState == PrintProjectExecuteStates.InCart)
+            if (executeState == PrintProjectExecuteStates.NoExcute)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_NotUpload");
             }
-            else if (executeState == PrintProjectExecuteStates.Uploading)
+            else if (executeState == PrintProjectExecuteStates.UploadPrintPhoto)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_Uploading");
             }
-            else if (executeState == PrintProjectExecuteStates.UploadSucceeded)
+            else if (executeState == PrintProjectExecuteStates.UploadZenvalorAddress)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_Uploaded");
             }
-            else if (executeState == PrintProjectExecuteStates.Pending)
+            else if (executeState == PrintProjectExecuteStates.OrderWaitPuchase)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_WaitPay");
             }
-            else if (executeState == PrintProjectExecuteStates.Processing)
+            else if (executeState == PrintProjectExecuteStates.UploadPrintPhoto)
             {
                 // Only the Processing, ProcessError, BadContent and Failed texts take the order
                 // number as format argument {0}, so those resource strings must keep that
                 // placeholder and the others need none.
                 return String.Format(PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_Producing"), orderNum);
             }
-            else if (executeState == PrintProjectExecuteStates.ProcessError)
+            else if (executeState == PrintProjectExecuteStates.Error)
             {
                 return String.Format(PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_GeneralError"), orderNum);
             }
-            else if (executeState == PrintProjectExecuteStates.BadContent)
+            else if (executeState == PrintProjectExecuteStates.Error)
             {
                 return String.Format(PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_Illegal"), orderNum);
             }
-            else if (executeState == PrintProjectExecuteStates.Failed)
+            else if (executeState == PrintProjectExecuteStates.Error)
             {
                 return String.Format(PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_Canceled"), orderNum);
             }
-            else if (executeState == PrintProjectExecuteStates.Packaged)
+            else if (executeState == PrintProjectExecuteStates.OrderPrintFini)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_Expressed");
             }
-            else if (executeState == PrintProjectExecuteStates.Delivered)
+            else if (executeState == PrintProjectExecuteStates.OrderShipped)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_Success");
             }
-            else if (executeState == PrintProjectExecuteStates.CheckPurchase)
+            else if (executeState == PrintProjectExecuteStates.OrderWaitPuchase)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateDescript_CheckPurchase");
             }
@@ -102,8 +102,8 @@ namespace Com.Zenvalor.Phoebe
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             PrintProjectExecuteStates states = (PrintProjectExecuteStates)value;
-            if (states == PrintProjectExecuteStates.InCart ||
-                states == PrintProjectExecuteStates.NONE)
+            if (states == PrintProjectExecuteStates.NoExcute ||
+                states == PrintProjectExecuteStates.NoExcute)
             {
                 // Returns null if the InfoBarTitleTextColor resource is missing or is not a
                 // SolidColorBrush.
@@ -120,7 +120,7 @@ namespace Com.Zenvalor.Phoebe
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // ConvertBack ignores its input and always returns NONE.
-            return PrintProjectExecuteStates.NONE;
+            return PrintProjectExecuteStates.NoExcute;
         }
     }
 
@@ -137,12 +137,12 @@ namespace Com.Zenvalor.Phoebe
             // Both upload states are always disabled; InCart is disabled only when the converter
             // parameter is exactly "PutInCart", compared with an ordinal string comparison.
             PrintProjectExecuteStates states = (PrintProjectExecuteStates)value;
-            if (states == PrintProjectExecuteStates.Uploading
-                || states == PrintProjectExecuteStates.UploadSucceeded)
+            if (states == PrintProjectExecuteStates.UploadPrintPhoto
+                || states == PrintProjectExecuteStates.UploadZenvalorAddress)
             {
                 return false;
             }
-            else if (states == PrintProjectExecuteStates.InCart && parameter != null && (parameter as String).CompareTo("PutInCart") == 0)
+            else if (states == PrintProjectExecuteStates.NoExcute && parameter != null && (parameter as String).CompareTo("PutInCart") == 0)
             {
                 return false;
             }
@@ -154,7 +154,7 @@ namespace Com.Zenvalor.Phoebe
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return PrintProjectExecuteStates.NONE;
+            return PrintProjectExecuteStates.NoExcute;
         }
     }
 
@@ -172,19 +172,19 @@ namespace Com.Zenvalor.Phoebe
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             PrintProjectExecuteStates states = (PrintProjectExecuteStates)value;
-            if (states == PrintProjectExecuteStates.Pending)
+            if (states == PrintProjectExecuteStates.OrderWaitPuchase)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateCaption_WaitPay");
             }
-            else if (states == PrintProjectExecuteStates.Processing)
+            else if (states == PrintProjectExecuteStates.UploadPrintPhoto)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateCaption_Producing");
             }
-            else if (states == PrintProjectExecuteStates.Packaged)
+            else if (states == PrintProjectExecuteStates.OrderPrintFini)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateCaption_Expressed");
             }
-            else if (states == PrintProjectExecuteStates.Delivered)
+            else if (states == PrintProjectExecuteStates.OrderShipped)
             {
                 return PhoebeGlobalUtil.GetStringByID("SID_PrintProject_StateCaption_Success");
             }
@@ -196,7 +196,7 @@ namespace Com.Zenvalor.Phoebe
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return PrintProjectExecuteStates.NONE;
+            return PrintProjectExecuteStates.NoExcute;
         }
     }
 

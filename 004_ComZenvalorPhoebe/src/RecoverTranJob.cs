@@ -354,7 +354,7 @@ namespace Com.Zenvalor.Phoebe
                 waterMarkParam.m_IsAddWaterMark = true;
                 if (data.m_iWaterMarkType == 0)
                 {
-                    waterMarkParam.m_WaterMarkParam.WatermarkType = PhoebeGlobal.WATERMARKTYPE.WORD_WATERMARK;
+                    waterMarkParam.m_WaterMarkParam.WatermarkType = PhoebeGlobal.WATERMARKTYPE.WORD;
                 }
                 else if (data.m_iWaterMarkType == 1)
                 {
@@ -362,7 +362,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 else
                 {
-                    waterMarkParam.m_WaterMarkParam.WatermarkType = PhoebeGlobal.WATERMARKTYPE.WORD_WATERMARK;
+                    waterMarkParam.m_WaterMarkParam.WatermarkType = PhoebeGlobal.WATERMARKTYPE.WORD;
                 }
                 waterMarkParam.m_WaterMarkParam.WordOrPicPath = data.m_sAddWaterMark;
                 info.m_AddWaterMarkParam = waterMarkParam;

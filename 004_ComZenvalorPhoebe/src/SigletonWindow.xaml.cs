@@ -131,10 +131,10 @@ namespace Com.Zenvalor.Phoebe
         {
             switch (type)
             {
-                case MsgBoxWindowType.Tip:
+                case MsgBoxWindowType.Information:
                     MsgBoxIcon.Source = Application.Current.Resources["MsgBoxWinIcon_Tip"] as ImageSource;
                     break;
-                case MsgBoxWindowType.Warn:
+                case MsgBoxWindowType.Warning:
                     MsgBoxIcon.Source = Application.Current.Resources["MsgBoxWinIcon_Warn"] as ImageSource;
                     break;
                 case MsgBoxWindowType.Error:

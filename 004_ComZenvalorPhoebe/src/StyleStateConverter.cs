@@ -53,9 +53,9 @@ namespace Com.Zenvalor.Phoebe
             }
 
             //锁定相簿
-            if (type == AlbumType.EncryptChosedLocalAlbum
-                || type == AlbumType.EncryptNetAlbum
-                || type == AlbumType.EncryptDiskAlbum)
+            if (type == AlbumType.LockAlbum
+                || type == AlbumType.LockAlbum
+                || type == AlbumType.LockAlbum)
             {
                 return false;
             }

@@ -17,7 +17,7 @@ namespace Com.Zenvalor.Phoebe
         /// <summary>
         /// Defaults to Quick until GetUploadType reads the radio buttons.
         /// </summary>
-        private UploadPhotoType m_iUpdateType = UploadPhotoType.Quick;
+        private UploadPhotoType m_iUpdateType = UploadPhotoType.COMMON;
         private bool m_bNextNotTip = false;
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Com.Zenvalor.Phoebe
             set
             {
                 this.m_iUpdateType = value;
-                if (this.m_iUpdateType == UploadPhotoType.Quick)
+                if (this.m_iUpdateType == UploadPhotoType.COMMON)
                 {
                     QuickradioButton.IsChecked = true;
                     PrintTranslateRadioButton.IsChecked = false;
@@ -97,9 +97,9 @@ namespace Com.Zenvalor.Phoebe
         private void GetUploadType()
         {
             if (QuickradioButton.IsChecked == true)
-                UpdateTypeProperty = UploadPhotoType.Quick;
+                UpdateTypeProperty = UploadPhotoType.COMMON;
             else
-                UpdateTypeProperty = UploadPhotoType.Print;
+                UpdateTypeProperty = UploadPhotoType.PRINT;
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Com.Zenvalor.Phoebe
         {
             MsgBoxWindow mbw = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_DirOptPrcCtrl_StopScanConfirm_Caption"), PhoebeGlobalUtil.GetStringByID("SID_DirOptPrcCtrl_StopScanConfirm_Descript"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             mbw.Owner = System.Windows.Application.Current.MainWindow;
-            mbw.SetMsgBoxIcon(MsgBoxWindowType.MsgBoxWindowType_Information);
+            mbw.SetMsgBoxIcon(MsgBoxWindowType.Information);
             // The second button is Cancel; it gets focus and is the default, so Enter does not
             // stop the import. Only OK stops the import thread.
             mbw.SetFocusBtn(MsgBoxWindowFocusBtnIndex.MsgBoxWindowFocusBtnIndex_Two);

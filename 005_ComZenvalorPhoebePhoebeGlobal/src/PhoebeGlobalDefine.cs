@@ -93,7 +93,21 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         FriendAndShareAlbum,
         PaipaiALbum,
         Root,
-        AnnualRingAlbum
+        AnnualRingAlbum,
+        TOPPINNED,
+        NetDownLoadTmp,
+        EXIF,
+        MAIL,
+        DESKTOP,
+        EXPLORER,
+        SearchResult,
+        TEMPALBUM,
+        NOTEALBUM,
+        ALL,
+        AlbumBrowser,
+        VelronexAlbumBrowser,
+        PrintProjectAlbumBrowser,
+        ShareAlbumBrowser
     }
 
     public enum WATERMARKTYPE
@@ -145,13 +159,14 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
 namespace Com.Zenvalor.Phoebe.PhoebeGlobal
 {
     /// <summary>
-    /// The icon a message box shows.
+    /// The icon a message box shows; Normal keeps the box's own.
     /// </summary>
     public enum MsgBoxWindowType
     {
         Information = 0,
         Warning = 1,
-        Error = 2
+        Error = 2,
+        Normal = 3
     }
 
     /// <summary>

@@ -204,7 +204,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 PhoebeGlobalUtil.GetStringByID("SID_SuperficialWindow_UploadLink"), doLink, m_UploadArgs);
         }
 
-        public void UploadFailedShowSupWin(int nFailed, DoLinkDelegateHander doLink)
+        public void UploadFailedShowSupWin(long nFailed, DoLinkDelegateHander doLink)
         {
             ShowSupWin(SuperficialWindowShowType.UPLOAD, SuperficialWindowImageFlag.FailedFlag,
                 String.Format(PhoebeGlobalUtil.GetStringByID("SID_SuperficialWindow_UploadFailed"), nFailed),
@@ -218,7 +218,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 PhoebeGlobalUtil.GetStringByID("SID_SuperficialWindow_DownloadLink"), doLink, m_DownloadArgs);
         }
 
-        public void DownloadFailedShowSupWin(int nFailed, DoLinkDelegateHander doLink)
+        public void DownloadFailedShowSupWin(long nFailed, DoLinkDelegateHander doLink)
         {
             ShowSupWin(SuperficialWindowShowType.DOWNLOAD, SuperficialWindowImageFlag.FailedFlag,
                 String.Format(PhoebeGlobalUtil.GetStringByID("SID_SuperficialWindow_DownloadFailed"), nFailed),

@@ -65,26 +65,26 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private PhotoSize GetSize()
         {
-            PhotoSize photosize = PhotoSize.kEight;
+            PhotoSize photosize = PhotoSize.Type_EightInch;
             if (ChooseSizeUserControl_CWin.SixInchRadio.IsChecked == true)
             {
-                photosize = PhotoSize.kSix;
+                photosize = PhotoSize.Type_SixInch;
             }
             else if (ChooseSizeUserControl_CWin.FullSixInchRadio.IsChecked == true)
             {
-                photosize = PhotoSize.kFullSix;
+                photosize = PhotoSize.Type_FullSixInch;
             }
             else if (ChooseSizeUserControl_CWin.SevenInchRadio.IsChecked == true)
             {
-                photosize = PhotoSize.kSeven;
+                photosize = PhotoSize.Type_SevenInch;
             }
             else if (ChooseSizeUserControl_CWin.EightInchRadio.IsChecked == true)
             {
-                photosize = PhotoSize.kEight;
+                photosize = PhotoSize.Type_EightInch;
             }
             else if (ChooseSizeUserControl_CWin.TenInchRadio.IsChecked == true)
             {
-                photosize = PhotoSize.kTen;
+                photosize = PhotoSize.Type_TenInch;
             }
             return photosize;
         }
@@ -105,8 +105,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             // exceeds 1, otherwise height/width. The 6-inch range is tested first, so a ratio
             // inside both ranges counts as 6. Photos outside both ranges are not counted.
             int m_kSixCount = 0, m_kEightCount = 0;
-            PhotoRulyRatio kSixratio = new PhotoRulyRatio(PhotoSize.kSix);
-            PhotoRulyRatio kEightratio = new PhotoRulyRatio(PhotoSize.kEight);
+            PhotoRulyRatio kSixratio = new PhotoRulyRatio(PhotoSize.Type_SixInch);
+            PhotoRulyRatio kEightratio = new PhotoRulyRatio(PhotoSize.Type_EightInch);
 
             foreach (BasketPhoto basketPhoto in FManagerDatas.s_PhotosBasketDataSource.PhotosData)
             {
@@ -137,18 +137,18 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             // Matches for both sizes return kDefault instead of picking one.
             if (m_kSixCount > 0 && m_kEightCount > 0)
             {
-                return PhotoSize.kDefault;
+                return PhotoSize.Type_None;
             }
             else if (m_kSixCount >= 0 && m_kEightCount == 0)
             {
-                return PhotoSize.kSix;
+                return PhotoSize.Type_SixInch;
             }
             else if (m_kSixCount == 0 && m_kEightCount > 0)
             {
-                return PhotoSize.kEight;
+                return PhotoSize.Type_EightInch;
             }
 
-            return PhotoSize.kSix;
+            return PhotoSize.Type_SixInch;
         }
 
         /// <summary>

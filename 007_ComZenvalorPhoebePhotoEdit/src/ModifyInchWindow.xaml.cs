@@ -136,27 +136,27 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 					if(selectcropPhoto.OriPhotoPath.Equals(cropPhoto.OriPhotoPath))
 					{
 						PhotoSize selectedphotoSize=cropPhoto.m_rulySizeType;
-						if(PhotoSize.PS_6_INCH==selectedphotoSize)
+						if(PhotoSize.Type_SixInch==selectedphotoSize)
 						{
 							this.SixInchCheckBox.IsChecked=true;
 							this.SixInchCount.Value=cropPhoto.Count;
 						}
-						if(PhotoSize.PS_FULL_6_INCH==selectedphotoSize)
+						if(PhotoSize.Type_FullSixInch==selectedphotoSize)
 						{
 							this.FullSixInchCheckBox.IsChecked=true;
 							this.FullSixInchCount.Value=cropPhoto.Count;
 						}
-						if(PhotoSize.PS_7_INCH==selectedphotoSize)
+						if(PhotoSize.Type_SevenInch==selectedphotoSize)
 						{
 							this.SevenInchCheckBox.IsChecked=true;
 							this.SevenInchCount.Value=cropPhoto.Count;
 						}
-						if(PhotoSize.PS_8_INCH==selectedphotoSize)
+						if(PhotoSize.Type_EightInch==selectedphotoSize)
 						{
 							this.EightInchCheckBox.IsChecked=true;
 							this.EightInchCount.Value=cropPhoto.Count;
 						}
-						if(PhotoSize.PS_10_INCH==selectedphotoSize)
+						if(PhotoSize.Type_TenInch==selectedphotoSize)
 						{
 							this.TenInchCheckBox.IsChecked=true;
 							this.TenInchCount.Value=cropPhoto.Count;

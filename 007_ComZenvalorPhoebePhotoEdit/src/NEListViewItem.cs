@@ -70,7 +70,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             string sHeaderName = Header.ToString();
 
             #region 增加票据打印价格信息
-            if (PrintInchParam.papertype == PaperType.kKodak)//柯达纸
+            if (PrintInchParam.papertype == PaperType.Type_Kodak)//柯达纸
             {
                 foreach (PhotoPrintParamItem item in FManagerDatas.sg_PhotoPrintParamItemList)
                 {
@@ -84,7 +84,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     }
                 }
             }
-            else if (PrintInchParam.papertype == PaperType.kFuji)//富士纸
+            else if (PrintInchParam.papertype == PaperType.Type_Fuji)//富士纸
             {
                 foreach (PhotoPrintParamItem item in FManagerDatas.sg_PhotoPrintParamItemList)
                 {

@@ -411,19 +411,19 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 switch(this.Name)
                 {
                     case "PART_Six_photosItemsControl":
-                        photoSize = PhotoSize.T6INCH;
+                        photoSize = PhotoSize.Type_SixInch;
                         break;
                     case "PART_quanjin_Six_photosItemsControl":
-                        photoSize = PhotoSize.QUANJIN6INCH;
+                        photoSize = PhotoSize.Type_FullSixInch;
                         break;
                     case "PART_Seven_photosItemsControl":
-                        photoSize = PhotoSize.T7INCH;
+                        photoSize = PhotoSize.Type_SevenInch;
                         break;
                     case "PART_Eight_photosItemsControl":
-                        photoSize = PhotoSize.T8INCH;
+                        photoSize = PhotoSize.Type_EightInch;
                         break;
                     case "PART_Ten_photosItemsControl":
-                        photoSize = PhotoSize.T10INCH;
+                        photoSize = PhotoSize.Type_TenInch;
                         break;
                 }
 

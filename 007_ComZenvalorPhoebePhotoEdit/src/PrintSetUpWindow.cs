@@ -111,12 +111,12 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
             if (bitVector[paperType] == 0)
             {
-                this.m_initPaperType = PaperType.BASE_PAPER;
+                this.m_initPaperType = PaperType.Type_Fuji;
                 FuShi_Rbtn.IsChecked = true;
             }
             else
             {
-                this.m_initPaperType = PaperType.KODAK_PAPER;
+                this.m_initPaperType = PaperType.Type_Kodak;
                 KeDa_Rbtn.IsChecked = true;
             } 
             
@@ -312,7 +312,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 m_printInfoDataSourceTemp.TotalPrice = string.Format("{0}{1}", this.m_PrintInfoDataSource.TotalPrice, PhoebeGlobalUtil.GetStringByID("SID_Print_Yuan"));
                 // PrintInchParam is shared state; a Kodak choice left there from earlier checks
                 // the Kodak button here, and InitPaperType can later override it from the bits.
-                if (PaperType.KODAK_PAPER ==  PrintInchParam.papertype)
+                if (PaperType.Type_Kodak ==  PrintInchParam.papertype)
                 {
                     KeDa_Rbtn.IsChecked = true;
                     m_printInfoDataSourceTemp.PhotoPaper = PhoebeGlobalUtil.GetStringByID("SID_Print_UnitPrice_Kodak");
@@ -346,7 +346,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     {
                         if ((PriceInfo_ListView.Items[i] as RulyPrice).Ruly == item.Desc)
                         {
-                            if(paperType == PaperType.KODAK_PAPER)
+                            if(paperType == PaperType.Type_Kodak)
                             {
                                 s_iPrice = (double)item.PriceKodak;
                                 systemPrice.PaperPrice = PhoebeGlobalUtil.GetStringByID("SID_Print_UnitPrice_Kodak");
@@ -384,9 +384,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private void FuShi_Rbtn_Click(object sender, RoutedEventArgs e)
         {
-            SetListViewDisp(PaperType.BASE_PAPER);
+            SetListViewDisp(PaperType.Type_Fuji);
 
-            this.PaperChanged(PaperType.BASE_PAPER);
+            this.PaperChanged(PaperType.Type_Fuji);
         }
 
         /// <summary>
@@ -394,9 +394,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private void KeDa_Rbtn_Click(object sender, RoutedEventArgs e)
         {
-            SetListViewDisp(PaperType.KODAK_PAPER);
+            SetListViewDisp(PaperType.Type_Kodak);
 
-            this.PaperChanged(PaperType.KODAK_PAPER);
+            this.PaperChanged(PaperType.Type_Kodak);
         }
 
         /// <summary>
@@ -468,7 +468,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 // checkbox decides in every path.
                 if (this.UploadOriPhotoCheckBox.IsChecked == true)
                 {
-                    m_printuploadEvent.UploadOriPhoto = UploadPhotoType.UPLOAD_ORI_NOTEDIT;
+                    m_printuploadEvent.UploadOriPhoto = UploadPhotoType.ORIGINAL;
                 }
                 else
                 {
@@ -545,23 +545,23 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 switch (iter.Size)
                 {         
                         //六人头 
-                    case PhotoSize.SIX_INCH:
+                    case PhotoSize.Type_SixInch:
                         bitVector[sixInchSection] = 1;
                         break;
                      //六全幅
-                    case PhotoSize.SIXPLUS_INCH:
+                    case PhotoSize.Type_FullSixInch:
                         bitVector[sixFullInchSection] = 1;
                         break;
                     //信封
-                    case PhotoSize.SEVEN_INCH:
+                    case PhotoSize.Type_SevenInch:
                         bitVector[sevenInchSection] = 1;
                         break;
                     //八寸
-                    case PhotoSize.EIGHT_INCH:
+                    case PhotoSize.Type_EightInch:
                         bitVector[eightInchSection] = 1;
                         break;
                     //大十寸 
-                    case PhotoSize.TEN_INCH:
+                    case PhotoSize.Type_TenInch:
                         bitVector[tenInchSection] = 1;
                         break;
                 }
@@ -746,7 +746,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 {
                     switch (item.photosize)
                     {
-                        case PhotoSize.SIX_INCH:
+                        case PhotoSize.Type_SixInch:
                             {
                                 if (Six_Cmb.SelectedIndex == 1)
                                 {
@@ -758,7 +758,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                                 }
                                 break;
                             }
-                        case PhotoSize.SIXPLUS_INCH:
+                        case PhotoSize.Type_FullSixInch:
                             {
                                 if (Sixfull_Cmb.SelectedIndex == 1)
                                 {
@@ -770,7 +770,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                                 }
                                 break;
                             }
-                        case PhotoSize.SEVEN_INCH:
+                        case PhotoSize.Type_SevenInch:
                             {
                                 if (Seven_Cmb.SelectedIndex == 1)
                                 {
@@ -782,7 +782,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                                 }
                                 break;
                             }
-                        case PhotoSize.EIGHT_INCH:
+                        case PhotoSize.Type_EightInch:
                             {
                                 if (Eight_Cmb.SelectedIndex == 1)
                                 {
@@ -794,7 +794,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                                 }
                                 break;
                             }
-                        case PhotoSize.TEN_INCH:
+                        case PhotoSize.Type_TenInch:
                             {
                                 if (Ten_Cmb.SelectedIndex == 1)
                                 {
@@ -819,15 +819,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private void CreateNewAlbumStoryboard_Completed(object sender, EventArgs e)
         {
-            if (OptionsManager.Upload_DefaultAlbumProperty == AuthType.PUBLIC_ALBUM)
+            if (OptionsManager.Upload_DefaultAlbumProperty == AuthType.Public)
             {
                 PhoebeGloablUIUtil.HackCallEvent(this.PrintSetupNewAlbumControl.PublicAuthRadioButtonObject, "Click", EventArgs.Empty);
             }
-            else if (OptionsManager.Upload_DefaultAlbumProperty == AuthType.PASSWD_ALBUM)
+            else if (OptionsManager.Upload_DefaultAlbumProperty == AuthType.Password)
             {
                 PhoebeGloablUIUtil.HackCallEvent(this.PrintSetupNewAlbumControl.PasswordAuthRadioButtonObject, "Click", EventArgs.Empty);
             }
-            else if (OptionsManager.Upload_DefaultAlbumProperty == AuthType.PRIVATE_ALBUM)
+            else if (OptionsManager.Upload_DefaultAlbumProperty == AuthType.Private)
             {
                 PhoebeGloablUIUtil.HackCallEvent(this.PrintSetupNewAlbumControl.PrivateAuthRadioButtonObject, "Click", EventArgs.Empty);
             }

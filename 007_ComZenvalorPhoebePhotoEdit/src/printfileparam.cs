@@ -108,11 +108,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
             if (m_printListParamBV[mySect1] == 1)
             {
-                PrintInchParam.papertype = PaperType.ПЉЦЪ;
+                PrintInchParam.papertype = PaperType.Type_Kodak;
             }
             else
             {
-                PrintInchParam.papertype = PaperType.біЙтжН;
+                PrintInchParam.papertype = PaperType.Type_Fuji;
             }
             if (m_printListParamBV[mySect2] == 1)
             {
@@ -208,7 +208,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private void GetListParam()
         {
-            if (PrintInchParam.papertype == PaperType.ПЉЦЪ)
+            if (PrintInchParam.papertype == PaperType.Type_Kodak)
             {
                 m_printListParamBV[mySect1] = 1;
             }
@@ -334,7 +334,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// These defaults decode as bits 0 to 3 all clear: paper type bit 0, correction on, and
         /// mode 0.
         /// </summary>
-        public static PaperType papertype = PaperType.біЙтжН;
+        public static PaperType papertype = PaperType.Type_Fuji;
         public static bool bColorCorrection = true;
         public static PaperMeterialRadioSet paperMeterialRadioSet = PaperMeterialRadioSet.ШЋВПвЛбљ;
         public PrintInchParam(PaperMeterial meterialParam, PhotoSize size)
@@ -364,7 +364,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             int papertypemask = BitVector32.CreateMask(colorcorrectmask);
             // All four bits are set on every call, so nothing carries over from an earlier call on
             // the same instance.
-            if (PrintInchParam.papertype == PaperType.ПЉЦЪ)
+            if (PrintInchParam.papertype == PaperType.Type_Kodak)
             {
                 m_ParamSet[papertypemask] = true;
             }

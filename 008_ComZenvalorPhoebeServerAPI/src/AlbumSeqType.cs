@@ -52,16 +52,6 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
 		/// </summary>
 		UserDefined = 8,
 
-		// The names the callers use for the orders above.
-		ASC_Time = TimeAsc,
-		DESC_Time = TimeDesc,
-		ASC_Count = NumberAsc,
-		DESC_Count = NumberDesc,
-		ASC_Name = NameAsc,
-		DESC_Name = NameDesc,
-		ASC_UploadTiem = LastestUploadTimeAsc,
-		DESC_UploadTime = LastestUploadTimeDesc,
-
 		/// <summary>
 		/// 按照片拍摄时间升序、降序
 		/// </summary>

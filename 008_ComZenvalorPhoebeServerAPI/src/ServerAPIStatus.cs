@@ -9,9 +9,6 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
     public enum ServerAPIStatus
     {
         SUCCESS = 999,
-        API_OK = SUCCESS,
-        PhotoOK = SUCCESS,
-        STATUS_ACCOUNT_HAS_LOGINED = SUCCESS,
 
         ServerError = 400,
         UserMigrated = 401,
@@ -104,15 +101,10 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
     /// </summary>
     public enum PhotoSeqType
     {
-        UploadTime = 0,
-        BY_UPLOAD_TIME = UploadTime,
-        Default = UploadTime,
+        BY_UPLOAD_TIME = 0,
         TakenTime = 1,
-        BY_DATE = TakenTime,
-        HandSorted = 2,
-        CUSTOM_MOVE = HandSorted,
+        CUSTOM_MOVE = 2,
         Desc = 3,
-        CUSTOM_TIME = Desc,
         CUSTOM_LARGE = 4,
         FriendPhoto = 100
     }
@@ -125,10 +117,7 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
         public int width;
         public int height;
     }
-}
 
-namespace Com.Zenvalor.Phoebe.ServiceAPI
-{
     public enum LoginStatus
     {
         EStatus_IPChange = 999

@@ -50,7 +50,7 @@ namespace Com.Zenvalor.Phoebe.NetLink
                 || transType == TransType.InitMultiUploadBase64
                 || transType == TransType.DoMultiUploadBase64
                 || transType == TransType.CompleteMultiUploadBase64
-                || transType == TransType.DownloadFile;
+                || transType == TransType.Download;
         }
 
         private static ErrorCode NetworkError(RequestData requestData)

@@ -101,14 +101,9 @@ namespace Com.Zenvalor.Phoebe.NetLink
     public enum TransType
     {
         CommonGet = 0,
-        TRANS_UPLOAD = 1,
-        Upload = TRANS_UPLOAD,
-        TRANS_DOWNLOAD = 2,
-        Download = TRANS_DOWNLOAD,
-        DownloadFile = TRANS_DOWNLOAD,
+        Upload = 1,
+        Download = 2,
         TRANS_MULTIPLE_THUMBNAIL_DOWNLOAD = 3,
-        TT_DownloadBackground = TRANS_MULTIPLE_THUMBNAIL_DOWNLOAD,
-        RightShowAdditionalNodeAPI = TRANS_MULTIPLE_THUMBNAIL_DOWNLOAD,
         UploadFile,
         InitMultiUpload,
         DoMultiUpload,

@@ -158,7 +158,7 @@ namespace Phoebe.Tests
         {
             ServerAPIStatus status;
             string sToken = Login("secret", out status);
-            Assert.Equal(ServerAPIStatus.STATUS_ACCOUNT_HAS_LOGINED, status);
+            Assert.Equal(ServerAPIStatus.SUCCESS, status);
             Assert.False(string.IsNullOrEmpty(sToken));
 
             Login("wrong", out status);

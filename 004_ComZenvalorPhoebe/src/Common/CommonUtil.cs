@@ -169,27 +169,27 @@ namespace Com.Zenvalor.Phoebe.Common
                 MsgBoxWindow tMsgWnd = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_PhotoView_OpenByPhoebeView_Fail"),
                     "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                 tMsgWnd.Owner = Application.Current.MainWindow;
-                tMsgWnd.SetMsgBoxIcon(MsgBoxWindowType.MsgType_ERROR);
+                tMsgWnd.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 tMsgWnd.ShowMsgBox(false);
                 return;
             }
 
             string sCommand = "Phoebe";
 
-            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.AT_NETALBUM)
+            if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
             {
                 sCommand += " Net";
                 sCommand += " " + GlobalManager.g_NetAlbumManage.SelectedAlbumID.ToString();
                 sCommand += " " + AccountInfo.m_sFullusername;
                 NetAlbumDataOperations.SaveNetAlbumXML();
             }
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.AT_LOCALFOLDER)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
                 sCommand += " Local";
                 sCommand += " " + GlobalManager.g_LocalFolderManage.GetSelectedFolderGuid();
                 LocalFolderDataOperations.SaveLocalFolderXML();
             }
-            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.AT_CHOSE)
+            else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.ChoseAlbum)
             {
                 sCommand += " Chose";
                 sCommand += " " + GlobalManager.g_ChoseAlbumManage.GetSelectedChoseGuid();
@@ -217,7 +217,7 @@ namespace Com.Zenvalor.Phoebe.Common
                 MsgBoxWindow tMsgWnd = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_PhotoView_OpenByPhoebeView_Fail"),
                     "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                 tMsgWnd.Owner = Application.Current.MainWindow;
-                tMsgWnd.SetMsgBoxIcon(MsgBoxWindowType.MsgType_ERROR);
+                tMsgWnd.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 tMsgWnd.ShowMsgBox(false);
                 return;
             }
@@ -839,11 +839,11 @@ namespace Com.Zenvalor.Phoebe.Common
         {
             GlobalManager.g_MainWindow.SelectedCollectionName.Text = ambulName;
             GlobalManager.g_MainWindow.SelectedCollectionName.ToolTip = ambulName;
-            if (AlbumType.AT_CHOSE == albumType)
+            if (AlbumType.ChoseAlbum == albumType)
             {
                 GlobalManager.g_MainWindow.SelectedCollectionImage.Source = CommonUtil.GetImageSource("pack://siteoforigin:,,,/SysImage/ChoseAlbum.png");
             }
-            else if (AlbumType.AT_LOCALFOLDER == albumType)
+            else if (AlbumType.Local == albumType)
             {
                 GlobalManager.g_MainWindow.SelectedCollectionImage.Source = CommonUtil.GetImageSource("pack://siteoforigin:,,,/SysImage/FolderOpen.png");
             }

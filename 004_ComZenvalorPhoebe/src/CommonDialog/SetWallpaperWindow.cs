@@ -95,7 +95,7 @@ namespace Com.Zenvalor.Phoebe.CommonDialog
                     // so OnRender draws nothing.
                     MsgBoxWindow msgWin = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_SetAsWallpaper_OpenPhotoFail"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                     msgWin.Owner = Application.Current.MainWindow;
-                    msgWin.SetMsgBoxIcon(MsgBoxWindowType.PIC_SUC);
+                    msgWin.SetMsgBoxIcon(MsgBoxWindowType.Information);
                     msgWin.ShowMsgBox(true);
                 }
             }

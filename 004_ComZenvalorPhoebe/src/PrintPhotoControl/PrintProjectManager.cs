@@ -58,7 +58,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
         {
             MsgBoxWindow msw = new MsgBoxWindow(string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Print_DelProjectConfirm_Caption"), PhoebeGlobalUtil.GetStringByID("SID_Print_DelProjectConfirm_Description"), string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             msw.Owner = Application.Current.MainWindow;
-            msw.SetMsgBoxIcon(MsgBoxWindowType.QUESTION);
+            msw.SetMsgBoxIcon(MsgBoxWindowType.Normal);
             msw.SetFocusBtn(MsgBoxWindowFocusBtnIndex.BTN_INDEX_CANCEL);
 
             if (msw.ShowMsgBox(true) != true)
@@ -360,7 +360,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
                                 PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, System.Windows.Threading.DispatcherPriority.Background,
                                     new ThreadStart(delegate()
                                     {
-                                        RightShowPhoto rsp = new RightShowPhoto(product.oriFilaPath, AlbumType.LOCALALBUM);
+                                        RightShowPhoto rsp = new RightShowPhoto(product.oriFilaPath, AlbumType.Local);
                                         FManagerDatas.s_lstPhotosShow.AddPhoto(rsp);
                                     }));
                             }

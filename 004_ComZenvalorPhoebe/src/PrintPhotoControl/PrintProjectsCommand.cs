@@ -164,7 +164,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
             SetMenuItemEnable(myMenu, true);
             // The menu items are addressed by position. These indexes must match the order of the
             // items in the context menu resource, or the wrong commands get disabled.
-            if (state == PrintProjectExecuteStates.Finished)
+            if (state == PrintProjectExecuteStates.OrderPrintFini)
             {
                 (myMenu.Items[0] as MenuItem).Visibility = Visibility.Visible;
                 (myMenu.Items[2] as MenuItem).IsEnabled = false;
@@ -172,7 +172,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
                 (myMenu.Items[5] as MenuItem).IsEnabled = false;
                 (myMenu.Items[3] as MenuItem).IsEnabled = false;
             }
-            else if (state == PrintProjectExecuteStates.Paying)
+            else if (state == PrintProjectExecuteStates.OrderWaitPuchase)
             {
                 (myMenu.Items[2] as MenuItem).IsEnabled = false;
                 (myMenu.Items[1] as MenuItem).IsEnabled = false;
@@ -180,7 +180,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
                 (myMenu.Items[0] as MenuItem).IsEnabled = false;
                 (myMenu.Items[3] as MenuItem).IsEnabled = false;
             }
-            else if (state == PrintProjectExecuteStates.Uploading)
+            else if (state == PrintProjectExecuteStates.UploadPrintPhoto)
             {
                 (myMenu.Items[2] as MenuItem).IsEnabled = false;
                 (myMenu.Items[3] as MenuItem).IsEnabled = false;
@@ -355,7 +355,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
                 {
                     // A project in the Finished state gets an explanatory message box instead of
                     // the add flow.
-                    if (state != PrintProjectExecuteStates.Finished)
+                    if (state != PrintProjectExecuteStates.OrderPrintFini)
                     {
                         // The list is refilled from m_Dragdata on every drop, so photos from an
                         // earlier drop are never added again.
