@@ -610,6 +610,98 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
 
         #endregion
 
+        #region PaiPai
+
+        /// <summary>
+        /// ErrorCode of a PaiPai reply: RET_OK for status 999.
+        /// </summary>
+        private static ErrorCode GetErrorCode(Dictionary<string, object> json)
+        {
+            if (json == null)
+            {
+                return ErrorCode.PROT_CODE_GET_JSON_NOJSON;
+            }
+            return GetStatus(json) == ServerAPIStatus.SUCCESS ? ErrorCode.RET_OK : ErrorCode.Err_DataProcessError;
+        }
+
+        /// <summary>
+        /// One page (pageNumber from 1) of the public picture groups of the given subjects; no account needed.
+        /// </summary>
+        public static RequestData EncodeGetPPAppmtTypePicGroupIndex(Guid guid, Callback callback, List<PicType> picTypeList, int pageNumber, int numberPerPage)
+        {
+            StringBuilder sb = new StringBuilder();
+            if (picTypeList != null)
+            {
+                foreach (PicType picType in picTypeList)
+                {
+                    sb.Append((int)picType).Append(';');
+                }
+            }
+            return NewApiRequest(guid, callback, "pp/groupindex", "types", sb.ToString(), "page", pageNumber.ToString(),
+                "per", numberPerPage.ToString());
+        }
+
+        public static GetPPAppmtTypePicGroupIndexResult DecodeGetPPAppmtTypePicGroupIndex(ResponseData responseData)
+        {
+            Dictionary<string, object> json = ReadJson(responseData);
+            GetPPAppmtTypePicGroupIndexResult result = new GetPPAppmtTypePicGroupIndexResult();
+            result.Status = GetErrorCode(json);
+            foreach (Dictionary<string, object> group in GetList(json, "groups"))
+            {
+                PicGroupItem item = new PicGroupItem();
+                item.PictureGroupId = GetLong(group, "id");
+                item.Title = GetString(group, "title");
+                item.CreatTime = GetLong(group, "t");
+                item.Liked = GetLong(group, "liked") != 0;
+                item.Recommended = GetLong(group, "recommended") != 0;
+                item.CommentCount = (int)GetLong(group, "comments");
+                item.PictrueGroupSize = (int)GetLong(group, "size");
+                item.Location2 = GetString(group, "loc2");
+                item.Location3 = GetString(group, "loc3");
+                item.Selected = GetLong(group, "selected") != 0;
+                item.Pic75Url = GetString(group, "pic75");
+                item.Pic240Url = GetString(group, "pic240");
+                item.Pic480Url = GetString(group, "pic480");
+                item.FolderName = GetString(group, "folder");
+                item.FolderLink = GetString(group, "folderlink");
+                item.NickName = GetString(group, "nick");
+                item.UserName = GetString(group, "user");
+                item.UserNameWithSuffix = GetString(group, "usersuffix");
+                item.UserID = GetLong(group, "uid");
+                item.CameraBrand = GetString(group, "brand");
+                item.CameraModel = GetString(group, "model");
+                result.PictureItems.Add(item);
+            }
+            return result;
+        }
+
+        public static RequestData EncodeGetPPAppmtTypePicIndex(Guid guid, Callback callback, long photoGroupID)
+        {
+            return NewApiRequest(guid, callback, "pp/picindex", "gid", photoGroupID.ToString());
+        }
+
+        public static GetPPAppmtTypePicIndexResult DecodeGetPPAppmtTypePicIndex(ResponseData responseData)
+        {
+            Dictionary<string, object> json = ReadJson(responseData);
+            GetPPAppmtTypePicIndexResult result = new GetPPAppmtTypePicIndexResult();
+            result.Status = GetErrorCode(json);
+            foreach (Dictionary<string, object> pic in GetList(json, "pics"))
+            {
+                PicItem item = new PicItem();
+                item.PictureGroupItemId = GetLong(pic, "id");
+                item.PictureGroupId = GetLong(pic, "gid");
+                item.Pic75Url = GetString(pic, "pic75");
+                item.Pic240Url = GetString(pic, "pic240");
+                item.Pic480Url = GetString(pic, "pic480");
+                item.CameraBrand = GetString(pic, "brand");
+                item.CameraModel = GetString(pic, "model");
+                result.PictureItems.Add(item);
+            }
+            return result;
+        }
+
+        #endregion
+
         #region print service
 
         private static void SetPrintRequest(RequestData requestData, string sAction, string sMethod, string sQuery)

@@ -49,7 +49,16 @@ namespace Phoebe.Tests
         }
     }
 
-    public class NetworkTests : IClassFixture<NetworkFixture>
+    /// <summary>
+    /// The classes that talk to the stand-in share one server and one manager thread.
+    /// </summary>
+    [CollectionDefinition("Network")]
+    public class NetworkCollection : ICollectionFixture<NetworkFixture>
+    {
+    }
+
+    [Collection("Network")]
+    public class NetworkTests
     {
         private readonly NetworkFixture m_fixture;
 

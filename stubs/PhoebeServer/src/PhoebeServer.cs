@@ -27,6 +27,7 @@ namespace PhoebeServer
 
         private class User
         {
+            public long Id;
             public string Name;
             public string PasswordMd5;
             public string IndexKey;
@@ -124,6 +125,7 @@ namespace PhoebeServer
             lock (m_lock)
             {
                 User user = new User();
+                user.Id = m_nNextId++;
                 user.Name = sName;
                 user.PasswordMd5 = Md5Hex(Encoding.UTF8.GetBytes(sPassword));
                 user.IndexKey = Guid.NewGuid().ToString("N");
@@ -373,6 +375,10 @@ namespace PhoebeServer
                 reply["seq"] = 100;
                 return Success;
             }
+            if (sAction == "pp/groupindex" || sAction == "pp/picindex")
+            {
+                return PaiPai(sAction, form, reply);
+            }
             User user = CheckToken(form);
             if (sAction == "logout")
             {
@@ -548,6 +554,100 @@ namespace PhoebeServer
             reply["dst"] = dst.Id.ToString();
             reply["url"] = "photo.example/js/photos/" + dst.Id + ".js?k=" + user.IndexKey;
             return Success;
+        }
+
+        #endregion
+
+        #region PaiPai
+
+        /// <summary>
+        /// The photo community: its picture groups are the public albums (access 0) of all users,
+        /// newest first, its pictures their photos. No account needed.
+        /// </summary>
+        private int PaiPai(string sAction, NameValueCollection form, Dictionary<string, object> reply)
+        {
+            if (sAction == "pp/picindex")
+            {
+                Album group;
+                if (!m_albums.TryGetValue(ParseLong(form["gid"]), out group) || group.Au != 0)
+                {
+                    return 953;
+                }
+                List<object> pics = new List<object>();
+                foreach (Photo photo in AlbumPhotos(group))
+                {
+                    Dictionary<string, object> pic = new Dictionary<string, object>();
+                    pic["id"] = photo.Id;
+                    pic["gid"] = group.Id;
+                    pic["pic75"] = FileUrl(photo.Md5, "t");
+                    pic["pic240"] = FileUrl(photo.Md5, "s");
+                    pic["pic480"] = FileUrl(photo.Md5, "m");
+                    pics.Add(pic);
+                }
+                reply["pics"] = pics;
+                return Success;
+            }
+            int nPage = ParseInt(form["page"]);
+            int nPerPage = ParseInt(form["per"]);
+            if (nPage < 1 || nPerPage < 1)
+            {
+                return 404;
+            }
+            // Nothing sets an album's subject (album/add carries none), so a public album belongs
+            // to every requested type and "types" narrows nothing here.
+            List<Album> publicAlbums = new List<Album>();
+            foreach (Album album in m_albums.Values)
+            {
+                if (album.Au == 0)
+                {
+                    publicAlbums.Add(album);
+                }
+            }
+            publicAlbums.Sort(delegate (Album a, Album b) { return b.Id.CompareTo(a.Id); });
+            List<object> groups = new List<object>();
+            for (int i = (nPage - 1) * nPerPage; i < publicAlbums.Count && i < nPage * nPerPage; i++)
+            {
+                Album album = publicAlbums[i];
+                List<Photo> photos = AlbumPhotos(album);
+                Photo cover;
+                if (!m_photos.TryGetValue(album.Cover, out cover) || cover.Album != album.Id)
+                {
+                    cover = photos.Count > 0 ? photos[0] : null;
+                }
+                User owner = m_users[album.Owner];
+                Dictionary<string, object> json = new Dictionary<string, object>();
+                json["id"] = album.Id;
+                json["title"] = album.Name;
+                json["t"] = album.T;
+                json["size"] = photos.Count;
+                json["pic75"] = cover == null ? "" : FileUrl(cover.Md5, "t");
+                json["pic240"] = cover == null ? "" : FileUrl(cover.Md5, "s");
+                json["pic480"] = cover == null ? "" : FileUrl(cover.Md5, "m");
+                // No nick names are kept; the account name stands for it.
+                json["nick"] = owner.Name;
+                json["user"] = owner.Name;
+                json["uid"] = owner.Id;
+                groups.Add(json);
+            }
+            reply["groups"] = groups;
+            return Success;
+        }
+
+        /// <summary>
+        /// An album's photos in its own order.
+        /// </summary>
+        private List<Photo> AlbumPhotos(Album album)
+        {
+            List<Photo> photos = new List<Photo>();
+            foreach (string sId in album.Sort.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Photo photo;
+                if (m_photos.TryGetValue(ParseLong(sId), out photo) && photo.Album == album.Id)
+                {
+                    photos.Add(photo);
+                }
+            }
+            return photos;
         }
 
         #endregion
