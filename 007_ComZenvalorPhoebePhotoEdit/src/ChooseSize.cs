@@ -79,18 +79,4 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             m_WhichSize = photosize;
         }
     }
-
-    /// <summary>
-    /// OutputBitmap and Result are public fields with no values set here. Whoever raises the event
-    /// fills them.
-    /// </summary>
-    public class EditOperationEventArgs : EventArgs
-    {
-        public BitmapSource OutputBitmap;
-        public OptResult Result;
-
-        public EditOperationEventArgs()
-        {
-        }
-    }
 }

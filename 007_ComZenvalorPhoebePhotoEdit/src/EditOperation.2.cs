@@ -3,20 +3,6 @@ using System.Windows;
 namespace Com.Zenvalor.Phoebe.PhotoEdit
 {
     /// <summary>
-    /// 编辑操作的运行模式
-    /// </summary>
-    public enum EditOptRunMode
-    {
-        /// <summary>
-        /// 编辑操作的运行模式：同步模式
-        /// </summary>
-        Sync,
-        /// <summary>
-        /// 编辑操作的运行模式：异步模式
-        /// </summary>
-        Async
-    }
-    /// <summary>
     /// 编辑操作运行的状态
     /// </summary>
     public enum EditOptState

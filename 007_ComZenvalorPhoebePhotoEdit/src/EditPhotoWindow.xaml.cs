@@ -155,7 +155,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                         cropPhotoSavedDir = CommunicationUtil.GetUserCacheFolder();
                         string cropPhotoPathtobeset = "";
                         long lAlbumNetId = NetAlbumDataOperations.GetAlbumIDFromPhotoID(this.m_currentCropPhoto.oriPhotoNetId);
-                        NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(sDownloadPath, OperationType.DOWNLOAD_BIGPHOTO, lAlbumNetId, this.m_currentCropPhoto.oriPhotoNetId, cropPhotoSavedDir, cropPhotoPathtobeset, new GlobalDelegateWithPostArgs(this.DownLoadFinished), new GlobalDelegateWithPostArgs(this.DownLoadError));
+                        NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(sDownloadPath, OperationType.CropPhotoToDownload, lAlbumNetId, this.m_currentCropPhoto.oriPhotoNetId, cropPhotoSavedDir, cropPhotoPathtobeset, new GlobalDelegateWithPostArgs(this.DownLoadFinished), new GlobalDelegateWithPostArgs(this.DownLoadError));
                         this.AddImageSource(this.m_currentCropPhoto.OriPhotoPath);
                     }
                     // The source is set through AddImageSource on this path, so the small bitmap

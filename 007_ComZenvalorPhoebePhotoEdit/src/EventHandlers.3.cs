@@ -11,9 +11,4 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
     public delegate void DeleteCropPhotosHandler(System.Collections.Generic.List<CropPhoto> photos);
 
     public delegate void ChangePaperTypeHander(FManager.PaperType type);
-
-    /// <summary>
-    /// The flag says whether a concrete operation is active; op names which edit type it is.
-    /// </summary>
-    public delegate void SetContreteOperationDelegate(bool bIsContreteOp, PhotoEditOptTypes op);
 }

@@ -4,9 +4,6 @@ using System.Windows.Controls;
 using System.Windows;
 
 using Com.Zenvalor.Phoebe;
-using Com.Zenvalor.Phoebe.Core;
-using Com.Zenvalor.Phoebe.Global;
-using Com.Zenvalor.Phoebe.UI;
 
 namespace Com.Zenvalor.Phoebe.PhotoEdit
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
-using Com.Zenvalor.Phoebe.PhotoEdit.Manage.BasicEdits;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 
 namespace Com.Zenvalor.Phoebe.PhotoEdit

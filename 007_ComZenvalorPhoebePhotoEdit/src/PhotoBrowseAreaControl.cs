@@ -6,11 +6,7 @@ using System.Windows.Controls.Primitives;
 
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.DBManager;
-using Dialog = Com.Zenvalor.Phoebe.PhoebeGlobal.Dialog;
-using Phoebe = Com.Zenvalor.Phoebe.PhoebeGlobal.PhoebeApplication;
 using System.Windows.Controls.Ribbon;
-using Com.Zenvalor.Phoebe.FManager.FAdd;
 
 namespace Com.Zenvalor.Phoebe.PhotoEdit
 {

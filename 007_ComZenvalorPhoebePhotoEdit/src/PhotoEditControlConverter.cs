@@ -2,10 +2,7 @@
 
 using System;
 using System.Windows.Data;
-using Com.Zenvalor.Phoebe.Attributes;
-using Com.Zenvalor.Phoebe.Common;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.Settings;
 
 #endregion
 

@@ -34,21 +34,21 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             // Only Cancel posts a user message.
             Analysis.UniqueInstance.PostUserMessage(PostMessageType.PointDeleteContainsPixelNotEnoughWindowShow);
 
-            this.m_Result = MsgBoxWindowResults.Cancel;
+            this.m_Result = MsgBoxWindowResults.RESULT_BUTTON_THREE;
             this.HideWindowAnimation();
             
         }
 
         private void DeleteButton_Click(object sender, RoutedEventArgs e)
         {
-            this.m_Result = MsgBoxWindowResults.Delete;
+            this.m_Result = MsgBoxWindowResults.RESULT_BUTTON_TWO;
             this.HideWindowAnimation();
         }
          
 
         private void ContinueButton_Click(object sender, RoutedEventArgs e)
         {
-            this.m_Result = MsgBoxWindowResults.Continue;
+            this.m_Result = MsgBoxWindowResults.RESULT_BUTTON_ONE;
             this.HideWindowAnimation();
         }
 
@@ -69,7 +69,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 try
                 {
                     //两个都是默认继续， 
-                    if ((this.m_Result != MsgBoxWindowResults.Continue) && (this.m_Result != MsgBoxWindowResults.Delete))
+                    if ((this.m_Result != MsgBoxWindowResults.RESULT_BUTTON_ONE) && (this.m_Result != MsgBoxWindowResults.RESULT_BUTTON_TWO))
                         this.DialogResult = false;
                     else
                         this.DialogResult = true;

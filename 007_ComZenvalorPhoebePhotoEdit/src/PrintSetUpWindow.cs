@@ -742,7 +742,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             if (GRMianDependentRdio.IsChecked == true)
             {
                 PrintInchParam.paperMeterialRadioSet = PaperMeterialRadioSet.DEPENDING;
-                foreach (var item in m_printListParam.PrintProjectParamperInchArray)
+                foreach (PrintInchParam item in m_printListParam.PrintProjectParamperInchArray)
                 {
                     switch (item.photosize)
                     {
@@ -847,18 +847,18 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             sTemp = sTemp.Trim();
             if (string.IsNullOrEmpty(sTemp) && tTextBox.Text.Length > 0)
             {
-                if (toolTipEnum == ToolTipEnum.NETALBUM_NAME)
+                if (toolTipEnum == ToolTipEnum.AlbumName)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_NetAlbum_NameAllWhiteSpace"), tTextBox);
                 }
-                else if (toolTipEnum == ToolTipEnum.NETALBUM_DESC)
+                else if (toolTipEnum == ToolTipEnum.AlbumDesc)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_NetAlbum_DescAllWhiteSpace"), tTextBox);
                 }
                 return false;
             }
 
-            if(toolTipEnum == ToolTipEnum.NETALBUM_NAME)
+            if(toolTipEnum == ToolTipEnum.AlbumName)
             {
                 // The name must be 1 to 30 characters after trimming; on success any open error
                 // tooltip is closed and removed.
@@ -877,7 +877,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     return true;
                 }
             }
-            else if (toolTipEnum == ToolTipEnum.NETALBUM_DESC)
+            else if (toolTipEnum == ToolTipEnum.AlbumDesc)
             {
                 if (sTemp.Length > m_iMaxAlbumDescLength)
                 {
@@ -912,7 +912,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 if (this.PrintSetupNewAlbumControl.NewAlbumNameTextBoxObject.Text.Length < 1 || this.PrintSetupNewAlbumControl.NewAlbumNameTextBoxObject.Text.Length > m_iMaxAlbumNameLength)
                 {
                     PrintSetupNewAlbumControl.NewAlbumNameTextBoxObject.Focus();
-                    NetAlbumTip(PrintSetupNewAlbumControl.NewAlbumNameTextBoxObject, ToolTipEnum.NETALBUM_NAME);
+                    NetAlbumTip(PrintSetupNewAlbumControl.NewAlbumNameTextBoxObject, ToolTipEnum.AlbumName);
 
                     return false;
                 }
@@ -920,7 +920,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 if (PrintSetupNewAlbumControl.NewAlbumDescTextBoxObject.Text.Length > m_iMaxAlbumDescLength)
                 {
                     PrintSetupNewAlbumControl.NewAlbumDescTextBoxObject.Focus();
-                    NetAlbumTip(PrintSetupNewAlbumControl.NewAlbumDescTextBoxObject, ToolTipEnum.NETALBUM_DESC);
+                    NetAlbumTip(PrintSetupNewAlbumControl.NewAlbumDescTextBoxObject, ToolTipEnum.AlbumDesc);
                     return false;
                 }
 

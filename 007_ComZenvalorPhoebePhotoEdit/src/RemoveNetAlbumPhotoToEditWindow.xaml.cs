@@ -56,13 +56,13 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
         private void PART_ContinueEditButton_Click(object sender, RoutedEventArgs e)
         {
-            this.m_Result = MsgBoxWindowResults.OK;
+            this.m_Result = MsgBoxWindowResults.RESULT_BUTTON_ONE;
             this.HideWindowAnimation();
         }
 
         private void PART_CancelButton_Click(object sender, RoutedEventArgs e)
         {
-            this.m_Result = MsgBoxWindowResults.Cancel;
+            this.m_Result = MsgBoxWindowResults.RESULT_BUTTON_TWO;
             this.HideWindowAnimation();
         }
 
@@ -81,8 +81,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 try
                 {
-                    // Both Yes and OK count as the user agreeing to continue editing.
-                    if (m_Result != MsgBoxWindowResults.Yes && m_Result != MsgBoxWindowResults.OK)
+                    // Only the continue-editing button counts as the user agreeing.
+                    if (m_Result != MsgBoxWindowResults.RESULT_BUTTON_ONE)
                     {
                         this.DialogResult = false;
                     }

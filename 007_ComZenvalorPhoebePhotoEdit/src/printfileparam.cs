@@ -125,7 +125,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             // In modes 0 and 1 every size gets the same material, and bits 4 to 8 are ignored.
             if (m_printListParamBV[mySect3] == 0)
             {
-                PrintInchParam.paperMeterialRadioSet = PaperMeterialRadioSet.ШЋВПвЛбљ;
+                PrintInchParam.paperMeterialRadioSet = PaperMeterialRadioSet.GUANGMIAN;
                 for (int i = 0; i < PrintProjectParamperInchArray.Count; i++)
                 {
                     (PrintProjectParamperInchArray[i] as PrintInchParam).InchPaperMeterial = PaperMeterial.YESHENG;
@@ -133,7 +133,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             }
             else if (m_printListParamBV[mySect3] == 1)
             {
-                PrintInchParam.paperMeterialRadioSet = PaperMeterialRadioSet.ШЋВПКЗдБ;
+                PrintInchParam.paperMeterialRadioSet = PaperMeterialRadioSet.RONGMAIN;
                 for (int i = 0; i < PrintProjectParamperInchArray.Count; i++)
                 {
                     (PrintProjectParamperInchArray[i] as PrintInchParam).InchPaperMeterial = PaperMeterial.HANYUAN;
@@ -143,7 +143,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 // Any mode value other than 0 or 1 gets here. Each size then takes its material
                 // from its own bit, and entries past index 4 are left unchanged.
-                PrintInchParam.paperMeterialRadioSet = PaperMeterialRadioSet.ИїГпДчВЛЭЌ;
+                PrintInchParam.paperMeterialRadioSet = PaperMeterialRadioSet.DEPENDING;
                 for (int i = 0; i < PrintProjectParamperInchArray.Count; i++)
                 {
                     switch (i)
@@ -226,7 +226,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             }
             // Only per-size mode writes bits 4 to 8. The other modes leave them stale, but
             // SetListParam ignores them in those modes.
-            if (PrintInchParam.paperMeterialRadioSet == PaperMeterialRadioSet.ИїГпДчВЛЭЌ)
+            if (PrintInchParam.paperMeterialRadioSet == PaperMeterialRadioSet.DEPENDING)
             {
                 m_printListParamBV[mySect3] = 2;
                 foreach (PrintInchParam param in PrintProjectParamperInchArray)
@@ -292,11 +292,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             else
             {
                 // If the mode matches neither branch, bits 2 and 3 keep their previous value.
-                if (PrintInchParam.paperMeterialRadioSet == PaperMeterialRadioSet.ШЋВПвЛбљ)
+                if (PrintInchParam.paperMeterialRadioSet == PaperMeterialRadioSet.GUANGMIAN)
                 {
                     m_printListParamBV[mySect3] = 0;
                 }
-                else if (PrintInchParam.paperMeterialRadioSet == PaperMeterialRadioSet.ШЋВПКЗдБ)
+                else if (PrintInchParam.paperMeterialRadioSet == PaperMeterialRadioSet.RONGMAIN)
                 {
                     m_printListParamBV[mySect3] = 1;
                 }
@@ -336,7 +336,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         public static PaperType papertype = PaperType.Type_Fuji;
         public static bool bColorCorrection = true;
-        public static PaperMeterialRadioSet paperMeterialRadioSet = PaperMeterialRadioSet.ШЋВПвЛбљ;
+        public static PaperMeterialRadioSet paperMeterialRadioSet = PaperMeterialRadioSet.GUANGMIAN;
         public PrintInchParam(PaperMeterial meterialParam, PhotoSize size)
         {
             this.photosize = size;

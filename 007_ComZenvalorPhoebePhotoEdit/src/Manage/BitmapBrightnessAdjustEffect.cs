@@ -1,6 +1,5 @@
 #region Using directives
 
-using Com.Zenvalor.Phoebe.Media;
 
 #endregion
 
