@@ -943,7 +943,7 @@ namespace PhoebeServer
                 case "/print/orderstatus":
                     if (!m_projects.TryGetValue(query["pphoto"] ?? "", out project) || project.Owner != sOwner)
                     {
-                        return "17###";
+                        return "17###0";
                     }
                     return project.State + "###" + project.OrderId;
                 case "/print/checkproducts":

@@ -1,0 +1,58 @@
+using System.Threading;
+using Com.Zenvalor.Phoebe.Communication;
+using Com.Zenvalor.Phoebe.PhoebeGlobal;
+using Com.Zenvalor.Phoebe.ServerAPI;
+using Xunit;
+
+namespace Phoebe.Tests
+{
+    /// <summary>
+    /// The account jobs of 001 against the stand-in, started at the call the log-in dialog makes.
+    /// </summary>
+    [Collection("Network")]
+    public class CommunicationTests
+    {
+        public CommunicationTests(NetworkFixture fixture)
+        {
+        }
+
+        /// <summary>
+        /// Logs in as the dialog does and returns what its response callback was handed.
+        /// </summary>
+        internal static LoginDoneArgs Login(string sFullName, string sPassword)
+        {
+            LoginDoneArgs done = null;
+            ManualResetEvent answered = new ManualResetEvent(false);
+            Assert.True(LoginAssistant.UniqueInstance.TryLogin(sFullName, sPassword,
+                delegate (DelegateBasePostArgs args) { done = args as LoginDoneArgs; answered.Set(); },
+                delegate (DelegateBasePostArgs args) { answered.Set(); }));
+            Assert.True(answered.WaitOne(30000), "no answer");
+            Assert.NotNull(done);
+            return done;
+        }
+
+        [Fact]
+        public void Login_RightPassword_AccountHoldsTheNameAndToken()
+        {
+            AccountInfo.CleanAll();
+            LoginDoneArgs done = Login("alice@mail-a.example", "secret");
+
+            Assert.Equal(ServerAPIStatus.SUCCESS, done.m_status);
+            Assert.True(AccountInfo.IsLoginIn());
+            Assert.Equal("alice", AccountInfo.username);
+            Assert.Equal("alice@mail-a.example", AccountInfo.m_sFullusername);
+            Assert.False(string.IsNullOrEmpty(AccountInfo.token));
+            Assert.Equal(done.m_sToken, AccountInfo.token);
+        }
+
+        [Fact]
+        public void Login_WrongPassword_RefusedWithTheStatusTheDialogShows()
+        {
+            LoginDoneArgs done = Login("alice@mail-a.example", "wrong");
+
+            // LoginDialog.LoginServerError shows the wrong-password tip for 460.
+            Assert.Equal((ServerAPIStatus)460, done.m_status);
+            Assert.True(string.IsNullOrEmpty(done.m_sToken));
+        }
+    }
+}
