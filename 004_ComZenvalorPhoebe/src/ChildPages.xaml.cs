@@ -2,8 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.ServerAPI;
-using Com.Zenvalor.Phoebe.FileManager;
-using Com.Zenvalor.Phoebe.FileManager.Common;
+using Com.Zenvalor.Phoebe.FManager;
 
 namespace Com.Zenvalor.Phoebe
 {

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
-using Com.Zenvalor.Phoebe.DiskSpace;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.Common;
 using Com.Zenvalor.Phoebe.CommonDialog;
@@ -412,9 +411,9 @@ namespace Com.Zenvalor.Phoebe{
 
             // Import and scan threads are cancelled while the selection's photos are loaded into
             // the right pane, then resumed.
-            GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.CANCEL);
+            GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.Suspend);
             ChoseAlbumDataOperations.ShowChoseAlbum(albumId);
-            GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.RESUME);
+            GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.Resume);
         }//func_end
 
         //只用来处理修改后回车或者失去输入焦点的情况，按下Esc则不会触发

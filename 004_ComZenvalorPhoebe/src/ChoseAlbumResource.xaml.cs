@@ -9,12 +9,10 @@ using System.Web;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.CommonDialog;
 using Com.Zenvalor.Phoebe.Common;
-using Com.Zenvalor.Phoebe.DiskSpace;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhotoEdit;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
-using Com.Zenvalor.Phoebe.NESearchWindow;
 
 namespace Com.Zenvalor.Phoebe
 {

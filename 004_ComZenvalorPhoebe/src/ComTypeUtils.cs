@@ -1,5 +1,4 @@
 using System;
-using Com.Zenvalor.Phoebe.FileManager.Common;
 
 
 namespace Com.Zenvalor.Phoebe
@@ -95,6 +94,7 @@ namespace Com.Zenvalor.Phoebe
     {
         Lock = 0,
         Normal = 1,
+        NoLockFile = 2,
     }
 
     public enum ScrollTypes{

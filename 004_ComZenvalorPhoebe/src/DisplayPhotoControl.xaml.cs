@@ -842,7 +842,7 @@ namespace Com.Zenvalor.Phoebe
 
             Photo photo = GlobalManager.g_DisplayPhotoCollection.PhotoCollection[GlobalManager.g_DisplayPhotoCollection.CurrentIndex];
 
-            if (m_BigShowPhotoFromEnum == BigShowPhotoFromEnum.FromBasket)
+            if (m_BigShowPhotoFromEnum == BigShowPhotoFromEnum.Basket)
             {
                 BasketPhoto bPhoto = PhotoCombinObjectManager.UniqueInstance.GetBasketPhoto(photo);
                 if (bPhoto != null)
@@ -1198,7 +1198,7 @@ namespace Com.Zenvalor.Phoebe
             // GlobalManager.
             GlobalManager.g_DisplayPhotoCollection.PhotoCollection.Clear();
 
-            if (showEnum == BigShowPhotoFromEnum.FromBasket)
+            if (showEnum == BigShowPhotoFromEnum.Basket)
             {
                 foreach (BasketPhoto photo in selectedItemCollection)
                 {
@@ -1437,7 +1437,7 @@ namespace Com.Zenvalor.Phoebe
 		        return;
 	        }
 	
-            if (this.m_BigShowPhotoFromEnum == BigShowPhotoFromEnum.FromBasket)
+            if (this.m_BigShowPhotoFromEnum == BigShowPhotoFromEnum.Basket)
             {
                 FManagerDatas.s_PhotosBasketDataSource.RemovePhotoAsOther(m_ShowPhoto);
             }

@@ -227,4 +227,40 @@ namespace Com.Zenvalor.Phoebe
         LOADERRORTIP,
         INFOTIP
     }
+
+    /// <summary>
+    /// 导入和扫描线程的暂停与恢复
+    /// </summary>
+    public enum ThreadOperationType
+    {
+        Suspend,
+        Resume
+    }
+
+    /// <summary>
+    /// 覆盖在主窗口上的控件（PhotoControlBase.Tag）
+    /// </summary>
+    public enum MainWindowControlType
+    {
+        Print,
+        Edit,
+        Personality
+    }
+
+    /// <summary>
+    /// Positions in the local folder context menu that the code reaches by index.
+    /// </summary>
+    public enum LocalFolderMenus
+    {
+        SynchronousNetAlbum = 1,
+        Separator102 = 5,
+        SeparatorSee = 6,
+        ViewSynNetAlbum = 7
+    }
+
+    public enum ExportResultEnum
+    {
+        SUCCESS = 0,
+        FAIL = 1
+    }
 }

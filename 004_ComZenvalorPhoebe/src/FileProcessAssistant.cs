@@ -854,7 +854,7 @@ namespace Com.Zenvalor.Phoebe
                         {
                             GlobalManager.g_MainWindow.ShowImportFolderProgressControl();
                             //当前显示的是空白 或者 本地相册
-                            if (GlobalManager.g_MainWindow.MainWindowRightShowType == MainWindowRightShowTypeEnum.NODATA
+                            if (GlobalManager.g_MainWindow.MainWindowRightShowType == MainWindowRightShowTypeEnum.NONE
                                 || GlobalManager.g_MainWindow.MainWindowRightShowType == MainWindowRightShowTypeEnum.LOCALALBUM)
                             {
                                 if (FManagerDatas.s_LocalDataSource.LocalFolderDataCollection.Count == 0)

@@ -75,8 +75,8 @@ namespace Com.Zenvalor.Phoebe
         }
 
         /// <summary>
-        /// The lock keeps a resume and an end from interleaving. End only clears the two suspend
-        /// flags and does not stop either thread; other operation types are ignored.
+        /// The lock keeps a resume and a suspend from interleaving. Suspend sets the two suspend
+        /// flags, which the threads check between folders; it does not stop either thread.
         /// </summary>
         public static void ProcessImportThreadAndScanThread(ThreadOperationType threadOperationType)
         {
@@ -84,13 +84,13 @@ namespace Com.Zenvalor.Phoebe
             {
                 switch (threadOperationType)
                 {
-                    case ThreadOperationType.ThreadOperationType_Resume:
+                    case ThreadOperationType.Resume:
                         FileProcessAssistant.UniqueInstance.ResumeImportFolderThead();
                         FileProcessAssistant.UniqueInstance.ResumeScanFolderThead();
                         break;
-                    case ThreadOperationType.ThreadOperationType_End:
-                        FileProcessAssistant.UniqueInstance.ScanSuspend = false;
-                        FileProcessAssistant.UniqueInstance.ImportSuspend = false;
+                    case ThreadOperationType.Suspend:
+                        FileProcessAssistant.UniqueInstance.ScanSuspend = true;
+                        FileProcessAssistant.UniqueInstance.ImportSuspend = true;
                         break;
                     default:
                         break;

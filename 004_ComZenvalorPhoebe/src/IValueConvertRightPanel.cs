@@ -78,7 +78,7 @@ namespace Com.Zenvalor.Phoebe
                 // A print project that has photos keeps its previous caption.
                 return Binding.DoNothing;
             }
-            else if (albumshowtype == MainWindowRightShowTypeEnum.UNSELECTEDALBUM)
+            else if (albumshowtype == MainWindowRightShowTypeEnum.NONE)
             {
                 return PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_PhotoView_NotSelectedAlbum");
             }
@@ -158,7 +158,7 @@ namespace Com.Zenvalor.Phoebe
                 // caption is shown.
                 return string.Empty;
             }
-            else if (albumshowtype == MainWindowRightShowTypeEnum.UNSELECTEDALBUM)
+            else if (albumshowtype == MainWindowRightShowTypeEnum.NONE)
             {
                 return string.Empty;
             }

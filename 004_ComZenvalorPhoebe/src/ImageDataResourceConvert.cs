@@ -111,7 +111,7 @@ namespace Com.Zenvalor.Phoebe
             // Folder, picture and any unknown flag all map to the open-folder image.
             IconFlag iconFlag = (IconFlag)value;
 
-            if ( (int)iconFlag == (int)IconFlag.MyComputerFlag)
+            if ( (int)iconFlag == (int)IconFlag.ComputerFlag)
             {
                 return Application.Current.Resources["Image_Computer"] as ImageSource;
             }

@@ -5,8 +5,9 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Com.Zenvalor.Phoebe;
-using Com.Zenvalor.Phoebe.FileManager;
+using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
+using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.Communication;
 
 namespace Com.Zenvalor.Phoebe

@@ -46,7 +46,7 @@ namespace Com.Zenvalor.Phoebe
 
             if (img != null)
             {
-                ListBoxItem lb = img.TryFindParent<ListBoxItem>();
+                ListBoxItem lb = PhoebeGloablUIUtil.TryFindParent<ListBoxItem>(img);
 
                 // Only a selected item's parts are restyled on load. A recycled or late-loaded
                 // element would otherwise show the unselected look inside a selected row.
@@ -57,7 +57,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else if (rect != null)
             {
-                ListBoxItem lb = rect.TryFindParent<ListBoxItem>();
+                ListBoxItem lb = PhoebeGloablUIUtil.TryFindParent<ListBoxItem>(rect);
 
                 if (lb != null && lb.IsSelected)
                 {
@@ -66,7 +66,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else if (tb != null)
             {
-                ListBoxItem lb = tb.TryFindParent<ListBoxItem>();
+                ListBoxItem lb = PhoebeGloablUIUtil.TryFindParent<ListBoxItem>(tb);
                 if (lb != null && lb.IsSelected)
                 {
                     SolidColorBrush sc = new SolidColorBrush();

@@ -16,17 +16,12 @@ using Com.Zenvalor.Phoebe.PhotoEdit;
 using Com.Zenvalor.Phoebe.CommonDialog;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.Common;
-using Zenvalor.Http;
 using System.Windows.Controls.Primitives;
-using Com.Zenvalor.Phoebe.Printer;
 
-using MyZenvalor.Net.Updater;
 using System.Net.NetworkInformation;
-using ServerAPI;
 using System.Web;
 using Com.Zenvalor.Phoebe.Update;
 using Forms = System.Windows.Forms;
-using Com.Zenvalor.Phoebe.FManager.ProjectInfoNodeOp;
 
 namespace Com.Zenvalor.Phoebe
 {
@@ -105,7 +100,7 @@ namespace Com.Zenvalor.Phoebe
                     // The shown list's ID is parsed as a long here. If that album was removed, the
                     // lookup returns null and the reset below runs.
                     long netAlbumID = PhoebeGlobalUtil.StringToLong(FManagerDatas.s_lstPhotosShow.ID);
-                    NetAlbumData albumData = FManagerDatas.s_NetAlbumDataSource.FindNetAlbumDataInfo(netAlbumID);
+                    NetAlbumDataInfo albumData = FManagerDatas.s_NetAlbumDataSource.FindNetAlbumDataInfo(netAlbumID);
                     if (albumData == null)
                     {
                         GlobalManager.CleanPhotosShow(new CleanPhotosShowArgs(false));

@@ -13,7 +13,6 @@ using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Microsoft.Win32;
-using Com.Zenvalor.Phoebe.PhoebeGlobal.Shortcut;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.FManager;
@@ -401,14 +400,14 @@ namespace Com.Zenvalor.Phoebe
                 {
                     // The import flag is set on the worker thread. The finally block clears it
                     // even when the import throws, so on success it is cleared twice.
-                    GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.SetIsImportOperation);
+                    GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.Suspend);
 
                     // 改为只导入第一个文件所在的目录
                     DirectoryInfo directoryInfo = new DirectoryInfo(parentDirFullName);
                     LocalFolderDataOperations.ImportSingleDirBackground(directoryInfo);
 
                     //导入完成通知主线程
-                    GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.UnSetIsImportOperation);
+                    GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.Resume);
                 }
                 catch (Exception e)
                 {
@@ -416,7 +415,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 finally
                 {
-                    GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.UnSetIsImportOperation);
+                    GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.Resume);
                 }
             });
             importThread.Start();

@@ -9,7 +9,6 @@ using System.IO;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.FManager;
-using Com.Zenvalor.Phoebe.Net;
 using Com.Zenvalor.Phoebe.PhotoEdit;
 using Com.Zenvalor.Phoebe.Communication;
 using System.Threading;

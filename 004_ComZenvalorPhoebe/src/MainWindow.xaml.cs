@@ -223,7 +223,7 @@ namespace Com.Zenvalor.Phoebe
         {
             if (accessPhobebEnum == SuperficialWindowAccessPhoebeEnum.BringMainWindowTop)
             {
-                if (LockPhoebeAssistant.UniqueInstance.lockInfo.LockState == LockState.UNLOCKOK)
+                if (LockPhoebeAssistant.UniqueInstance.lockInfo.LockState == MainWindowState.Lock)
                 {
                     UnlockPhoebe();
                     return;

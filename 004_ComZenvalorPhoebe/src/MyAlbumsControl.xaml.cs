@@ -332,7 +332,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 else if (LocalFolderListBox.SelectedItems.Count > 0)
                 {
-                    PART_LocalAlbum.RealHeader.IsExpanded = true;
+                    PART_LocalAlbum.IsExpanded = true;
                     // Any selection outside the online list resets the online load state to Init,
                     // so a later return to the online list starts its load state again.
                     FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.LoadNetAlbum_Init);

@@ -6,13 +6,10 @@ using System.Windows.Interop;
 using System.Windows.Media.Effects;
 using Com.Zenvalor.Phoebe.ServerAPI;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.PhoebeGlobal.PhoebeNetwork;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
-using Com.Zenvalor.Phoebe.FileManager;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.PhotoEdit;
-using Com.Zenvalor.Phoebe.FileManager.FileManagerDataTypes;
 
 
 namespace Com.Zenvalor.Phoebe

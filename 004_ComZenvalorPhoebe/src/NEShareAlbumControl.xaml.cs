@@ -6,15 +6,11 @@ using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Com.Zenvalor.Phoebe.FileManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
-using Com.Zenvalor.Phoebe.PhoebeGlobal.PhoebeNetwork;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.ServerAPI;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.FManager;
-using Com.Zenvalor.Phoebe.PhoebeGlobal.Debug;
-using Com.Zenvalor.Phoebe.FileManager.FileManagerDataTypes;
 
 namespace Com.Zenvalor.Phoebe
 {

@@ -117,7 +117,7 @@ namespace Com.Zenvalor.Phoebe
                 };
                 window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 window.SetFocusBtn(MsgBoxWindowFocusBtnIndex.RightBtn);
-                result = window.ShowMsgBox(new bool?(true));
+                result = window.ShowMsgBox(true);
                 delOrigin = false;
             }
             else
@@ -127,7 +127,7 @@ namespace Com.Zenvalor.Phoebe
                 };
                 confirmWindow.SetMsgBoxIcon(MsgBoxWindowType.Normal);
                 confirmWindow.SetFocusBtn(MsgBoxWindowFocusBtnIndex.RightBtn);
-                result = confirmWindow.ShowMsgBox(new bool?(true));
+                result = confirmWindow.ShowMsgBox(true);
             }
             // A closed dialog gives null, which GetValueOrDefault treats as cancel.
             if (result.GetValueOrDefault() && (selectedItemData.Count > 0))
@@ -238,7 +238,7 @@ namespace Com.Zenvalor.Phoebe
                 };
                 window.SetFocusBtn(MsgBoxWindowFocusBtnIndex.LeftBtn);
                 window.SetMsgBoxIcon(MsgBoxWindowType.Error);
-                window.ShowMsgBox(new bool?(true));
+                window.ShowMsgBox(true);
                 return string.Empty;
             }
             if (name.Contains(":"))
@@ -259,7 +259,7 @@ namespace Com.Zenvalor.Phoebe
                     Owner = Application.Current.MainWindow
                 };
                 window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                window.ShowMsgBox(new bool?(true));
+                window.ShowMsgBox(true);
                 return string.Empty;
             }
             // The result always ends with a backslash. The trim arithmetic above counts that
@@ -335,7 +335,7 @@ namespace Com.Zenvalor.Phoebe
                         Owner = Application.Current.MainWindow
                     };
                     window.SetMsgBoxIcon(MsgBoxWindowType.Warning);
-                    window.ShowMsgBox(new bool?(true));
+                    window.ShowMsgBox(true);
                     return true;
                 }
                 return false;
@@ -358,7 +358,7 @@ namespace Com.Zenvalor.Phoebe
                         Owner = Application.Current.MainWindow
                     };
                     window.SetMsgBoxIcon(MsgBoxWindowType.Warning);
-                    window.ShowMsgBox(new bool?(true));
+                    window.ShowMsgBox(true);
                     return true;
                 }
                 return false;
@@ -535,7 +535,7 @@ namespace Com.Zenvalor.Phoebe
                 };
                 window.Control_CheckBoxOne.IsChecked = new bool?(!OptionsManager.SynReminds_NetToChoseModify);
                 window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                bool? result = window.ShowMsgBox(new bool?(true));
+                bool? result = window.ShowMsgBox(true);
                 if (!result.GetValueOrDefault() || !result.HasValue)
                 {
                     return;
@@ -741,7 +741,7 @@ namespace Com.Zenvalor.Phoebe
                             Owner = Application.Current.MainWindow
                         };
                         window.SetMsgBoxIcon(MsgBoxWindowType.Warning);
-                        window.ShowMsgBox(new bool?(true));
+                        window.ShowMsgBox(true);
                         return;
                     }
                     AlbumsSynHelper.Remove(netAlbumID);
@@ -848,7 +848,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else
             {
-                GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.END_IMPORTTHREAD_SCANTHREAD);
+                GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.Suspend);
                 FManagerDatas.s_lstPhotosShow.RemoveAll(new CleanPhotosShowArgs(false));
                 if ((photoLocalPath.Count > 0) && !string.IsNullOrEmpty(photoLocalPath[0].ToString()))
                 {
@@ -891,7 +891,7 @@ namespace Com.Zenvalor.Phoebe
                     FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.CompletedLoadNetAlbum);
                     GlobalManager.g_MainWindow.ProcessFileInfoBorderMargin();
                 }
-                GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.BEGIN_IMPORTTHREAD_SCANTHREAD);
+                GlobalManager.ProcessImportThreadAndScanThread(ThreadOperationType.Resume);
                 this.ShowNetAlbumNameAndDescription(albumID);
             }
         }
@@ -972,7 +972,7 @@ namespace Com.Zenvalor.Phoebe
                 };
                 window.Control_CheckBoxOne.IsChecked = new bool?(!OptionsManager.SynReminds_NetToLocalModify);
                 window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                bool? result = window.ShowMsgBox(new bool?(true));
+                bool? result = window.ShowMsgBox(true);
                 if ((!result.GetValueOrDefault() || !result.HasValue) || !result.Value)
                 {
                     return false;

@@ -15,8 +15,6 @@ using System.Windows.Controls.Primitives;
 using Com.Zenvalor.Phoebe.Communication;
 using System.Collections;
 using System.Threading;
-using FourmileOfManager;
-using CompManageMent;
 
 namespace Com.Zenvalor.Phoebe
 {
@@ -152,7 +150,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 string folderID = string.Empty;
                 string location = string.Empty;
-                NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum((item.Content as NetAlbumDataInfo).NetAlbumIDProperty, ref folderID, ref location);
+                NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum((item.Content as NetAlbumDataInfo).NetAlbumIDProperty, out folderID, out location);
                 // An album that syncs into another album gets no local-folder menu items at all.
                 // Items 0 and 9 keep whatever state the previous opening left them in.
                 if (NetSynTo.Net == nst)
@@ -425,7 +423,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 else if (album.SynStateProperty == (int)NetSynChose.LocalFolder)//当前相册是否已经被同步到本地了
                 {
-                    NetAlbumDataOperations.NetAlbumSynToWhichAlbum(album.NetAlbumIDProperty, ref folderID, ref location);
+                    NetAlbumDataOperations.NetAlbumSynToWhichAlbum(album.NetAlbumIDProperty, out folderID, out location);
                     string lockStr = LocalFolderDataOperations.GetFolderNodeAttribute(folderID, XmlConstStringDefine.sLocal_FolderElement_IslockedAttribute);
                     if (!string.IsNullOrEmpty(lockStr))
                     {
@@ -491,7 +489,7 @@ namespace Com.Zenvalor.Phoebe
                     {
                         // Albums that already have a folder are re-bound to their existing
                         // folder's full path instead of getting a new one.
-                        NetAlbumDataOperations.NetAlbumSynToWhichAlbum(album.NetAlbumIDProperty, ref folderID, ref location);//返回location为全路径
+                        NetAlbumDataOperations.NetAlbumSynToWhichAlbum(album.NetAlbumIDProperty, out folderID, out location);//返回location为全路径
                         RemindMsg = LocalFolderDataOperations.GetFolderNodeAttribute(folderID, XmlConstStringDefine.sLocal_FolderElement_FullPathAttribute);
                         //绑定已经同步到本地文件夹的相册
                         GlobalManager.g_NetAlbumManage.ProcessSynToLocalFolderBinding(album.NetAlbumIDProperty, folderID, RemindMsg);
@@ -553,7 +551,7 @@ namespace Com.Zenvalor.Phoebe
             // Albums that already sync to another album reopen that album choice, with path
             // holding the target. Every other state, including Local and not found, goes to the
             // local-folder flow with any bound folder ID.
-            NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, ref folderID, ref path);
+            NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, out folderID, out path);
             if (nst == (NetSynTo.Net))//同步到相册
             {
                 GlobalManager.g_NetAlbumManage.NetALbumSynToChoseAlbum(point, path);
@@ -584,7 +582,7 @@ namespace Com.Zenvalor.Phoebe
             var point = (sender as MenuItem).PointToScreen(new Point(0, 0));
             string folderID = "";
             string path = "";
-            NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, ref folderID, ref path);
+            NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, out folderID, out path);
             if (nst == (NetSynTo.Net))
             {
                 GlobalManager.g_NetAlbumManage.NetALbumSynToChoseAlbum(point, path);
@@ -853,7 +851,7 @@ namespace Com.Zenvalor.Phoebe
         {
             // 0 is passed when nothing is selected.
             m_SelectedAlbumID = GetSelectedAlbumID();
-            GlobalManager.g_NetAlbumManage.ModifyAlbumAuth(m_SelectedAlbumID, (int)NetAlbumAuth.Public, "");
+            GlobalManager.g_NetAlbumManage.ModifyAlbumAuth(m_SelectedAlbumID, (int)AuthType.Public, "");
         }
 
         /// <summary>
@@ -876,7 +874,7 @@ namespace Com.Zenvalor.Phoebe
                 return;
 
             inputPass = passDialog.GetPassword();
-            GlobalManager.g_NetAlbumManage.ModifyAlbumAuth(m_SelectedAlbumID, (int)NetAlbumAuth.Password, inputPass);
+            GlobalManager.g_NetAlbumManage.ModifyAlbumAuth(m_SelectedAlbumID, (int)AuthType.Password, inputPass);
         }
 
         /// <summary>
@@ -887,7 +885,7 @@ namespace Com.Zenvalor.Phoebe
         private void Menu_AlbumPrivateProperty(Object sender, RoutedEventArgs e)
         {
             m_SelectedAlbumID = GetSelectedAlbumID();
-            GlobalManager.g_NetAlbumManage.ModifyAlbumAuth(m_SelectedAlbumID, (int)NetAlbumAuth.Private, "");
+            GlobalManager.g_NetAlbumManage.ModifyAlbumAuth(m_SelectedAlbumID, (int)AuthType.Private, "");
         }
 
         /// <summary>
@@ -924,7 +922,7 @@ namespace Com.Zenvalor.Phoebe
             Point pos = (sender as Button).PointToScreen(new Point(0, 0));
             string folderID = string.Empty;
             string folderPath = string.Empty;
-            NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, ref folderID, ref folderPath);
+            NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, out folderID, out folderPath);
             if (nst == (NetSynTo.Net))
             {
                 GlobalManager.g_NetAlbumManage.NetALbumSynToChoseAlbum(pos, folderPath);
@@ -1148,7 +1146,7 @@ namespace Com.Zenvalor.Phoebe
         private void MenuItem_Click_ChangeAccount(Object sender, RoutedEventArgs e)
         {
             ProcessLogout();
-            GlobalManager.g_MainWindow.LoginNetEasyButtonClick();
+            GlobalManager.g_MainWindow.LoginObbeTiaButtonClick();
         }
 
         private void MenuItem_Click_Logout(Object sender, RoutedEventArgs e)

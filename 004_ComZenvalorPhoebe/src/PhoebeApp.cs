@@ -237,7 +237,7 @@ namespace Com.Zenvalor.Phoebe
             LockPhoebeAssistant.UniqueInstance.InitLockInfo(LockPhoebeAssistant.s_sDefaultPasswd);
             // On the very first run, when no lock file exists, a lock file is created in the
             // locked state.
-            if (LockStateType.NoLockFile == LockPhoebeAssistant.UniqueInstance.lockInfo.LockState)
+            if (MainWindowState.NoLockFile == LockPhoebeAssistant.UniqueInstance.lockInfo.LockState)
             {
                 LockPhoebeAssistant.UniqueInstance.SetLockState(true);
             }
@@ -262,7 +262,7 @@ namespace Com.Zenvalor.Phoebe
                 }
             }
             else if (LockPhoebeAssistant.UniqueInstance.lockInfo.bLockWhenStart
-                || LockStateType.NoLockFile == LockPhoebeAssistant.UniqueInstance.lockInfo.LockState)
+                || MainWindowState.NoLockFile == LockPhoebeAssistant.UniqueInstance.lockInfo.LockState)
             {
                 (Application.Current as PhoebeApp).PostMsgToStart(16);
                 mainWindow.ShowMainWindow(ShowMainWindowEnum.BYAUTOSTART);

@@ -125,7 +125,7 @@ namespace Com.Zenvalor.Phoebe
             if (must_remove_photos.Count > 0)
             {
                 MsgBoxWindow msgBox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_LogoutwithNetPhoto_Tip"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_Exit"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
-                msgBox.Owner = App.Current.MainWindow;
+                msgBox.Owner = Application.Current.MainWindow;
                 msgBox.SetMsgBoxIcon(MsgBoxWindowType.Warning);
                 bool? ret = msgBox.ShowMsgBox(true);
                 // Only an explicit true result confirms; a false or null result keeps the photos

@@ -1,6 +1,5 @@
-using Com.Zenvalor.Phoebe.FileManager;
+using Com.Zenvalor.Phoebe.FManager;
 using System.Windows;
-using Com.Zenvalor.Phoebe.FileManager.Common;
 using Com.Zenvalor.Phoebe.PhotoEdit;
 
 namespace Com.Zenvalor.Phoebe

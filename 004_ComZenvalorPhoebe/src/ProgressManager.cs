@@ -221,14 +221,6 @@ namespace Com.Zenvalor.Phoebe
 
 
 
-    public interface IAlbumVersionUpdate
-    {
-        // update xml by version
-        void UpdateAlbumXml(double oldVerion, double newVersion);
-        // set album version
-        void SetAlbumVerion(double newVersion);
-    }
-
     public class NetAlbumVersionUpdate : IAlbumVersionUpdate
     {
         public NetAlbumVersionUpdate()

@@ -120,7 +120,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_AllNotExistDescript"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                     dlg.Owner = Application.Current.MainWindow;
                     dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                    dlg.ShowMsgBox();
+                    dlg.ShowMsgBox(true);
                     FileManager.UniqueInstance.m_RecoverTranJobDataManager.DeleteAllTranJob();
                     FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
                     return;
@@ -131,7 +131,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_Descript"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     dlg.Owner = Application.Current.MainWindow;
                     dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                    if (dlg.ShowMsgBox() == false)
+                    if (dlg.ShowMsgBox(true) == false)
                     {
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.DeleteAllTranJob();
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
@@ -149,7 +149,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_DownloadAllNotExistDescript"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                     dlg.Owner = Application.Current.MainWindow;
                     dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                    dlg.ShowMsgBox();
+                    dlg.ShowMsgBox(true);
                     FileManager.UniqueInstance.m_RecoverTranJobDataManager.DeleteAllTranJob();
                     FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
                     return;
@@ -159,7 +159,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_Descript"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     dlg.Owner = Application.Current.MainWindow;
                     dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                    if (dlg.ShowMsgBox() == false)
+                    if (dlg.ShowMsgBox(true) == false)
                     {
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.DeleteAllTranJob();
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
@@ -171,7 +171,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_DownloadDescript"), PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_DownloadDeleteDescript"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     dlg.Owner = Application.Current.MainWindow;
                     dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                    if (dlg.ShowMsgBox() == false)
+                    if (dlg.ShowMsgBox(true) == false)
                     {
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.DeleteAllTranJob();
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
@@ -188,7 +188,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_UploadAllNotExistDescript"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "");
                     dlg.Owner = Application.Current.MainWindow;
                     dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                    dlg.ShowMsgBox();
+                    dlg.ShowMsgBox(true);
                     FileManager.UniqueInstance.m_RecoverTranJobDataManager.DeleteAllTranJob();
                     FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
                     return;
@@ -198,7 +198,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_Descript"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     dlg.Owner = Application.Current.MainWindow;
                     dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                    if (dlg.ShowMsgBox() == false)
+                    if (dlg.ShowMsgBox(true) == false)
                     {
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.DeleteAllTranJob();
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
@@ -210,7 +210,7 @@ namespace Com.Zenvalor.Phoebe
                     MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_UploadDescript"), PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_UploadDeleteDescript"), "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"),PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     dlg.Owner = Application.Current.MainWindow;
                     dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                    if (dlg.ShowMsgBox() == false)
+                    if (dlg.ShowMsgBox(true) == false)
                     {
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.DeleteAllTranJob();
                         FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
@@ -381,7 +381,7 @@ namespace Com.Zenvalor.Phoebe
                 MsgBoxWindow dlg = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_DirNotExisted"), PhoebeGlobalUtil.GetStringByID("SID_StartUp_LastTranJobRevert_RebuildDirConfirm"), "", "", PhoebeGlobal.PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 dlg.Owner = Application.Current.MainWindow;
                 dlg.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                if (dlg.ShowMsgBox() == false)
+                if (dlg.ShowMsgBox(true) == false)
                 {
                     return false;
                 }

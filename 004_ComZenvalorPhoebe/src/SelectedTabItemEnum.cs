@@ -1,8 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using Com.Zenvalor.Phoebe.FileManager;
+using Com.Zenvalor.Phoebe.FManager;
 using System.Windows.Media.Animation;
-using Com.Zenvalor.Phoebe.FileManager.Common;
 using Com.Zenvalor.Phoebe.ThreadsManager;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.ServerAPI;

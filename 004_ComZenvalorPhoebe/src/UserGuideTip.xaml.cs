@@ -87,7 +87,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 // If the main window has no presentation source yet, hsrc is null and AddHook
                 // throws into the catch, so no tip appears.
-                HwndSource hsrc = PresentationSource.FromVisual((System.Windows.Media.Visual)Com.Zenvalor.Phoebe.PhoebeGlobal.GlobalManager.g_MainWindow) as HwndSource;
+                HwndSource hsrc = PresentationSource.FromVisual((System.Windows.Media.Visual)Com.Zenvalor.Phoebe.GlobalManager.g_MainWindow) as HwndSource;
                 // Each call adds another hook. The hook removes itself on the first button press.
                 hsrc.AddHook(new HwndSourceHook(PopupFilterMessage));
 

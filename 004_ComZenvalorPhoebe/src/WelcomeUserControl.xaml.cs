@@ -6,8 +6,6 @@ using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Microsoft.Win32;
 using Com.Zenvalor.Phoebe.Communication;
-using Com.Zenvalor.Phoebe.FManager.DZGroupList;
-using Com.Zenvalor.Phoebe.FManager.DZPhotoList;
 using Com.Zenvalor.Phoebe.FManager;
 
 namespace Com.Zenvalor.Phoebe {

@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Diagnostics;
 using Com.Zenvalor.Phoebe.FManager;
 using System.Windows.Controls;
-using Com.Zenvalor.Phoebe.FMUpdate;
 using System.Windows.Input;
 using Microsoft.Win32;
 

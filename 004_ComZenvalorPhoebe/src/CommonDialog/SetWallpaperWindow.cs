@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Markup;
-using com.zenvalor.mail.controls;
 using System.Windows.Input;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.FManager;

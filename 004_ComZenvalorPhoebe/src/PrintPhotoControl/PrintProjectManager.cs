@@ -10,7 +10,6 @@ using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.ServerAPI;
-using Com.Zenvalor.Phoebe.Compose;
 using Com.Zenvalor.Phoebe.PhotoEdit;
 
 namespace Com.Zenvalor.Phoebe.PrintPhotoControl
@@ -87,7 +86,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
                     {
                         if (GlobalManager.g_MainWindow != null && GlobalManager.g_MainWindow.PART_MyAlbumsControl != null)
                         {
-                            MyAlbumCtrl myalbumCtrl = GlobalManager.g_MainWindow.PART_MyAlbumsControl.MyAlbumHeaderControl;
+                            NEHeaderControl myalbumCtrl = GlobalManager.g_MainWindow.PART_MyAlbumsControl.MyAlbumHeaderControl;
                         }
                     }
 
@@ -130,7 +129,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
             if (ptp.sContainNetPhoto == 0.ToString())
             {
                 string sToken;
-                if (!LoginAssistant.UniqueInstance.IsLegalUser(ptp.NetUserName, out sToken))
+                if (!LoginAssistant.UniqueInstance.IsLegalUser(ptp.NetUserName, out sToken, AuthorityCheckOpType.PrintOP))
                 {
                     return;
                 }
@@ -188,7 +187,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
                                 FManagerDatas.s_lstPhotosShow.RemoveAll(new CleanPhotosShowArgs(false));
                             }));
                         }
-                        if (!LoginAssistant.UniqueInstance.IsLegalUser(printProjectXMLData.NetUserName, out sToken))
+                        if (!LoginAssistant.UniqueInstance.IsLegalUser(printProjectXMLData.NetUserName, out sToken, AuthorityCheckOpType.PrintOP))
                         {
                             return false;
                         }
@@ -405,13 +404,13 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
                     }
                 }
                 int iPrintPrjState = Convert.ToInt32(printProjectXMLData.ExcuteState);
-                // The numeric order of PrintPrjState matters. Values below WAIT_FOR_CONFIRMED are
+                // The numeric order of PrintProjectExecuteStates matters. Values below OrderWaitPuchase are
                 // orders not yet submitted, so they query nothing.
-                if (iPrintPrjState < (int)PrintPrjState.WAIT_FOR_CONFIRMED)
+                if (iPrintPrjState < (int)PrintProjectExecuteStates.OrderWaitPuchase)
                 {
                     return;//没有提交的订单 
                 }
-                else if (iPrintPrjState == (int)PrintPrjState.WAIT_FOR_CONFIRMED)
+                else if (iPrintPrjState == (int)PrintProjectExecuteStates.OrderWaitPuchase)
                 {
                     Analysis.UniqueInstance.PostUserMessage(PostMessageType.PROJECT_CHECKSTATUS);//传统计项
 
