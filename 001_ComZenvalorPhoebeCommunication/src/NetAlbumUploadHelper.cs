@@ -257,7 +257,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 			{
 				argsResult.m_sOpGuid = tag;
 			}
-			else if (sCallBackTag == "FolderSynToNet")
+			else if (sCallBackTag == "FolderSynToNet" || sCallBackTag == "ChoseSynToNet")
 			{
 				string[] separator = new string[1] { ";" };
 				// The tag must be "folderGuid;opGuid". The first part is the folder and the second
@@ -315,6 +315,8 @@ namespace Com.Zenvalor.Phoebe.Communication
 			{
 				if( stag == "FolderSynToNet" )
 					SynAddPhotoToAlbumByNewAlbum( result.Id , argsResult , GID );
+				else if( stag == "ChoseSynToNet" )
+					SynAddChosePhotoToAlbumByNewAlbum( result.Id , argsResult );
 				else if (stag == "NormalUpload")
 				{
 					NetAlbumDataOperations.AddNetAlbumNode(result.Id, argsResult.m_sAlbumName, argsResult.m_sDesc, argsResult.m_Auth, 0, string.Empty, PhoebeGlobalUtil.GetTimeToLong(), PhoebeGlobalUtil.GetTimeToLong(), 1);
@@ -2073,6 +2075,52 @@ namespace Com.Zenvalor.Phoebe.Communication
             // album-created response splits it back into those two parts.
             CreateAlbum(sAlbumName, LocalFolderDataOperations.GetFolderNodeAttribute(folderGuid, XmlConstStringDefine.sLocal_FolderElement_DescAttribute),
                  (int)OptionsManager.Upload_DefaultAlbumProperty, sPassword, "FolderSynToNet", folderGuid + ";" + opGuid.ToString(), null, null);
+		}
+
+		/// <summary>
+		/// 选集创建不绑定的相册: a new net album named after the curated album, bound to it, gets its photos
+		/// </summary>
+		/// <param name="choseGuid">选集guid</param>
+		/// <param name="sPassword">密码</param>
+		public void UpdateChoseSynToAlbumByNotBinding(string choseGuid, string sPassword)
+		{
+			string sAlbumName = ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(choseGuid, XmlConstStringDefine.sChose_AlbumElement_NameAttribute);
+			if (string.IsNullOrEmpty(sAlbumName))
+				return;
+
+			string[] fileList = ChoseAlbumDataOperations.GetChoseFileNodeAttributeArray(choseGuid, XmlConstStringDefine.sChose_FileElement_FullPathAttribute);
+			if ((null == fileList) || (0 == fileList.Length))
+				return;
+
+			if (IsFileCountToBigByCreateAlbum(fileList.Length))
+				return;
+
+			Guid opGuid = Guid.NewGuid();
+			if (!InitTranData(opGuid, fileList, OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE, UploadPhotoType.FILEUPLOADTOALBUMFROMCHOSE, 0, 0, null, false))
+				return;
+
+			InitUploadJobMonitor();
+			InitUploadJobManage();
+
+			OperationTranDataManager opTranDataManager = GlobalTranDataManager.UniqueInstance.Find(opGuid);
+			if (null == opTranDataManager)
+				return;
+
+			OtherThreadPrepareMonitor(opTranDataManager);
+
+			// The tag carries the curated album's guid and the operation guid joined by ";".
+			CreateAlbum(sAlbumName, ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(choseGuid, XmlConstStringDefine.sChose_AlbumElement_DescAttribute),
+				 (int)OptionsManager.Upload_DefaultAlbumProperty, sPassword, "ChoseSynToNet", choseGuid + ";" + opGuid.ToString(), null, null);
+		}
+
+		//选集照片通过新建相册的同步
+		private void SynAddChosePhotoToAlbumByNewAlbum(long albumID, NewAlbumArgs args)
+		{
+			NetAlbumDataOperations.AddNetAlbumNode(albumID, args.m_sAlbumName, args.m_sDesc, args.m_Auth, 0, string.Empty, PhoebeGlobalUtil.GetTimeToLong(), PhoebeGlobalUtil.GetTimeToLong(), 1);
+			ChoseAlbumDataOperations.ModifyChoseAlbumNodeSyn(args.m_sFolderGuid, albumID, SyncStatesEnum.Synchronizating, true);
+			NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumID, args.m_sDesc, ModifyAlbumDescEnum.OpSynModify);
+
+			ExecuteUploadPhotosToAlbum(new Guid(args.m_sOpGuid), albumID, new Guid(args.m_sFolderGuid), OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE);
 		}
 
 		//照片通过新建相册的同步

@@ -48,6 +48,33 @@ namespace Com.Zenvalor.Phoebe.Communication
         PaiPaiAlbumCoverImage,  // 派派返回的图片
         DeleteNetAlbumPhotoFromShowBigPhoto, // 在看原图时删除
         DownLoadMFToSetWallPaper,            // 下载桌面图来设置壁纸
+        /// <summary>
+        /// Syncing a curated album with a net album (the tag carries the curated album's guid).
+        /// </summary>
+        SAVEDIRECTORY2CHOSE,                    // 网络相册下载到选集
+        Download_Syn_ToChoseAlbum,              // 网络相册同步到选集
+        DELETEPHOTOFORSYNCHRONIZATIONCHOSE,     // 选集同步 删除网络照片
+        MODIFYPHOTOFORSYNCHRONIZATIONFROMCHOSE, // 选集同步 修改的照片
+        NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE,    // 选集同步 新增的照片
+        /// <summary>
+        /// Kinds of saved transfer jobs that the start-up recovery reads back.
+        /// </summary>
+        UP_FOLDER_PIC,
+        UP_SPECIAL_FOLDER_PIC,
+        MODIFY_UP_SPECIAL_FOLDER_PIC,
+        ADD_WATER_UP_SPECIAL_FOLDER_PIC,
+        ADD_WATER_UP_FOLDER_PIC,
+        UP_SYN_FOLDER_PIC,
+        MODIFY_UP_ALBUM_COVER,
+        SHARE_UP_UP_SPECIAL_FOLDER_PIC,
+        UP_SHARED_ALBUM_PIC,
+        MODIFY_UP_SYN_FOLDER_PIC,
+        DOWN_ALBUM_PIC,
+        DOWN_YUN_ALBUM_PIC,
+        MODIFY_UP_YUN_ALBUM_COVER,
+        ADD_WATER_UP_YUN_FOLDER_PIC,
+        SHARE_UP_UP_YUN_FOLDER_PIC,
+        UP_YUN_SHARED_ALBUM_PIC,
         None
     }
 }

@@ -370,6 +370,23 @@ namespace Com.Zenvalor.Phoebe{
             string p_sConfirmDescription1 = PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DeleteAlbumDialog_DeleteMultiTip");
             string p_sConfirmDescription2 = PhoebeGlobalUtil.GetStringByID("SID_ChoseAlbum_DelPhoto_NotDeleteLocal_Descript");
 
+            MsgBoxWindow p_msgBoxWindow = new MsgBoxWindow("", p_sConfirmDescription1, p_sConfirmDescription2, "", ""
+                , PhoebeGlobalUtil.GetStringByID("SID_Public_Delete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
+            p_msgBoxWindow.Owner = Application.Current.MainWindow;
+            p_msgBoxWindow.SetMsgBoxIcon(MsgBoxWindowType.Warning);
+            p_msgBoxWindow.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
+            bool? p_bDialogResult = p_msgBoxWindow.ShowMsgBox(true);
+            if (p_bDialogResult.HasValue && p_bDialogResult.Value)
+            {
+                //删除选集前解除与网络相册的绑定，照片文件留在磁盘上
+                long p_relatedAlbumId = PhoebeGlobalUtil.StringToLong(ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(m_guidRightClickOn, XmlConstStringDefine.sChose_AlbumElement_AlbumIDAttribute));
+                if (p_relatedAlbumId > 0)
+                {
+                    SynCommonUtil.ReleaseSynBindingRelation(p_relatedAlbumId, m_guidRightClickOn, NetSynTo.CHOOSED);
+                }
+                ChoseAlbumDataOperations.DelChoseAlbum(m_guidRightClickOn);
+            }
+
             m_guidRightClickOn = string.Empty;
         }//func_end
 
@@ -510,7 +527,21 @@ namespace Com.Zenvalor.Phoebe{
 
         public static void NewChoseAlbum()
         {
-          
+            //新建选集：缺省名已被占用时在名后加序号
+            string p_sName = s_DefaultNewName;
+            string p_sGuid = ChoseAlbumDataOperations.AddChoseAlbum(p_sName, string.Empty);
+            for (int i = 2; string.IsNullOrEmpty(p_sGuid) && !string.IsNullOrEmpty(s_DefaultNewName); i++)
+            {
+                p_sName = s_DefaultNewName + i.ToString();
+                p_sGuid = ChoseAlbumDataOperations.AddChoseAlbum(p_sName, string.Empty);
+            }
+            if (string.IsNullOrEmpty(p_sGuid))
+            {
+                return;
+            }
+            //选中新选集并进入改名状态
+            GlobalManager.g_ChoseAlbumManage.SelectedAlbumItem(p_sGuid);
+            ChoseAlbumDataOperations.EditChoseAlbum(p_sGuid);
         }//func_end
 
         private void Menu_UpdateChoseToNetAlbumClick(object sender, RoutedEventArgs e)
@@ -714,7 +745,7 @@ namespace Com.Zenvalor.Phoebe{
                     string p_sChoseDesc = ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(
                     choseGuid, XmlConstStringDefine.sChose_AlbumElement_DescAttribute);
 
-                    NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumId, p_sChoseDesc, ModifyAlbumDescEnum.DESCSYNCHRONIZATIONFROMCHOSE);
+                    NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumId, p_sChoseDesc, ModifyAlbumDescEnum.OpSynModify);
                         
                 }//已经存在
             }//if

@@ -936,7 +936,7 @@ namespace Com.Zenvalor.Phoebe
                             PhoebeGlobalTrace.WriteMsgLog("Download MFURL is empty", true);
                             return;
                         }
-                        NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(sPhotoURL, OperationType.DownMFPictureFromAlbum, albumID,
+                        NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(sPhotoURL, OperationType.RightDownLoadBigPhoto, albumID,
                                                                                photoID, sLocalFolder, string.Empty);
                         ShowDownloadBorder(true, DisplayPhotoControl.sDownloadingMFString);
                     }
@@ -1493,7 +1493,7 @@ namespace Com.Zenvalor.Phoebe
             msgBox.Owner = Application.Current.MainWindow;
 
             msgBox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-            msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.ConfirmBtn);
+            msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
             bool? result = msgBox.ShowMsgBox(true);
 
             if (result == false || result == null)
@@ -1504,7 +1504,7 @@ namespace Com.Zenvalor.Phoebe
             this.ShowDeleteNetAlbumBorder(true, PhoebeGlobalUtil.GetStringByID("SID_DisplayBigPhotoControl_DeletingPhotoTip"));
 
             long albumID = PhoebeGlobalUtil.StringToLong(FManagerDatas.s_lstPhotosShow.ID);
-            NetAlbumNormalHelper.UniqueInstance.DeletePhotoList(OperationType.DeletePhotoFromAlbum, albumID, m_ShowPhoto.PhotoIDProperty.ToString(), string.Empty);
+            NetAlbumNormalHelper.UniqueInstance.DeletePhotoList(OperationType.DeleteNetAlbumPhotoFromShowBigPhoto, albumID, m_ShowPhoto.PhotoIDProperty.ToString(), string.Empty);
             return true;
         }
 
@@ -1609,10 +1609,10 @@ namespace Com.Zenvalor.Phoebe
             msgBox.Owner = Application.Current.MainWindow;
 
             msgBox.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-            msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.CancelBtn);
+            msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_THREE);
             msgBox.ShowMsgBox(true);
             
-            if (msgBox.ResultInDetail == MsgBoxWindowResults.Cancel)
+            if (msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_THREE)
             {
                 return false;
             }
@@ -1632,7 +1632,7 @@ namespace Com.Zenvalor.Phoebe
                 LocalFolderManage.DeleteFileBySelect(selectPhotosList
                     , FManagerDatas.s_lstPhotosShow.AlbumType
                     , FManagerDatas.s_lstPhotosShow.ID
-                    , msgBox.ResultInDetail == MsgBoxWindowResults.Confirm1);
+                    , msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_ONE);
             });
 
             thread.Start();

@@ -181,7 +181,7 @@ namespace Com.Zenvalor.Phoebe
                         // Photo ID 0 marks a cover download rather than a picture.
                         downloadAlbumCoverPhotoArgs.photoID = 0;
                         downloadAlbumCoverPhotoArgs.m_sAccountName = sFriendAccountName;
-                        downloadAlbumCoverPhotoArgs.m_FriendOperationType = OperationType.AlbumCoverOperationType;
+                        downloadAlbumCoverPhotoArgs.m_FriendOperationType = OperationType.FriendAlbumCoverImage;
                         downloadAlbumCoverPhotoArgs.m_sTargetFolderPath =
                             MyFriendDataOperaion.UniqueInstance.GetFriendCachesPath(AccountInfo.m_sFullusername,
                                                                                     sFriendAccountName);
@@ -314,19 +314,19 @@ namespace Com.Zenvalor.Phoebe
         {
             if (args is DownloadFriendPhotoResponseArgs)
             {
-                switch ((args as DownloadFriendPhotoResponseArgs).OperationType)
+                switch ((OperationType)(args as DownloadFriendPhotoResponseArgs).OperationType)
                 {
-                    case OperationType.AlbumCoverOperationType:
+                    case OperationType.FriendAlbumCoverImage:
                         {
                             ProcessDownloadFriendCover((args as DownloadFriendPhotoResponseArgs).sFriendAccountName, (args as DownloadFriendPhotoResponseArgs).albumID, (args as DownloadFriendPhotoResponseArgs).sPhotoPath);
                             break;
                         }
-                    case OperationType.FriendDownloadSFCacheType:
+                    case OperationType.FriendRightSFImage:
                         {
                             ProcessDownlaodPhotoShowRight((args as DownloadFriendPhotoResponseArgs).sFriendAccountName, (args as DownloadFriendPhotoResponseArgs).albumID, (args as DownloadFriendPhotoResponseArgs).photoID, (args as DownloadFriendPhotoResponseArgs).sPhotoPath, false);
                             break;
                         }
-                    case OperationType.FriendDownloadMFCacheType:
+                    case OperationType.FriendRightMFImage:
                         {
                             ProcessDownlaodPhotoShowRight((args as DownloadFriendPhotoResponseArgs).sFriendAccountName, (args as DownloadFriendPhotoResponseArgs).albumID, (args as DownloadFriendPhotoResponseArgs).photoID, (args as DownloadFriendPhotoResponseArgs).sPhotoPath,true);
                             break;
@@ -465,7 +465,7 @@ namespace Com.Zenvalor.Phoebe
                     downloadSFPhotoArgs.albumID = albumID;
                     downloadSFPhotoArgs.photoID = friendPhotoShowRightDataList[i].m_PhotoID;
                     downloadSFPhotoArgs.m_sAccountName = sFriendAccountName;
-                    downloadSFPhotoArgs.m_FriendOperationType = OperationType.FriendDownloadSFCacheType;
+                    downloadSFPhotoArgs.m_FriendOperationType = OperationType.FriendRightSFImage;
                     downloadSFPhotoArgs.m_sTargetFolderPath =MyFriendDataOperaion.UniqueInstance.GetFriendCachesPath(AccountInfo.m_sFullusername,sFriendAccountName);
 
                     MyFriendsShareAlbumTran.UniqueInstance.DownloadPhotoByURL(downloadSFPhotoArgs,
@@ -487,7 +487,7 @@ namespace Com.Zenvalor.Phoebe
                     downloadMFPhotoArgs.albumID = albumID;
                     downloadMFPhotoArgs.photoID = friendPhotoShowRightDataList[i].m_PhotoID;
                     downloadMFPhotoArgs.m_sAccountName = sFriendAccountName;
-                    downloadMFPhotoArgs.m_FriendOperationType = OperationType.FriendDownloadMFCacheType;
+                    downloadMFPhotoArgs.m_FriendOperationType = OperationType.FriendRightMFImage;
                     downloadMFPhotoArgs.m_sTargetFolderPath = MyFriendDataOperaion.UniqueInstance.GetFriendCachesPath(AccountInfo.m_sFullusername, sFriendAccountName);
 
                     MyFriendsShareAlbumTran.UniqueInstance.DownloadPhotoByURL(downloadMFPhotoArgs,

@@ -325,7 +325,7 @@ namespace Com.Zenvalor.Phoebe
                     string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Public_Remove"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgBox.Owner = Application.Current.MainWindow;
                 msgBox.SetMsgBoxIcon(MsgBoxWindowType.Warning);
-                msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom1);
+                msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
 
                 bIsSure = msgBox.ShowMsgBox(true);
                 // Only an explicit true confirms the removal.
@@ -342,7 +342,7 @@ namespace Com.Zenvalor.Phoebe
                     string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Public_Remove"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgBox.Owner = Application.Current.MainWindow;
                 msgBox.SetMsgBoxIcon(MsgBoxWindowType.Warning);
-                msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom1);
+                msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
 
                 bIsSure = msgBox.ShowMsgBox(true);
                 if (bIsSure.HasValue == true && bIsSure.Value)
@@ -367,14 +367,14 @@ namespace Com.Zenvalor.Phoebe
                     , string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_ThroughToRecycleBin"), PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_CompletelyDelete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgBox.Owner = Application.Current.MainWindow;
                 msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
-                msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom2);
+                msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
 
                 msgBox.ShowMsgBox(true);
                 // Any button other than cancel deletes. Yes means the recycle bin; the other
                 // choice deletes for good.
-                if (msgBox.ResultInDetail != MsgBoxWindowResults.Cancel)
+                if (msgBox.ResultInDetail != MsgBoxWindowResults.RESULT_BUTTON_THREE)
                 {
-                    DeleteLocalFolderFromDisk(false, msgBox.ResultInDetail == MsgBoxWindowResults.Yes);
+                    DeleteLocalFolderFromDisk(false, msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_ONE);
                 }
             }
             else
@@ -384,13 +384,13 @@ namespace Com.Zenvalor.Phoebe
                     , string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_ThroughToRecycleBin"), PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_CompletelyDelete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 msgBox.Owner = Application.Current.MainWindow;
                 msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
-                msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom2);
+                msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
 
                 msgBox.ShowMsgBox(true);
 
-                if (msgBox.ResultInDetail != MsgBoxWindowResults.Cancel)
+                if (msgBox.ResultInDetail != MsgBoxWindowResults.RESULT_BUTTON_THREE)
                 {
-                    DeleteLocalFolderFromDisk(true, msgBox.ResultInDetail == MsgBoxWindowResults.Yes);
+                    DeleteLocalFolderFromDisk(true, msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_ONE);
                 }
             }
         }
@@ -1523,7 +1523,7 @@ namespace Com.Zenvalor.Phoebe
                 string initDesc = LocalFolderDataOperations.GetFolderNodeAttribute(folderGuid, XmlConstStringDefine.sLocal_FolderElement_DescAttribute);
                 // The description is pushed to the album only after the incremental sync has been
                 // queued.
-                NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumID, initDesc, ModifyAlbumDescEnum.ModifyFromLocal);
+                NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumID, initDesc, ModifyAlbumDescEnum.OpSynModify);
             }
 
         }
@@ -1579,14 +1579,14 @@ namespace Com.Zenvalor.Phoebe
                 if (!string.IsNullOrEmpty(ids))
                 {
                     ids = ids.Substring(0, ids.Length - 1);
-                    NetAlbumNormalHelper.UniqueInstance.DeletePhotoList(OperationType.Delete_Photo, albumID, ids, folderGuid.ToString());
+                    NetAlbumNormalHelper.UniqueInstance.DeletePhotoList(OperationType.LocalFileSynToNetAlbumDeletePhoto, albumID, ids, folderGuid.ToString());
                 }
             }
 
             //处理修改的文件列表（操作的本地相片）
             if (changeFileList.Count > 0)
             {
-                NetAlbumUploadHelper.UniqueInstance.ModifyPhotoSynToNetAlbum(changeFileList, albumID, photoIdList, OperationType.Edit_Photo, new Guid(folderGuid));
+                NetAlbumUploadHelper.UniqueInstance.ModifyPhotoSynToNetAlbum(changeFileList, albumID, photoIdList, OperationType.ModifyLocalFileSynToNetAlbum, new Guid(folderGuid));
             }
 
             //处理新增的文件列表（操作的本地相片）
@@ -1597,7 +1597,7 @@ namespace Com.Zenvalor.Phoebe
 
                 // used by add watermark function, 2010-12-11
                 // do not add watermark when syn local folder to net album, just upload them
-                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(addUrl, albumID, OperationType.Add_Photo, UploadPhotoType.FromLocalFolder, new Guid(folderGuid), new AddWaterMarkArgs(false), IsBat);
+                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(addUrl, albumID, OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.FromLocalFolder, new Guid(folderGuid), new AddWaterMarkArgs(false), IsBat);
             }
 
             //add 2011-06-21, to set folder's syn checked with current selected album type
@@ -1738,7 +1738,7 @@ namespace Com.Zenvalor.Phoebe
                 if (albumId == 0) return;
 
                 NetAlbumDataOperations.GetOFURLListByPhotoIDList(albumId, lstPhotoIds, out lstPhotoUrls);
-                NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(lstPhotoUrls, OperationType.DownLoadFromNetAlbum, albumId, lstPhotoIds, treeview.FolderPath, treeview.FolderGuid.ToString());
+                NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(lstPhotoUrls, OperationType.RightDownLoadToLocalFolder, albumId, lstPhotoIds, treeview.FolderPath, treeview.FolderGuid.ToString());
             }
         }
 
@@ -1809,7 +1809,7 @@ namespace Com.Zenvalor.Phoebe
                 if (albumId == 0) return;
 
                 NetAlbumDataOperations.GetOFURLListByPhotoIDList(albumId, lstPhotoIds, out lstPhotoUrls);
-                NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(lstPhotoUrls, OperationType.DownLoadFromNetAlbum, albumId, lstPhotoIds, folder.FolderFullPath, folder.GuidFolderData.ToString());
+                NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(lstPhotoUrls, OperationType.RightDownLoadToLocalFolder, albumId, lstPhotoIds, folder.FolderFullPath, folder.GuidFolderData.ToString());
             }
         }
 
@@ -1868,11 +1868,11 @@ namespace Com.Zenvalor.Phoebe
                                                string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Public_Replace"), PhoebeGlobalUtil.GetStringByID("SID_Public_Copy"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                                            msgBox.Owner = Application.Current.MainWindow;
                                            msgBox.ShowMsgBox(true);
-                                           if (msgBox.ResultInDetail == MsgBoxWindowResults.Cancel)
+                                           if (msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_THREE)
                                                replaceOrCopy = 0;
-                                           else if (msgBox.ResultInDetail == MsgBoxWindowResults.Yes)
+                                           else if (msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_ONE)
                                                replaceOrCopy = 1;
-                                           else if (msgBox.ResultInDetail == MsgBoxWindowResults.No)
+                                           else if (msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_TWO)
                                                replaceOrCopy = 2;
                                            else replaceOrCopy = 0;
                                        });
@@ -2079,7 +2079,7 @@ namespace Com.Zenvalor.Phoebe
                 string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Public_Delete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             msgBox.Owner = Application.Current.MainWindow;
             msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
-            msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom1);
+            msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
             bool? result = msgBox.ShowMsgBox(true);
             // A closed dialog returns null, which is treated the same as cancel.
             if (result == null || result == false) return;
@@ -2127,11 +2127,11 @@ namespace Com.Zenvalor.Phoebe
                 , string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_ThroughToRecycleBin"), PhoebeGlobalUtil.GetStringByID("SID_LocalFolder_CompletelyDelete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             msgBox.Owner = Application.Current.MainWindow;
             msgBox.SetMsgBoxIcon(MsgBoxWindowType.Error);
-            msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.Buttom2);
+            msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
             msgBox.ShowMsgBox(true);
             // The detail result tells the three buttons apart: Yes is the recycle bin, No is a
             // complete delete, and Cancel leaves everything as it is.
-            if (msgBox.ResultInDetail == MsgBoxWindowResults.Cancel)
+            if (msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_THREE)
                 return;
 
             System.Collections.IList selectItems = NEListViewManager<RightShowPhoto>.ListViewUniqueInstance.InnerListView.SelectedItems;
@@ -2148,7 +2148,7 @@ namespace Com.Zenvalor.Phoebe
             new System.Threading.Thread(() =>
             {
                 // The album type and ID are read when the thread runs, not when the dialog closed.
-                DeleteFileBySelect(selectPhotosList, FManagerDatas.s_lstPhotosShow.AlbumType, FManagerDatas.s_lstPhotosShow.ID, msgBox.ResultInDetail == MsgBoxWindowResults.Yes);
+                DeleteFileBySelect(selectPhotosList, FManagerDatas.s_lstPhotosShow.AlbumType, FManagerDatas.s_lstPhotosShow.ID, msgBox.ResultInDetail == MsgBoxWindowResults.RESULT_BUTTON_ONE);
             }
                 ).Start();
         }

@@ -520,7 +520,7 @@ namespace Com.Zenvalor.Phoebe
                 // saved.
                 if (albumID > 0)
                 {
-                    GlobalManager.g_NetAlbumManage.ModifyAlbumDesc(albumID, textBox.Text, ModifyAlbumDescEnum.Modify_InLeftList_InRight);
+                    GlobalManager.g_NetAlbumManage.ModifyAlbumDesc(albumID, textBox.Text, ModifyAlbumDescEnum.NoramlModify);
                     String localFolderGuid = "";
                     String choseAlbumGuid = "";
                     // After the net album is changed, the description is copied to whichever local
@@ -566,7 +566,7 @@ namespace Com.Zenvalor.Phoebe
                     if (albumID > 0)//如果是联网相册添加描述，那么首先，与网络上相应的相册进行同步
                     {
                         NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumID,
-                        textBox.Text, ModifyAlbumDescEnum.Modify_InChoseList_InRight);
+                        textBox.Text, ModifyAlbumDescEnum.SynModify);
                     }
                 }
             }
@@ -590,7 +590,7 @@ namespace Com.Zenvalor.Phoebe
                         {
                             NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumID,
                                 textBox.Text,
-                                ModifyAlbumDescEnum.Modify_InLeftList_InRight);
+                                ModifyAlbumDescEnum.NoramlModify);
                         }
                     }
                     else//与本地的文件夹同步

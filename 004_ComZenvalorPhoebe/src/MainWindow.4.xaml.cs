@@ -484,7 +484,7 @@ namespace Com.Zenvalor.Phoebe
                     PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                 win.Owner = System.Windows.Application.Current.MainWindow;
                 win.SetMsgBoxIcon(MsgBoxWindowType.Warning);
-                win.SetFocusBtn(MsgBoxWindowFocusBtnIndex.RightBtn);
+                win.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
                 if (true == win.ShowMsgBox(true))
                 {
                     // Giving up goes through the same removal path as the control's own

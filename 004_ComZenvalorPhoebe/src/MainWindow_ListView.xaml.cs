@@ -407,7 +407,7 @@ namespace Com.Zenvalor.Phoebe
             if (!string.IsNullOrEmpty(photoIDs))
             {
                 photoIDs = photoIDs.Substring(0, photoIDs.Length - 1);
-                NetAlbumNormalHelper.UniqueInstance.CopyPhoto(OperationType.NA_CopyPhotos, srcAlbumID, destAlbumID, photoIDs, string.Empty);
+                NetAlbumNormalHelper.UniqueInstance.CopyPhoto(OperationType.RightCopyToAlbum, srcAlbumID, destAlbumID, photoIDs, string.Empty);
             }
         }
         private void MoveToNetAlbum(object sender, RoutedEventArgs e)
@@ -437,7 +437,7 @@ namespace Com.Zenvalor.Phoebe
             //若所有照片的PhotoID都获取到了，则继续
             if (photoIDs.Count == arrShow.Count)
             {
-                NetAlbumNormalHelper.UniqueInstance.MovePhoto(OperationType.NA_MovePhotos, srcAlbumID, destAlbumID, photoIDs);
+                NetAlbumNormalHelper.UniqueInstance.MovePhoto(OperationType.RightMoveToAlbum, srcAlbumID, destAlbumID, photoIDs);
             }
             else
             {
@@ -765,7 +765,7 @@ namespace Com.Zenvalor.Phoebe
                 , "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_Delete"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             msg.Owner = Application.Current.MainWindow;
             msg.SetMsgBoxIcon(MsgBoxWindowType.Warning);
-            msg.SetFocusBtn(MsgBoxWindowFocusBtnIndex.OK);
+            msg.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
 
             if (msg.ShowMsgBox(true) == true)
             {
@@ -1468,7 +1468,7 @@ namespace Com.Zenvalor.Phoebe
                     PhoebeGlobalTrace.WriteMsgLog("Download MFURL is empty", false);
                     return;
                 }
-                NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(url, OperationType.NA_DownSingle, album_ID, SetWallpaperNetAlbumPhotoHelper.UniqueInstance.m_SetWallpaperPhoto.PhotoIDProperty, Cache, string.Empty);
+                NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(url, OperationType.DownLoadMFToSetWallPaper, album_ID, SetWallpaperNetAlbumPhotoHelper.UniqueInstance.m_SetWallpaperPhoto.PhotoIDProperty, Cache, string.Empty);
                 GlobalManager.g_MainWindow.PART_CopyURLTip.Visibility = Visibility.Visible;
                 GlobalManager.g_MainWindow.Part_CopyURLTipTextBlock.Text = PhoebeGlobalUtil.GetStringByID("SID_SetAsWallpaper_NetAlbumTip") + '\n' + PhoebeGlobalUtil.GetStringByID("SID_Public_Wait");
                 Application.Current.MainWindow.Cursor = Cursors.Wait;
@@ -1632,12 +1632,12 @@ namespace Com.Zenvalor.Phoebe
                 string[] arrString = new string[uploadPhotos.Count];
                 uploadPhotos.CopyTo(arrString);
 
-                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(arrString, albumID, OperationType.NA_UploadPhotosSyn, UploadPhotoType.COMMON, new Guid(guidstring), new AddWaterMarkArgs(false), false);
+                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(arrString, albumID, OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.COMMON, new Guid(guidstring), new AddWaterMarkArgs(false), false);
             }
             if (synPhotos.Count > 0)
             {
                 //执行更新操作
-                NetAlbumUploadHelper.UniqueInstance.ModifyPhotoSynToNetAlbum(synPhotos, albumID, photoIDs, OperationType.NA_UploadAddPhotos, new Guid(guidstring));
+                NetAlbumUploadHelper.UniqueInstance.ModifyPhotoSynToNetAlbum(synPhotos, albumID, photoIDs, OperationType.ModifyLocalFileSynToNetAlbum, new Guid(guidstring));
             }
             // 清空资源
             uploadPhotos.Clear();
@@ -1674,12 +1674,12 @@ namespace Com.Zenvalor.Phoebe
             {
                 string[] arrString = new string[uploadPhotos.Count];
                 uploadPhotos.CopyTo(arrString);
-                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(arrString, albumID, OperationType.NA_UploadFoldersSyn, UploadPhotoType.COMMON, new Guid(guidstring), new AddWaterMarkArgs(false), false);
+                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(arrString, albumID, OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.COMMON, new Guid(guidstring), new AddWaterMarkArgs(false), false);
             }
             if (synPhotos.Count > 0)
             {
                 //执行更新操作
-                NetAlbumUploadHelper.UniqueInstance.ModifyPhotoSynToNetAlbum(synPhotos, albumID, photoIDs, OperationType.NA_UploadFoldersAddPhotos, new Guid(guidstring));
+                NetAlbumUploadHelper.UniqueInstance.ModifyPhotoSynToNetAlbum(synPhotos, albumID, photoIDs, OperationType.ModifyLocalFileSynToNetAlbum, new Guid(guidstring));
 
             }
             // 清空资源

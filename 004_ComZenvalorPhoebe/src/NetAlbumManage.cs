@@ -72,13 +72,13 @@ namespace Com.Zenvalor.Phoebe
             string photoURL = NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(photoID, XmlConstStringDefine.sNet_PhotoElement_SFURLAttribute);
             if (!string.IsNullOrEmpty(photoURL))
             {
-                NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(photoURL, OperationType.Download_Background_NetAlbum, albumID, photoID, userCacheFolder, "SF;" + guid.ToString());
+                NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(photoURL, OperationType.ShowRightNotExist, albumID, photoID, userCacheFolder, "SF;" + guid.ToString());
                 return true;
             }
             photoURL = NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(photoID, XmlConstStringDefine.sNet_PhotoElement_MFURLAttribute);
             if (!string.IsNullOrEmpty(photoURL))
             {
-                NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(photoURL, OperationType.Download_Background_NetAlbum, albumID, photoID, userCacheFolder, "MF;" + guid.ToString());
+                NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(photoURL, OperationType.ShowRightNotExist, albumID, photoID, userCacheFolder, "MF;" + guid.ToString());
                 return true;
             }
             photoURL = NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(photoID, XmlConstStringDefine.sNet_PhotoElement_OFURLAttribute);
@@ -86,7 +86,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 return false;
             }
-            NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(photoURL, OperationType.Download_Background_NetAlbum, albumID, photoID, userCacheFolder, "OF;" + guid.ToString());
+            NetAlbumBackgroundDownloadHelper.DownSinglePhotoFromAlbum(photoURL, OperationType.ShowRightNotExist, albumID, photoID, userCacheFolder, "OF;" + guid.ToString());
             return true;
         }
 
@@ -116,7 +116,7 @@ namespace Com.Zenvalor.Phoebe
                     Owner = Application.Current.MainWindow
                 };
                 window.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                window.SetFocusBtn(MsgBoxWindowFocusBtnIndex.RightBtn);
+                window.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
                 result = window.ShowMsgBox(true);
                 delOrigin = false;
             }
@@ -126,7 +126,7 @@ namespace Com.Zenvalor.Phoebe
                     Owner = Application.Current.MainWindow
                 };
                 confirmWindow.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-                confirmWindow.SetFocusBtn(MsgBoxWindowFocusBtnIndex.RightBtn);
+                confirmWindow.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
                 result = confirmWindow.ShowMsgBox(true);
             }
             // A closed dialog gives null, which GetValueOrDefault treats as cancel.
@@ -140,7 +140,7 @@ namespace Com.Zenvalor.Phoebe
                 // Removes the trailing ';' so the IDs are joined as "12;34;56". The selection is
                 // non-empty here, so the string is never empty before the cut.
                 photoIDs = photoIDs.Substring(0, photoIDs.Length - 1);
-                NetAlbumNormalHelper.UniqueInstance.DeletePhotoList(OperationType.Delete_SelectedPhoto_NetAlbum, netAlbumID, photoIDs, delOrigin.ToString());
+                NetAlbumNormalHelper.UniqueInstance.DeletePhotoList(OperationType.RightDeletePhotoFromAlbum, netAlbumID, photoIDs, delOrigin.ToString());
             }
         }
 
@@ -176,7 +176,7 @@ namespace Com.Zenvalor.Phoebe
                             ofURL = NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(item.PhotoProperty.PhotoIDProperty, XmlConstStringDefine.sNet_PhotoElement_OFURLAttribute);
                             if (!string.IsNullOrEmpty(ofURL))
                             {
-                                NetAlbumDownloadHelper.UniqueInstance.DownSinglePhotoFromAlbum(ofURL, OperationType.Download_SingleNotExist_NetAlbum, albumID, item.PhotoProperty.PhotoIDProperty, downloadDialogSelectedPath, true, folderGuid);
+                                NetAlbumDownloadHelper.UniqueInstance.DownSinglePhotoFromAlbum(ofURL, OperationType.RightDownLoadToLocalFolder, albumID, item.PhotoProperty.PhotoIDProperty, downloadDialogSelectedPath, true, folderGuid);
                             }
                         }
                         else
@@ -198,7 +198,7 @@ namespace Com.Zenvalor.Phoebe
                             ofURL = NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(photo.PhotoProperty.PhotoIDProperty, XmlConstStringDefine.sNet_PhotoElement_OFURLAttribute);
                             if (!string.IsNullOrEmpty(ofURL))
                             {
-                                NetAlbumDownloadHelper.UniqueInstance.DownSinglePhotoFromAlbum(ofURL, OperationType.Download_SingleNotExist_NetAlbum, albumID, photo.PhotoProperty.PhotoIDProperty, downloadDialogSelectedPath, true, folderGuid);
+                                NetAlbumDownloadHelper.UniqueInstance.DownSinglePhotoFromAlbum(ofURL, OperationType.RightDownLoadToLocalFolder, albumID, photo.PhotoProperty.PhotoIDProperty, downloadDialogSelectedPath, true, folderGuid);
                             }
                         }
                         else
@@ -219,7 +219,7 @@ namespace Com.Zenvalor.Phoebe
         public void DownLoadPhoto(bool isDownloadSF, long albumID, string savePath)
         {
             string folderGuid = LocalFolderDataOperations.AddLocalFolder(savePath, "", true, 0L, SyncStatesEnum.NotSync);
-            NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(albumID, savePath, OperationType.Download_NewFolder_FromOperationArea_NetAlbum, folderGuid.ToString());
+            NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(albumID, savePath, OperationType.RightDownLoadToLocalFolder, folderGuid.ToString());
             GlobalManager.g_LocalFolderManage.SelectedAlbumItem(folderGuid);
         }
 
@@ -236,7 +236,7 @@ namespace Com.Zenvalor.Phoebe
                 MsgBoxWindow window = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_AlbumName_ContainInvalidWord") + "  " + PhoebeGlobalUtil.GetStringByID("SID_AlbumName_InvalidWord"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), "") {
                     Owner = Application.Current.MainWindow
                 };
-                window.SetFocusBtn(MsgBoxWindowFocusBtnIndex.LeftBtn);
+                window.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
                 window.SetMsgBoxIcon(MsgBoxWindowType.Error);
                 window.ShowMsgBox(true);
                 return string.Empty;
@@ -620,7 +620,7 @@ namespace Com.Zenvalor.Phoebe
             NetAlbumDataOperations.ModifyNetAlbumNodeAttribute(albumID, XmlConstStringDefine.sNet_AlbumElement_SynLocalGuidAttribute, folderGuidByFullPath);
             NetAlbumDataOperations.ModifyAlbumSynState(albumID, SyncStatesEnum.NotSync);
             AlbumsSynHelper.Add(new AlbumSynInfo(albumID, folderID));
-            NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(albumID, sFolderPath, OperationType.Download_Syn_ToLocalFolder, folderGuidByFullPath);
+            NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(albumID, sFolderPath, OperationType.NetAlbumSynToLocal, folderGuidByFullPath);
             Analysis.UniqueInstance.PostUserMessage(PostMessageType.Syn);
         }
 
@@ -647,7 +647,7 @@ namespace Com.Zenvalor.Phoebe
                 {
                     photoURLs.Add(NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(photoID, XmlConstStringDefine.sNet_PhotoElement_OFURLAttribute));
                 }
-                NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(photoURLs, OperationType.Download_Syn_ToLocalFolder, albumId, netAlbumNewPhotos, bindFolderPath, folderGuid);
+                NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(photoURLs, OperationType.NetAlbumSynToLocal, albumId, netAlbumNewPhotos, bindFolderPath, folderGuid);
                 return;
             }
             CommunicationUtil.BeginSynMaintain(delegate {
@@ -771,7 +771,7 @@ namespace Com.Zenvalor.Phoebe
                     }
                     // new Guid throws if the stored folder guid is not in guid form.
                     AlbumsSynHelper.Add(new AlbumSynInfo(netAlbumID, new Guid(folderGuid)));
-                    NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(photoURLs, OperationType.Download_Syn_ToLocalFolder, netAlbumID, photoIDs, folderPath, folderGuid.ToString());
+                    NetAlbumDownloadHelper.UniqueInstance.DownLoadPhotoFromAlbum(photoURLs, OperationType.NetAlbumSynToLocal, netAlbumID, photoIDs, folderPath, folderGuid.ToString());
                     Analysis.UniqueInstance.PostUserMessage(PostMessageType.Syn);
                 }
                 photoIDs.Clear();

@@ -663,7 +663,7 @@ namespace Com.Zenvalor.Phoebe
                         msgBox.SetMsgBoxIcon(MsgBoxWindowType.Information);
                         // The focus button is set explicitly before the dialog opens, so a stray
                         // Enter lands on that button.
-                        msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.ForeignBtn);
+                        msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
                         if (msgBox.ShowMsgBox(true) != true)
                         {
                             return;
@@ -677,7 +677,7 @@ namespace Com.Zenvalor.Phoebe
                         var msgBox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DeleteAlbumDialog_Confirm_Head") + (s.Length > 6 ? s.Substring(0, 6) + "..." : s) + PhoebeGlobalUtil.GetStringByID("SID_NetAlbum_DeleteAlbumDialog_Confirm_End"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                         msgBox.Owner = Application.Current.MainWindow;
                         msgBox.SetMsgBoxIcon(MsgBoxWindowType.Information);
-                        msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.ForeignBtn);
+                        msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
                         if (msgBox.ShowMsgBox(true) != true)
                         {
                             return;
@@ -694,7 +694,7 @@ namespace Com.Zenvalor.Phoebe
                     var msgBox = new MsgBoxWindow("", PhoebeGlobalUtil.GetStringByID("SID_UploadPhoto_DeleteAlbumsDialog_Confirm"), "", "", "", PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
                     msgBox.Owner = Application.Current.MainWindow;
                     msgBox.SetMsgBoxIcon(MsgBoxWindowType.Information);
-                    msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.ForeignBtn);
+                    msgBox.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_ONE);
                     if (msgBox.ShowMsgBox(true) != true)
                     {
                         return;
@@ -1057,7 +1057,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 if (photoIDList.Count > 0)
                 {
-                    NetAlbumNormalHelper.UniqueInstance.MovePhoto(OperationType.OperationMove, fromAlbumID, toAlbumID, photoIDList);
+                    NetAlbumNormalHelper.UniqueInstance.MovePhoto(OperationType.RightMoveToAlbum, fromAlbumID, toAlbumID, photoIDList);
                 }
             }
         }
@@ -1118,7 +1118,7 @@ namespace Com.Zenvalor.Phoebe
                 }
             }
             // With the reminder turned off, the saved default type is used with no watermark.
-            NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(imageList.ToArray(), albumID, OperationType.UploadPhoto0, OptionsManager.Upload_DefaultType, Guid.Empty, addWaterMarkArgs,false);
+            NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(imageList.ToArray(), albumID, OperationType.LocalFileUpdateBySelectAlbum, OptionsManager.Upload_DefaultType, Guid.Empty, addWaterMarkArgs,false);
         }
 
         /// <summary>

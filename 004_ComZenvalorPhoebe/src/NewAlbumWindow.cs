@@ -271,12 +271,12 @@ namespace Com.Zenvalor.Phoebe
 
         void CreateNewAlbumButton_Click(object sender, RoutedEventArgs args)
         {
-            if (!NetAlbumTip(NetAlbumName, ToolTipEnum.EmptyToolTip))
+            if (!NetAlbumTip(NetAlbumName, ToolTipEnum.AlbumName))
             {
                 return;
             }
 
-            if (!NetAlbumTip(NetAlbumDesc, ToolTipEnum.DescToolTip))
+            if (!NetAlbumTip(NetAlbumDesc, ToolTipEnum.AlbumDesc))
             {
                 return;
             }
@@ -442,11 +442,11 @@ namespace Com.Zenvalor.Phoebe
             // the description.
             if (string.IsNullOrEmpty(tName) && tTextBox.Text.Length > 0)
             {
-                if (toolTipEnum == ToolTipEnum.EmptyToolTip)
+                if (toolTipEnum == ToolTipEnum.AlbumName)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_NetAlbum_NameAllWhiteSpace"), tTextBox);
                 }
-                else if (toolTipEnum == ToolTipEnum.DescToolTip)
+                else if (toolTipEnum == ToolTipEnum.AlbumDesc)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_NetAlbum_DescAllWhiteSpace"), tTextBox);
                 }
@@ -454,7 +454,7 @@ namespace Com.Zenvalor.Phoebe
             }
 
             //允许相册描述为空
-            if (toolTipEnum == ToolTipEnum.EmptyToolTip && tName.Length <= 0)
+            if (toolTipEnum == ToolTipEnum.AlbumName && tName.Length <= 0)
             {
                 ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_NetAlbum_NameTooLongOrEmpty"), tTextBox);
                 return false;

@@ -68,8 +68,7 @@ namespace Com.Zenvalor.Phoebe
         }
         private PrintCommunicatewithPELVITIX()
         {
-            // Publishes the table globally at construction. Later reloads from
-            // AskPrintParam_Response refresh only m_photoPrintParamList, not this global copy.
+            // Publishes the table globally at construction; AskPrintParam_Response publishes each reload.
             FManagerDatas.sg_PhotoPrintParamItemList = GetPhotoPrintParam(true);
         }
 
@@ -196,7 +195,7 @@ namespace Com.Zenvalor.Phoebe
 
             // Reloads even when writing failed. A partly written or unparsable file then yields
             // the default table.
-            GetPhotoPrintParam(true);
+            FManagerDatas.sg_PhotoPrintParamItemList = GetPhotoPrintParam(true);
         }
 
         /// <summary>

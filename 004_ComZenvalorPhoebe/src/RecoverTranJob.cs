@@ -282,42 +282,42 @@ namespace Com.Zenvalor.Phoebe
                 // registered or queued.
                 switch (data.OperationType)
                 {
-                    case (int)PhoebeGlobal.OperationType.UP_FOLDER_PIC:
+                    case (int)OperationType.UP_FOLDER_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.UP_FOLDER_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.UP_SPECIAL_FOLDER_PIC:
+                    case (int)OperationType.UP_SPECIAL_FOLDER_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.UP_SPECIAL_FOLDER_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.MODIFY_UP_SPECIAL_FOLDER_PIC:
+                    case (int)OperationType.MODIFY_UP_SPECIAL_FOLDER_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.MODIFY_UP_SPECIAL_FOLDER_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.ADD_WATER_UP_SPECIAL_FOLDER_PIC:
+                    case (int)OperationType.ADD_WATER_UP_SPECIAL_FOLDER_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.ADD_WATER_UP_SPECIAL_FOLDER_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.ADD_WATER_UP_FOLDER_PIC:
+                    case (int)OperationType.ADD_WATER_UP_FOLDER_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.ADD_WATER_UP_SPECIAL_FOLDER_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.UP_SYN_FOLDER_PIC:
+                    case (int)OperationType.UP_SYN_FOLDER_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.UP_SYN_FOLDER_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.MODIFY_UP_ALBUM_COVER:
+                    case (int)OperationType.MODIFY_UP_ALBUM_COVER:
                         opDataManager.OperationTypeProperty = Communication.OperationType.MODIFY_UP_ALBUM_COVER;
                         break;
-                    case (int)PhoebeGlobal.OperationType.SHARE_UP_UP_SPECIAL_FOLDER_PIC:
+                    case (int)OperationType.SHARE_UP_UP_SPECIAL_FOLDER_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.SHARE_UP_UP_SPECIAL_FOLDER_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.UP_SHARED_ALBUM_PIC:
+                    case (int)OperationType.UP_SHARED_ALBUM_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.UP_SHARED_ALBUM_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.MODIFY_UP_SYN_FOLDER_PIC:
+                    case (int)OperationType.MODIFY_UP_SYN_FOLDER_PIC:
                         opDataManager.OperationTypeProperty = Communication.OperationType.MODIFY_UP_SYN_FOLDER_PIC;
                         break;
-                    case (int)PhoebeGlobal.OperationType.DOWN_ALBUM_PIC:
-                    case (int)PhoebeGlobal.OperationType.DOWN_YUN_ALBUM_PIC:
-                    case (int)PhoebeGlobal.OperationType.MODIFY_UP_YUN_ALBUM_COVER:
-                    case (int)PhoebeGlobal.OperationType.ADD_WATER_UP_YUN_FOLDER_PIC:
-                    case (int)PhoebeGlobal.OperationType.SHARE_UP_UP_YUN_FOLDER_PIC:
-                    case (int)PhoebeGlobal.OperationType.UP_YUN_SHARED_ALBUM_PIC:
+                    case (int)OperationType.DOWN_ALBUM_PIC:
+                    case (int)OperationType.DOWN_YUN_ALBUM_PIC:
+                    case (int)OperationType.MODIFY_UP_YUN_ALBUM_COVER:
+                    case (int)OperationType.ADD_WATER_UP_YUN_FOLDER_PIC:
+                    case (int)OperationType.SHARE_UP_UP_YUN_FOLDER_PIC:
+                    case (int)OperationType.UP_YUN_SHARED_ALBUM_PIC:
                         return;
                     default:
                         return;
@@ -327,7 +327,7 @@ namespace Com.Zenvalor.Phoebe
 
             // new Guid throws FormatException if the saved TranJobGuid is not a valid GUID string,
             // and that exception is not caught here.
-            UploadTranDataInfo info = new UploadTranDataInfo(new Guid(data.TranJobGuid), data.FilePath, UploadOperationType.UPLOAD_PHOTO_TO_BASE);                   
+            UploadTranDataInfo info = new UploadTranDataInfo(new Guid(data.TranJobGuid), data.FilePath, UploadOperationType.NormalUpload);                   
             if (data.UploadType == (int)PhoebeGlobal.UploadPhotoType.MODIFY_UP_SPECIAL_TYPE)
             {
                 info.UploadPhotoTypeProperty = PhoebeGlobal.UploadPhotoType.MODIFY_UP_SPECIAL_TYPE;

@@ -144,9 +144,9 @@ namespace Com.Zenvalor.Phoebe
             if (!PART_AddWaterMarkUserControl.CheckWaterMarkData())
                 return false;
 
-            // Only Custom produces watermark text. Any other type clears both outputs, even after
+            // Only TextWaterMark produces watermark text. Any other type clears both outputs, even after
             // passing validation.
-            if (PART_AddWaterMarkUserControl.AddWaterMarkTypeProperty == AddTextWaterMarkEnum.Custom)
+            if (PART_AddWaterMarkUserControl.AddWaterMarkTypeProperty == AddTextWaterMarkEnum.TextWaterMark)
             {
                 m_IsAddWaterMark = true;
                 m_sAddWaterMarkStr = PART_AddWaterMarkUserControl.WaterMarkText;

@@ -66,7 +66,7 @@ namespace Com.Zenvalor.Phoebe
             mbw.SetMsgBoxIcon(MsgBoxWindowType.Information);
             // The second button is Cancel; it gets focus and is the default, so Enter does not
             // stop the import. Only OK stops the import thread.
-            mbw.SetFocusBtn(MsgBoxWindowFocusBtnIndex.MsgBoxWindowFocusBtnIndex_Two);
+            mbw.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
             mbw.Control_ButtonOne.IsDefault = false;
             mbw.Control_ButtonTwo.IsDefault = true;
             bool bResult = mbw.ShowMsgBox(true).Value;

@@ -49,6 +49,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         public static bool s_defaultSynReminds_LocalToNetModify = true;
         public static bool s_defaultSynReminds_ChoseToNetModify = true;
         public static bool s_defaultSynReminds_NetToLocalModify = true;
+        public static bool s_defaultSynReminds_NetToChoseModify = true;
 
         public static bool s_defaultCloseWindowMode_IsRemind = true;
         public static CloseWindowModes s_defaultCloseWindowMode_Mode = CloseWindowModes.Mini;
@@ -158,6 +159,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         private static bool s_SynReminds_NetToLocal;
         private static bool s_SynReminds_LocalToNetModify;
         private static bool s_SynReminds_NetToLocalModify;
+        private static bool s_SynReminds_ChoseToNetModify;
+        private static bool s_SynReminds_NetToChoseModify;
 
         private static bool s_CloseWindowMode_IsRemind;
         private static CloseWindowModes s_CloseWindowMode_Mode;
@@ -257,6 +260,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
             SynReminds_NetToLocal = s_defaultSynReminds_NetToLocal;
             SynReminds_LocalToNetModify = s_defaultSynReminds_LocalToNetModify;
             SynReminds_NetToLocalModify = s_defaultSynReminds_NetToLocalModify;
+            SynReminds_ChoseToNetModify = s_defaultSynReminds_ChoseToNetModify;
+            SynReminds_NetToChoseModify = s_defaultSynReminds_NetToChoseModify;
 
             CloseWindowMode_IsRemind = s_defaultCloseWindowMode_IsRemind;
             CloseWindowMode_Mode = s_defaultCloseWindowMode_Mode;
@@ -461,6 +466,10 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
                 s_SynReminds_LocalToNetModify = attr == String.Empty ? s_defaultSynReminds_LocalToNetModify : Convert.ToBoolean(attr);
                 attr = GetXmlAttributeValue(s_xmlSynReminds, "NetToLocalModify");
                 s_SynReminds_NetToLocalModify = attr == String.Empty ? s_defaultSynReminds_NetToLocalModify : Convert.ToBoolean(attr);
+                attr = GetXmlAttributeValue(s_xmlSynReminds, "ChoseToNetModify");
+                s_SynReminds_ChoseToNetModify = attr == String.Empty ? s_defaultSynReminds_ChoseToNetModify : Convert.ToBoolean(attr);
+                attr = GetXmlAttributeValue(s_xmlSynReminds, "NetToChoseModify");
+                s_SynReminds_NetToChoseModify = attr == String.Empty ? s_defaultSynReminds_NetToChoseModify : Convert.ToBoolean(attr);
 
                 attr = GetXmlAttributeValue(s_xmlCloseWindowMode, "IsRemind");
                 s_CloseWindowMode_IsRemind = attr == String.Empty ? s_defaultCloseWindowMode_IsRemind : Convert.ToBoolean(attr);
@@ -967,6 +976,32 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
             {
                 s_SynReminds_NetToLocalModify = value;
                 SetXmlAttributeValue(s_xmlSynReminds, "NetToLocalModify", s_SynReminds_NetToLocalModify.ToString());
+            }
+        }
+
+        public static bool SynReminds_ChoseToNetModify
+        {
+            get
+            {
+                return s_SynReminds_ChoseToNetModify;
+            }
+            set
+            {
+                s_SynReminds_ChoseToNetModify = value;
+                SetXmlAttributeValue(s_xmlSynReminds, "ChoseToNetModify", s_SynReminds_ChoseToNetModify.ToString());
+            }
+        }
+
+        public static bool SynReminds_NetToChoseModify
+        {
+            get
+            {
+                return s_SynReminds_NetToChoseModify;
+            }
+            set
+            {
+                s_SynReminds_NetToChoseModify = value;
+                SetXmlAttributeValue(s_xmlSynReminds, "NetToChoseModify", s_SynReminds_NetToChoseModify.ToString());
             }
         }
 

@@ -97,6 +97,9 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
     {
         Right = 0,
         Top = 1,
+        CenterBottom = 2,   //目标下方居中
+        BottomRight = 3,    //目标右下方
+        LeftMiddle = 4,     //目标左侧居中
     }
 
     public enum ToolTipEnum       //提示信息的类型，相册名称，相册简介等

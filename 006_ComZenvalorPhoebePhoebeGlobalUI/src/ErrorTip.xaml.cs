@@ -311,6 +311,24 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 tooltip.HorizontalOffset = 34;
                 tooltip.PlacementTarget = targetUIControl;
             }
+            else if (position == ErrorTipPositions.CenterBottom)
+            {
+                tooltip.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
+                tooltip.HorizontalOffset = targetUIControl.ActualWidth / 2;
+                tooltip.PlacementTarget = targetUIControl;
+            }
+            else if (position == ErrorTipPositions.BottomRight)
+            {
+                tooltip.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
+                tooltip.HorizontalOffset = targetUIControl.ActualWidth;
+                tooltip.PlacementTarget = targetUIControl;
+            }
+            else if (position == ErrorTipPositions.LeftMiddle)
+            {
+                tooltip.Placement = System.Windows.Controls.Primitives.PlacementMode.Left;
+                tooltip.VerticalOffset = targetUIControl.ActualHeight / 2 - 20;
+                tooltip.PlacementTarget = targetUIControl;
+            }
         }
         #endregion
     }

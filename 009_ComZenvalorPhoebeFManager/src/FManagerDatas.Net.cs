@@ -11,6 +11,8 @@ namespace Com.Zenvalor.Phoebe.FManager
         public static NetAlbumDataCollection s_NetAlbumDataSource = null;
         public static FriendsPhotoList s_FriendsPhotoList = new FriendsPhotoList();
         public static MyFriendsDataSource s_MyFriendDataSource = new MyFriendsDataSource();
+        // PaiPai photo groups of the subject last opened
+        public static List<PhotoGroupData> s_PaiPaiPhotoGroupList = new List<PhotoGroupData>();
         public static List<PhotoPrintParamItem> sg_PhotoPrintParamItemList = null;
     }
 }

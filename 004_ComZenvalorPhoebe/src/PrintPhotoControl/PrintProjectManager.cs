@@ -58,7 +58,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
             MsgBoxWindow msw = new MsgBoxWindow(string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Print_DelProjectConfirm_Caption"), PhoebeGlobalUtil.GetStringByID("SID_Print_DelProjectConfirm_Description"), string.Empty, string.Empty, PhoebeGlobalUtil.GetStringByID("SID_Public_OK"), PhoebeGlobalUtil.GetStringByID("SID_Public_Cancel"));
             msw.Owner = Application.Current.MainWindow;
             msw.SetMsgBoxIcon(MsgBoxWindowType.Normal);
-            msw.SetFocusBtn(MsgBoxWindowFocusBtnIndex.BTN_INDEX_CANCEL);
+            msw.SetFocusBtn(MsgBoxWindowFocusBtnIndex.FB_BUTTON_TWO);
 
             if (msw.ShowMsgBox(true) != true)
             {
