@@ -62,6 +62,8 @@ namespace Phoebe.Tests
             Directory.CreateDirectory(updateFolder);
             File.WriteAllText(Path.Combine(updateFolder, "Version.xml"),
                 "<Phoebe><Program><Version>2.3.4.5</Version><Files/></Program><Resource><Version>1.2.0.0</Version><Files/></Resource></Phoebe>");
+            // Read again as at start, in case an earlier test (the update check) already read it.
+            typeof(GetVersionfromFile).GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 
             Assert.Equal(new Version("2.3.4.5"), GetVersionfromFile.m_clVersionLocalProgram);
             Assert.Equal(new Version("1.2.0.0"), GetVersionfromFile.m_clVersionLocalResource);

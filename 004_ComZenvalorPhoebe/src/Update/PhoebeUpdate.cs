@@ -34,8 +34,9 @@ namespace Com.Zenvalor.Phoebe.Update
 
     /// <summary>
     /// Checks the update server's version document (program.root.xml) against the installed
-    /// version (Update\Version.xml) and downloads the packages it lists to the public data folder,
-    /// where UpdatePhoebe.exe reads them through Update\ProgramDownloaded.xml.
+    /// version (Update\Version.xml) and downloads the packages it lists to Update\Program\ in the
+    /// public data folder (which UpdatePhoebe.exe removes once applied), where UpdatePhoebe.exe
+    /// reads them through Update\ProgramDownloaded.xml.
     /// The document: Phoebe/Program with Version, ForceUpdate (yes/no), Descs/Desc and
     /// Files/File (Path under the install folder, Url of the zip package, Version).
     /// </summary>
@@ -182,7 +183,7 @@ namespace Com.Zenvalor.Phoebe.Update
         }
 
         /// <summary>
-        /// Downloads every package to Update\ and writes Update\ProgramDownloaded.xml with the
+        /// Downloads every package to Update\Program\ and writes Update\ProgramDownloaded.xml with the
         /// status DownloadCompleted once all of them are there.
         /// </summary>
         public bool DownloadPackages(XmlDocument rootDoc)
@@ -200,9 +201,9 @@ namespace Com.Zenvalor.Phoebe.Update
                     }
                 }
             }
-            if (!Directory.Exists(m_sUpdatePath))
+            if (!Directory.Exists(m_sUpdatePath + "\\Program"))
             {
-                Directory.CreateDirectory(m_sUpdatePath);
+                Directory.CreateDirectory(m_sUpdatePath + "\\Program");
             }
 
             XmlDocument downloaded = new XmlDocument();
@@ -227,7 +228,7 @@ namespace Com.Zenvalor.Phoebe.Update
                     {
                         continue;
                     }
-                    string sSource = "Update\\program" + iComplete.ToString() + ".zip";
+                    string sSource = "Update\\Program\\program" + iComplete.ToString() + ".zip";
                     bool bRes = true;
                     try
                     {

@@ -2,10 +2,16 @@
 // photoprint.example print service and the statistics calls), for running and testing the program on
 // one machine. It is not the real service: a small HttpListener program on 127.0.0.1 that keeps
 // accounts, albums, photos and print projects in memory and the uploaded files in a temp folder.
-// Start:  PhoebeServer.exe <port> [user:password ...]
+// Start:  PhoebeServer.exe <port> [update=<folder>] [user:password ...]
 // Then point the program at it with the appSettings key "PhoebeServer" in Phoebe.exe.config:
 //   <add key="PhoebeServer" value="http://127.0.0.1:<port>/" />
 // NetLink then sends the requests for every *.example host here, path and query kept.
+// Publishing an update (update.photo.example/phoebe/program.root.xml): put in the update folder
+// (default <data folder>\update, or "update=<folder>" on the command line) a version.txt whose first
+// line is the new version and whose further lines are what is new, an empty file ForceUpdate when
+// the update is required, and one zip package per install path, named after it: Phoebe.exe.zip
+// replaces Phoebe.exe, theme\Phoebe.xaml.zip replaces theme\Phoebe.xaml; the zip's entries are
+// unpacked beside that path. The version document is made from the folder on each request.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -16,6 +22,7 @@ using System.Text;
 using System.Threading;
 using System.Web;
 using System.Web.Script.Serialization;
+using System.Xml;
 
 namespace PhoebeServer
 {
@@ -91,8 +98,14 @@ namespace PhoebeServer
             m_nPort = nPort;
             m_sDataDir = sDataDir;
             Directory.CreateDirectory(m_sDataDir);
+            UpdateFolder = Path.Combine(sDataDir, "update");
             m_listener.Prefixes.Add("http://127.0.0.1:" + nPort + "/");
         }
+
+        /// <summary>
+        /// The folder the published update is read from (see the top of this file).
+        /// </summary>
+        public string UpdateFolder;
 
         public int Port
         {
@@ -150,14 +163,18 @@ namespace PhoebeServer
             int nPort;
             if (args.Length < 1 || !int.TryParse(args[0], out nPort))
             {
-                Console.WriteLine("usage: PhoebeServer <port> [user:password ...]");
+                Console.WriteLine("usage: PhoebeServer <port> [update=<folder>] [user:password ...]");
                 return;
             }
             PhoebeServer server = new PhoebeServer(nPort, Path.Combine(Path.GetTempPath(), "PhoebeServer" + nPort));
             for (int i = 1; i < args.Length; i++)
             {
                 int nColon = args[i].IndexOf(':');
-                if (nColon > 0)
+                if (args[i].StartsWith("update="))
+                {
+                    server.UpdateFolder = args[i].Substring(7);
+                }
+                else if (nColon > 0)
                 {
                     server.AddUser(args[i].Substring(0, nColon), args[i].Substring(nColon + 1));
                 }
@@ -305,11 +322,66 @@ namespace PhoebeServer
                 }
                 Reply(context, 200, "text/plain", new byte[0]);
             }
+            else if (sPath.StartsWith("/phoebe/"))
+            {
+                UpdateFile(context, Uri.UnescapeDataString(sPath.Substring(8)));
+            }
             else
             {
                 Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
             }
         }
+
+        #region update
+
+        /// <summary>
+        /// program.root.xml made from the update folder, or one of its packages.
+        /// </summary>
+        private void UpdateFile(HttpListenerContext context, string sName)
+        {
+            string sVersionFile = Path.Combine(UpdateFolder, "version.txt");
+            if (sName == "program.root.xml" && File.Exists(sVersionFile))
+            {
+                string[] lines = File.ReadAllLines(sVersionFile);
+                XmlDocument doc = new XmlDocument();
+                XmlElement program = doc.CreateElement("Program");
+                doc.AppendChild(doc.CreateElement("Phoebe")).AppendChild(program);
+                string sVersion = lines.Length > 0 ? lines[0].Trim() : "";
+                program.AppendChild(doc.CreateElement("Version")).InnerText = sVersion;
+                program.AppendChild(doc.CreateElement("ForceUpdate")).InnerText = File.Exists(Path.Combine(UpdateFolder, "ForceUpdate")) ? "yes" : "no";
+                XmlNode descs = program.AppendChild(doc.CreateElement("Descs"));
+                for (int i = 1; i < lines.Length; i++)
+                {
+                    if (lines[i].Trim().Length > 0)
+                    {
+                        descs.AppendChild(doc.CreateElement("Desc")).InnerText = lines[i].Trim();
+                    }
+                }
+                XmlNode files = program.AppendChild(doc.CreateElement("Files"));
+                string sRoot = Path.GetFullPath(UpdateFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                string[] packages = Directory.GetFiles(UpdateFolder, "*.zip", SearchOption.AllDirectories);
+                Array.Sort(packages, StringComparer.Ordinal);
+                foreach (string sPackage in packages)
+                {
+                    string sRelative = Path.GetFullPath(sPackage).Substring(sRoot.Length).Replace(Path.DirectorySeparatorChar, '/');
+                    XmlNode file = files.AppendChild(doc.CreateElement("File"));
+                    file.AppendChild(doc.CreateElement("Path")).InnerText = sRelative.Substring(0, sRelative.Length - 4).Replace('/', '\\');
+                    file.AppendChild(doc.CreateElement("Url")).InnerText = "update.photo.example/phoebe/packages/" + string.Join("/", Array.ConvertAll(sRelative.Split('/'), Uri.EscapeDataString));
+                    file.AppendChild(doc.CreateElement("Version")).InnerText = sVersion;
+                }
+                Reply(context, 200, "text/xml", Encoding.UTF8.GetBytes(doc.OuterXml));
+                return;
+            }
+            string sFile = sName.StartsWith("packages/") ? Path.Combine(UpdateFolder, sName.Substring(9).Replace('/', Path.DirectorySeparatorChar)) : "";
+            if (sFile.EndsWith(".zip") && File.Exists(sFile))
+            {
+                Reply(context, 200, "application/zip", File.ReadAllBytes(sFile));
+                return;
+            }
+            Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
+        }
+
+        #endregion
 
         #region album API
 
