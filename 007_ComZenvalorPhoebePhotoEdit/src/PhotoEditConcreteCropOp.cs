@@ -70,6 +70,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private void ApplyBtn_Click(object sender, RoutedEventArgs e)
         {
+            // Tells the overlay to do the edit before the panel is closed.
+            RaiseEventImpl(ApplyOperationEvent);
             if( SetContreteOperation != null)
             {
                 SetContreteOperation(false, PhotoEditOptTypes.CROP );

@@ -14,6 +14,13 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
     {
         public SetContreteOperationDelegate SetContreteOperation;
         private const string m_ResXaml = "";
+
+        /// <summary>
+        /// Raised by a panel's Apply button (not by Cancel); bubbles to the edit overlay, which reads
+        /// the panel's named parts and does the edit.
+        /// </summary>
+        public static readonly RoutedEvent ApplyOperationEvent = EventManager.RegisterRoutedEvent(
+            "ApplyOperation", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(PhotoEditConcreteOp));
         /// <summary>
         /// The base panel loads no resource file. Derived panels pass their own XAML name.
         /// </summary>
@@ -262,8 +269,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
         void ApplyBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Both buttons report false with LIGHT through the same delegate. With no subscriber
-            // the click does nothing.
+            // Tells the overlay to do the edit before the panel is closed.
+            RaiseEventImpl(ApplyOperationEvent);
+            // Both buttons close the panel with false and LIGHT; only Apply raises ApplyOperation.
             if (this.SetContreteOperation != null)
             {
                 this.SetContreteOperation(false, PhotoEditOptTypes.LIGHT);

@@ -134,6 +134,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <param name="e">传送到处理程序的事件参数</param>
         void ApplyBtn_Click(object sender, RoutedEventArgs e)
         {
+            // Tells the overlay to do the edit before the panel is closed.
+            RaiseEventImpl(ApplyOperationEvent);
             if (SetContreteOperation != null)
             {
                 // Passes false with ROTATE, the same arguments the Cancel button sends. Nothing

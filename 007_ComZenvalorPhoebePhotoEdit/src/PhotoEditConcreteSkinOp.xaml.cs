@@ -322,8 +322,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <param name="e"></param>
         private void ApplyBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Apply and Cancel raise the same call with the same arguments, so the receiver cannot
-            // tell them apart.
+            // Tells the overlay to do the edit before the panel is closed.
+            RaiseEventImpl(ApplyOperationEvent);
+            // Apply and Cancel both close the panel; only Apply raises ApplyOperation.
             if (SetContreteOperation != null)
                 SetContreteOperation(false, PhotoEditOptTypes.SKIN);
            

@@ -336,6 +336,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         //修改变化的确定按钮
         private void ApplyBtn_Click(object sender, RoutedEventArgs e)
         {
+            // Tells the overlay to do the edit before the panel is closed.
+            RaiseEventImpl(ApplyOperationEvent);
             if (SetContreteOperation != null)
             {
                 SetContreteOperation(false, PhotoEditOptTypes.TEXT);

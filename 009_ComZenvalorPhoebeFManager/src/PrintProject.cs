@@ -177,7 +177,7 @@ namespace Com.Zenvalor.Phoebe.FManager
         /// <summary>
         /// Recounts products and copies, and the price from the print sizes' prices of the paper.
         /// </summary>
-        internal void UpdateTotals()
+        public void UpdateTotals()
         {
             int products = 0;
             int copies = 0;

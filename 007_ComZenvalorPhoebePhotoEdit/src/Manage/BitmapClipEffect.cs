@@ -30,6 +30,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Manage
 
 			if(oper.ExecuteOperation())
 			{
+				// The clipped bitmap becomes the effect's output.
+				data.GdiBitmap=oper.GetClippedImage();
 				result=OptResult.S_SUCC;
 			}
 			else
