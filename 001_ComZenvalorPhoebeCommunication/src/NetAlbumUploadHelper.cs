@@ -1478,6 +1478,20 @@ namespace Com.Zenvalor.Phoebe.Communication
                 case OperationType.BasketUploadPhoto:
                     BasketUploadPhotoProcess(args, photoUpdateResult, mfCachePath);
                     break;
+				case OperationType.SAVEDIRECTORY2CHOSE:
+				case OperationType.Download_Syn_ToChoseAlbum:
+				case OperationType.DELETEPHOTOFORSYNCHRONIZATIONCHOSE:
+				case OperationType.MODIFYPHOTOFORSYNCHRONIZATIONFROMCHOSE:
+				case OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE:
+					//选集同步：照片ID写回选集的文件节点（m_sTag为选集Guid）
+					AddPhotoXMLElement(args.m_albumID, photoUpdateResult.Id, SyncStatesEnum.SYN_FILE_LOCAL, Path.GetFileNameWithoutExtension(args.m_sUploadFilePath)
+						, photoUpdateResult.Ourl, photoUpdateResult.Murl, photoUpdateResult.Surl, photoUpdateResult.Turl, args.m_sUploadFilePath, mfCachePath
+						, string.Empty, photoUpdateResult.Ow, photoUpdateResult.Oh, photoUpdateResult.SquareUrl);
+					ChoseAlbumDataOperations.ModifyChoseFileSynInfo(args.m_sTag, args.m_sUploadFilePath, photoUpdateResult.Id, SyncStatesEnum.SYN_FILE_LOCAL, true);
+					NetAlbumDataOperations.ModifyAlbumPhotoCount(args.m_albumID);
+					UpdatePhotoToRight(args.m_albumID, mfCachePath, 1, photoUpdateResult.Id, args.m_iPhotoSeqIndex);
+					SaveSynXMLByCount(TranType.Upload);
+					break;
 				default:
 					break;
 			}

@@ -33,7 +33,12 @@ namespace Com.Zenvalor.Phoebe{
         /// <returns>Content属性为ChoseAlbumDataInfo的ListBoxItem的Guid，找不到则为空串</returns>
         public string GetSelectedChoseGuid()
         {
-            return String.Empty;
+            ChoseAlbumDataInfo p_chInfo = GlobalManager.g_MainWindow.PART_MyAlbumsControl.ChoseAlbumListBox.SelectedItem as ChoseAlbumDataInfo;
+            if (p_chInfo == null)
+            {
+                return String.Empty;
+            }
+            return p_chInfo.ChoseAlbumGuid;
         }
 
         /// <summary>
@@ -42,7 +47,12 @@ namespace Com.Zenvalor.Phoebe{
         /// <returns>Content属性为ChoseAlbumDataInfo的ListBoxItem的选集名称，找不到则为空串</returns>
         public string GetSelectedChoseAlbumName()
         {
-            return String.Empty;
+            ChoseAlbumDataInfo p_chInfo = GlobalManager.g_MainWindow.PART_MyAlbumsControl.ChoseAlbumListBox.SelectedItem as ChoseAlbumDataInfo;
+            if (p_chInfo == null)
+            {
+                return String.Empty;
+            }
+            return p_chInfo.ChoseAlbumNameProperty;
         }//func_end
 
         /// <summary>
@@ -52,7 +62,22 @@ namespace Com.Zenvalor.Phoebe{
         /// <returns>UI元素所属的Content属性为ChoseAlbumDataInfo的ListBoxItem的Guid，找不到则为空串</returns>
         private string GetSelectedChoseGuid(FrameworkElement element)
         {
-            return String.Empty;
+            //向上查找所属的ListBoxItem
+            DependencyObject p_dobj = element;
+            while (p_dobj != null && !(p_dobj is ListBoxItem))
+            {
+                p_dobj = VisualTreeHelper.GetParent(p_dobj);
+            }
+            if (p_dobj == null)
+            {
+                return String.Empty;
+            }
+            ChoseAlbumDataInfo p_chInfo = (p_dobj as ListBoxItem).Content as ChoseAlbumDataInfo;
+            if (p_chInfo == null)
+            {
+                return String.Empty;
+            }
+            return p_chInfo.ChoseAlbumGuid;
         }//func_end
 
         /// <summary>
@@ -236,7 +261,14 @@ namespace Com.Zenvalor.Phoebe{
 
         public void SelectedAlbumItem(string choseGuid)
         {
-          
+            ChoseAlbumDataInfo p_chInfo = FileManager.UniqueInstance.ChoseAlbumDataSource.FindeChoseAlbumDataInfo(choseGuid);
+            if (p_chInfo == null)
+            {
+                return;
+            }
+            //选中该选集并在右侧显示
+            GlobalManager.g_MainWindow.PART_MyAlbumsControl.ChoseAlbumListBox.SelectedItem = p_chInfo;
+            UpdateImageToRight(p_chInfo);
         }//func_end
 
         //针对“我的选集”点击选集时专用

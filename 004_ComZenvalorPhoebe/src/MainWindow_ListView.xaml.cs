@@ -24,7 +24,7 @@ using System.Windows.Threading;
 
 namespace Com.Zenvalor.Phoebe
 {
-    public class PhotosListView : ResourceDictionary
+    public partial class PhotosListView : ResourceDictionary
     {
         private RightShowPhoto m_photoOnClick;
         private bool m_bIsHavePaste;

@@ -250,8 +250,6 @@ namespace Com.Zenvalor.Phoebe
                         //置当前相册类型
                         GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.NETALBUM;
                         break;
-                    // No element in this XAML has this name, so this case is only reached if such
-                    // a list is added elsewhere.
                     case "ChoseAlbumListBox":
                         NetAlbumListBox.SelectedItem = null;
                         //清除本地相册列表的选择状态

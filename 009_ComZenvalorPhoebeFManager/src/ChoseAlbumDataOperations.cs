@@ -214,6 +214,25 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
+        /// Writes the net photo id and state of an uploaded file back to its node and updates the
+        /// album's state; bSave writes the catalogue.
+        /// </summary>
+        public static void ModifyChoseFileSynInfo(string albumGuid, string filePath, long photoID, SyncStatesEnum synState, bool bSave)
+        {
+            if (!Xml.SetFileAttribute(albumGuid, filePath, XmlConstStringDefine.sChose_FileElement_PhotoIDAttribute, photoID.ToString()))
+            {
+                return;
+            }
+            Xml.SetFileAttribute(albumGuid, filePath, XmlConstStringDefine.sChose_FileElement_SynStateAttribute, ((int)synState).ToString());
+            MaintainChoseAlbumSynState(albumGuid);
+            RefreshInfo(albumGuid);
+            if (bSave)
+            {
+                ChoseAlbumXMLSave();
+            }
+        }
+
+        /// <summary>
         /// A bound album is synced when every file has a net photo and a synced state.
         /// </summary>
         public static void MaintainChoseAlbumSynState(string albumGuid)
