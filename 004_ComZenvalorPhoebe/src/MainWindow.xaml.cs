@@ -241,6 +241,7 @@ namespace Com.Zenvalor.Phoebe
             WindowChrome.SaveDownloadFileInfoDelegate = SaveDownloadFileInfoFromPhoebeView;
             WindowChrome.DiskFullSpaceDelegate = DiskFullSpaceError;
             WindowChrome.MainWindowProc = MainWindowProc;
+            PART_MyAlbumsControl.ChoseAlbumListBox.KeyDown += ChoseAlbumListBox_KeyDown;
         }
 
         private IntPtr MainWindowProc(int msg, IntPtr wParam, IntPtr lParam, out bool handled)
