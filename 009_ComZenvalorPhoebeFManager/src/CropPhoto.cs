@@ -119,7 +119,19 @@ namespace Com.Zenvalor.Phoebe.FManager
         public PhotoSize m_rulySizeType = PhotoSize.Type_SixInch;
         public Size OriSize = new Size(0, 0);
         public PhotoState CropPhotoState = new PhotoState();
-        public bool IsNeedPixelEnoughTip = false;
+        private bool m_bIsNeedPixelEnoughTip = false;
+        // Bound by the print list item, which shows the pixel tip while it is true.
+        public bool IsNeedPixelEnoughTip
+        {
+            get
+            {
+                return m_bIsNeedPixelEnoughTip;
+            }
+            set
+            {
+                m_bIsNeedPixelEnoughTip = value;
+            }
+        }
         public string PixelEnoughTipText = string.Empty;
 
         private int m_iCount = 1;
