@@ -402,7 +402,6 @@ namespace Com.Zenvalor.Phoebe
             RecoverTranJob recover = new RecoverTranJob();
             if (recover.Init())
             {
-                RecoverTranJob.m_IsRecoverTran = true;
                 recover.StartTranJob(AccountInfo.m_sFullusername);
             }
         }

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Com.Zenvalor.Phoebe;
+using Com.Zenvalor.Phoebe.Common;
+using Com.Zenvalor.Phoebe.Communication;
+using Com.Zenvalor.Phoebe.FManager;
+using Com.Zenvalor.Phoebe.PhoebeGlobal;
+using Xunit;
+
+namespace Phoebe.Tests
+{
+    /// <summary>
+    /// Phoebe.exe's (004) own non-UI classes at start: the file list left for -UploadByStartPhoebe
+    /// and the recovery of the transfers saved by the last run.
+    /// </summary>
+    [Collection("AppDataFolder")]
+    public class PhoebeAppStartTests : IDisposable
+    {
+        private string m_sDataPath;
+
+        public PhoebeAppStartTests()
+        {
+            m_sDataPath = PhoebeGlobalTests.UseTempDataFolders();
+        }
+
+        public void Dispose()
+        {
+            AccountInfo.SetIsLoginIn(false);
+            AccountInfo.m_sFullusername = null;
+            GlobalTranDataManager.UniqueInstance.RemoveAll();
+            try
+            {
+                Directory.Delete(m_sDataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void UploadByStartPhoebe_FileListReadOnceUpToTheFirstBlankLine()
+        {
+            // The list as the launching program leaves it in the temp folder: Unicode, one path a line.
+            string list = Path.Combine(Path.GetTempPath(), "StartPhoebe.UploadFileList.tmp");
+            File.WriteAllText(list, "C:\\pics\\a.jpg\r\nC:\\pics\\b.png\r\n\r\nC:\\pics\\c.jpg\r\n", Encoding.Unicode);
+
+            List<string> files = UploadFileHelper.ReadFileList();
+            Assert.Equal(new string[] { "C:\\pics\\a.jpg", "C:\\pics\\b.png" }, files);
+            Assert.False(File.Exists(list));
+            Assert.Null(UploadFileHelper.ReadFileList());
+        }
+
+        /// <summary>
+        /// What RecoverTranJob does at start after login: Init finds the user's saved jobs, then
+        /// StartTranJob (whose prompts are WPF) reads them back and prepares each upload under its
+        /// operation; uploads whose file is gone are left out.
+        /// </summary>
+        [Fact]
+        public void Recovery_SavedUploadsFound_AndRebuiltUnderTheirOperation()
+        {
+            RecoverTranJobDataManager store = FileManager.UniqueInstance.m_RecoverTranJobDataManager;
+            AccountInfo.m_sFullusername = "bob";
+            AccountInfo.SetIsLoginIn(true);
+
+            // An empty job file: nothing to recover.
+            store.LoadTranJobDocumentObject("bob");
+            store.DeleteAllTranJob();
+            store.SaveTranJobXML();
+            Assert.False(new RecoverTranJob().Init());
+
+            string photo = Path.Combine(m_sDataPath, "a.jpg");
+            File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
+            Guid opGuid = Guid.NewGuid();
+            Guid folderGuid = Guid.NewGuid();
+            Guid jobGuid = Guid.NewGuid();
+            store.AddUploadTranJobElement(jobGuid.ToString(), opGuid.ToString(), photo, (int)OperationType.UP_SPECIAL_FOLDER_PIC,
+                41, (int)UploadPhotoType.COMMON, 0, folderGuid.ToString(), 640, 480, 1, @"C:\marks\logo.png");
+            store.AddUploadTranJobElement(Guid.NewGuid().ToString(), opGuid.ToString(), Path.Combine(m_sDataPath, "gone.jpg"),
+                (int)OperationType.UP_SPECIAL_FOLDER_PIC, 41, (int)UploadPhotoType.COMMON, 0, folderGuid.ToString(), 10, 10, -1, "");
+            store.SaveTranJobXML();
+
+            RecoverTranJob recover = new RecoverTranJob();
+            Assert.True(recover.Init());
+
+            store.InitNETranJob("bob");
+            MethodInfo prepare = typeof(RecoverTranJob).GetMethod("PrepareRecoverUploadJob", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (NERecorverUploadTranJobData data in store.GetRecorverUploadTranJobData())
+            {
+                prepare.Invoke(recover, new object[] { data });
+            }
+
+            OperationTranDataManager op = GlobalTranDataManager.UniqueInstance.Find(opGuid);
+            Assert.NotNull(op);
+            Assert.Equal(OperationType.UP_SPECIAL_FOLDER_PIC, op.OperationTypeProperty);
+            Assert.Equal(1, op.TranDataCount);
+            UploadTranDataInfo info = (UploadTranDataInfo)op.Find(jobGuid);
+            Assert.Equal(photo, info.FilePathProperty);
+            Assert.Equal(41, info.AlbumIDProperty);
+            Assert.Equal(folderGuid, info.FolderGuidProperty);
+            Assert.Equal(640, info.WidthProperty);
+            Assert.True(info.m_AddWaterMarkParam.m_IsAddWaterMark);
+            Assert.Equal(WATERMARKTYPE.PIC_WATERMARK, info.m_AddWaterMarkParam.m_WaterMarkParam.WatermarkType);
+            Assert.Equal(@"C:\marks\logo.png", info.m_AddWaterMarkParam.m_WaterMarkParam.WordOrPicPath);
+        }
+    }
+
+    /// <summary>
+    /// The print price table as Phoebe.exe asks for it at start (PrintCommunicatewithPELVITIX,
+    /// internal to 004): the stand-in's gzip reply is unpacked, kept in PrintParam.xml and published.
+    /// </summary>
+    [Collection("Network")]
+    public class PhoebeAppPrintTests
+    {
+        private readonly NetworkFixture m_fixture;
+
+        public PhoebeAppPrintTests(NetworkFixture fixture)
+        {
+            m_fixture = fixture;
+        }
+
+        [Fact]
+        public void Print_PriceTableFromTheGzipReply_KeptAndPublished()
+        {
+            PhoebeGlobalTests.UseTempDataFolders();
+            Type type = typeof(RecoverTranJob).Assembly.GetType("Com.Zenvalor.Phoebe.PrintCommunicatewithPELVITIX");
+            object print = type.GetProperty("UniqueInstance").GetValue(null, null);
+            string cache = (string)type.GetField("sm_XmlFilePath", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            File.Delete(cache);
+            List<PhotoPrintParamItem> before = FManagerDatas.sg_PhotoPrintParamItemList;
+
+            type.GetMethod("AskPrintParam").Invoke(print, null);
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (FManagerDatas.sg_PhotoPrintParamItemList == before && DateTime.Now < end)
+            {
+                Thread.Sleep(50);
+            }
+
+            List<PhotoPrintParamItem> table = FManagerDatas.sg_PhotoPrintParamItemList;
+            Assert.NotSame(before, table);
+            Assert.Equal(5, table.Count);
+            // The built-in table has 0.45 here; 0.60 is the server's.
+            Assert.Equal(0.60, table[0].PriceFuji);
+            Assert.Equal(PhotoSize.Type_SixInch, table[0].PrintParamPhotoSize);
+            Assert.Contains("priceFuji=\"0.60\"", File.ReadAllText(cache));
+        }
+    }
+}
