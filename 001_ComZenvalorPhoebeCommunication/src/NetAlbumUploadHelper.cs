@@ -2072,8 +2072,20 @@ namespace Com.Zenvalor.Phoebe.Communication
 			if (IsFileCountToBigByCreateAlbum(fileList.Length))
 				return;
 
+			CreateAlbumToUpload(fileList, OperationType.SynNotBindLocalByNewAlbum, UploadPhotoType.PRINT, isBat, sAlbumName,
+				LocalFolderDataOperations.GetFolderNodeAttribute(folderGuid, XmlConstStringDefine.sLocal_FolderElement_DescAttribute),
+				sPassword, "FolderSynToNet", folderGuid);
+		}
+
+		/// <summary>
+		/// Prepares the upload of the files, then creates the album they go to; the album-created
+		/// response starts the upload.
+		/// </summary>
+		private void CreateAlbumToUpload(string[] fileList, OperationType operationType, UploadPhotoType uploadPhotoType, bool isBat,
+			string sAlbumName, string sDesc, string sPassword, string sTag, string sBoundGuid)
+		{
             Guid opGuid = Guid.NewGuid();
-            if (!InitTranData(opGuid, fileList, OperationType.SynNotBindLocalByNewAlbum, UploadPhotoType.PRINT, 0, 0 , null , isBat))
+            if (!InitTranData(opGuid, fileList, operationType, uploadPhotoType, 0, 0 , null , isBat))
                 return;
 
             InitUploadJobMonitor();
@@ -2085,10 +2097,9 @@ namespace Com.Zenvalor.Phoebe.Communication
 
 			OtherThreadPrepareMonitor(opTranDataManager);
 
-            // The tag carries the folder guid and the operation guid joined by ";". The
-            // album-created response splits it back into those two parts.
-            CreateAlbum(sAlbumName, LocalFolderDataOperations.GetFolderNodeAttribute(folderGuid, XmlConstStringDefine.sLocal_FolderElement_DescAttribute),
-                 (int)OptionsManager.Upload_DefaultAlbumProperty, sPassword, "FolderSynToNet", folderGuid + ";" + opGuid.ToString(), null, null);
+            // The tag carries the bound folder's or curated album's guid and the operation guid
+            // joined by ";". The album-created response splits it back into those two parts.
+            CreateAlbum(sAlbumName, sDesc, (int)OptionsManager.Upload_DefaultAlbumProperty, sPassword, sTag, sBoundGuid + ";" + opGuid.ToString(), null, null);
 		}
 
 		/// <summary>
@@ -2109,22 +2120,9 @@ namespace Com.Zenvalor.Phoebe.Communication
 			if (IsFileCountToBigByCreateAlbum(fileList.Length))
 				return;
 
-			Guid opGuid = Guid.NewGuid();
-			if (!InitTranData(opGuid, fileList, OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE, UploadPhotoType.FILEUPLOADTOALBUMFROMCHOSE, 0, 0, null, false))
-				return;
-
-			InitUploadJobMonitor();
-			InitUploadJobManage();
-
-			OperationTranDataManager opTranDataManager = GlobalTranDataManager.UniqueInstance.Find(opGuid);
-			if (null == opTranDataManager)
-				return;
-
-			OtherThreadPrepareMonitor(opTranDataManager);
-
-			// The tag carries the curated album's guid and the operation guid joined by ";".
-			CreateAlbum(sAlbumName, ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(choseGuid, XmlConstStringDefine.sChose_AlbumElement_DescAttribute),
-				 (int)OptionsManager.Upload_DefaultAlbumProperty, sPassword, "ChoseSynToNet", choseGuid + ";" + opGuid.ToString(), null, null);
+			CreateAlbumToUpload(fileList, OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE, UploadPhotoType.FILEUPLOADTOALBUMFROMCHOSE, false, sAlbumName,
+				ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(choseGuid, XmlConstStringDefine.sChose_AlbumElement_DescAttribute),
+				sPassword, "ChoseSynToNet", choseGuid);
 		}
 
 		//选集照片通过新建相册的同步

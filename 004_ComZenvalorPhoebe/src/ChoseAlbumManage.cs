@@ -562,7 +562,10 @@ namespace Com.Zenvalor.Phoebe{
             //新建选集：缺省名已被占用时在名后加序号
             string p_sName = s_DefaultNewName;
             string p_sGuid = ChoseAlbumDataOperations.AddChoseAlbum(p_sName, string.Empty);
-            for (int i = 2; string.IsNullOrEmpty(p_sGuid) && !string.IsNullOrEmpty(s_DefaultNewName); i++)
+            // Among one more name than there are albums one is free; an empty guid after that means
+            // the catalogue took no album at all.
+            int p_iCount = FileManager.UniqueInstance.ChoseAlbumDataSource.Count;
+            for (int i = 2; string.IsNullOrEmpty(p_sGuid) && i <= p_iCount + 1; i++)
             {
                 p_sName = s_DefaultNewName + i.ToString();
                 p_sGuid = ChoseAlbumDataOperations.AddChoseAlbum(p_sName, string.Empty);

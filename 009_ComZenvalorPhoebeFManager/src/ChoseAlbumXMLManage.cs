@@ -27,16 +27,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             lock (m_Lock)
             {
                 m_sXmlPath = Path.Combine(dataPath, sFileName);
-                XmlDocument doc = new XmlDocument();
-                if (!XmlHelper.LoadXmlDocument(doc, m_sXmlPath) || doc.DocumentElement == null)
-                {
-                    doc = new XmlDocument();
-                    doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
-                    XmlElement root = doc.CreateElement(sRootElement);
-                    root.SetAttribute(XmlConstStringDefine.sVersionAttribute, "1");
-                    doc.AppendChild(root);
-                }
-                m_XmlDoc = doc;
+                m_XmlDoc = XmlHelper.LoadOrCreateXmlDocument(m_sXmlPath, sRootElement, XmlConstStringDefine.sVersionAttribute, "1");
             }
         }
 

@@ -41,16 +41,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             lock (m_Lock)
             {
                 m_sXmlPath = Path.Combine(dataPath, sFileName);
-                XmlDocument doc = new XmlDocument();
-                if (!XmlHelper.LoadXmlDocument(doc, m_sXmlPath) || doc.DocumentElement == null)
-                {
-                    doc = new XmlDocument();
-                    doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
-                    XmlElement root = doc.CreateElement(sRootElement);
-                    root.SetAttribute(XmlConstStringDefine.sVersionAttribute, "1");
-                    doc.AppendChild(root);
-                }
-                m_XmlDoc = doc;
+                m_XmlDoc = XmlHelper.LoadOrCreateXmlDocument(m_sXmlPath, sRootElement, XmlConstStringDefine.sVersionAttribute, "1");
             }
         }
 
@@ -150,27 +141,6 @@ namespace Com.Zenvalor.Phoebe.FManager
                 }
             }
             return guids;
-        }
-
-        /// <summary>
-        /// Guid of the parent folder, empty for a root folder or an unknown one.
-        /// </summary>
-        public string GetParentGuid(string folderGuid)
-        {
-            lock (m_Lock)
-            {
-                XmlElement folder = FindFolder(folderGuid);
-                if (folder == null)
-                {
-                    return string.Empty;
-                }
-                XmlElement parent = folder.ParentNode as XmlElement;
-                if (parent == null || parent.Name != sFolderElement)
-                {
-                    return string.Empty;
-                }
-                return parent.GetAttribute(XmlConstStringDefine.sLocal_FolderElement_GuidAttribute);
-            }
         }
 
         public string GetFolderNodeAttributeValueByGuid(string folderGuid, string attribute)
@@ -465,28 +435,6 @@ namespace Com.Zenvalor.Phoebe.FManager
                     }
                 }
             }
-        }
-
-        /// <summary>
-        /// Guid of the folder that lists the file, empty when none does.
-        /// </summary>
-        public string GetFolderGuidByFilePath(string filePath)
-        {
-            lock (m_Lock)
-            {
-                if (m_XmlDoc == null)
-                {
-                    return string.Empty;
-                }
-                foreach (XmlElement folder in m_XmlDoc.DocumentElement.GetElementsByTagName(sFolderElement))
-                {
-                    if (FindFile(folder, filePath) != null)
-                    {
-                        return folder.GetAttribute(XmlConstStringDefine.sLocal_FolderElement_GuidAttribute);
-                    }
-                }
-            }
-            return string.Empty;
         }
 
         #endregion

@@ -186,30 +186,6 @@ namespace Com.Zenvalor.Phoebe.FManager
             return path;
         }
 
-        private static XmlDocument LoadOrCreate(string path, string rootName)
-        {
-            XmlDocument doc = new XmlDocument();
-            if (File.Exists(path))
-            {
-                try
-                {
-                    doc.Load(path);
-                    if (doc.DocumentElement != null)
-                    {
-                        return doc;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    PhoebeGlobalTrace.WriteMsgLog("[MyFriendDataOperaion] " + path + ": " + ex.Message, true);
-                }
-            }
-            doc = new XmlDocument();
-            doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
-            doc.AppendChild(doc.CreateElement(rootName));
-            return doc;
-        }
-
         private static void Save(XmlDocument doc, string path)
         {
             PhoebeGlobalUtil.CreateDirectory(Path.GetDirectoryName(path));
@@ -225,7 +201,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             {
                 m_sUserName = userName;
                 m_FriendAlbumDocuments.Clear();
-                m_FriendsDocument = LoadOrCreate(GetUserDirectory(userName) + sFriendsFileName, sFriendsRoot);
+                m_FriendsDocument = XmlHelper.LoadOrCreateXmlDocument(GetUserDirectory(userName) + sFriendsFileName, sFriendsRoot);
                 if (FManagerDatas.s_MyFriendDataSource == null)
                 {
                     FManagerDatas.s_MyFriendDataSource = new MyFriendsDataSource();
@@ -341,7 +317,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             XmlDocument doc;
             if (!m_FriendAlbumDocuments.TryGetValue(friendName, out doc))
             {
-                doc = LoadOrCreate(GetAlbumFilePath(friendName), sAlbumsRoot);
+                doc = XmlHelper.LoadOrCreateXmlDocument(GetAlbumFilePath(friendName), sAlbumsRoot);
                 m_FriendAlbumDocuments[friendName] = doc;
             }
             return doc;

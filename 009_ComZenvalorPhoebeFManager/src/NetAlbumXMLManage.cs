@@ -69,28 +69,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             lock (m_Lock)
             {
                 m_sFilePath = path;
-                XmlDocument doc = new XmlDocument();
-                bool bLoaded = false;
-                if (File.Exists(path))
-                {
-                    try
-                    {
-                        doc.Load(path);
-                        bLoaded = doc.DocumentElement != null;
-                    }
-                    catch (Exception ex)
-                    {
-                        PhoebeGlobalTrace.WriteMsgLog("[NetAlbumXMLManage][LoadNetAlbum] " + path + ": " + ex.Message, true);
-                    }
-                }
-                if (!bLoaded)
-                {
-                    doc = new XmlDocument();
-                    doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
-                    XmlElement root = doc.CreateElement(sRootElementName);
-                    root.SetAttribute(sVersionAttribute, sCurrentVersion);
-                    doc.AppendChild(root);
-                }
+                XmlDocument doc = XmlHelper.LoadOrCreateXmlDocument(path, sRootElementName, sVersionAttribute, sCurrentVersion);
                 m_XmlDocument = doc;
                 m_ObjectManager = new NetAlbumObjectManager(doc.DocumentElement);
             }

@@ -142,26 +142,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             lock (m_Lock)
             {
                 m_sFilePath = path;
-                XmlDocument doc = new XmlDocument();
-                bool bLoaded = false;
-                if (File.Exists(path))
-                {
-                    try
-                    {
-                        doc.Load(path);
-                        bLoaded = doc.DocumentElement != null;
-                    }
-                    catch (Exception ex)
-                    {
-                        PhoebeGlobalTrace.WriteMsgLog("[PaipaiSubjectXMLManage] " + path + ": " + ex.Message, true);
-                    }
-                }
-                if (!bLoaded)
-                {
-                    doc = new XmlDocument();
-                    doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
-                    doc.AppendChild(doc.CreateElement(sRootElement));
-                }
+                XmlDocument doc = XmlHelper.LoadOrCreateXmlDocument(path, sRootElement);
                 m_XmlDocument = doc;
                 foreach (PicType type in Enum.GetValues(typeof(PicType)))
                 {

@@ -88,27 +88,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             lock (m_Lock)
             {
                 m_sFilePath = GetTranJobFilePath(userName);
-                XmlDocument doc = new XmlDocument();
-                bool bLoaded = false;
-                if (File.Exists(m_sFilePath))
-                {
-                    try
-                    {
-                        doc.Load(m_sFilePath);
-                        bLoaded = doc.DocumentElement != null;
-                    }
-                    catch (Exception ex)
-                    {
-                        PhoebeGlobalTrace.WriteMsgLog("[RecoverTranJobDataManager] " + m_sFilePath + ": " + ex.Message, true);
-                    }
-                }
-                if (!bLoaded)
-                {
-                    doc = new XmlDocument();
-                    doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
-                    doc.AppendChild(doc.CreateElement(sRootElement));
-                }
-                m_XmlDocument = doc;
+                m_XmlDocument = XmlHelper.LoadOrCreateXmlDocument(m_sFilePath, sRootElement);
             }
         }
 

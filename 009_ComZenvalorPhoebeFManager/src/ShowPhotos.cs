@@ -63,11 +63,6 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
         }
 
-        public void NotifyBasketChanged()
-        {
-            OnPropertyChanged("HasInBasket");
-        }
-
         protected void OnPropertyChanged(string name)
         {
             PropertyChangedEventHandler handler = PropertyChanged;

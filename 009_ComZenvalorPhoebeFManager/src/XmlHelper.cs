@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using Com.Zenvalor.Phoebe.PhoebeGlobal;
 
 namespace Com.Zenvalor.Phoebe.FManager
 {
@@ -24,10 +25,40 @@ namespace Com.Zenvalor.Phoebe.FManager
                 xmlDoc.Load(path);
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                PhoebeGlobalTrace.WriteMsgLog("[XmlHelper] " + path + ": " + ex.Message, true);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Loads path; a missing or unreadable file gives a new document holding only its root.
+        /// </summary>
+        public static XmlDocument LoadOrCreateXmlDocument(string path, string rootName)
+        {
+            return LoadOrCreateXmlDocument(path, rootName, null, null);
+        }
+
+        /// <summary>
+        /// As above; the root of a new document gets the version attribute when one is given.
+        /// </summary>
+        public static XmlDocument LoadOrCreateXmlDocument(string path, string rootName, string versionAttribute, string version)
+        {
+            XmlDocument doc = new XmlDocument();
+            if (LoadXmlDocument(doc, path) && doc.DocumentElement != null)
+            {
+                return doc;
+            }
+            doc = new XmlDocument();
+            doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
+            XmlElement root = doc.CreateElement(rootName);
+            if (versionAttribute != null)
+            {
+                root.SetAttribute(versionAttribute, version);
+            }
+            doc.AppendChild(root);
+            return doc;
         }
 
         public static string GetAttributeValue(XmlNode node, string name)
