@@ -364,6 +364,7 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         private void AfterInitLeft()
         {
+            TreeParallelChange(OptionsManager.LocalShowType);
             SelectLastAlbum();
             Thread thread = new Thread(new ThreadStart(MainWindow_DoAfterInitDataSource));
             thread.IsBackground = true;

@@ -501,10 +501,13 @@ namespace Com.Zenvalor.Phoebe
             bHaveShowed = true;
 
             // Unless the app was auto-started, this blocks the calling thread until the start-up
-            // data signals ready.
+            // data signals ready, then starts the thread that drains the transfer pools' queues
+            // (the auto-start path starts it itself).
             if (!(Application.Current as PhoebeApp).m_bAutoStart)
             {
                 PhoebeApp.InitDataOnStartEvent.WaitOne();
+                GlobalManager.g_threadsManager.IsBackground = true;
+                GlobalManager.g_threadsManager.Start();
             }
 
             // Queued on the dispatcher so the XML check runs after the current call returns.

@@ -316,12 +316,25 @@ namespace Com.Zenvalor.Phoebe.FManager
         private object m_Lock = new object();
         private PrintProjectStore m_Store = new PrintProjectStore();
         private string m_sFilePath;
-        public PrintProjectDataSource printprojectDS = new PrintProjectDataSource();
+        private PrintProjectDataSource m_DataSource = new PrintProjectDataSource();
 
         internal PrintProjectOperationManager()
         {
             m_sFilePath = PhoebeGlobalUtil.GetExtractDirPath(PhoebeGlobalUtil.GetAppDataPath()) + sPrintProjectFileName;
             Load();
+        }
+
+        /// <summary>
+        /// The left pane's list; a list put here is filled from the project file.
+        /// </summary>
+        public PrintProjectDataSource printprojectDS
+        {
+            get { return m_DataSource; }
+            set
+            {
+                m_DataSource = value;
+                Load();
+            }
         }
 
         public static PrintProjectOperationManager UniqueInstance
