@@ -332,6 +332,11 @@ namespace Com.Zenvalor.Phoebe.Communication
                     ProcessNetAlbumSynToLocalFolder(photoGuid, data, sDownloadPhotoPath);
                     SaveSynXMLByCount(TranType.Download);
                     break;
+                case OperationType.SAVEDIRECTORY2CHOSE:
+                case OperationType.Download_Syn_ToChoseAlbum:
+                    ProcessDownloadToChoseAlbum(data, sDownloadPhotoPath);
+                    SaveSynXMLByCount(TranType.Download);
+                    break;
             }
         }
         private void ProcessDownloadOF(Guid photoGuid, DownloadRequestToResponseData data, string sDownLoadPhotoPath)
@@ -379,6 +384,27 @@ namespace Com.Zenvalor.Phoebe.Communication
             }
 
             NetAlbumDownloadHelperBase.DownloadToLocalAddPhotoToRight(data.m_lAlbumID, data.m_sTag, sDownLoadPhotoPath, (int)SyncStatesEnum.Synchronizating, data.m_lPhotoID);
+        }
+        /// <summary>
+        /// The downloaded file joins the curated album (m_sTag is its guid). On a sync from its bound
+        /// album the file keeps the net photo's id and both are synced.
+        /// </summary>
+        private void ProcessDownloadToChoseAlbum(DownloadRequestToResponseData data, string sDownLoadPhotoPath)
+        {
+            NetAlbumDataOperations.ModifyNetAlbumPhotoNodeAttribute(data.m_lPhotoID, XmlConstStringDefine.sNet_PhotoElement_OFCACHEAttribute, sDownLoadPhotoPath);
+            ChoseAlbumDataOperations.AddChoseFileNode(data.m_sTag, sDownLoadPhotoPath, true);
+            if (data.m_OperationType == OperationType.Download_Syn_ToChoseAlbum)
+            {
+                NetAlbumDataOperations.ModifyPhotoSynState(data.m_lPhotoID, SyncStatesEnum.SYNC_STATE_SYNCED);
+                ChoseAlbumDataOperations.ModifyChoseFileSynInfo(data.m_sTag, sDownLoadPhotoPath, data.m_lPhotoID, SyncStatesEnum.SYNC_STATE_SYNCED, true);
+                NetAlbumDataOperations.MaintainNetAlbumSynState(data.m_lAlbumID);
+                SynCommonUtil.UpdateSynCheck(data.m_sTag, AlbumType.ChoseAlbum);
+            }
+            else
+            {
+                ChoseAlbumDataOperations.MaintainChoseAlbumSynState(data.m_sTag);
+                ChoseAlbumDataOperations.ChoseAlbumXMLSave();
+            }
         }
         #endregion
         public void DownLoadPhotoFromAlbum(long albumID, string targetPath, OperationType operationType, string infoTag)
@@ -503,6 +529,11 @@ namespace Com.Zenvalor.Phoebe.Communication
                     break;
                 case OperationType.NetAlbumSynToLocal:
                     ProcessNetAlbumSynToLocalFolder(photoGuid, data, sDownloadPhotoPath);
+                    SaveSynXMLByCount(TranType.Download);
+                    break;
+                case OperationType.SAVEDIRECTORY2CHOSE:
+                case OperationType.Download_Syn_ToChoseAlbum:
+                    ProcessDownloadToChoseAlbum(data, sDownloadPhotoPath);
                     SaveSynXMLByCount(TranType.Download);
                     break;
                 default:

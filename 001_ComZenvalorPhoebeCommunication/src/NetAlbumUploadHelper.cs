@@ -1478,8 +1478,6 @@ namespace Com.Zenvalor.Phoebe.Communication
                 case OperationType.BasketUploadPhoto:
                     BasketUploadPhotoProcess(args, photoUpdateResult, mfCachePath);
                     break;
-				case OperationType.SAVEDIRECTORY2CHOSE:
-				case OperationType.Download_Syn_ToChoseAlbum:
 				case OperationType.DELETEPHOTOFORSYNCHRONIZATIONCHOSE:
 				case OperationType.MODIFYPHOTOFORSYNCHRONIZATIONFROMCHOSE:
 				case OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE:
@@ -1983,7 +1981,9 @@ namespace Com.Zenvalor.Phoebe.Communication
 				mfCachePath = args.m_sUploadFilePath;
 			}
 
-			if (OperationType.ModifyLocalFileSynToNetAlbum == args.m_OperationType)
+			// A changed photo of a bound folder or of a curated album (m_sTag is its guid).
+			bool bLocal = (OperationType.ModifyLocalFileSynToNetAlbum == args.m_OperationType);
+			if (bLocal || OperationType.MODIFYPHOTOFORSYNCHRONIZATIONFROMCHOSE == args.m_OperationType)
 			{
 				// When the server returns the same photo id, the old entry's local path is updated
 				// and it is removed from the shown list before it is added again.
@@ -2023,11 +2023,17 @@ namespace Com.Zenvalor.Phoebe.Communication
 
 				UpdatePhotoToRight( args.m_albumID, mfCachePath, 1, photoUpdateResult.Id, args.m_iPhotoSeqIndex);
 
-				LocalFolderDataOperations.MofidyLocalFileSynInfo(args.m_sTag, args.m_sUploadFilePath, photoID, SyncStatesEnum.SYN_FILE_LOCAL, true, true);
+				if (bLocal)
+				{
+					LocalFolderDataOperations.MofidyLocalFileSynInfo(args.m_sTag, args.m_sUploadFilePath, photoID, SyncStatesEnum.SYN_FILE_LOCAL, true, true);
+					SetSynInfoLocalToNetAlbum(args.m_albumID, args.m_sTag);
+				}
+				else
+				{
+					ChoseAlbumDataOperations.ModifyChoseFileSynInfo(args.m_sTag, args.m_sUploadFilePath, photoID, SyncStatesEnum.SYN_FILE_LOCAL, true);
+				}
 				UploadProcessTranJobUI(photoGuid, photoUpdateResult.Id , args.m_albumID);
 				System.GC.Collect();
-
-				SetSynInfoLocalToNetAlbum(args.m_albumID, args.m_sTag);
 			}
 
 			UploadProcessUI();
@@ -2120,7 +2126,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 			if (IsFileCountToBigByCreateAlbum(fileList.Length))
 				return;
 
-			CreateAlbumToUpload(fileList, OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE, UploadPhotoType.FILEUPLOADTOALBUMFROMCHOSE, false, sAlbumName,
+			CreateAlbumToUpload(fileList, OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE, UploadPhotoType.PRINT, false, sAlbumName,
 				ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(choseGuid, XmlConstStringDefine.sChose_AlbumElement_DescAttribute),
 				sPassword, "ChoseSynToNet", choseGuid);
 		}

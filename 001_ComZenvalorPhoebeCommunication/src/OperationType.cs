@@ -56,25 +56,6 @@ namespace Com.Zenvalor.Phoebe.Communication
         DELETEPHOTOFORSYNCHRONIZATIONCHOSE,     // 选集同步 删除网络照片
         MODIFYPHOTOFORSYNCHRONIZATIONFROMCHOSE, // 选集同步 修改的照片
         NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE,    // 选集同步 新增的照片
-        /// <summary>
-        /// Kinds of saved transfer jobs that the start-up recovery reads back.
-        /// </summary>
-        UP_FOLDER_PIC,
-        UP_SPECIAL_FOLDER_PIC,
-        MODIFY_UP_SPECIAL_FOLDER_PIC,
-        ADD_WATER_UP_SPECIAL_FOLDER_PIC,
-        ADD_WATER_UP_FOLDER_PIC,
-        UP_SYN_FOLDER_PIC,
-        MODIFY_UP_ALBUM_COVER,
-        SHARE_UP_UP_SPECIAL_FOLDER_PIC,
-        UP_SHARED_ALBUM_PIC,
-        MODIFY_UP_SYN_FOLDER_PIC,
-        DOWN_ALBUM_PIC,
-        DOWN_YUN_ALBUM_PIC,
-        MODIFY_UP_YUN_ALBUM_COVER,
-        ADD_WATER_UP_YUN_FOLDER_PIC,
-        SHARE_UP_UP_YUN_FOLDER_PIC,
-        UP_YUN_SHARED_ALBUM_PIC,
         None
     }
 }

@@ -1333,9 +1333,8 @@ namespace Com.Zenvalor.Phoebe.Communication
                         if (photoItem != null && photoItem.oriFilaPath != null && photoItem.oriFilaPath != string.Empty)
                         {
                             m_SaveMergedPhotoOriPath = photoItem.oriFilaPath;
-                            PhoebeGlobalImage.MergeBitmaps(PhoebeGlobalUtil.GetAppPath() + @"\sysimage\PrintCover.jpg", photoItem.oriFilaPath,
-                                                          m_SaveMergedPhoto, 14, 13, 77, 52);
-                            return true;
+                            return PhoebeGlobalImage.MergeBitmaps(PhoebeGlobalUtil.GetAppPath() + @"\sysimage\PrintCover.jpg", photoItem.oriFilaPath,
+                                                                 m_SaveMergedPhoto, 14, 13, 77, 52);
                         }
                     }
                 }

@@ -853,7 +853,7 @@ namespace Com.Zenvalor.Phoebe{
                 string[] p_filesToSynToNetAlbum = new string[p_a_NewFilePhoebeList.Count];
                 p_a_NewFilePhoebeList.CopyTo(p_filesToSynToNetAlbum);
 
-                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(p_filesToSynToNetAlbum, albumID, OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE, UploadPhotoType.FILEUPLOADTOALBUMFROMCHOSE, new Guid(choseGuid), new AddWaterMarkArgs(false), false);
+                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(p_filesToSynToNetAlbum, albumID, OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE, UploadPhotoType.PRINT, new Guid(choseGuid), new AddWaterMarkArgs(false), false);
             }//if
 
             //设置云相册的选集Guid

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Windows;
+using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 
 namespace Com.Zenvalor.Phoebe
@@ -47,6 +48,9 @@ namespace Com.Zenvalor.Phoebe
             {
                 Application.Current.Shutdown();
             }
+            // Unlike a normal exit, the unfinished transfers are kept for the next start: the
+            // store is written again after ExitProcess deleted its file.
+            FileManager.UniqueInstance.m_RecoverTranJobDataManager.SaveTranJobXML();
         }
     }
 }

@@ -1597,7 +1597,7 @@ namespace Com.Zenvalor.Phoebe
 
                 // used by add watermark function, 2010-12-11
                 // do not add watermark when syn local folder to net album, just upload them
-                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(addUrl, albumID, OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.FromLocalFolder, new Guid(folderGuid), new AddWaterMarkArgs(false), IsBat);
+                NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(addUrl, albumID, OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.PRINT, new Guid(folderGuid), new AddWaterMarkArgs(false), IsBat);
             }
 
             //add 2011-06-21, to set folder's syn checked with current selected album type

@@ -307,7 +307,7 @@ namespace Com.Zenvalor.Phoebe
                 long selectedAlbumID = GlobalManager.g_NetAlbumManage.SelectedAlbumID;
                 if (selectedAlbumID > 0)
                 {
-                    NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(filePathList, selectedAlbumID, OperationType.RightDragFromOutAddFile, UploadPhotoType.DragOutFileToMainWnd, Guid.Empty, param, false);
+                    NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(filePathList, selectedAlbumID, OperationType.RightDragFromOutAddFile, OptionsManager.Upload_DefaultType, Guid.Empty, param, false);
                 }
                 else
                 {
@@ -319,7 +319,7 @@ namespace Com.Zenvalor.Phoebe
                     {
                         PART_MyAlbumsControl.NetAlbumListBox.SelectedItem = PART_MyAlbumsControl.NetAlbumListBox.Items.GetItemAt(0);
                         selectedAlbumID = ((NetAlbumDataInfo)PART_MyAlbumsControl.NetAlbumListBox.SelectedItem).NetAlbumIDProperty;
-                        NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(filePathList, selectedAlbumID, OperationType.RightDragFromOutAddFile, UploadPhotoType.DragOutFileToMainWnd, Guid.Empty, param, false);
+                        NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(filePathList, selectedAlbumID, OperationType.RightDragFromOutAddFile, OptionsManager.Upload_DefaultType, Guid.Empty, param, false);
                     }
                 }
             }

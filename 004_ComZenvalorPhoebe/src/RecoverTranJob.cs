@@ -277,48 +277,22 @@ namespace Com.Zenvalor.Phoebe
             if (opDataManager == null)
             {
                 opDataManager = new OperationTranDataManager(data.OperationGuid);
-                // Only a new manager gets its type from the saved integer. Download and cloud
-                // operation types, and any unknown value, leave before Add, so such a job is never
-                // registered or queued.
-                switch (data.OperationType)
+                // Only a new manager gets its type from the saved integer, the OperationType the
+                // upload was started with. Print, download and any unknown value leave before Add,
+                // so such a job is never registered or queued.
+                switch ((OperationType)data.OperationType)
                 {
-                    case (int)OperationType.UP_FOLDER_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.UP_FOLDER_PIC;
+                    case OperationType.LocalFileUpdateByNewAlbum:
+                    case OperationType.LocalFileUpdateBySelectAlbum:
+                    case OperationType.SynNotBindLocalByNewAlbum:
+                    case OperationType.AddLocalFileSynToNetAlbum:
+                    case OperationType.RightDragFromOutAddFile:
+                    case OperationType.BasketUploadPhoto:
+                    case OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE:
+                    case OperationType.ModifyLocalFileSynToNetAlbum:
+                    case OperationType.MODIFYPHOTOFORSYNCHRONIZATIONFROMCHOSE:
+                        opDataManager.OperationTypeProperty = (OperationType)data.OperationType;
                         break;
-                    case (int)OperationType.UP_SPECIAL_FOLDER_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.UP_SPECIAL_FOLDER_PIC;
-                        break;
-                    case (int)OperationType.MODIFY_UP_SPECIAL_FOLDER_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.MODIFY_UP_SPECIAL_FOLDER_PIC;
-                        break;
-                    case (int)OperationType.ADD_WATER_UP_SPECIAL_FOLDER_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.ADD_WATER_UP_SPECIAL_FOLDER_PIC;
-                        break;
-                    case (int)OperationType.ADD_WATER_UP_FOLDER_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.ADD_WATER_UP_SPECIAL_FOLDER_PIC;
-                        break;
-                    case (int)OperationType.UP_SYN_FOLDER_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.UP_SYN_FOLDER_PIC;
-                        break;
-                    case (int)OperationType.MODIFY_UP_ALBUM_COVER:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.MODIFY_UP_ALBUM_COVER;
-                        break;
-                    case (int)OperationType.SHARE_UP_UP_SPECIAL_FOLDER_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.SHARE_UP_UP_SPECIAL_FOLDER_PIC;
-                        break;
-                    case (int)OperationType.UP_SHARED_ALBUM_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.UP_SHARED_ALBUM_PIC;
-                        break;
-                    case (int)OperationType.MODIFY_UP_SYN_FOLDER_PIC:
-                        opDataManager.OperationTypeProperty = Communication.OperationType.MODIFY_UP_SYN_FOLDER_PIC;
-                        break;
-                    case (int)OperationType.DOWN_ALBUM_PIC:
-                    case (int)OperationType.DOWN_YUN_ALBUM_PIC:
-                    case (int)OperationType.MODIFY_UP_YUN_ALBUM_COVER:
-                    case (int)OperationType.ADD_WATER_UP_YUN_FOLDER_PIC:
-                    case (int)OperationType.SHARE_UP_UP_YUN_FOLDER_PIC:
-                    case (int)OperationType.UP_YUN_SHARED_ALBUM_PIC:
-                        return;
                     default:
                         return;
                 }
@@ -328,17 +302,14 @@ namespace Com.Zenvalor.Phoebe
             // new Guid throws FormatException if the saved TranJobGuid is not a valid GUID string,
             // and that exception is not caught here.
             UploadTranDataInfo info = new UploadTranDataInfo(new Guid(data.TranJobGuid), data.FilePath, UploadOperationType.NormalUpload);                   
-            if (data.UploadType == (int)PhoebeGlobal.UploadPhotoType.MODIFY_UP_SPECIAL_TYPE)
+            // The quality the upload was started with; a job saved without one is sent as COMMON.
+            if (data.UploadType == (int)PhoebeGlobal.UploadPhotoType.UPLOAD_NONE)
             {
-                info.UploadPhotoTypeProperty = PhoebeGlobal.UploadPhotoType.MODIFY_UP_SPECIAL_TYPE;
-            }
-            else if (data.UploadType == 0)
-            {
-                info.UploadPhotoTypeProperty = PhoebeGlobal.UploadPhotoType.MODIFY_UP_SPECIAL_TYPE;
+                info.UploadPhotoTypeProperty = PhoebeGlobal.UploadPhotoType.COMMON;
             }
             else
             {
-                info.UploadPhotoTypeProperty = PhoebeGlobal.UploadPhotoType.MODIFY_UP_SPECIAL_TYPE;
+                info.UploadPhotoTypeProperty = (PhoebeGlobal.UploadPhotoType)data.UploadType;
             }
             info.AlbumIDProperty = data.AlbumID;
             info.FolderGuidProperty = data.FolderGuid;
@@ -448,23 +419,22 @@ namespace Com.Zenvalor.Phoebe
             {
                 foreach(OperationTranDataManager tranDataManager in GlobalTranDataManager.UniqueInstance.OperationTranDataDic.Values)
                 {
-                    // Synced-folder uploads go through the modify-sync path, the other listed
-                    // upload types go through the album upload path, and any other type is left
-                    // untouched.
+                    // Changed photos of a bound folder or curated album go through the modify-sync
+                    // path, the other recovered uploads through the album upload path, and any other
+                    // type is left untouched.
                     switch(tranDataManager.OperationTypeProperty)
                     {
-                        case Communication.OperationType.UP_FOLDER_PIC:
-                        case Communication.OperationType.UP_SPECIAL_FOLDER_PIC:
-                        case Communication.OperationType.MODIFY_UP_SPECIAL_FOLDER_PIC:
-                        case Communication.OperationType.ADD_WATER_UP_SPECIAL_FOLDER_PIC:
-                        case Communication.OperationType.ADD_WATER_UP_FOLDER_PIC:
-                        case Communication.OperationType.MODIFY_UP_ALBUM_COVER:
-                        case Communication.OperationType.SHARE_UP_UP_SPECIAL_FOLDER_PIC:
-                        case Communication.OperationType.UP_SHARED_ALBUM_PIC:
+                        case OperationType.LocalFileUpdateByNewAlbum:
+                        case OperationType.LocalFileUpdateBySelectAlbum:
+                        case OperationType.SynNotBindLocalByNewAlbum:
+                        case OperationType.AddLocalFileSynToNetAlbum:
+                        case OperationType.RightDragFromOutAddFile:
+                        case OperationType.BasketUploadPhoto:
+                        case OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE:
                             NetAlbumUploadHelper.UniqueInstance.ExecuteUploadPhotosToAlbum(tranDataManager);
                             break;
-                        case Communication.OperationType.UP_SYN_FOLDER_PIC:
-                        case Communication.OperationType.MODIFY_UP_SYN_FOLDER_PIC:
+                        case OperationType.ModifyLocalFileSynToNetAlbum:
+                        case OperationType.MODIFYPHOTOFORSYNCHRONIZATIONFROMCHOSE:
                             NetAlbumUploadHelper.UniqueInstance.ExecuteUploadModifySynPhotosToAlbum(tranDataManager);
                             break;
                         default:

@@ -74,10 +74,6 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         COMMON = 1,
         PRINT = 2,
         AnonymityPrintPhoto = 3,
-        MODIFY_UP_SPECIAL_TYPE = 4,
-        DragOutFileToMainWnd = 5,
-        FILEUPLOADTOALBUMFROMCHOSE = 6,
-        FromLocalFolder = 7,
         ORIGINAL = 8
     }
 

@@ -46,8 +46,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             m_SaveAsButtonItem = this.FindName("PART_SaveAsBtn") as ButtonItem;
             m_UndoButtonItem = this.FindName("PART_UnDoBtn") as ButtonItem;
             m_RedoButtonItem = this.FindName("PART_ReDoBtn") as ButtonItem;
-            m_OperationHistoryButtonItem = this.FindName("PART_SaveBtn") as ButtonItem;
-            m_OrginPhotoButtonItem = this.FindName("PART_OperationHistoryBtn") as ButtonItem;
+            m_OperationHistoryButtonItem = this.FindName("PART_OperationHistoryBtn") as ButtonItem;
+            m_OrginPhotoButtonItem = this.FindName("PART_OrginPhotoBtn") as ButtonItem;
             m_CompareButtonItem = this.FindName("PART_ComparePhotoBtn") as ButtonItem;
             m_BatOperation = this.FindName("PART_BatOperationBtn") as ButtonItem;
             // Loaded is subscribed on every template application. The handler only sets a flag, so

@@ -45,17 +45,6 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private PrintUploadArgs m_printuploadEvent = new PrintUploadArgs(DateTime.Now.ToString(), PrintUploadDest.QU_DONT_UPLOAD);
 
-        //添加ListView列元素
-        private enum PriceInfoListViewItemIndex
-        {
-            head = 0,
-            six,
-            fullsix,
-            seven,
-            eight,
-            ten
-        };
-
         //构造函数
         public PrintSetUpWindow(bool bContainAllNetPhoto, int paperParam, PrintListParam printListParam, PrintInfoDataSource printInfoDataSource)
         {
@@ -328,9 +317,6 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
             try
             {
-                // Row 0 (head) is a header row: its PaperPrice shows the brand's unit price label,
-                // and the loop begins at row 1.
-                RulyPrice systemPrice = PriceInfo_ListView.Items[(int)PriceInfoListViewItemIndex.head] as RulyPrice;
                 //ListView控件项数量
                 int count = PriceInfo_ListView.Items.Count;
 
@@ -339,7 +325,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 double s_iPrice = 0.0;
 
                 //刷新ListView控件全部数据
-                for (int i = (int)PriceInfoListViewItemIndex.six; i < count; ++i)
+                for (int i = 0; i < count; ++i)
                 {
                     //选中不同纸张类型后，相应价格
                     foreach (var item in FManagerDatas.sg_PhotoPrintParamItemList)
@@ -349,12 +335,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                             if(paperType == PaperType.Type_Kodak)
                             {
                                 s_iPrice = (double)item.PriceKodak;
-                                systemPrice.PaperPrice = PhoebeGlobalUtil.GetStringByID("SID_Print_UnitPrice_Kodak");
                             }
                             else
                             {
                                 s_iPrice = (double)item.PriceFuji;
-                                systemPrice.PaperPrice = PhoebeGlobalUtil.GetStringByID("SID_Print_UnitPrice_Fuji");
                             }
                         }
                     }
@@ -371,6 +355,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
                 if(m_printInfoDataSourceTemp != null)
                 {
+                    // Every row is a size: the brand's unit price label goes on the data source.
+                    m_printInfoDataSourceTemp.PhotoPaper = PhoebeGlobalUtil.GetStringByID(paperType == PaperType.Type_Kodak ? "SID_Print_UnitPrice_Kodak" : "SID_Print_UnitPrice_Fuji");
                     m_printInfoDataSourceTemp.TotalPrice = string.Format("{0}{1}", price, PhoebeGlobalUtil.GetStringByID("SID_Print_Yuan"));
                 }
             }
@@ -719,6 +705,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         public PrintListParam GetParam()
         {
+            if (KeDa_Rbtn.IsChecked == true)
+            {
+                PrintInchParam.papertype = PaperType.Type_Kodak;
+            }
+            else
+            {
+                PrintInchParam.papertype = PaperType.Type_Fuji;
+            }
+
             if (RB_AcceptAdjust.IsChecked == false)
             {
                 PrintInchParam.bColorCorrection = false;

@@ -495,20 +495,24 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// Keeps the project as the caller left it after taking photos out, with its totals recounted.
+        /// Takes every product of the photo out of the project and recounts its totals.
         /// </summary>
-        public void DeletePhotoinPrintProject(string projectID, PrintProjectXML data)
+        public void DeletePhotoinPrintProject(string photoPath, PrintProjectXML data)
         {
             lock (m_Lock)
             {
-                PrintProjectXML project = GetProjectByID(projectID);
-                if (project == null || data == null)
+                if (data == null)
                 {
                     return;
                 }
-                project.Copy(data);
-                project.guid = projectID;
-                project.UpdateTotals();
+                foreach (PrintPhotoCart cart in data.Carts)
+                {
+                    cart.m_printphotoproducts.RemoveAll(delegate(PrintPhotoProduct product)
+                    {
+                        return string.Equals(product.oriFilaPath, photoPath, StringComparison.OrdinalIgnoreCase);
+                    });
+                }
+                data.UpdateTotals();
                 Save();
             }
         }

@@ -57,10 +57,12 @@ namespace Phoebe.Tests
         /// <summary>
         /// What RecoverTranJob does at start after login: Init finds the user's saved jobs, then
         /// StartTranJob (whose prompts are WPF) reads them back and prepares each upload under its
-        /// operation; uploads whose file is gone are left out.
+        /// operation. The jobs are saved as the upload helper saves them (InitTranData,
+        /// CheckUploadsPhotosData, AddRecoverTranJob); uploads whose file is gone and print uploads
+        /// are left out.
         /// </summary>
         [Fact]
-        public void Recovery_SavedUploadsFound_AndRebuiltUnderTheirOperation()
+        public void Recovery_UploadsSavedByTheProgram_RebuiltWithTheirTypeAndQuality()
         {
             RecoverTranJobDataManager store = FileManager.UniqueInstance.m_RecoverTranJobDataManager;
             AccountInfo.m_sFullusername = "bob";
@@ -74,14 +76,15 @@ namespace Phoebe.Tests
 
             string photo = Path.Combine(m_sDataPath, "a.jpg");
             File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
-            Guid opGuid = Guid.NewGuid();
             Guid folderGuid = Guid.NewGuid();
-            Guid jobGuid = Guid.NewGuid();
-            store.AddUploadTranJobElement(jobGuid.ToString(), opGuid.ToString(), photo, (int)OperationType.UP_SPECIAL_FOLDER_PIC,
-                41, (int)UploadPhotoType.COMMON, 0, folderGuid.ToString(), 640, 480, 1, @"C:\marks\logo.png");
-            store.AddUploadTranJobElement(Guid.NewGuid().ToString(), opGuid.ToString(), Path.Combine(m_sDataPath, "gone.jpg"),
-                (int)OperationType.UP_SPECIAL_FOLDER_PIC, 41, (int)UploadPhotoType.COMMON, 0, folderGuid.ToString(), 10, 10, -1, "");
+            AddWaterMarkArgs mark = new AddWaterMarkArgs(true);
+            mark.m_WaterMarkParam.WatermarkType = WATERMARKTYPE.WORD;
+            mark.m_WaterMarkParam.WordOrPicPath = "bob";
+            UploadTranDataInfo synced = SaveUpload(OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.PRINT, photo, folderGuid, mark);
+            UploadTranDataInfo gone = SaveUpload(OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.PRINT, Path.Combine(m_sDataPath, "gone.jpg"), folderGuid, null);
+            UploadTranDataInfo print = SaveUpload(OperationType.PrintPhoto, UploadPhotoType.ORIGINAL, photo, Guid.Empty, null);
             store.SaveTranJobXML();
+            GlobalTranDataManager.UniqueInstance.RemoveAll();
 
             RecoverTranJob recover = new RecoverTranJob();
             Assert.True(recover.Init());
@@ -93,18 +96,31 @@ namespace Phoebe.Tests
                 prepare.Invoke(recover, new object[] { data });
             }
 
-            OperationTranDataManager op = GlobalTranDataManager.UniqueInstance.Find(opGuid);
-            Assert.NotNull(op);
-            Assert.Equal(OperationType.UP_SPECIAL_FOLDER_PIC, op.OperationTypeProperty);
-            Assert.Equal(1, op.TranDataCount);
-            UploadTranDataInfo info = (UploadTranDataInfo)op.Find(jobGuid);
+            OperationTranDataManager op = GlobalTranDataManager.UniqueInstance.Find(synced.OperationGuidProperty);
+            Assert.Equal(OperationType.AddLocalFileSynToNetAlbum, op.OperationTypeProperty);
+            Assert.Null(GlobalTranDataManager.UniqueInstance.Find(gone.OperationGuidProperty));
+            Assert.Null(GlobalTranDataManager.UniqueInstance.Find(print.OperationGuidProperty));
+            UploadTranDataInfo info = (UploadTranDataInfo)op.Find(synced.GuidProperty);
+            Assert.Equal(UploadPhotoType.PRINT, info.UploadPhotoTypeProperty);
             Assert.Equal(photo, info.FilePathProperty);
             Assert.Equal(41, info.AlbumIDProperty);
             Assert.Equal(folderGuid, info.FolderGuidProperty);
-            Assert.Equal(640, info.WidthProperty);
             Assert.True(info.m_AddWaterMarkParam.m_IsAddWaterMark);
-            Assert.Equal(WATERMARKTYPE.PIC_WATERMARK, info.m_AddWaterMarkParam.m_WaterMarkParam.WatermarkType);
-            Assert.Equal(@"C:\marks\logo.png", info.m_AddWaterMarkParam.m_WaterMarkParam.WordOrPicPath);
+            Assert.Equal("bob", info.m_AddWaterMarkParam.m_WaterMarkParam.WordOrPicPath);
+        }
+
+        private static UploadTranDataInfo SaveUpload(OperationType opType, UploadPhotoType uploadType, string file, Guid folderGuid, AddWaterMarkArgs mark)
+        {
+            OperationTranDataManager op = new OperationTranDataManager(Guid.NewGuid(), uploadType);
+            op.OperationTypeProperty = opType;
+            UploadTranDataInfo info = new UploadTranDataInfo(Guid.NewGuid(), file, UploadOperationType.NormalUpload);
+            info.UploadPhotoTypeProperty = uploadType;
+            info.m_AddWaterMarkParam = mark;
+            op.Add(info);
+            GlobalTranDataManager.UniqueInstance.Add(op);
+            op.SetUploadTranDataInfo(41, folderGuid);
+            info.AddRecoverTranJob();
+            return info;
         }
     }
 

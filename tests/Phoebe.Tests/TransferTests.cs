@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -218,6 +219,62 @@ namespace Phoebe.Tests
             PELVITIXCommunication.UniqueInstance.SendProjectXMLInfobyUser(delegate (Guid g, ResponseData r, string t) { reply.Set(r); },
                 delegate (Guid g, ErrorCode e, RequestData r, string t) { reply.Fail(e); }, param);
             return Encoding.UTF8.GetString(PELVITIXCommunication.UniqueInstance.DecompressByteArray(reply.Wait()));
+        }
+    }
+
+    /// <summary>
+    /// A finished download of a net → curated album sync, as the download helper's completion
+    /// (ProcessDownloadPhotoSuccessByURL) handles it; the transfer itself can't run here (WPF).
+    /// </summary>
+    [Collection("AppDataFolder")]
+    public class ChoseAlbumDownloadTests : IDisposable
+    {
+        private string m_sDataPath;
+
+        public ChoseAlbumDownloadTests()
+        {
+            m_sDataPath = PhoebeGlobalTests.UseTempDataFolders();
+            FManagerDatas.m_ChoseAlbumXMLManage.LoadChoseAlbumXML(m_sDataPath);
+            NetAlbumDataOperations.LoadXMLToInitNetAlbumDataSource("dora");
+        }
+
+        public void Dispose()
+        {
+            FManagerDatas.m_NetAlbumXMLManage.SetXmlDocumentNull();
+            try
+            {
+                Directory.Delete(m_sDataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void SyncDownload_JoinsTheCuratedAlbum_WithTheNetPhotoId_AndBothAreSynced()
+        {
+            string chose = ChoseAlbumDataOperations.AddChoseAlbum("Picks", "");
+            NetAlbumDataOperations.AddNetAlbumNode(7, "Trip", "", 0, 0, "", 1, 1, 1);
+            NetAlbumDataOperations.ModifyNetAlbumNodeAttribute(7, XmlConstStringDefine.sNet_AlbumElement_SynChoseGuidAttribute, chose);
+            ChoseAlbumDataOperations.ModifyChoseAlbumNodeSyn(chose, 7, SyncStatesEnum.NotSync, false);
+            NetAlbumDataOperations.AddPhoto(7, 71, SyncStatesEnum.NotSync, "", "", "", "", "", "", "", 1, 1, "", "", 1);
+            string synced = Path.Combine(m_sDataPath, "71.jpg");
+            string dropped = Path.Combine(m_sDataPath, "72.jpg");
+
+            MethodInfo done = typeof(NetAlbumDownloadHelper).GetMethod("ProcessDownloadPhotoSuccessByURL", BindingFlags.NonPublic | BindingFlags.Instance);
+            done.Invoke(NetAlbumDownloadHelper.UniqueInstance, new object[] { Guid.NewGuid(),
+                new DownloadRequestToResponseData(Guid.NewGuid(), OperationType.Download_Syn_ToChoseAlbum, 7, 71, synced, chose), synced });
+
+            Assert.Equal(new string[] { synced }, ChoseAlbumDataOperations.GetChoseFileNodeAttributeArray(chose, XmlConstStringDefine.sChose_FileElement_FullPathAttribute));
+            Assert.Equal("71", ChoseAlbumDataOperations.GetChoseFileNodeAttribute(synced, XmlConstStringDefine.sChose_FileElement_PhotoIDAttribute));
+            Assert.Equal(((int)SyncStatesEnum.SYNC_STATE_SYNCED).ToString(), ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(chose, XmlConstStringDefine.sChose_AlbumElement_SynStateAttribute));
+            Assert.Equal((int)SyncStatesEnum.SYNC_STATE_SYNCED, NetAlbumDataOperations.GetAlbumSynState(7));
+
+            // A photo dragged onto the album joins it as a new file, its net id not kept.
+            done.Invoke(NetAlbumDownloadHelper.UniqueInstance, new object[] { Guid.NewGuid(),
+                new DownloadRequestToResponseData(Guid.NewGuid(), OperationType.SAVEDIRECTORY2CHOSE, 7, 71, dropped, chose), dropped });
+            Assert.Equal(2, ChoseAlbumDataOperations.GetFileCountByChoseGuid(chose));
+            Assert.Equal("0", ChoseAlbumDataOperations.GetChoseFileNodeAttribute(dropped, XmlConstStringDefine.sChose_FileElement_PhotoIDAttribute));
         }
     }
 }

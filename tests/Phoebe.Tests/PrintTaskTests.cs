@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+using Com.Zenvalor.Phoebe.Communication;
+using Com.Zenvalor.Phoebe.FManager;
+using Com.Zenvalor.Phoebe.PhoebeGlobal;
+using Xunit;
+
+namespace Phoebe.Tests
+{
+    // 001's PrintTask, queued by the print view's Print button. Its steps run on the task's thread
+    // and go to the print service; the tests call the steps that shape what is sent, on a task
+    // prepared as PerformTask prepares it (the final project, a copy of the stored one).
+    [Collection("AppDataFolder")]
+    public class PrintTaskTests : IDisposable
+    {
+        private string m_sDataPath;
+
+        public PrintTaskTests()
+        {
+            m_sDataPath = Path.Combine(Path.GetTempPath(), "printtask_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(m_sDataPath, "temp"));
+            typeof(PhoebeGlobalUtil).GetField("s_AppDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_sDataPath);
+        }
+
+        public void Dispose()
+        {
+            FManagerDatas.sg_PhotoPrintParamItemList = null;
+            try
+            {
+                Directory.Delete(m_sDataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private static PrintPhotoProduct Product(string path, int count, string url)
+        {
+            PrintPhotoProduct product = new PrintPhotoProduct();
+            product.oriFilaPath = path;
+            product.size = (int)PhotoSize.Type_SixInch;
+            product.count = count;
+            product.info.pages.pageinfo.image.OFURL = url;
+            return product;
+        }
+
+        private static PrintTask Prepare(PrintProjectXML project)
+        {
+            PrintUploadArgs args = new PrintUploadArgs("album", PrintUploadDest.QU_DONT_UPLOAD);
+            args.UploadOriPhoto = UploadPhotoType.UPLOAD_NONE;
+            PrintTask task = new PrintTask(args, project);
+            PrintProjectXML final = new PrintProjectXML();
+            final.Copy(project);
+            typeof(PrintTask).GetField("m_finalPrintProject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(task, final);
+            return task;
+        }
+
+        [Fact]
+        public void Preview_IsThePhotoMergedOntoTheShippedCover()
+        {
+            // PrintTask.MergePhoto hands these arguments to MergeBitmaps; it is not called here
+            // because its paths are joined with backslashes, which Mono's GDI+ does not read.
+            string photoPath = Path.Combine(m_sDataPath, "red.jpg");
+            using (Bitmap photo = new Bitmap(40, 30, PixelFormat.Format24bppRgb))
+            {
+                using (Graphics g = Graphics.FromImage(photo))
+                {
+                    g.Clear(Color.Red);
+                }
+                photo.Save(photoPath, ImageFormat.Jpeg);
+            }
+            string cover = Path.Combine(Path.Combine(PhoebeGlobalUtil.GetAppPath(), "SysImage"), "PrintCover.jpg");
+            string preview = Path.Combine(Path.Combine(m_sDataPath, "temp"), "task.jpg");
+
+            Assert.True(PhoebeGlobalImage.MergeBitmaps(cover, photoPath, preview, 14, 13, 77, 52));
+            using (Bitmap merged = new Bitmap(preview))
+            {
+                // The cover keeps its size and its white border; the photo fills the frame at 14,13.
+                Assert.Equal(105, merged.Width);
+                Assert.Equal(78, merged.Height);
+                Color border = merged.GetPixel(4, 4);
+                Color inside = merged.GetPixel(50, 40);
+                Assert.True(border.R > 240 && border.G > 240 && border.B > 240);
+                Assert.True(inside.R > 200 && inside.G < 60 && inside.B < 60);
+            }
+        }
+
+        [Fact]
+        public void PhotoThatFailedToUpload_LeavesTheProjectAndItsTotals()
+        {
+            PhotoPrintParamItem six = new PhotoPrintParamItem();
+            six.PrintParamPhotoSize = PhotoSize.Type_SixInch;
+            six.PriceFuji = 0.8;
+            six.PriceKodak = 0.9;
+            FManagerDatas.sg_PhotoPrintParamItemList = new List<PhotoPrintParamItem> { six };
+
+            PrintProjectXML project = new PrintProjectXML();
+            project.guid = Guid.NewGuid().ToString();
+            PrintPhotoCart cart = new PrintPhotoCart();
+            cart.size = (int)PhotoSize.Type_SixInch;
+            cart.m_printphotoproducts.Add(Product(@"C:\pics\sent.jpg", 2, "photo.example/o/1.jpg"));
+            cart.m_printphotoproducts.Add(Product(@"C:\pics\failed.jpg", 3, string.Empty));
+            project.Carts = new PrintPhotoCart[] { cart };
+            project.UpdateTotals();
+            PrintTask task = Prepare(project);
+
+            // The photos without an original URL are taken out (DelPrintPhoto, through 009's
+            // DeletePhotoinPrintProject) before the project is sent and stored.
+            task.CollectPrintInfo();
+
+            Assert.Single(project.Carts[0].m_printphotoproducts);
+            Assert.Equal(@"C:\pics\sent.jpg", project.Carts[0].m_printphotoproducts[0].oriFilaPath);
+            Assert.Equal(1, project.TotalProductCount);
+            Assert.Equal(2, project.TotalPrintCount);
+            Assert.Equal(1.6, project.TotalPrice, 2);
+        }
+    }
+}
