@@ -39,8 +39,7 @@ namespace Com.Zenvalor.Phoebe
                 return;
             }
 
-            // A password is asked for only when none is stored yet. If one already exists, this
-            // does nothing.
+            // A password is asked for only when none is stored yet; cancelling it locks nothing.
             string p_sPassword = LockAlbumOperations.GetAlbumPassword();
             if (string.IsNullOrEmpty(p_sPassword))
             {
@@ -69,6 +68,24 @@ namespace Com.Zenvalor.Phoebe
 
                 LockAlbumOperations.SetAlbumPassword(p_sPassword);
             }//设置加密
+
+            int p_iLockedCount = GlobalManager.g_MainWindow.PART_MyAlbumsControl.LockedAlbumListBox.Items.Count;
+            GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.LOCKALBUMPSWVERI;
+            LockAlbumOperations.LockAlbum(m_guidRightClickOn, AlbumType.ChoseAlbum);
+            Analysis.UniqueInstance.PostUserMessage(PostMessageType.LockAlbum, "1");
+            m_guidRightClickOn = string.Empty;
+
+            // As for a local folder: the encrypted view when the locked section is collapsed,
+            // else the newly locked album is selected.
+            if (!GlobalManager.g_MainWindow.PART_MyAlbumsControl.PART_EncryptAlbum.IsExpanded)
+            {
+                GlobalManager.g_MainWindow.ShowPhotoViewEncrypt();
+                return;
+            }
+            if (GlobalManager.g_MainWindow.PART_MyAlbumsControl.LockedAlbumListBox.Items.Count > p_iLockedCount)
+            {
+                GlobalManager.g_MainWindow.PART_MyAlbumsControl.LockedAlbumListBox.SelectedIndex = p_iLockedCount;
+            }
         }//func_end
 
         #endregion 右键菜单处理

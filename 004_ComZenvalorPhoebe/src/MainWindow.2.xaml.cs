@@ -191,6 +191,7 @@ namespace Com.Zenvalor.Phoebe
                     PrintProjectManager.ShowToRight(selectedItems[0] as PrintProject, GetPrintProjectStateOpType.Not_Change);
                     break;
                 case AlbumType.ChoseAlbum:
+                    GlobalManager.g_ChoseAlbumManage.UpdateImageToRight(selectedItems[0] as ChoseAlbumDataInfo);
                     break;
                 default:
                     break;

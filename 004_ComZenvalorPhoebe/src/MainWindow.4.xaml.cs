@@ -315,9 +315,9 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         private void PrintPhotoButton_Two_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            // While the basket is expanded, this click only calls OpenPhotosBasket and returns.
+            // While the basket is collapsed, this click only calls OpenPhotosBasket and returns.
             // Printing starts on a later click.
-            if (PhotosBasketStates.Expanded == FManagerDatas.s_PhotosBasketDataSource.ExpandState)
+            if (PhotosBasketStates.Collapsed == FManagerDatas.s_PhotosBasketDataSource.ExpandState)
             {
                 OpenPhotosBasket();             //收缩状态，展开两边按钮
                 return;

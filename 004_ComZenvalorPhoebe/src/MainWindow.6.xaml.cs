@@ -144,11 +144,11 @@ namespace Com.Zenvalor.Phoebe
             if (photosLabel != null)
             {
                 int count = FManagerDatas.s_PhotosBasketDataSource.PhotosData.Count;
-                // In NORMAL expand state, selected photos not yet in the basket are added to the
+                // While the basket is collapsed, selected photos not yet in it are added to the
                 // shown count, so the label previews what the basket would hold. Example: 3 in
                 // basket plus 2 selected, one already in it, shows 4. Web, recycle and trash
                 // albums never add to the count.
-                if (FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.NORMAL &&
+                if (FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.Collapsed &&
                     FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.NetAlbum && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Recycle && FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.Recycle)
                 {
                     var photos = this.photosItemsControl.SelectedItems;
@@ -193,9 +193,9 @@ namespace Com.Zenvalor.Phoebe
             NEListViewManager<BasketPhoto>.BasketListViewUniqueInstance.itemsSource = FManagerDatas.s_PhotosBasketDataSource.PhotosData;
             if (state == PhotosBasketPrintStates.NONE)
             {
-                // The basket is closed or opened only when the normal basket state is NORMAL;
-                // other states keep their current layout.
-                if (FManagerDatas.s_PhotosBasketDataSource.m_NormalBasketState == PhotosBasketStates.NORMAL)
+                // The basket is closed or opened only when it was collapsed before printing;
+                // otherwise it keeps its current layout.
+                if (FManagerDatas.s_PhotosBasketDataSource.m_NormalBasketState == PhotosBasketStates.Collapsed)
                 {
                     ClosePhotosBasket();
                 }
@@ -207,7 +207,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else
             {
-                if (FManagerDatas.s_PhotosBasketDataSource.m_NormalBasketState == PhotosBasketStates.NORMAL)
+                if (FManagerDatas.s_PhotosBasketDataSource.m_NormalBasketState == PhotosBasketStates.Collapsed)
                 {
                     OpenPhotosBasket();
                 }

@@ -136,6 +136,8 @@ namespace Com.Zenvalor.Phoebe
                     (menu.Items[4] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[12] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[13] as MenuItem).Visibility = Visibility.Visible;
+                    ChoseAlbumMenuUpdate(menu.Items[12] as MenuItem, PhotoListMenuItems.CopyToChoseAlbum);
+                    ChoseAlbumMenuUpdate(menu.Items[13] as MenuItem, PhotoListMenuItems.MoveToChoseAlbum);
 
                     (menu.Items[22] as MenuItem).Visibility = Visibility.Visible;
                     (menu.Items[24] as MenuItem).Visibility = Visibility.Visible;
@@ -801,9 +803,9 @@ namespace Com.Zenvalor.Phoebe
         }
         private void PrintPicture(object sender, RoutedEventArgs e)
         {
-            // In the normal basket state the selected photos are added to the basket; in any other
-            // state the basket is opened instead.
-            if (FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.NORMAL)
+            // While the basket is collapsed the selected photos are added to it; otherwise the
+            // basket is opened instead.
+            if (FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.Collapsed)
             {
                 ArrayList arrShow = NEListViewManager<RightShowPhoto>.ListViewUniqueInstance.GetSelectedItemData();
                 if (arrShow != null && arrShow.Count > 0)

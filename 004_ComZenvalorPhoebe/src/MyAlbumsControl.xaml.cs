@@ -247,6 +247,7 @@ namespace Com.Zenvalor.Phoebe
                         LockedAlbumListBox.SelectedItem = null;
                         //清除作品相册列表选择状态
                         PrintProjectsListBox.SelectedItem = null;
+                        ChoseAlbumListBox.SelectedItem = null;
                         //置当前相册类型
                         GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.NETALBUM;
                         break;
@@ -275,6 +276,7 @@ namespace Com.Zenvalor.Phoebe
                         LockedAlbumListBox.SelectedItem = null;
                         //清除作品相册列表选择状态
                         PrintProjectsListBox.SelectedItem = null;
+                        ChoseAlbumListBox.SelectedItem = null;
                         //置当前相册类型
                         GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.LOCALALBUM;
                         break;
@@ -293,6 +295,7 @@ namespace Com.Zenvalor.Phoebe
                         NetAlbumListBox.SelectedItem = null;
                         //清除作品相册列表选择状态
                         PrintProjectsListBox.SelectedItem = null;
+                        ChoseAlbumListBox.SelectedItem = null;
                         //置当前相册类型
                         GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.LOCKALBUM;
                         break;
@@ -311,6 +314,7 @@ namespace Com.Zenvalor.Phoebe
                         }
                         //清除加密相册列表选择状态
                         LockedAlbumListBox.SelectedItem = null;
+                        ChoseAlbumListBox.SelectedItem = null;
                         //置当前相册类型
                         GlobalManager.g_MainWindow.MainWindowRightShowType = MainWindowRightShowTypeEnum.PRINTALBUM;
                         break;
@@ -353,6 +357,13 @@ namespace Com.Zenvalor.Phoebe
                     items = PrintProjectsListBox.SelectedItems;
                     GlobalManager.g_MainWindow.UpdateLeftToRigth(items, AlbumType.PRINTPROJECT);
                 }
+                else if (ChoseAlbumListBox.SelectedItems.Count > 0)
+                {
+                    PART_ChoseAlbum.IsExpanded = true;
+                    FManagerDatas.s_NetAlbumDataSource.SetLoadNetAlbumState(LoadNetAlbumStateEnum.LoadNetAlbum_Init);
+                    items = ChoseAlbumListBox.SelectedItems;
+                    GlobalManager.g_MainWindow.UpdateLeftToRigth(items, AlbumType.ChoseAlbum);
+                }
             }
             else if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.Local)
             {
@@ -385,13 +396,11 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         private void LocalFolderListBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            ContextMenu designMenu = Resources["LocalFolderContextMenu"] as ContextMenu;
+            ContextMenu designMenu = TryFindResource("LocalFolderItemContextMenu") as ContextMenu;
             if (Key.Delete == e.Key)
             {
-                // Index 3 is the fourth entry of LocalFolderContextMenu, so Delete fires whatever
-                // Click handler sits on that menu item. Reordering or removing items in the XAML
-                // silently changes what the Delete key does, and with fewer than four items this
-                // line throws.
+                // Index 3 is the "Delete" entry of the folder menu (LocalFolderResource.xaml), so
+                // Delete fires that item's Click handler.
                 PhoebeGloablUIUtil.HackCallEvent((designMenu.Items[3] as MenuItem), "Click", EventArgs.Empty);
             }
         }
@@ -440,8 +449,8 @@ namespace Com.Zenvalor.Phoebe
                     if (null != data && data.IsLocked) // 选中的是加密文件夹
                         return;
                 }
-                ContextMenu designMenu = Resources["LocalFolderContextMenu"] as ContextMenu;
-                // Reuses the same fourth LocalFolderContextMenu item as the list box handler, so
+                ContextMenu designMenu = TryFindResource("LocalFolderItemContextMenu") as ContextMenu;
+                // Reuses the same fourth folder menu item as the list box handler, so
                 // Delete in the tree and in the local list run the same action.
                 PhoebeGloablUIUtil.HackCallEvent((designMenu.Items[3] as MenuItem), "Click", EventArgs.Empty);
             }
@@ -465,6 +474,7 @@ namespace Com.Zenvalor.Phoebe
             LockedAlbumListBox.SelectedItem = null;
             //清除作品相册列表选择状态
             PrintProjectsListBox.SelectedItem = null;
+            ChoseAlbumListBox.SelectedItem = null;
 
 
 

@@ -106,10 +106,10 @@ namespace Com.Zenvalor.Phoebe
             lv.SelectAll();
 
             // Offering to add everything to the basket happens only in the right photo list, with
-            // the basket in Middle state, and outside search results, print projects and shared
+            // the basket collapsed, and outside search results, print projects and shared
             // albums.
             if (lv != null && lv.Name == "photosItemsControl" &&
-				FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.NORMAL &&
+				FManagerDatas.s_PhotosBasketDataSource.ExpandState == PhotosBasketStates.Collapsed &&
 				FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.SearchResult &&
 				FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.PrintProjectAlbumBrowser && 
 				FManagerDatas.s_lstPhotosShow.AlbumType != AlbumType.ShareAlbumBrowser)

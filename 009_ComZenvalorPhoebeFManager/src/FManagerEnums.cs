@@ -33,8 +33,7 @@ namespace Com.Zenvalor.Phoebe.FManager
     /// </summary>
     public enum PhotosBasketStates
     {
-        NORMAL = 0,
-        Collapsed,
+        Collapsed = 0,
         Expanded,
         PhotoBasketState,
         PhotosBasketOperateButton_Cannot

@@ -415,8 +415,8 @@ namespace Com.Zenvalor.Phoebe.FManager
         #region sync binding
 
         /// <summary>
-        /// The folder's sync state (a SyncStatesEnum int) and bound album;
-        /// s_FolderToAlbumSynState_Unknown for an unknown folder, _NotSyn when it is bound to none.
+        /// The folder's sync state (a SyncStatesEnum int) and bound album (0 when it is bound to
+        /// none); s_FolderToAlbumSynState_Unknown for an unknown folder.
         /// </summary>
         public static int GetFolderToAlbumSynState(string folderGuid, out long albumID)
         {
@@ -426,10 +426,6 @@ namespace Com.Zenvalor.Phoebe.FManager
                 return s_FolderToAlbumSynState_Unknown;
             }
             albumID = PhoebeGlobalUtil.StringToLong(Xml.GetFolderNodeAttributeValueByGuid(folderGuid, XmlConstStringDefine.sLocal_FolderElement_AlbumIDAttribute));
-            if (albumID <= 0)
-            {
-                return s_FolderToAlbumSynState_NotSyn;
-            }
             return (int)ParseSynState(Xml.GetFolderNodeAttributeValueByGuid(folderGuid, XmlConstStringDefine.sLocal_FolderElement_SynStateAttribute));
         }
 

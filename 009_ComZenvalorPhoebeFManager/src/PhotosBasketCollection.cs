@@ -22,7 +22,7 @@ namespace Com.Zenvalor.Phoebe.FManager
         /// <summary>
         /// The layout to go back to when printing ends.
         /// </summary>
-        public PhotosBasketStates m_NormalBasketState = PhotosBasketStates.NORMAL;
+        public PhotosBasketStates m_NormalBasketState = PhotosBasketStates.Collapsed;
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -133,6 +133,23 @@ namespace Phoebe.Tests
         }
 
         [Fact]
+        public void UnboundFolderIsNotSentToANetAlbum()
+        {
+            // The description box sends Unknown and NotSyn to the net album only; an unbound
+            // folder must answer neither, so its text is kept on the folder.
+            string folder = MakeFolderWithThreeJpegs();
+            LocalFolderDataOperations.StartImportFolder(folder, "", true);
+            string guid = LocalFolderDataOperations.GetFolderGuidByFullPath(folder);
+            LocalFolderDataOperations.MaintainLocalFolderSynState(guid);
+
+            long albumID;
+            int state = LocalFolderDataOperations.GetFolderToAlbumSynState(guid, out albumID);
+            Assert.Equal(0, albumID);
+            Assert.NotEqual(LocalFolderDataOperations.s_FolderToAlbumSynState_Unknown, state);
+            Assert.NotEqual(LocalFolderDataOperations.s_FolderToAlbumSynState_NotSyn, state);
+        }
+
+        [Fact]
         public void ChoseAlbumIsCreatedFilledListedAndDeleted()
         {
             string photo = MakeJpeg(m_sPhotos, "pick.jpg");
