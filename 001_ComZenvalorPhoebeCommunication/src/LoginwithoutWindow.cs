@@ -68,8 +68,8 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 return;
             }
-            // On an IP change the third tray-menu item is disabled, so that item must be a
-            // MenuItem.
+            // Signed in (999): the third tray-menu item, a MenuItem, is disabled and the window
+            // shows the account and its albums, after an automatic start too.
             if ((int)LoginStatus.EStatus_IPChange == (int)largs.m_status)
             {
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send, new ThreadStart(delegate
@@ -79,10 +79,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         (contextmenu.Items[2] as MenuItem).IsEnabled = false;
                     }
-                    if (!m_bIsbyAutoStart)
-                    {
-                        LoginAssistant.InitLoginControls(true);
-                    }
+                    LoginAssistant.InitLoginControls(true);
                 }));
                 return;
             }

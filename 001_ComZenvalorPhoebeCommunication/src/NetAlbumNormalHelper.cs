@@ -368,15 +368,14 @@ namespace Com.Zenvalor.Phoebe.Communication
             }
 
             long albumID = 0l;
-            // The loop runs backwards because RemoveNetAlbumObject can shrink
+            // The loop runs backwards because DeleteAlbumNode can shrink
             // SortAlbumIDListAttribute while it is being walked.
             for (int i = netAlbumManage.SortAlbumIDListAttribute.Count - 1; i >= 0; i--)
             {
                 albumID = netAlbumManage.SortAlbumIDListAttribute[i];
                 if (!serverAlbumSort.Contains(albumID))
                 {
-                    netAlbumManage.RemoveNetAlbumObject(albumID);
-                    FManagerDatas.s_NetAlbumDataSource.DeleteNetAlbumDataInfo(albumID);
+                    NetAlbumDataOperations.DeleteAlbumNode(albumID);
                 }
             }
 

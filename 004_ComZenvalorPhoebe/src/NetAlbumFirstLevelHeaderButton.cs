@@ -1,6 +1,9 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using Com.Zenvalor.Phoebe.Communication;
+using Com.Zenvalor.Phoebe.FManager;
+using Com.Zenvalor.Phoebe.NetLink;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 
 namespace Com.Zenvalor.Phoebe
@@ -74,10 +77,25 @@ namespace Com.Zenvalor.Phoebe
         }
 
         /// <summary>
-        /// The header's part of logging out; true once the account is no longer shown.
+        /// Logs out: the server drops the token, the account, auto log-in and the user's albums
+        /// are let go and "Log in" works again; true once done.
         /// </summary>
         public bool AccountUserLogout()
         {
+            AccountProcess.Logout(Guid.NewGuid(), new Callback());
+            NetAlbumNormalHelper.UniqueInstance.ClearSessions();
+            AccountInfo.CleanAll();
+            AccountInfo.SetIsLoginIn(false);
+            LoginAssistant.SetAutoLogin(false);
+
+            NetAlbumDataOperations.SaveNetAlbumXML();
+            FManagerDatas.m_NetAlbumXMLManage.SetXmlDocumentNull();
+            FileManager.UniqueInstance.NetAlbumDataSource.ClearNetAlbumDataInfo();
+            FileManager.UniqueInstance.NetAlbumDataSource.MyAccountName = string.Empty;
+            NetAlbumSpaceShowDataSource.UniqueInstance.IsReady = false;
+            GlobalManager.g_MainWindow.SetDefaultAlbum();
+
+            LoginAssistant.InitLoginControls(false);
             ShowControlsAfterLogout();
             return true;
         }

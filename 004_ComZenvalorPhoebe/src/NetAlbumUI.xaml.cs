@@ -1155,16 +1155,11 @@ namespace Com.Zenvalor.Phoebe
         }
         private void ProcessLogout()
         {
-            // The header button is notified only if it is a NetAlbumFirstLevelHeaderButton.
+            // The net album header does the log out.
             var button = GlobalManager.g_MainWindow.PART_MyAlbumsControl.PART_NetAlbum.RealHeader as NetAlbumFirstLevelHeaderButton;
             if (button != null)
             {
                 button.AccountUserLogout();
-            }
-
-            if (NetAlbumNormalHelper.UniqueInstance != null)
-            {
-                NetAlbumNormalHelper.UniqueInstance.ClearSessions();
             }
         }
         private void MenuItem_Click_OpenInBrowser(Object sender, RoutedEventArgs e)

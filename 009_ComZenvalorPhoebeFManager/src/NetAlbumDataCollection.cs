@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Windows.Threading;
 
 namespace Com.Zenvalor.Phoebe.FManager
 {
@@ -87,7 +88,7 @@ namespace Com.Zenvalor.Phoebe.FManager
 
     /// <summary>
     /// The online albums of the left pane (DataContext of the net-album section) and their load state.
-    /// Callers change it on the UI thread.
+    /// The rows are added, moved and dropped on the thread that made the list.
     /// </summary>
     public class NetAlbumDataCollection : INotifyPropertyChanged
     {
@@ -95,6 +96,12 @@ namespace Com.Zenvalor.Phoebe.FManager
         private LoadNetAlbumStateEnum m_LoadState = LoadNetAlbumStateEnum.LoadNetAlbum_Init;
         private bool m_bIsIndexCompleted = false;
         private string m_sMyAccountName = string.Empty;
+        private Dispatcher m_Dispatcher;
+
+        public NetAlbumDataCollection()
+        {
+            m_Dispatcher = Dispatcher.CurrentDispatcher;
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -156,20 +163,53 @@ namespace Com.Zenvalor.Phoebe.FManager
 
         public void MoveAlbum(int fromIndex, int toIndex)
         {
-            if (fromIndex < 0 || fromIndex >= m_DataSource.Count || toIndex < 0 || toIndex >= m_DataSource.Count)
+            OwnerThread.Run(m_Dispatcher, delegate
             {
-                return;
-            }
-            m_DataSource.Move(fromIndex, toIndex);
+                if (fromIndex < 0 || fromIndex >= m_DataSource.Count || toIndex < 0 || toIndex >= m_DataSource.Count)
+                {
+                    return;
+                }
+                m_DataSource.Move(fromIndex, toIndex);
+            });
         }
 
         public void DeleteNetAlbumDataInfo(long albumID)
         {
-            int index;
-            if (FindNetAlbumDataInfo(albumID, out index) != null)
+            OwnerThread.Run(m_Dispatcher, delegate
             {
-                m_DataSource.RemoveAt(index);
-            }
+                int index;
+                if (FindNetAlbumDataInfo(albumID, out index) != null)
+                {
+                    m_DataSource.RemoveAt(index);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Lists the row at position (at the end for -1), or moves it there when it is listed.
+        /// </summary>
+        public void PutNetAlbumDataInfo(NetAlbumDataInfo info, int position)
+        {
+            OwnerThread.Run(m_Dispatcher, delegate
+            {
+                int index = m_DataSource.IndexOf(info);
+                if (index < 0)
+                {
+                    m_DataSource.Insert(position < 0 || position > m_DataSource.Count ? m_DataSource.Count : position, info);
+                }
+                else if (position >= 0 && position < m_DataSource.Count && position != index)
+                {
+                    m_DataSource.Move(index, position);
+                }
+            });
+        }
+
+        public void ClearNetAlbumDataInfo()
+        {
+            OwnerThread.Run(m_Dispatcher, delegate
+            {
+                m_DataSource.Clear();
+            });
         }
 
         public List<string> GetAlbumNameList()

@@ -61,16 +61,15 @@ namespace Com.Zenvalor.Phoebe.FManager
                     NetAlbumObject album = manager.GetNetAlbumObject(albumID);
                     if (album != null)
                     {
-                        collection.DataSource.Add(CreateDataInfo(album));
+                        collection.DataSource.Add(FillDataInfo(new NetAlbumDataInfo(), album));
                     }
                 }
             }
         }
 
-        internal static NetAlbumDataInfo CreateDataInfo(NetAlbumObject album)
+        private static NetAlbumDataInfo FillDataInfo(NetAlbumDataInfo info, NetAlbumObject album)
         {
             NetAlbumBaseData data = album.NetAlbumDataAttribute;
-            NetAlbumDataInfo info = new NetAlbumDataInfo();
             info.NetAlbumIDProperty = data.albumID;
             info.NetAlbumNameProperty = data.albumName;
             info.NetAlbumDescProperty = data.albumDescription;
@@ -82,6 +81,39 @@ namespace Com.Zenvalor.Phoebe.FManager
             info.IsNotSyn = string.IsNullOrEmpty(data.GetAttribute(XmlConstStringDefine.sNet_AlbumElement_SynLocalGuidAttribute))
                 && string.IsNullOrEmpty(data.GetAttribute(XmlConstStringDefine.sNet_AlbumElement_SynChoseGuidAttribute));
             return info;
+        }
+
+        /// <summary>
+        /// Brings the album's row of the online album list in line with its node: listed at
+        /// position (at the end for -1), refreshed, or dropped when the node is gone. Called
+        /// outside the lock, as the list is changed on the thread that owns it.
+        /// </summary>
+        private static void RefreshDataInfo(long albumID, int position)
+        {
+            NetAlbumDataCollection collection = FManagerDatas.s_NetAlbumDataSource;
+            if (collection == null)
+            {
+                return;
+            }
+            NetAlbumDataInfo row = collection.FindNetAlbumDataInfo(albumID);
+            bool bListed = row != null;
+            NetAlbumObject album;
+            lock (Manage.SyncRoot)
+            {
+                album = GetAlbum(albumID);
+                if (album != null)
+                {
+                    row = FillDataInfo(bListed ? row : new NetAlbumDataInfo(), album);
+                }
+            }
+            if (album == null && bListed)
+            {
+                collection.DeleteNetAlbumDataInfo(albumID);
+            }
+            else if (album != null && (!bListed || position >= 0))
+            {
+                collection.PutNetAlbumDataInfo(row, position);
+            }
         }
 
         public static void SaveNetAlbumXML()
@@ -145,8 +177,9 @@ namespace Com.Zenvalor.Phoebe.FManager
                 {
                     manager.InsertSortAlbumID(albumID, position);
                 }
-                return true;
             }
+            RefreshDataInfo(albumID, position);
+            return true;
         }
 
         /// <summary>
@@ -154,16 +187,17 @@ namespace Com.Zenvalor.Phoebe.FManager
         /// </summary>
         public static void AddNetAlbumNodeSyn(long albumID, string name, string desc, int auth, string folderGuid, SyncStatesEnum synState, long createTime, long updateTime, int seqType)
         {
+            if (!AddNetAlbumNode(albumID, name, desc, auth, 0, string.Empty, createTime, updateTime, seqType))
+            {
+                return;
+            }
             lock (Manage.SyncRoot)
             {
-                if (!AddNetAlbumNode(albumID, name, desc, auth, 0, string.Empty, createTime, updateTime, seqType))
-                {
-                    return;
-                }
                 NetAlbumBaseData data = GetAlbum(albumID).NetAlbumDataAttribute;
                 data.SetAttribute(XmlConstStringDefine.sNet_AlbumElement_SynLocalGuidAttribute, folderGuid);
                 data.synState = (int)synState;
             }
+            RefreshDataInfo(albumID, -1);
         }
 
         public static void DeleteAlbumNode(long albumID)
@@ -172,6 +206,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             {
                 Manage.GetNetAlbumObjectManager().RemoveNetAlbumObject(albumID);
             }
+            RefreshDataInfo(albumID, -1);
         }
 
         public static void DeleteAllAlbum()
@@ -179,6 +214,10 @@ namespace Com.Zenvalor.Phoebe.FManager
             lock (Manage.SyncRoot)
             {
                 Manage.GetNetAlbumObjectManager().RemoveAll();
+            }
+            if (FManagerDatas.s_NetAlbumDataSource != null)
+            {
+                FManagerDatas.s_NetAlbumDataSource.ClearNetAlbumDataInfo();
             }
         }
 
@@ -221,6 +260,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                     album.NetAlbumDataAttribute.SetAttribute(attributeName, value);
                 }
             }
+            RefreshDataInfo(albumID, -1);
         }
 
         public static void ModifyAlbumNodeProperty(long albumID, string name, string desc, int auth)
@@ -235,6 +275,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                     album.NetAlbumDataAttribute.auth = auth;
                 }
             }
+            RefreshDataInfo(albumID, -1);
         }
 
         public static int GetAlbumAuth(long albumID)
@@ -256,6 +297,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                     album.NetAlbumDataAttribute.auth = auth;
                 }
             }
+            RefreshDataInfo(albumID, -1);
         }
 
         public static long GetAlbumPhotoCount(long albumID)
@@ -280,6 +322,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                     album.NetAlbumDataAttribute.photoCount = album.Photos.Count;
                 }
             }
+            RefreshDataInfo(albumID, -1);
         }
 
         public static void ModifyAlbumLastUploadTime(long albumID, long time)
@@ -292,6 +335,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                     album.NetAlbumDataAttribute.lastUploadTime = time;
                 }
             }
+            RefreshDataInfo(albumID, -1);
         }
 
         #endregion

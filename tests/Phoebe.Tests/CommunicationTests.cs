@@ -1,5 +1,7 @@
+using System;
 using System.Threading;
 using Com.Zenvalor.Phoebe.Communication;
+using Com.Zenvalor.Phoebe.NetLink;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.ServerAPI;
 using Xunit;
@@ -53,6 +55,43 @@ namespace Phoebe.Tests
             // LoginDialog.LoginServerError shows the wrong-password tip for 460.
             Assert.Equal((ServerAPIStatus)460, done.m_status);
             Assert.True(string.IsNullOrEmpty(done.m_sToken));
+        }
+
+        [Fact]
+        public void Logout_TokenRefusedAndNoUserLeft()
+        {
+            AccountInfo.CleanAll();
+            Login("alice@mail-a.example", "secret");
+            string sToken = AccountInfo.token;
+
+            // The account's part of the net album header's log out.
+            ManualResetEvent loggedOut = new ManualResetEvent(false);
+            Callback logout = new Callback();
+            logout.AddResponseDelegate(delegate (Guid gid, ResponseData response, string tag) { loggedOut.Set(); });
+            AccountProcess.Logout(Guid.NewGuid(), logout);
+            AccountInfo.CleanAll();
+            AccountInfo.SetIsLoginIn(false);
+            Assert.True(loggedOut.WaitOne(30000), "no answer");
+
+            Assert.False(AccountInfo.IsLoginIn());
+            Assert.True(string.IsNullOrEmpty(AccountInfo.m_sFullusername));
+            Assert.True(string.IsNullOrEmpty(AccountInfo.username));
+            Assert.True(string.IsNullOrEmpty(AccountInfo.token));
+
+            // The old token no longer opens the account.
+            GetSpaceUseInfoResult space = null;
+            ManualResetEvent answered = new ManualResetEvent(false);
+            Callback spaceCallback = new Callback();
+            spaceCallback.AddResponseDelegate(delegate (Guid gid, ResponseData response, string tag)
+            {
+                space = ServerAPILib.DecodeGetSapceUseInfo(response);
+                answered.Set();
+            });
+            RequestData request = ServerAPILib.EncodeGetSpaceUseInfo(Guid.NewGuid(), spaceCallback, "alice", sToken);
+            request.ResponseUsingFile = false;
+            Com.Zenvalor.Phoebe.ThreadsManager.ThreadsManager.OtherAPI(request);
+            Assert.True(answered.WaitOne(30000), "no answer");
+            Assert.Equal(ServerAPIStatus.SessionError, space.Status);
         }
     }
 }

@@ -22,6 +22,8 @@ namespace Phoebe.Tests
             Directory.CreateDirectory(m_sDataPath);
             // GetAppDataPath keeps the folder it found first; the test sets that cache.
             typeof(PhoebeGlobalUtil).GetField("s_AppDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_sDataPath);
+            // The main window hands its online album list over at start, as here.
+            FileManager.UniqueInstance.NetAlbumDataSource = new NetAlbumDataCollection();
         }
 
         public void Dispose()
@@ -71,6 +73,29 @@ namespace Phoebe.Tests
             Assert.Equal("800", NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(11, 501, XmlConstStringDefine.sNet_PhotoElement_OPWidthAttribute));
             Assert.Equal(new List<long> { 502, 501 }, FManagerDatas.m_NetAlbumXMLManage.GetNetAlbumNodeByAlbumID(11).SortPhotoIDListAttribute);
             Assert.Equal("1", NetAlbumDataOperations.GetXmlVersion());
+        }
+
+        [Fact]
+        public void NetAlbumList_FollowsCreateRenameAndDelete()
+        {
+            NetAlbumDataOperations.LoadXMLToInitNetAlbumDataSource("dave");
+            IList<NetAlbumDataInfo> rows = FileManager.UniqueInstance.NetAlbumDataSource.DataSource;
+
+            // As the created-album and album-index callbacks write them: at the end, and at a place.
+            Assert.True(NetAlbumDataOperations.AddNetAlbumNode(31, "Trip", "", (int)AuthType.Public, 0, "", 1, 0, 1));
+            Assert.True(NetAlbumDataOperations.AddSortNetAlbumNode(32, "Home", "", (int)AuthType.Public, 0, "", 0, 2, 0, 1));
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(32, rows[0].NetAlbumIDProperty);
+            NetAlbumDataInfo trip = rows[1];
+            Assert.Equal("Trip", trip.NetAlbumNameProperty);
+
+            NetAlbumDataOperations.ModifyAlbumNodeProperty(31, "Summer", "sea", (int)AuthType.Private);
+            Assert.Same(trip, rows[1]);
+            Assert.Equal("Summer", trip.NetAlbumNameProperty);
+            Assert.Equal((int)AuthType.Private, trip.AuthrityProperty);
+
+            NetAlbumDataOperations.DeleteAlbumNode(32);
+            Assert.Equal(new List<NetAlbumDataInfo> { trip }, rows);
         }
 
         [Fact]
