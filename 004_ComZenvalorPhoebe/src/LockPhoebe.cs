@@ -70,11 +70,11 @@ namespace Com.Zenvalor.Phoebe
             else
             {
                 //Lock state to Unlock state
+                // Stored first: ShowMainWindow shows nothing while the state is Lock.
+                SaveLockState(MainWindowState.Normal);
                 GlobalManager.g_MainWindow.ShowMainWindow(ShowMainWindowEnum.BYICONCLICK);
                 TrayIconMenuHelper.RegisterContextMenu(GlobalManager.g_MainWindow.Resources["TrayIconContextMenu"] as ContextMenu);
                 GlobalManager.g_MainWindow.SetIcon(MainWindowState.Normal);
-
-                SaveLockState(MainWindowState.Normal);
             }
         }
 

@@ -245,6 +245,11 @@ namespace Com.Zenvalor.Phoebe
             if (m_bAutoStart)
             {                
                 mainWindow.ShowMainWindow(ShowMainWindowEnum.BYAUTOSTART);
+                // With the lock asked at start, the program waits in the tray, locked.
+                if (LockPhoebeAssistant.UniqueInstance.lockInfo.bLockWhenStart)
+                {
+                    LockPhoebeAssistant.UniqueInstance.SetLockState(true);
+                }
                 // Auto-start blocks the UI thread until InitDataOnStart has built the managers and
                 // the XML document. The thread manager and auto-login depend on them.
                 InitDataOnStartEvent.WaitOne();
@@ -266,6 +271,8 @@ namespace Com.Zenvalor.Phoebe
             {
                 (Application.Current as PhoebeApp).PostMsgToStart(16);
                 mainWindow.ShowMainWindow(ShowMainWindowEnum.BYAUTOSTART);
+                // Locked first, so that a cancelled password leaves the window in the tray, locked.
+                LockPhoebeAssistant.UniqueInstance.SetLockState(true);
                 GlobalManager.g_MainWindow.UnlockPhoebe();
             }
             else
@@ -338,6 +345,8 @@ namespace Com.Zenvalor.Phoebe
                 ThreadsManager.ThreadsManager.ThreadsManageEnd();
                 GlobalManager.g_threadsManager = null;
             }
+            // the thumbnails held back for deleting until exit
+            ExitDeleteThumbNailManager.UniqueInstance.Delete();
         }
      
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Com.Zenvalor.Phoebe.Common;
+using Com.Zenvalor.Phoebe.CommonDialog;
 using Com.Zenvalor.Phoebe.NetLink;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
@@ -13,6 +14,9 @@ namespace Com.Zenvalor.Phoebe
     /// </summary>
     public partial class SetOptionsWindow : AnimationWindow
     {
+        // the lock password set in this window; null while it is unchanged
+        private string m_sNewLockPsw = null;
+
         public SetOptionsWindow()
         {
             InitializeComponent();
@@ -48,7 +52,7 @@ namespace Com.Zenvalor.Phoebe
             FileWatchBackgroundRadioButton.IsChecked = OptionsManager.MyFileWatchModes == FileWatchModes.BACKGROUND;
 
             LockWhenStartCheckBox.IsChecked = LockPhoebeAssistant.UniqueInstance.lockInfo.bLockWhenStart;
-            // Locking at start needs a lock password, which is set when an album or the program is locked.
+            // Locking at start needs a lock password, which the Lock tab's button sets.
             LockWhenStartCheckBox.IsEnabled = !string.IsNullOrEmpty(LockPhoebeAssistant.UniqueInstance.lockInfo.sLockPsw);
         }
 
@@ -94,10 +98,28 @@ namespace Com.Zenvalor.Phoebe
 
             LockInfo lockInfo = LockPhoebeAssistant.UniqueInstance.lockInfo;
             bool bLockWhenStart = LockWhenStartCheckBox.IsChecked == true;
-            if (LockWhenStartCheckBox.IsEnabled && bLockWhenStart != lockInfo.bLockWhenStart)
+            if (m_sNewLockPsw != null || (LockWhenStartCheckBox.IsEnabled && bLockWhenStart != lockInfo.bLockWhenStart))
             {
-                LockPhoebeAssistant.UniqueInstance.SaveLockInfo(lockInfo.bUseLock, bLockWhenStart, lockInfo.sLockPsw, LockPhoebeAssistant.s_sDefaultPasswd, lockInfo.LockState);
+                string sLockPsw = (m_sNewLockPsw != null) ? m_sNewLockPsw : lockInfo.sLockPsw;
+                LockPhoebeAssistant.UniqueInstance.SaveLockInfo(!string.IsNullOrEmpty(sLockPsw), bLockWhenStart, sLockPsw, LockPhoebeAssistant.s_sDefaultPasswd, lockInfo.LockState);
             }
+        }
+
+        /// <summary>
+        /// The program's lock password, asked twice in the password dialog; it is saved with OK.
+        /// </summary>
+        private void SetLockPswBtn_Click(object sender, RoutedEventArgs e)
+        {
+            LockAlbum pswDialog = new LockAlbum();
+            pswDialog.Owner = this;
+            PhoebeGlobalUtil.AdjustWindowStartUpLocation(pswDialog);
+            pswDialog.ShowWindowAnimation();
+            if (pswDialog.ShowDialog() != true)
+            {
+                return;
+            }
+            m_sNewLockPsw = pswDialog.GetPassword();
+            LockWhenStartCheckBox.IsEnabled = true;
         }
 
         private void OKBtn_Click(object sender, RoutedEventArgs e)
