@@ -94,7 +94,9 @@ namespace Com.Zenvalor.Phoebe
             {
                 // The network callback may arrive off the UI thread, so the dialog is closed
                 // through the dispatcher; setting DialogResult only works on a window shown with
-                // ShowDialog and still visible.
+                // ShowDialog and still visible. The friend is recorded there as well, since the
+                // friends list on screen is bound to the list it joins.
+                bool res = false;
                 if(Application.Current!=null)
                     PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Normal, delegate
                     {
@@ -102,12 +104,11 @@ namespace Com.Zenvalor.Phoebe
                         {
                             m_AddConcernWindow.DialogResult = true;
                         }
+                        res = MyFriendDataOperaion.UniqueInstance.AddFriend(AccountInfo.m_sFullusername, (args as AddFriendIndexResponseArgs).m_sAccountName);
                     }
                     );
                 // The album index is fetched only when the friend was newly recorded locally; a
                 // false result stops the chain here.
-                bool res=  MyFriendDataOperaion.UniqueInstance.AddFriend(AccountInfo.m_sFullusername, (args as AddFriendIndexResponseArgs).m_sAccountName);
-
                 if (res)
                     GetFriendAlbumIndex((args as AddFriendIndexResponseArgs).m_GetIndexResult.AlbumIndexUrl, (args as AddFriendIndexResponseArgs).m_sAccountName);
             }

@@ -129,6 +129,8 @@ namespace Com.Zenvalor.Phoebe
 
             NetAlbumDataOperations.SetNetAlbumXMLSavePath(rootDirPath + @"\" + AccountInfo.m_sFullusername + "\\");
             FileManager.UniqueInstance.m_RecoverTranJobDataManager.LoadTranJobDocumentObject(AccountInfo.m_sFullusername);         
+            // The user's friends, in the share board's friends list
+            FriendAlbumBusinessController.UniqueInstance.InitFriend();
         }
 
         /// <summary>

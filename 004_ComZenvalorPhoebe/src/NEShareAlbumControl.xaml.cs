@@ -39,6 +39,8 @@ namespace Com.Zenvalor.Phoebe
 
                 // 添加分区展开事件的处理
                 this.AddHandler(NEItemSection.ExpandedEvent, new RoutedEventHandler(OnSectionExpanded));
+                // 好友相册的选择事件
+                this.AddHandler(ListBox.SelectionChangedEvent, new SelectionChangedEventHandler(OnFriendAlbumSelected));
             }
             #endregion
 
@@ -148,6 +150,23 @@ namespace Com.Zenvalor.Phoebe
             }
 
             /// <summary>
+            /// An album chosen in a friend's section shows its photos on the right.
+            /// </summary>
+            private void OnFriendAlbumSelected(object sender, SelectionChangedEventArgs args)
+            {
+                ListBox albumsListBox = args.OriginalSource as ListBox;
+                if (albumsListBox != null && albumsListBox.Name == "PART_FriendAlbumsListBox")
+                {
+                    MyFriendData friend = albumsListBox.DataContext as MyFriendData;
+                    FriendAlbumData album = albumsListBox.SelectedItem as FriendAlbumData;
+                    if (friend != null && album != null)
+                    {
+                        FriendAlbumBusinessController.UniqueInstance.ShowFriendAlbumPhotoOnRight(friend.FriendName, album.m_lAlbumID);
+                    }
+                }
+            }
+
+            /// <summary>
             /// 添加关注事件
             /// </summary>
             /// <param name="sender"></param>
@@ -168,7 +187,7 @@ namespace Com.Zenvalor.Phoebe
             }
 
             /// <summary>
-            /// This builds a name/checked snapshot of the subject list for the dialog. If the list
+            /// This builds a name/type/checked snapshot of the subject list for the dialog. If the list
             /// box or its data source is missing, no window opens. An empty subject list still
             /// opens the window with an empty list.
             /// </summary>
@@ -186,6 +205,7 @@ namespace Com.Zenvalor.Phoebe
                         {
                             subscribe = new SubscribeSubjects();
                             subscribe.SubjectName = subject.SubjectName;
+                            subscribe.SubjectType = subject.SubjectType;
                             subscribe.IsChecked = subject.IsChoosed;
                             subjectsCollection.Add(subscribe);
                         }

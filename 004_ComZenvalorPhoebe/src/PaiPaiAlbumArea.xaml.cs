@@ -21,6 +21,11 @@ namespace Com.Zenvalor.Phoebe
             if (e.ClickCount == 2)
             {
                 TheirRightShowPhoto photoInfo = this.photosItemsControl.SelectedItem as TheirRightShowPhoto;
+                // A group's cover opens the group's pictures.
+                if (photoInfo != null && photoInfo.PhotoID == 0)
+                {
+                    PaiPaiBusinessController.UniqueInstance.GetGroupPhotoIndex(photoInfo.GroupID);
+                }
             }
         }
 

@@ -9,10 +9,14 @@ namespace Com.Zenvalor.Phoebe
 {
     /// <summary>
     /// Singleton that drives the PaiPai subjects: fetch a subject's photo groups, keep them in
-    /// FManagerDatas.s_PaiPaiPhotoGroupList and cache their covers.
+    /// FManagerDatas.s_PaiPaiPhotoGroupList and cache their covers; the covers, or the pictures of
+    /// one group, are shown on the right through FManagerDatas.s_PaiPaiPhotoList.
     /// </summary>
     public class PaiPaiBusinessController
     {
+        // The group whose pictures are shown; 0 while the groups themselves are shown.
+        private long m_lShownGroupID = 0;
+
         private class PaiPaiBusinessControllerCenter
         {
             private PaiPaiBusinessControllerCenter()
@@ -52,11 +56,13 @@ namespace Com.Zenvalor.Phoebe
         private void GetPhotoGroupIndexResponse(List<PhotoGroupData> pList)
         {
             List<PhotoGroupData> groups = pList == null ? new List<PhotoGroupData>() : pList;
+            m_lShownGroupID = 0;
             if (Application.Current != null)
             {
                 PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, System.Windows.Threading.DispatcherPriority.Normal, delegate
                 {
                     GlobalManager.g_MainWindow.ShowRightAlbumType = ShareAlbumShowEnum.PaiPaiSubject;
+                    FManagerDatas.s_PaiPaiPhotoList.Clear();
                 });
             }
             lock (FManagerDatas.s_PaiPaiPhotoGroupList)
@@ -77,7 +83,7 @@ namespace Com.Zenvalor.Phoebe
                 args.m_PaiPaiOperationType = OperationType.PaiPaiAlbumCoverImage;
                 args.m_sTargetFolderPath = sCacheFolder;
                 PaiPaiShareAlbumTran.UniqueInstance.DownloadPhotoByURL(args,
-                    new DownloadPaiPaiPhoto_Response(DownloadCoverResponse), new DownloadPaiPaiPhoto_Error(DownloadCoverError));
+                    new DownloadPaiPaiPhoto_Response(DownloadPhotoResponse), new DownloadPaiPaiPhoto_Error(DownloadPhotoError));
             }
         }
 
@@ -86,23 +92,86 @@ namespace Com.Zenvalor.Phoebe
             PhoebeGlobalTrace.WriteMsgLog("PaiPai GetPhotoGroupIndex error " + errCode.ToString(), true);
         }
 
-        private void DownloadCoverResponse(DownloadPaiPaiPhotoResponseArgs arg)
+        /// <summary>
+        /// 获取专辑的照片列表: shows the pictures of the group in place of the groups
+        /// </summary>
+        public void GetGroupPhotoIndex(long groupID)
         {
+            m_lShownGroupID = groupID;
+            FManagerDatas.s_PaiPaiPhotoList.Clear();
+            PaiPaiShareAlbumTran.UniqueInstance.GetPhotoIndex(groupID,
+                new GetPhotoIndex_Response(GetPhotoIndexResponse), new GetPhotoIndex_Error(GetPhotoIndexError));
+        }
+
+        private void GetPhotoIndexResponse(List<PaiPaiPhotoData> pList)
+        {
+            if (pList == null)
+            {
+                return;
+            }
+            // 下载专辑照片
+            string sCacheFolder = CommunicationUtil.GetUserCacheFolder();
+            foreach (PaiPaiPhotoData photo in pList)
+            {
+                DownloadPaiPaiPhotoArgs args = new DownloadPaiPaiPhotoArgs(Guid.NewGuid());
+                args.m_sURL = photo.m_sPhotoSFURL;
+                args.groupID = photo.m_lGroupID;
+                args.photoID = photo.m_lPhotoID;
+                args.m_PaiPaiOperationType = OperationType.SFIMage;
+                args.m_sTargetFolderPath = sCacheFolder;
+                PaiPaiShareAlbumTran.UniqueInstance.DownloadPhotoByURL(args,
+                    new DownloadPaiPaiPhoto_Response(DownloadPhotoResponse), new DownloadPaiPaiPhoto_Error(DownloadPhotoError));
+            }
+        }
+
+        private void GetPhotoIndexError(ErrorCode errCode)
+        {
+            PhoebeGlobalTrace.WriteMsgLog("PaiPai GetPhotoIndex error " + errCode.ToString(), true);
+        }
+
+        /// <summary>
+        /// Covers and pictures share one download callback. Each is shown only while the right pane
+        /// still shows what it belongs to: the groups for a cover, its group for a picture.
+        /// </summary>
+        private void DownloadPhotoResponse(DownloadPaiPaiPhotoResponseArgs arg)
+        {
+            bool bCover = arg.OperationType == (int)OperationType.PaiPaiAlbumCoverImage;
+            TheirRightShowPhoto shown = null;
             lock (FManagerDatas.s_PaiPaiPhotoGroupList)
             {
                 foreach (PhotoGroupData group in FManagerDatas.s_PaiPaiPhotoGroupList)
                 {
                     if (group.m_PhotoGroupID == arg.groupID)
                     {
-                        group.m_sCoverSFCache = arg.sPhotoPath;
+                        if (bCover)
+                        {
+                            group.m_sCoverSFCache = arg.sPhotoPath;
+                        }
+                        shown = new TheirRightShowPhoto();
+                        shown.FilePath = arg.sPhotoPath;
+                        shown.GroupID = arg.groupID;
+                        shown.PhotoID = arg.photoID;
+                        shown.UploadTime = PhoebeGlobalUtil.GetTimeFromLongToString(group.m_PhotoGroupCreateTime);
+                        shown.Camera = group.m_sCanvas;
+                        shown.Address = group.m_City;
                     }
                 }
             }
+            if (shown != null && Application.Current != null)
+            {
+                PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, System.Windows.Threading.DispatcherPriority.Normal, delegate
+                {
+                    if (m_lShownGroupID == (bCover ? 0 : arg.groupID))
+                    {
+                        FManagerDatas.s_PaiPaiPhotoList.Add(shown);
+                    }
+                });
+            }
         }
 
-        private void DownloadCoverError(DownloadPaiPaiPhotoErrorArgs arg)
+        private void DownloadPhotoError(DownloadPaiPaiPhotoErrorArgs arg)
         {
-            PhoebeGlobalTrace.WriteMsgLog("PaiPai cover download failed " + arg.groupID.ToString(), true);
+            PhoebeGlobalTrace.WriteMsgLog("PaiPai photo download failed " + arg.groupID.ToString() + " " + arg.photoID.ToString(), true);
         }
     }
 }

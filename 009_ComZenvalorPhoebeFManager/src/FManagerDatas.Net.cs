@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace Com.Zenvalor.Phoebe.FManager
 {
@@ -13,6 +14,8 @@ namespace Com.Zenvalor.Phoebe.FManager
         public static MyFriendsDataSource s_MyFriendDataSource = new MyFriendsDataSource();
         // PaiPai photo groups of the subject last opened
         public static List<PhotoGroupData> s_PaiPaiPhotoGroupList = new List<PhotoGroupData>();
+        // PaiPai covers of those groups, or the pictures of one of them, as the right pane shows them
+        public static ObservableCollection<TheirRightShowPhoto> s_PaiPaiPhotoList = new ObservableCollection<TheirRightShowPhoto>();
         public static List<PhotoPrintParamItem> sg_PhotoPrintParamItemList = null;
     }
 }

@@ -20,6 +20,11 @@ namespace Com.Zenvalor.Phoebe.FManager
         public int PhotoCount;
         public long m_lCreateAlbumTime;
         public long m_lLastUploadPhotoTime;
+
+        public string AlbumName
+        {
+            get { return m_sAlbumName; }
+        }
     }
 
     /// <summary>
@@ -51,12 +56,14 @@ namespace Com.Zenvalor.Phoebe.FManager
     }
 
     /// <summary>
-    /// One friend in the friends list; IsLoaded tells whether their albums were fetched this session.
+    /// One friend in the friends list; IsLoaded tells whether their albums were fetched this session,
+    /// Albums lists the albums stored for them.
     /// </summary>
     public class MyFriendData : INotifyPropertyChanged
     {
         private string m_sFriendName = string.Empty;
         private bool m_bIsLoaded = false;
+        private List<FriendAlbumData> m_Albums = new List<FriendAlbumData>();
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -70,6 +77,13 @@ namespace Com.Zenvalor.Phoebe.FManager
         {
             get { return m_bIsLoaded; }
             set { m_bIsLoaded = value; OnPropertyChanged("IsLoaded"); }
+        }
+
+        // Set as a whole, so the view may be told from the thread that stored the albums.
+        public List<FriendAlbumData> Albums
+        {
+            get { return m_Albums; }
+            set { m_Albums = value; OnPropertyChanged("Albums"); }
         }
 
         private void OnPropertyChanged(string name)
@@ -303,13 +317,38 @@ namespace Com.Zenvalor.Phoebe.FManager
                     Init(userName);
                 }
                 m_FriendAlbumDocuments.Remove(friendName);
-                GetAlbumDocument(friendName);
+                ShowFriendAlbums(friendName);
             }
         }
 
         private string GetAlbumFilePath(string friendName)
         {
             return GetFriendDirectory(m_sUserName, friendName) + sFriendAlbumFileName;
+        }
+
+        /// <summary>
+        /// Puts the friend's stored albums in their entry of the friends list.
+        /// </summary>
+        private void ShowFriendAlbums(string friendName)
+        {
+            MyFriendData friend = FManagerDatas.s_MyFriendDataSource == null ? null : FManagerDatas.s_MyFriendDataSource.FindFriend(friendName);
+            if (friend == null)
+            {
+                return;
+            }
+            List<FriendAlbumData> albums = new List<FriendAlbumData>();
+            foreach (XmlNode node in GetAlbumDocument(friendName).DocumentElement.ChildNodes)
+            {
+                XmlElement element = node as XmlElement;
+                if (element != null && element.Name == sAlbumElement)
+                {
+                    FriendAlbumData album = new FriendAlbumData();
+                    album.m_lAlbumID = PhoebeGlobalUtil.StringToLong(element.GetAttribute(sIDAttribute));
+                    album.m_sAlbumName = element.GetAttribute(sNameAttribute);
+                    albums.Add(album);
+                }
+            }
+            friend.Albums = albums;
         }
 
         private XmlDocument GetAlbumDocument(string friendName)
@@ -373,6 +412,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                 album.SetAttribute(sCreateTimeAttribute, data.m_lCreateAlbumTime.ToString());
                 album.SetAttribute(sLastUploadTimeAttribute, data.m_lLastUploadPhotoTime.ToString());
                 SaveAlbumDocument(friendName);
+                ShowFriendAlbums(friendName);
             }
         }
 
@@ -499,6 +539,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                 {
                     album.ParentNode.RemoveChild(album);
                     SaveAlbumDocument(friendName);
+                    ShowFriendAlbums(friendName);
                 }
             }
         }
@@ -509,6 +550,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             {
                 GetAlbumDocument(friendName).DocumentElement.RemoveAll();
                 SaveAlbumDocument(friendName);
+                ShowFriendAlbums(friendName);
             }
         }
 

@@ -56,15 +56,24 @@ namespace Com.Zenvalor.Phoebe.FManager
     }
 
     /// <summary>
-    /// A PaiPai photo in the right pane, with the details shown beside it.
+    /// A PaiPai photo in the right pane, or the cover of a group (PhotoID 0), with the details shown
+    /// beside it.
     /// </summary>
     public class TheirRightShowPhoto
     {
-        public string FilePath = string.Empty;
+        private string m_sFilePath = string.Empty;
+        public long GroupID;
         public long PhotoID;
         public string UploadTime = string.Empty;
         public string Camera = string.Empty;
         public string Address = string.Empty;
+
+        // A property, as the view binds the picture to it.
+        public string FilePath
+        {
+            get { return m_sFilePath; }
+            set { m_sFilePath = value; }
+        }
     }
 
     /// <summary>
