@@ -410,12 +410,12 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         private void NetAlbumListBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            ContextMenu designMenu = Resources["NetAlbumContextMenu"] as ContextMenu;
+            ContextMenu designMenu = TryFindResource("NetAlbumItemContextMenu") as ContextMenu;
             if (Key.Delete == e.Key)
             {
-                // Index 7 is the eighth and last entry of NetAlbumContextMenu. Delete raises that
-                // item's Click through HackCallEvent, so the menu order in the XAML is part of
-                // this shortcut's contract.
+                // Index 7 is the "Delete" entry of the album menu (NetAlbumUI.xaml). Delete raises
+                // that item's Click through HackCallEvent, so the menu order in the XAML is part
+                // of this shortcut's contract.
                 PhoebeGloablUIUtil.HackCallEvent((designMenu.Items[7] as MenuItem), "Click", EventArgs.Empty);
             }
         }

@@ -228,6 +228,8 @@ namespace Phoebe.Tests
             Assert.Equal(2, sixProduct.count);
             Assert.Equal(1200, sixProduct.info.pages.pageinfo.Width);
             Assert.Equal(3000, sixProduct.info.pages.pageinfo.image.Pixwidth);
+            // the left pane hands its own list over at start, as MainWindow.InitDataSouceAndXMLManage does
+            reloaded.printprojectDS = new PrintProjectDataSource();
             Assert.Single(reloaded.printprojectDS.ProjectsData);
             Assert.Equal(PrintProjectExecuteStates.UploadZenvalorAddress, reloaded.printprojectDS.ProjectsData[0].State);
 
