@@ -291,10 +291,16 @@ namespace Com.Zenvalor.Phoebe
         }
 
         /// <summary>
-        /// Keeps the photo information bar clear of the list's vertical scroll bar.
+        /// Keeps the photo information bar clear of the list's vertical scroll bar. The photo
+        /// loading threads call it too; it runs on the window's thread.
         /// </summary>
         public void ProcessFileInfoBorderMargin()
         {
+            if (!CheckAccess())
+            {
+                Dispatcher.BeginInvoke(new ThreadStart(ProcessFileInfoBorderMargin));
+                return;
+            }
             ScrollViewer scrollViewer = null;
             if (photosItemsControl.Template != null)
             {

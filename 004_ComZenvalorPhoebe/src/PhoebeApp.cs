@@ -395,8 +395,8 @@ namespace Com.Zenvalor.Phoebe
         }
 
         /// <summary>
-        /// Runs on the background thread. The event is set before IsNeedXmlUpdate, so a waiting UI
-        /// thread can resume while that check is still running.
+        /// Runs on the background thread. The event is set after IsNeedXmlUpdate, so the UI thread
+        /// that waits for it reads the catalogues' upgrade flag already set.
         /// </summary>
         private static void InitDataOnStart()
         {            
@@ -409,8 +409,8 @@ namespace Com.Zenvalor.Phoebe
 
             FManager.FileManager.UniqueInstance.InitXmlDocument();
 
-            InitDataOnStartEvent.Set();            
             GlobalManager.IsNeedXmlUpdate();
+            InitDataOnStartEvent.Set();
         }
 
         /// <summary>

@@ -105,9 +105,13 @@ namespace Com.Zenvalor.Phoebe.FManager
     {
         private Dispatcher m_Dispatcher;
 
+        /// <summary>
+        /// Made with the catalogues on the start-up thread, but bound by the window: its rows
+        /// belong to the UI thread.
+        /// </summary>
         public ChoseAlbumDataSource()
         {
-            m_Dispatcher = Dispatcher.CurrentDispatcher;
+            m_Dispatcher = OwnerThread.UIDispatcher();
         }
 
         public ChoseAlbumDataInfo FindeChoseAlbumDataInfo(string albumGuid)
@@ -132,7 +136,8 @@ namespace Com.Zenvalor.Phoebe.FManager
         public void RefreshFromCatalogue()
         {
             System.Collections.Generic.List<string> guids = FManagerDatas.m_ChoseAlbumXMLManage.GetAllAlbumGuids();
-            OwnerThread.Run(m_Dispatcher, delegate
+            // not waited for: at start the UI thread waits for the thread that loads the catalogues
+            OwnerThread.Post(m_Dispatcher, delegate
             {
                 for (int i = Count - 1; i >= 0; i--)
                 {

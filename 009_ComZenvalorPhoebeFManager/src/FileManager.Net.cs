@@ -42,7 +42,17 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
             set
             {
+                // A list handed over after a log-in (a silent one at auto-start) takes its albums.
+                NetAlbumDataCollection old = FManagerDatas.s_NetAlbumDataSource;
                 FManagerDatas.s_NetAlbumDataSource = value;
+                if (old != null && value != null && old != value)
+                {
+                    value.MyAccountName = old.MyAccountName;
+                    foreach (NetAlbumDataInfo info in old.DataSource.ToArrayCopy())
+                    {
+                        value.PutNetAlbumDataInfo(info, -1);
+                    }
+                }
             }
         }
     }

@@ -20,16 +20,8 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
             if (!dispatcher.Thread.IsAlive || dispatcher.HasShutdownStarted)
             {
-                Dispatcher appDispatcher = null;
-                try
-                {
-                    appDispatcher = GetApplicationDispatcher();
-                }
-                catch (Exception)
-                {
-                    // No WPF application here (e.g. under Mono).
-                }
-                if (appDispatcher == null || appDispatcher.CheckAccess() || !appDispatcher.Thread.IsAlive)
+                Dispatcher appDispatcher = UIDispatcher();
+                if (appDispatcher.CheckAccess() || !appDispatcher.Thread.IsAlive)
                 {
                     action();
                     return;
@@ -37,6 +29,36 @@ namespace Com.Zenvalor.Phoebe.FManager
                 dispatcher = appDispatcher;
             }
             dispatcher.Invoke(DispatcherPriority.Normal, action);
+        }
+
+        /// <summary>
+        /// As Run, without waiting for the owner thread (which may itself be waiting for the caller).
+        /// </summary>
+        public static void Post(Dispatcher dispatcher, Action action)
+        {
+            if (dispatcher == null || dispatcher.CheckAccess() || !dispatcher.Thread.IsAlive || dispatcher.HasShutdownStarted)
+            {
+                Run(dispatcher, action);
+                return;
+            }
+            dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
+        }
+
+        /// <summary>
+        /// The program's UI thread, or this thread where there is no WPF application (e.g. under Mono).
+        /// </summary>
+        public static Dispatcher UIDispatcher()
+        {
+            Dispatcher appDispatcher = null;
+            try
+            {
+                appDispatcher = GetApplicationDispatcher();
+            }
+            catch (Exception)
+            {
+                // No WPF application here (e.g. under Mono).
+            }
+            return appDispatcher != null ? appDispatcher : Dispatcher.CurrentDispatcher;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
