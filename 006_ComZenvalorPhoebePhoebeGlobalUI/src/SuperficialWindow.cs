@@ -53,14 +53,6 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         public AccessPhoebeDelegate m_AccessPhoebeDelegate = null;
         public UpdateHideCompletedDelegate m_UpdateHideDelegate = null;
 
-        public SuperficialWindowShowType ShowType
-        {
-            get
-            {
-                return m_ShowType;
-            }
-        }
-
         public SuperficialWindow(SuperficialWindowShowType showType, SuperficialWindowImageFlag imageFlag, string sMessage,
             string sLinkText, DoLinkDelegateHander doLink, RoutedEventArgs linkArgs)
         {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
-using Com.Zenvalor.Phoebe.PhoebeGlobal;
 
 namespace Com.Zenvalor.Phoebe.FManager
 {
@@ -11,54 +9,20 @@ namespace Com.Zenvalor.Phoebe.FManager
     /// element per curated album, holding File elements that point at files anywhere. Every
     /// access takes the document lock.
     /// </summary>
-    public class ChoseAlbumXMLManage
+    public class ChoseAlbumXMLManage : CatalogueXMLManage
     {
         public const string sRootElement = "ChoseAlbums";
         public const string sAlbumElement = "Album";
-        public const string sFileElement = "File";
         public const string sFileName = "ChoseAlbum.xml";
-
-        private readonly object m_Lock = new object();
-        private XmlDocument m_XmlDoc = null;
-        private string m_sXmlPath = string.Empty;
 
         public void LoadChoseAlbumXML(string dataPath)
         {
-            lock (m_Lock)
-            {
-                m_sXmlPath = Path.Combine(dataPath, sFileName);
-                m_XmlDoc = XmlHelper.LoadOrCreateXmlDocument(m_sXmlPath, sRootElement, XmlConstStringDefine.sVersionAttribute, "1");
-            }
+            Load(dataPath, sFileName, sRootElement);
         }
 
         public void SaveChoseAlbumXMLFile()
         {
-            lock (m_Lock)
-            {
-                if (m_XmlDoc != null && !string.IsNullOrEmpty(m_sXmlPath))
-                {
-                    PhoebeGlobalUtil.SaveXml_s(m_XmlDoc, m_sXmlPath);
-                }
-            }
-        }
-
-        public string GetXmlVersion()
-        {
-            lock (m_Lock)
-            {
-                return m_XmlDoc == null ? string.Empty : XmlHelper.GetAttributeValue(m_XmlDoc.DocumentElement, XmlConstStringDefine.sVersionAttribute);
-            }
-        }
-
-        public void SetXmlVersion(string version)
-        {
-            lock (m_Lock)
-            {
-                if (m_XmlDoc != null)
-                {
-                    XmlHelper.SetAttributeValue(m_XmlDoc.DocumentElement, XmlConstStringDefine.sVersionAttribute, version);
-                }
-            }
+            Save();
         }
 
         public List<string> GetAllAlbumGuids()
@@ -235,7 +199,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                 }
                 foreach (XmlNode node in m_XmlDoc.DocumentElement.ChildNodes)
                 {
-                    XmlElement file = FindFile(node as XmlElement, filePath);
+                    XmlElement file = node.Name == sAlbumElement ? FindFile(node as XmlElement, filePath) : null;
                     if (file != null)
                     {
                         return file.GetAttribute(attribute);
@@ -269,23 +233,6 @@ namespace Com.Zenvalor.Phoebe.FManager
             {
                 if (node.Name == sAlbumElement
                     && string.Equals(XmlHelper.GetAttributeValue(node, XmlConstStringDefine.sChose_AlbumElement_GuidAttribute), albumGuid, StringComparison.OrdinalIgnoreCase))
-                {
-                    return (XmlElement)node;
-                }
-            }
-            return null;
-        }
-
-        private static XmlElement FindFile(XmlElement album, string filePath)
-        {
-            if (album == null || album.Name != sAlbumElement || string.IsNullOrEmpty(filePath))
-            {
-                return null;
-            }
-            foreach (XmlNode node in album.ChildNodes)
-            {
-                if (node.Name == sFileElement
-                    && string.Equals(XmlHelper.GetAttributeValue(node, XmlConstStringDefine.sChose_FileElement_FullPathAttribute), filePath, StringComparison.OrdinalIgnoreCase))
                 {
                     return (XmlElement)node;
                 }

@@ -100,11 +100,6 @@ namespace Com.Zenvalor.Phoebe.FManager
         public double ImageralativetoRecY = 0;
         public double RecralativetoImageX = 0;
         public double RecralativetoImageY = 0;
-
-        public PhotoState Copy()
-        {
-            return (PhotoState)MemberwiseClone();
-        }
     }
 
     /// <summary>

@@ -9,24 +9,17 @@ namespace Com.Zenvalor.Phoebe.FManager
     public class FriendsPhoto
     {
         private string m_sFilePath;
-        private AlbumType m_AlbumType;
         private long m_lPhotoID;
 
         public FriendsPhoto(string filePath, AlbumType albumType, long photoID)
         {
             m_sFilePath = filePath;
-            m_AlbumType = albumType;
             m_lPhotoID = photoID;
         }
 
         public string FilePath
         {
             get { return m_sFilePath; }
-        }
-
-        public AlbumType AlbumTypeProperty
-        {
-            get { return m_AlbumType; }
         }
 
         public long PhotoIDProperty

@@ -15,7 +15,6 @@ namespace Com.Zenvalor.Phoebe.FManager
     {
         private string m_sGuid;
         private string m_sFullPath = string.Empty;
-        private string m_sDesc = string.Empty;
         private int m_iFilesCount = 0;
         private int m_iSynState = (int)SyncStatesEnum.NotSync;
         private long m_lAlbumID = 0;
@@ -47,11 +46,6 @@ namespace Com.Zenvalor.Phoebe.FManager
             get { return PhoebeGlobalUtil.GetFolderName(m_sFullPath); }
         }
 
-        public string DescProperty
-        {
-            get { return m_sDesc; }
-        }
-
         public int FilesCountProperty
         {
             get { return m_iFilesCount; }
@@ -60,11 +54,6 @@ namespace Com.Zenvalor.Phoebe.FManager
         public int SynStateProperty
         {
             get { return m_iSynState; }
-        }
-
-        public long AlbumIDProperty
-        {
-            get { return m_lAlbumID; }
         }
 
         /// <summary>
@@ -87,7 +76,6 @@ namespace Com.Zenvalor.Phoebe.FManager
         {
             LocalFolderXMLManage xml = FManagerDatas.m_LocalFolderXMLManage;
             m_sFullPath = xml.GetFolderNodeAttributeValueByGuid(m_sGuid, XmlConstStringDefine.sLocal_FolderElement_FullPathAttribute);
-            m_sDesc = xml.GetFolderNodeAttributeValueByGuid(m_sGuid, XmlConstStringDefine.sLocal_FolderElement_DescAttribute);
             m_lAlbumID = PhoebeGlobalUtil.StringToLong(xml.GetFolderNodeAttributeValueByGuid(m_sGuid, XmlConstStringDefine.sLocal_FolderElement_AlbumIDAttribute));
             string synState = xml.GetFolderNodeAttributeValueByGuid(m_sGuid, XmlConstStringDefine.sLocal_FolderElement_SynStateAttribute);
             m_iSynState = string.IsNullOrEmpty(synState) ? (int)SyncStatesEnum.NotSync : (int)PhoebeGlobalUtil.StringToLong(synState);
@@ -111,15 +99,12 @@ namespace Com.Zenvalor.Phoebe.FManager
     /// that is a root or holds files, in catalogue order. m_LocalFolderDataCollectionChanged is
     /// called after each change.
     /// </summary>
-    public class LocalFolderDataSource : INotifyPropertyChanged
+    public class LocalFolderDataSource
     {
         private ObservableCollection<LocalFolderDataInfo> m_Collection = new ObservableCollection<LocalFolderDataInfo>();
-        private LocalFolderDataInfo m_SelectedFolder = null;
         private Dispatcher m_Dispatcher;
 
         public GlobalDelegateWithNoArgs m_LocalFolderDataCollectionChanged = null;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public LocalFolderDataSource()
         {
@@ -129,11 +114,6 @@ namespace Com.Zenvalor.Phoebe.FManager
         public ObservableCollection<LocalFolderDataInfo> LocalFolderDataCollection
         {
             get { return m_Collection; }
-        }
-
-        public LocalFolderDataInfo SelectedFolder
-        {
-            get { return m_SelectedFolder; }
         }
 
         public LocalFolderDataInfo GetFolderDataInfo(string folderGuid)
@@ -153,18 +133,11 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// Marks the row of folderGuid as the selected one; false when the list has no such row.
+        /// Whether the list has a row for folderGuid.
         /// </summary>
         public bool SelectedFolderListBoxItem(string folderGuid)
         {
-            LocalFolderDataInfo info = GetFolderDataInfo(folderGuid);
-            if (info == null)
-            {
-                return false;
-            }
-            m_SelectedFolder = info;
-            OnPropertyChanged("SelectedFolder");
-            return true;
+            return GetFolderDataInfo(folderGuid) != null;
         }
 
         /// <summary>
@@ -216,24 +189,11 @@ namespace Com.Zenvalor.Phoebe.FManager
                         }
                     }
                 }
-                if (m_SelectedFolder != null && !m_Collection.Contains(m_SelectedFolder))
-                {
-                    m_SelectedFolder = null;
-                }
             });
             GlobalDelegateWithNoArgs changed = m_LocalFolderDataCollectionChanged;
             if (changed != null)
             {
                 changed();
-            }
-        }
-
-        protected void OnPropertyChanged(string name)
-        {
-            PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangedEventArgs(name));
             }
         }
     }

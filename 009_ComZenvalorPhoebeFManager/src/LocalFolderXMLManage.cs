@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
-using Com.Zenvalor.Phoebe.PhoebeGlobal;
 
 namespace Com.Zenvalor.Phoebe.FManager
 {
@@ -12,49 +10,20 @@ namespace Com.Zenvalor.Phoebe.FManager
     /// sub Folder elements. Every access takes the document lock, since the import, scan,
     /// transfer and UI threads all come here.
     /// </summary>
-    public class LocalFolderXMLManage
+    public class LocalFolderXMLManage : CatalogueXMLManage
     {
         public const string sRootElement = "LocalFolders";
         public const string sFolderElement = "Folder";
-        public const string sFileElement = "File";
         public const string sFileName = "LocalFolder.xml";
 
-        private readonly object m_Lock = new object();
-        private XmlDocument m_XmlDoc = null;
-        private string m_sXmlPath = string.Empty;
-
-        public object SyncRoot
-        {
-            get { return m_Lock; }
-        }
-
-        public string XmlPath
-        {
-            get { return m_sXmlPath; }
-        }
-
-        /// <summary>
-        /// Loads the catalogue from the data folder, or starts an empty one (version 1).
-        /// </summary>
         public void LoadLocalFolderXML(string dataPath)
         {
-            lock (m_Lock)
-            {
-                m_sXmlPath = Path.Combine(dataPath, sFileName);
-                m_XmlDoc = XmlHelper.LoadOrCreateXmlDocument(m_sXmlPath, sRootElement, XmlConstStringDefine.sVersionAttribute, "1");
-            }
+            Load(dataPath, sFileName, sRootElement);
         }
 
         public void SaveLocalFolderXMLFile()
         {
-            lock (m_Lock)
-            {
-                if (m_XmlDoc == null || string.IsNullOrEmpty(m_sXmlPath))
-                {
-                    return;
-                }
-                PhoebeGlobalUtil.SaveXml_s(m_XmlDoc, m_sXmlPath);
-            }
+            Save();
         }
 
         public string GetXmlVersion()
@@ -65,29 +34,6 @@ namespace Com.Zenvalor.Phoebe.FManager
         public void SetXmlVersion(string version)
         {
             SetRootAttribute(XmlConstStringDefine.sVersionAttribute, version);
-        }
-
-        public string GetRootAttribute(string name)
-        {
-            lock (m_Lock)
-            {
-                if (m_XmlDoc == null)
-                {
-                    return string.Empty;
-                }
-                return XmlHelper.GetAttributeValue(m_XmlDoc.DocumentElement, name);
-            }
-        }
-
-        public void SetRootAttribute(string name, string value)
-        {
-            lock (m_Lock)
-            {
-                if (m_XmlDoc != null)
-                {
-                    XmlHelper.SetAttributeValue(m_XmlDoc.DocumentElement, name, value);
-                }
-            }
         }
 
         #region folders
@@ -478,23 +424,6 @@ namespace Com.Zenvalor.Phoebe.FManager
                 if (string.Equals(folder.GetAttribute(XmlConstStringDefine.sLocal_FolderElement_GuidAttribute), folderGuid, StringComparison.OrdinalIgnoreCase))
                 {
                     return folder;
-                }
-            }
-            return null;
-        }
-
-        private static XmlElement FindFile(XmlElement folder, string filePath)
-        {
-            if (folder == null || string.IsNullOrEmpty(filePath))
-            {
-                return null;
-            }
-            foreach (XmlNode child in folder.ChildNodes)
-            {
-                if (child.Name == sFileElement
-                    && string.Equals(XmlHelper.GetAttributeValue(child, XmlConstStringDefine.sLocal_FileElement_FullPathAttribute), filePath, StringComparison.OrdinalIgnoreCase))
-                {
-                    return (XmlElement)child;
                 }
             }
             return null;

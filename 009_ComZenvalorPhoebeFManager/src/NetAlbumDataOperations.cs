@@ -289,15 +289,7 @@ namespace Com.Zenvalor.Phoebe.FManager
 
         public static void ModifyAlbumAuth(long albumID, int auth)
         {
-            lock (Manage.SyncRoot)
-            {
-                NetAlbumObject album = GetAlbum(albumID);
-                if (album != null)
-                {
-                    album.NetAlbumDataAttribute.auth = auth;
-                }
-            }
-            RefreshDataInfo(albumID, -1);
+            ModifyNetAlbumNodeAttribute(albumID, NetAlbumBaseData.sAuthAttribute, auth.ToString());
         }
 
         public static long GetAlbumPhotoCount(long albumID)
@@ -327,15 +319,7 @@ namespace Com.Zenvalor.Phoebe.FManager
 
         public static void ModifyAlbumLastUploadTime(long albumID, long time)
         {
-            lock (Manage.SyncRoot)
-            {
-                NetAlbumObject album = GetAlbum(albumID);
-                if (album != null)
-                {
-                    album.NetAlbumDataAttribute.lastUploadTime = time;
-                }
-            }
-            RefreshDataInfo(albumID, -1);
+            ModifyNetAlbumNodeAttribute(albumID, NetAlbumBaseData.sLastUploadTimeAttribute, time.ToString());
         }
 
         #endregion
@@ -674,8 +658,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                 {
                     return string.Empty;
                 }
-                DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(photo.NetPhotoBaseDataAttribute.uploadTime);
-                return time.ToLocalTime().ToString("yyyy-MM-dd");
+                return PhoebeGlobalUtil.GetTimeFromLongToString(photo.NetPhotoBaseDataAttribute.uploadTime);
             }
         }
 

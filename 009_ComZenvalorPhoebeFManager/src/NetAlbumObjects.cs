@@ -499,14 +499,6 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
         }
 
-        internal ICollection<NetAlbumObject> Albums
-        {
-            get
-            {
-                return m_Albums.Values;
-            }
-        }
-
         public NetAlbumObject GetNetAlbumObject(long albumID)
         {
             NetAlbumObject album;

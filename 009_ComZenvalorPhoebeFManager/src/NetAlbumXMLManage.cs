@@ -38,14 +38,6 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
         }
 
-        internal string FilePath
-        {
-            get
-            {
-                return m_sFilePath;
-            }
-        }
-
         public XmlNode RootNode
         {
             get

@@ -120,11 +120,6 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
         }
 
-        public bool HasImage
-        {
-            get { return m_PhotoImage != null; }
-        }
-
         /// <summary>
         /// Releases the thumbnail of an item scrolled out of view.
         /// </summary>

@@ -30,12 +30,6 @@ namespace Com.Zenvalor.Phoebe.FManager
         {
         }
 
-        public RightShowPhoto(Photo photo, int synState)
-        {
-            m_Photo = photo;
-            m_iSynState = synState;
-        }
-
         public Photo PhotoProperty
         {
             get { return m_Photo; }

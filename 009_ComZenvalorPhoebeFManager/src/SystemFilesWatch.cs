@@ -125,25 +125,10 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
         }
 
-        private bool IsSuspended
-        {
-            get
-            {
-                lock (m_Lock)
-                {
-                    return m_iSuspendCount > 0;
-                }
-            }
-        }
-
         private void OnCreated(object sender, FileSystemEventArgs e)
         {
-            if (IsSuspended)
-            {
-                return;
-            }
             string path = e.FullPath;
-            ThreadPool.QueueUserWorkItem(delegate
+            QueueUnlessSuspended(delegate
             {
                 FileAdded(path);
             });
@@ -151,12 +136,8 @@ namespace Com.Zenvalor.Phoebe.FManager
 
         private void OnDeleted(object sender, FileSystemEventArgs e)
         {
-            if (IsSuspended)
-            {
-                return;
-            }
             string path = e.FullPath;
-            ThreadPool.QueueUserWorkItem(delegate
+            QueueUnlessSuspended(delegate
             {
                 PathDeleted(path);
             });
@@ -164,17 +145,26 @@ namespace Com.Zenvalor.Phoebe.FManager
 
         private void OnRenamed(object sender, RenamedEventArgs e)
         {
-            if (IsSuspended)
-            {
-                return;
-            }
             string oldPath = e.OldFullPath;
             string newPath = e.FullPath;
-            ThreadPool.QueueUserWorkItem(delegate
+            QueueUnlessSuspended(delegate
             {
                 PathDeleted(oldPath);
                 FileAdded(newPath);
             });
+        }
+
+        // The work of an event runs on the pool; while the watch is suspended there is none.
+        private void QueueUnlessSuspended(WaitCallback work)
+        {
+            lock (m_Lock)
+            {
+                if (m_iSuspendCount > 0)
+                {
+                    return;
+                }
+            }
+            ThreadPool.QueueUserWorkItem(work);
         }
 
         private void FileAdded(string filePath)

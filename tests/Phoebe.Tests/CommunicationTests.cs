@@ -34,7 +34,7 @@ namespace Phoebe.Tests
         }
 
         [Fact]
-        public void Login_RightPassword_AccountHoldsTheNameAndToken()
+        public void Login_RightPasswordFillsTheAccount_WrongIsRefusedWithTheStatusTheDialogShows()
         {
             AccountInfo.CleanAll();
             LoginDoneArgs done = Login("alice@mail-a.example", "secret");
@@ -45,13 +45,8 @@ namespace Phoebe.Tests
             Assert.Equal("alice@mail-a.example", AccountInfo.m_sFullusername);
             Assert.False(string.IsNullOrEmpty(AccountInfo.token));
             Assert.Equal(done.m_sToken, AccountInfo.token);
-        }
 
-        [Fact]
-        public void Login_WrongPassword_RefusedWithTheStatusTheDialogShows()
-        {
-            LoginDoneArgs done = Login("alice@mail-a.example", "wrong");
-
+            done = Login("alice@mail-a.example", "wrong");
             // LoginDialog.LoginServerError shows the wrong-password tip for 460.
             Assert.Equal((ServerAPIStatus)460, done.m_status);
             Assert.True(string.IsNullOrEmpty(done.m_sToken));

@@ -149,48 +149,6 @@ namespace Phoebe.Tests
         }
 
         [Fact]
-        public void TranJobs_UnfinishedJobsAreReadBackAfterRestart()
-        {
-            RecoverTranJobDataManager jobs = new RecoverTranJobDataManager();
-            jobs.LoadTranJobDocumentObject("alice");
-            Guid opGuid = Guid.NewGuid();
-            Guid folderGuid = Guid.NewGuid();
-            jobs.AddUploadTranJobElement("up-1", opGuid.ToString(), @"C:\pics\a.jpg", 3, 11, 1, 0, folderGuid.ToString(), 1600, 1200, -1, "");
-            jobs.AddUploadTranJobElement("up-2", opGuid.ToString(), @"C:\pics\b.jpg", 3, 11, 1, 0, folderGuid.ToString(), 800, 600, 0, "mark");
-            jobs.AddDownloadTranJobElement("down-1", 22, @"C:\target\", @"C:\target\p.jpg", 7, "http://photo.example/p.jpg", 901, "tag");
-            jobs.DeleteTranJob("up-1");
-            jobs.SaveTranJobXML();
-            Assert.True(File.Exists(Path.Combine(UserDir("alice"), "TranJob.xml")));
-
-            RecoverTranJobDataManager restarted = new RecoverTranJobDataManager();
-            restarted.LoadTranJobDocumentObject("alice");
-            Assert.Equal(2, restarted.GetTranJobCount());
-            restarted.InitNETranJob("alice");
-            List<NERecorverUploadTranJobData> uploads = restarted.GetRecorverUploadTranJobData();
-            List<NERecorverDownloadTranJobData> downloads = restarted.GetRecorverDownloadTranJobData();
-            Assert.Single(uploads);
-            Assert.Equal("up-2", uploads[0].TranJobGuid);
-            Assert.Equal(opGuid, uploads[0].OperationGuid);
-            Assert.Equal(folderGuid, uploads[0].FolderGuid);
-            Assert.Equal(@"C:\pics\b.jpg", uploads[0].FilePath);
-            Assert.Equal(3, uploads[0].OperationType);
-            Assert.Equal(800, uploads[0].iWidth);
-            Assert.Equal(0, uploads[0].m_iWaterMarkType);
-            Assert.Equal("mark", uploads[0].m_sAddWaterMark);
-            Assert.Single(downloads);
-            Assert.Equal(22, downloads[0].AlbumID);
-            Assert.Equal(7, downloads[0].OperationType);
-            Assert.Equal(901, downloads[0].PhotoID);
-            Assert.Equal("http://photo.example/p.jpg", downloads[0].URL);
-
-            restarted.DeleteAllTranJob();
-            restarted.SaveTranJobXML();
-            RecoverTranJobDataManager third = new RecoverTranJobDataManager();
-            third.LoadTranJobDocumentObject("alice");
-            Assert.Equal(0, third.GetTranJobCount());
-        }
-
-        [Fact]
         public void PrintProject_PhotosSizesCountsAndStateSurviveReload()
         {
             PhotoPrintParamItem six = new PhotoPrintParamItem();

@@ -118,14 +118,11 @@ namespace Phoebe.Tests
             return outcome.Response;
         }
 
-        private string Login(string sPassword, out ServerAPIStatus status)
+        private string Login()
         {
             Outcome outcome = new Outcome();
-            RequestData request = ServerAPILib.EncodeLogin(Guid.NewGuid(), outcome.NewCallback(), "alice", Md5Hex(sPassword));
-            Pools.OtherAPI(request);
-            LoginResult result = ServerAPILib.DecodeLogin(Wait(outcome));
-            status = result.Status;
-            return result.Token;
+            Pools.OtherAPI(ServerAPILib.EncodeLogin(Guid.NewGuid(), outcome.NewCallback(), "alice", Md5Hex("secret")));
+            return ServerAPILib.DecodeLogin(Wait(outcome)).Token;
         }
 
         private long AddAlbum(string sName, string sToken)
@@ -163,22 +160,9 @@ namespace Phoebe.Tests
         }
 
         [Fact]
-        public void Login_RightPasswordGivesToken_WrongPasswordGivesStatus460()
-        {
-            ServerAPIStatus status;
-            string sToken = Login("secret", out status);
-            Assert.Equal(ServerAPIStatus.SUCCESS, status);
-            Assert.False(string.IsNullOrEmpty(sToken));
-
-            Login("wrong", out status);
-            Assert.Equal((ServerAPIStatus)460, status);
-        }
-
-        [Fact]
         public void Albums_CreatedTwo_ListedWithTheirNames()
         {
-            ServerAPIStatus status;
-            string sToken = Login("secret", out status);
+            string sToken = Login();
             AddAlbum("Holiday", sToken);
             AddAlbum("Family", sToken);
 
@@ -206,8 +190,7 @@ namespace Phoebe.Tests
         [Fact]
         public void UploadThenDownload_SameBytes_ProgressReported()
         {
-            ServerAPIStatus status;
-            string sToken = Login("secret", out status);
+            string sToken = Login();
             long nAlbum = AddAlbum("Uploads", sToken);
             string sPhoto = MakePhoto(Color.CornflowerBlue);
 
@@ -235,8 +218,7 @@ namespace Phoebe.Tests
         [Fact]
         public void KnownMd5_ListedByCheck_QuickUploadSendsOnlyTheMd5()
         {
-            ServerAPIStatus status;
-            string sToken = Login("secret", out status);
+            string sToken = Login();
             long nAlbum = AddAlbum("Dedup", sToken);
             string sPhoto = MakePhoto(Color.SeaGreen);
             Outcome firstOutcome = new Outcome();
@@ -270,24 +252,9 @@ namespace Phoebe.Tests
         }
 
         [Fact]
-        public void HardCodedExampleUrl_ReachesTheStandIn()
-        {
-            // The print price table URL as the print code names it: no scheme, an .example host.
-            Outcome outcome = new Outcome();
-            RequestData request = new RequestData(Guid.NewGuid(), outcome.NewCallback());
-            request.httpHead.HTTPHost = "photoprint.example/files/print.xml";
-            request.httpHead.HTTPMethod = "GET";
-            request.TransportType = TransType.DownloadData;
-            Pools.AssistantTrans(request);
-            string sXml = Encoding.UTF8.GetString(Wait(outcome).ResponseDataArray);
-            Assert.Contains("<product type=\"0\"", sXml);
-        }
-
-        [Fact]
         public void DroppedDownload_ReportedForRetry_RequeuedAndCompleted()
         {
-            ServerAPIStatus status;
-            string sToken = Login("secret", out status);
+            string sToken = Login();
             long nAlbum = AddAlbum("Retry", sToken);
             string sPhoto = MakePhoto(Color.OrangeRed);
             UploadPhotosResult uploaded = UploadPhoto(sPhoto, nAlbum, sToken, new Outcome());

@@ -83,6 +83,8 @@ namespace Phoebe.Tests
             UploadTranDataInfo synced = SaveUpload(OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.PRINT, photo, folderGuid, mark);
             UploadTranDataInfo gone = SaveUpload(OperationType.AddLocalFileSynToNetAlbum, UploadPhotoType.PRINT, Path.Combine(m_sDataPath, "gone.jpg"), folderGuid, null);
             UploadTranDataInfo print = SaveUpload(OperationType.PrintPhoto, UploadPhotoType.ORIGINAL, photo, Guid.Empty, null);
+            // A download, saved as DownloadTranJob saves it (its class can't load under Mono).
+            store.AddDownloadTranJobElement(Guid.NewGuid().ToString(), 22, m_sDataPath, photo, (int)OperationType.RightDownLoadToLocalFolder, "http://photo.example/p.jpg", 901, "tag");
             store.SaveTranJobXML();
             GlobalTranDataManager.UniqueInstance.RemoveAll();
 
@@ -107,6 +109,9 @@ namespace Phoebe.Tests
             Assert.Equal(folderGuid, info.FolderGuidProperty);
             Assert.True(info.m_AddWaterMarkParam.m_IsAddWaterMark);
             Assert.Equal("bob", info.m_AddWaterMarkParam.m_WaterMarkParam.WordOrPicPath);
+            NERecorverDownloadTranJobData download = Assert.Single(store.GetRecorverDownloadTranJobData());
+            Assert.Equal(901, download.PhotoID);
+            Assert.Equal("http://photo.example/p.jpg", download.URL);
         }
 
         private static UploadTranDataInfo SaveUpload(OperationType opType, UploadPhotoType uploadType, string file, Guid folderGuid, AddWaterMarkArgs mark)

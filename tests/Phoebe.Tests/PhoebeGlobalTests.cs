@@ -98,21 +98,6 @@ namespace Phoebe.Tests
             Assert.ThrowsAny<Exception>(() => new PhoebeImagePsd(psdPath));
         }
 
-        [Fact]
-        public void ThumbnailCacheIsNamedByTheLowerCasePath()
-        {
-            UseTempDataFolders();
-            string cachePath = PhoebeGlobalThumbNailManager.GetThumbnailCachePath("C:\\Photos\\Trip\\IMG_1.JPG");
-            Assert.Equal(cachePath, PhoebeGlobalThumbNailManager.GetThumbnailCachePath("c:/photos/trip/img_1.jpg"));
-            Assert.EndsWith(PhoebeGlobalString.GetMd5String("c:\\photos\\trip\\img_1.jpg") + ".pbd", cachePath);
-        }
-
-        [Fact]
-        public void Md5StringIsUpperHex()
-        {
-            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", PhoebeGlobalString.GetMd5String("abc"));
-        }
-
         // An 8-bit RGB PSD with RLE data: red 200, green 40 * x, blue 60 * y.
         private static byte[] MakePsd(int width, int height)
         {

@@ -70,13 +70,13 @@ namespace Phoebe.Tests
             Assert.True(small.IsNeedPixelEnoughTip);
             Assert.Equal("tip", small.PixelEnoughTipText);
 
-            // Zooming in by hand on a big photo until the crop is too small raises it too.
+            // Zooming in by hand on a big photo until the crop is too small raises it too; the crop
+            // editor changes the photo's own state and hands it back.
             List<string> changed = new List<string>();
             landscape.PropertyChanged += delegate(object sender, PropertyChangedEventArgs e) { changed.Add(e.PropertyName); };
-            PhotoState zoomed = state.Copy();
-            zoomed.CroppedState = CropType.ZOOMCROPPED;
-            zoomed.RatiobyImageandRectangle = state.RatiobyImageandRectangle * 3;
-            landscape.CropbyUser(zoomed);
+            state.CroppedState = CropType.ZOOMCROPPED;
+            state.RatiobyImageandRectangle *= 3;
+            landscape.CropbyUser(state);
             Assert.True(landscape.IsNeedPixelEnoughTip);
             Assert.Contains("IsNeedPixelEnoughTip", changed);
         }
