@@ -114,6 +114,9 @@ namespace Com.Zenvalor.Phoebe
             if (!m_contentLoaded)
             {
                 InitializeComponent();
+                // Enabled and disabled by log-in before the template is applied (a silent log-in
+                // while the window waits in the tray).
+                m_LoginButton = PART_LoginButton;
                 this.AddHandler(NEItemSection.ExpandedEvent, new RoutedEventHandler(this.OnSectionExpanded));
             }
         }

@@ -93,6 +93,8 @@ namespace Com.Zenvalor.Phoebe
             FileManager.UniqueInstance.NetAlbumDataSource.ClearNetAlbumDataInfo();
             FileManager.UniqueInstance.NetAlbumDataSource.MyAccountName = string.Empty;
             NetAlbumSpaceShowDataSource.UniqueInstance.IsReady = false;
+            FManagerDatas.s_MyFriendDataSource.FriendsCollection.Clear();
+            FManagerDatas.s_FriendsPhotoList.RemoveAll();
             GlobalManager.g_MainWindow.SetDefaultAlbum();
 
             LoginAssistant.InitLoginControls(false);

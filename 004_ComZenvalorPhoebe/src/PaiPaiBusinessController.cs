@@ -72,7 +72,7 @@ namespace Com.Zenvalor.Phoebe
             }
 
             // 下载专辑封面
-            string sCacheFolder = CommunicationUtil.GetUserCacheFolder();
+            string sCacheFolder = GetCacheFolder();
             foreach (PhotoGroupData group in groups)
             {
                 DownloadPaiPaiPhotoArgs args = new DownloadPaiPaiPhotoArgs(Guid.NewGuid());
@@ -85,6 +85,15 @@ namespace Com.Zenvalor.Phoebe
                 PaiPaiShareAlbumTran.UniqueInstance.DownloadPhotoByURL(args,
                     new DownloadPaiPaiPhoto_Response(DownloadPhotoResponse), new DownloadPaiPaiPhoto_Error(DownloadPhotoError));
             }
+        }
+
+        /// <summary>
+        /// The user's cache, or the program's temp folder before log-in: the subjects are public.
+        /// </summary>
+        private static string GetCacheFolder()
+        {
+            string sFolder = CommunicationUtil.GetUserCacheFolder();
+            return sFolder != null ? sFolder : PhoebeGlobalUtil.GetAppDataPath() + "\\temp\\";
         }
 
         private void GetPhotoGroupIndexError(ErrorCode errCode)
@@ -110,7 +119,7 @@ namespace Com.Zenvalor.Phoebe
                 return;
             }
             // 下载专辑照片
-            string sCacheFolder = CommunicationUtil.GetUserCacheFolder();
+            string sCacheFolder = GetCacheFolder();
             foreach (PaiPaiPhotoData photo in pList)
             {
                 DownloadPaiPaiPhotoArgs args = new DownloadPaiPaiPhotoArgs(Guid.NewGuid());

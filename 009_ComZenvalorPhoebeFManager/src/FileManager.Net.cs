@@ -29,7 +29,16 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
             set
             {
+                // A list handed over after a log-in (a silent one at auto-start) takes its friends.
+                MyFriendsDataSource old = FManagerDatas.s_MyFriendDataSource;
                 FManagerDatas.s_MyFriendDataSource = value;
+                if (old != null && value != null && old != value)
+                {
+                    foreach (MyFriendData friend in old.FriendsCollection.ToArrayCopy())
+                    {
+                        value.FriendsCollection.Add(friend);
+                    }
+                }
             }
         }
 
