@@ -1995,7 +1995,11 @@ namespace Com.Zenvalor.Phoebe.Communication
 					{
                         PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Send, (ThreadStart)delegate()
 						{
-							FManagerDatas.s_lstPhotosShow.DeletePhotoByPhotoID(args.m_sPhotoID.ToString());
+							// a curated album's view holds the same photo ids: it keeps its photo
+							if (bLocal || FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
+							{
+								FManagerDatas.s_lstPhotosShow.DeletePhotoByPhotoID(args.m_sPhotoID.ToString());
+							}
 						});
 					}
 

@@ -1126,18 +1126,22 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <param name="sCSurl"></param>
         public void FillImageURLInfo(string sPath, string sOurl, string sMurl, string sSurl, string sCSurl)
         {
-            foreach (PrintPhotoCart cartItem in m_printphotolist.Carts)
+            // The project kept and the one sent (a copy made when the task starts) both get them.
+            foreach (PrintProjectXML project in new PrintProjectXML[] { m_printphotolist, m_finalPrintProject })
             {
-                foreach (PrintPhotoProduct photoItem in cartItem.m_printphotoproducts)
+                foreach (PrintPhotoCart cartItem in project.Carts)
                 {
-                    // Every product that uses this file gets the URLs, because the same source
-                    // file can appear in several products.
-                    if (photoItem.oriFilaPath.CompareTo(sPath) == 0)
+                    foreach (PrintPhotoProduct photoItem in cartItem.m_printphotoproducts)
                     {
-                        photoItem.info.pages.pageinfo.image.OFURL = m_HttpHead + sOurl;
-                        photoItem.info.pages.pageinfo.image.MFURL = m_HttpHead + sMurl;
-                        photoItem.info.pages.pageinfo.image.SFURL = m_HttpHead + sSurl;
-                        photoItem.info.pages.pageinfo.image.CSFURL = m_HttpHead + sCSurl;
+                        // Every product that uses this file gets the URLs, because the same source
+                        // file can appear in several products.
+                        if (photoItem.oriFilaPath.CompareTo(sPath) == 0)
+                        {
+                            photoItem.info.pages.pageinfo.image.OFURL = m_HttpHead + sOurl;
+                            photoItem.info.pages.pageinfo.image.MFURL = m_HttpHead + sMurl;
+                            photoItem.info.pages.pageinfo.image.SFURL = m_HttpHead + sSurl;
+                            photoItem.info.pages.pageinfo.image.CSFURL = m_HttpHead + sCSurl;
+                        }
                     }
                 }
             }
@@ -1150,13 +1154,16 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <param name="lId"></param>
         public void FillPhotoID(string sPath, long lId)
         {
-            foreach (PrintPhotoCart cartItem in m_printphotolist.Carts)
+            foreach (PrintProjectXML project in new PrintProjectXML[] { m_printphotolist, m_finalPrintProject })
             {
-                foreach (PrintPhotoProduct photoItem in cartItem.m_printphotoproducts)
+                foreach (PrintPhotoCart cartItem in project.Carts)
                 {
-                    if (photoItem.oriFilaPath == sPath)
+                    foreach (PrintPhotoProduct photoItem in cartItem.m_printphotoproducts)
                     {
-                        photoItem.info.pages.pageinfo.image.photoid = lId;
+                        if (photoItem.oriFilaPath == sPath)
+                        {
+                            photoItem.info.pages.pageinfo.image.photoid = lId;
+                        }
                     }
                 }
             }
@@ -1168,7 +1175,14 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <param name="sPreview"></param>
         public void FillPreview(string sPreview)
         {
-            foreach (PrintPhotoCart cartItem in m_printphotolist.Carts)
+            // the project kept and the one sent both get it
+            FillPreview(m_printphotolist, sPreview);
+            FillPreview(m_finalPrintProject, sPreview);
+        }
+
+        private void FillPreview(PrintProjectXML project, string sPreview)
+        {
+            foreach (PrintPhotoCart cartItem in project.Carts)
             {
                 foreach (PrintPhotoProduct photoItem in cartItem.m_printphotoproducts)
                 {

@@ -21,6 +21,8 @@ namespace Com.Zenvalor.Phoebe
 
         private void RestartBtn_Click(object sender, RoutedEventArgs e)
         {
+            // the unfinished transfers are written before the new copy starts
+            CloseProgram();
             try
             {
                 Process.Start(PhoebeGlobalUtil.GetAppPath() + "\\" + GlobalManager.g_sExeName + ".exe", "ilovephoebe2009 /restart");
@@ -29,7 +31,6 @@ namespace Com.Zenvalor.Phoebe
             {
                 PhoebeGlobalTrace.WriteMsgLog("[CrashWindow] restart: " + ex.Message, true);
             }
-            CloseProgram();
         }
 
         private void CloseBtn_Click(object sender, RoutedEventArgs e)

@@ -396,7 +396,8 @@ namespace Com.Zenvalor.Phoebe
 
         static void DelegateBringWindowToTop()
         {
-            CommonUtil.BringWindowToTop(Application.Current.MainWindow);
+            // not while the program is locked
+            GlobalManager.g_MainWindow.ShowMainWindow(ShowMainWindowEnum.BYOTHERPROCESS);
         }
 
         static void DelegateLoginObbeTiaButtonEnable(bool isEnable)

@@ -35,6 +35,9 @@ namespace Com.Zenvalor.Phoebe
         {
             if (showType == ShowMainWindowEnum.BYAUTOSTART)
             {
+                // Hidden, it still gets its handle: dialogs take it as their owner, and the
+                // messages of other processes find it by its title.
+                new System.Windows.Interop.WindowInteropHelper(this).EnsureHandle();
                 DoafterShow();
                 return true;
             }
@@ -223,6 +226,8 @@ namespace Com.Zenvalor.Phoebe
             }
             if (bUpdate)
             {
+                // the updater ends this process: the data is saved first
+                SaveBeforeExit();
                 try
                 {
                     Process.Start(PhoebeGlobalUtil.GetAppPath() + "\\UpdatePhoebe.exe", "/ZenvaLor163 /Phoebe");

@@ -256,10 +256,10 @@ namespace Com.Zenvalor.Phoebe
                 GlobalManager.g_threadsManager.IsBackground = true;
                 GlobalManager.g_threadsManager.Start();
                 // A pending XML update takes priority over auto-login. The window is only brought
-                // forward.
+                // forward, unless the program is locked.
                 if (FManager.FManagerDatas.s_IsNeedXmlUpdate)
                 {
-                    Common.CommonUtil.BringWindowToTop(mainWindow);
+                    mainWindow.ShowMainWindow(ShowMainWindowEnum.BYOTHERPROCESS);
                 }
                 else if (LoginAssistant.IsNeedAutoLogin())
                 {

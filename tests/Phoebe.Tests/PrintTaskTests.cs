@@ -102,11 +102,13 @@ namespace Phoebe.Tests
             project.guid = Guid.NewGuid().ToString();
             PrintPhotoCart cart = new PrintPhotoCart();
             cart.size = (int)PhotoSize.Type_SixInch;
-            cart.m_printphotoproducts.Add(Product(@"C:\pics\sent.jpg", 2, "photo.example/o/1.jpg"));
+            cart.m_printphotoproducts.Add(Product(@"C:\pics\sent.jpg", 2, string.Empty));
             cart.m_printphotoproducts.Add(Product(@"C:\pics\failed.jpg", 3, string.Empty));
             project.Carts = new PrintPhotoCart[] { cart };
             project.UpdateTotals();
             PrintTask task = Prepare(project);
+            // the upload reply of the photo that was sent, after the task copied the project
+            task.FillImageURLInfo(@"C:\pics\sent.jpg", "photo.example/o/1.jpg", "photo.example/m/1.jpg", "photo.example/s/1.jpg", "photo.example/cs/1.jpg");
 
             // The photos without an original URL are taken out (DelPrintPhoto, through 009's
             // DeletePhotoinPrintProject) before the project is sent and stored.
