@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Com.Zenvalor.Phoebe.FManager;
+using Com.Zenvalor.Phoebe.PhoebeGlobal;
 
 namespace Com.Zenvalor.Phoebe
 {
@@ -18,13 +19,17 @@ namespace Com.Zenvalor.Phoebe
             if (lockedAlbumListBox == null)
                 return;
 
-            LockedAlbumData albumData = lockedAlbumListBox.SelectedItem as LockedAlbumData;
+            // the row whose button was pressed, which need not be the selected row
+            LockedAlbumData albumData = (sender as FrameworkElement).DataContext as LockedAlbumData;
             if (albumData == null)
                 return;
 
             LockAlbumOperations.UnlockAlbum(albumData);
 
-            GlobalManager.g_LocalFolderManage.SelectedAlbumItem(albumData.ID);
+            if (albumData.AlbumType == AlbumType.ChoseAlbum)
+                GlobalManager.g_ChoseAlbumManage.SelectedAlbumItem(albumData.ID);
+            else
+                GlobalManager.g_LocalFolderManage.SelectedAlbumItem(albumData.ID);
 
             // Once the locked list has no items, the encrypted-album expander is collapsed.
             if (lockedAlbumListBox.Items.Count <= 0)

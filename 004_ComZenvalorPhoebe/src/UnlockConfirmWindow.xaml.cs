@@ -19,6 +19,8 @@ namespace Com.Zenvalor.Phoebe
         {
             InitializeComponent();
             UnlockConfirmWindow.bIsExsitOne = true;
+            // only a confirmed password unlocks; closing the dialog any other way leaves it locked
+            IsOKButtonProperty = false;
         }
         private void OKBtun_Click(object sender, RoutedEventArgs e)
         {

@@ -99,7 +99,7 @@ namespace Com.Zenvalor.Phoebe.FManager
 
     /// <summary>
     /// The curated albums of the chose-album list, in catalogue order; locked ones included
-    /// (callers skip them by IsLocked).
+    /// (callers skip them by IsLocked, the list's item style hides them).
     /// </summary>
     public class ChoseAlbumDataSource : ObservableCollection<ChoseAlbumDataInfo>
     {
