@@ -1126,24 +1126,12 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <param name="sCSurl"></param>
         public void FillImageURLInfo(string sPath, string sOurl, string sMurl, string sSurl, string sCSurl)
         {
-            // The project kept and the one sent (a copy made when the task starts) both get them.
-            foreach (PrintProjectXML project in new PrintProjectXML[] { m_printphotolist, m_finalPrintProject })
+            foreach (PrintPhotoProduct photoItem in ProductsOfFile(sPath))
             {
-                foreach (PrintPhotoCart cartItem in project.Carts)
-                {
-                    foreach (PrintPhotoProduct photoItem in cartItem.m_printphotoproducts)
-                    {
-                        // Every product that uses this file gets the URLs, because the same source
-                        // file can appear in several products.
-                        if (photoItem.oriFilaPath.CompareTo(sPath) == 0)
-                        {
-                            photoItem.info.pages.pageinfo.image.OFURL = m_HttpHead + sOurl;
-                            photoItem.info.pages.pageinfo.image.MFURL = m_HttpHead + sMurl;
-                            photoItem.info.pages.pageinfo.image.SFURL = m_HttpHead + sSurl;
-                            photoItem.info.pages.pageinfo.image.CSFURL = m_HttpHead + sCSurl;
-                        }
-                    }
-                }
+                photoItem.info.pages.pageinfo.image.OFURL = m_HttpHead + sOurl;
+                photoItem.info.pages.pageinfo.image.MFURL = m_HttpHead + sMurl;
+                photoItem.info.pages.pageinfo.image.SFURL = m_HttpHead + sSurl;
+                photoItem.info.pages.pageinfo.image.CSFURL = m_HttpHead + sCSurl;
             }
         }
 
@@ -1154,6 +1142,18 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <param name="lId"></param>
         public void FillPhotoID(string sPath, long lId)
         {
+            foreach (PrintPhotoProduct photoItem in ProductsOfFile(sPath))
+            {
+                photoItem.info.pages.pageinfo.image.photoid = lId;
+            }
+        }
+
+        /// <summary>
+        /// Every product that uses the file (the same source file can appear in several), in the
+        /// project kept and in the one sent (a copy made when the task starts).
+        /// </summary>
+        private IEnumerable<PrintPhotoProduct> ProductsOfFile(string sPath)
+        {
             foreach (PrintProjectXML project in new PrintProjectXML[] { m_printphotolist, m_finalPrintProject })
             {
                 foreach (PrintPhotoCart cartItem in project.Carts)
@@ -1162,7 +1162,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         if (photoItem.oriFilaPath == sPath)
                         {
-                            photoItem.info.pages.pageinfo.image.photoid = lId;
+                            yield return photoItem;
                         }
                     }
                 }

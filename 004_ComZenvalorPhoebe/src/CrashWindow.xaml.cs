@@ -8,7 +8,8 @@ namespace Com.Zenvalor.Phoebe
 {
     /// <summary>
     /// Shown after an unhandled error, once the data and options are saved: close the program or
-    /// start it again (ilovephoebe2009 /restart, which skips the single-instance check).
+    /// start it again (/restart alone, which skips the single-instance check; a second argument
+    /// would be read as a viewer action at start).
     /// </summary>
     public partial class CrashWindow : Window
     {
@@ -25,7 +26,7 @@ namespace Com.Zenvalor.Phoebe
             CloseProgram();
             try
             {
-                Process.Start(PhoebeGlobalUtil.GetAppPath() + "\\" + GlobalManager.g_sExeName + ".exe", "ilovephoebe2009 /restart");
+                Process.Start(PhoebeGlobalUtil.GetAppPath() + "\\" + GlobalManager.g_sExeName + ".exe", "/restart");
             }
             catch (Exception ex)
             {

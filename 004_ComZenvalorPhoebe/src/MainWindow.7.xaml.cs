@@ -389,6 +389,13 @@ namespace Com.Zenvalor.Phoebe
         {
             if (OptionsManager.DefaultSelectAlbum_AlbumType == AlbumType.Local)
             {
+                // A folder chosen in the tree is kept by its id, one chosen in the list by its row.
+                string folderGuid = OptionsManager.DefaultSelectAlbum_FolderGuid;
+                if (!string.IsNullOrEmpty(folderGuid)
+                    && GlobalManager.g_LocalFolderManage.SelectedAlbumItem(folderGuid) == (int)ExportResultEnum.SUCCESS)
+                {
+                    return;
+                }
                 ListBox listBox = PART_MyAlbumsControl.LocalFolderListBox;
                 int index = OptionsManager.DefaultSelectAlbum_Index;
                 if (listBox.Items.Count > 0)

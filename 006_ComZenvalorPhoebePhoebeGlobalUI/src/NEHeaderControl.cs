@@ -233,7 +233,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                     FirstLevelHeaderButton Header = NEItem.RealHeader as FirstLevelHeaderButton;
                     // Only scroll back up: a section whose threshold has not been reached is left
                     // where it is.
-                    if (Header.ShadowHeader == ShadowHeaderCtrl && GetShadowVisibleOffsetList(i) != -1 
+                    if (Header != null && Header.ShadowHeader == ShadowHeaderCtrl && GetShadowVisibleOffsetList(i) != -1 
                         && ContentScrollViewer.VerticalOffset >= GetShadowVisibleOffsetList(i))
                     {
                         // Scrolls to the offset at which this section's shadow first appears.

@@ -19,6 +19,7 @@ namespace Com.Zenvalor.Phoebe.FManager
         private int m_iSynState = (int)SyncStatesEnum.NotSync;
         private long m_lAlbumID = 0;
         private bool m_bIsLocked = false;
+        private bool m_bIsSelected = false;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -67,6 +68,19 @@ namespace Com.Zenvalor.Phoebe.FManager
         public bool IsLocked
         {
             get { return m_bIsLocked; }
+        }
+
+        /// <summary>
+        /// The row's selection in the list (bound to its ListBoxItem).
+        /// </summary>
+        public bool IsSelected
+        {
+            get { return m_bIsSelected; }
+            set
+            {
+                m_bIsSelected = value;
+                OnPropertyChanged("IsSelected");
+            }
         }
 
         /// <summary>
@@ -133,11 +147,17 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// Whether the list has a row for folderGuid.
+        /// Selects the row of folderGuid in the list; false when there is no such row.
         /// </summary>
         public bool SelectedFolderListBoxItem(string folderGuid)
         {
-            return GetFolderDataInfo(folderGuid) != null;
+            LocalFolderDataInfo info = GetFolderDataInfo(folderGuid);
+            if (info == null)
+            {
+                return false;
+            }
+            info.IsSelected = true;
+            return true;
         }
 
         /// <summary>

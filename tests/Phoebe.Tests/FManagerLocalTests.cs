@@ -133,6 +133,19 @@ namespace Phoebe.Tests
         }
 
         [Fact]
+        public void FolderListSelectsTheRowOfAnId()
+        {
+            // LocalFolderManage.SelectedAlbumItem, list view: the row of the id is selected.
+            string folder = MakeFolderWithThreeJpegs();
+            LocalFolderDataOperations.StartImportFolder(folder, "", true);
+            string guid = LocalFolderDataOperations.GetFolderGuidByFullPath(folder);
+
+            Assert.True(FileManager.UniqueInstance.LocalParallelDataSource.SelectedFolderListBoxItem(guid));
+            Assert.True(ListedFolder(guid).IsSelected);
+            Assert.False(FileManager.UniqueInstance.LocalParallelDataSource.SelectedFolderListBoxItem(Guid.NewGuid().ToString()));
+        }
+
+        [Fact]
         public void UnboundFolderIsNotSentToANetAlbum()
         {
             // The description box sends Unknown and NotSyn to the net album only; an unbound

@@ -2,12 +2,13 @@
 // Windows" Run value "<program>\StartPhoebe.exe" -AutoStart). It is not the real launcher; it does only
 // what Phoebe's code asks of it. Shipped beside Phoebe.exe.
 // Start:  StartPhoebe.exe [switches] [files]
-// It starts Phoebe.exe ilovephoebe2009 with the switches it was given (e.g. -AutoStart). Files named on
+// It starts Phoebe.exe with the switches it was given (e.g. -AutoStart), or with ilovephoebe2009 when
+// there are none: Phoebe reads two or more arguments as a viewer action. Files named on
 // its command line are written, one a line in Unicode, to %TEMP%\StartPhoebe.UploadFileList.tmp, the list
 // Phoebe's upload reads: a running Phoebe (window "相片管家") is told with message 11002, otherwise
-// Phoebe.exe is started with -UploadByStartPhoebe as well. While Phoebe starts, a hidden window titled
-// ILOVEPHOEBE2009 answers the messages Phoebe sends it (8898 started, 8897 loaded, 16 close); it ends
-// at 8897 or 16, or when Phoebe exits.
+// Phoebe.exe is started with -UploadByStartPhoebe as well. While a Phoebe given ilovephoebe2009 starts, a
+// hidden window titled ILOVEPHOEBE2009 answers the messages Phoebe sends it (8898 started, 8897 loaded,
+// 16 close); it ends at 8897 or 16, or when Phoebe exits.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -46,12 +47,14 @@ namespace StartPhoebe
                     PostMessage(hwnd, WM_UPLOADFILE, 0, 0);
                     return;
                 }
-                sPhoebeArgs += " " + c_sUploadSwitch;
+                sPhoebeArgs = (sPhoebeArgs + " " + c_sUploadSwitch).Trim();
             }
+            // only a start with the key sends this window its messages (PhoebeApp.PostMsgToStart)
+            bool bKey = sPhoebeArgs.Length == 0;
 
             StartWindow window = new StartWindow();
             string sAppPath = AppDomain.CurrentDomain.BaseDirectory;
-            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(sAppPath, "Phoebe.exe"), sPhoebeArgs);
+            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(sAppPath, "Phoebe.exe"), bKey ? c_sPhoebeKey : sPhoebeArgs);
             info.WorkingDirectory = sAppPath;
             Process phoebe = Process.Start(info);
             phoebe.EnableRaisingEvents = true;
@@ -59,7 +62,7 @@ namespace StartPhoebe
             {
                 window.BeginInvoke(new MethodInvoker(Application.ExitThread));
             };
-            if (phoebe.HasExited)
+            if (!bKey || phoebe.HasExited)
             {
                 return;
             }
@@ -68,11 +71,11 @@ namespace StartPhoebe
 
         /// <summary>
         /// Arguments naming an existing file go to the upload list (full paths); the others are
-        /// switches passed on to Phoebe after its key.
+        /// switches passed on to Phoebe.
         /// </summary>
         public static string BuildPhoebeArgs(string[] args, List<string> files)
         {
-            StringBuilder sb = new StringBuilder(c_sPhoebeKey);
+            StringBuilder sb = new StringBuilder();
             foreach (string sArg in args)
             {
                 if (File.Exists(sArg))
@@ -84,7 +87,7 @@ namespace StartPhoebe
                     sb.Append(" ").Append(sArg);
                 }
             }
-            return sb.ToString();
+            return sb.ToString().Trim();
         }
 
         public static void WriteFileList(List<string> files)
