@@ -415,7 +415,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         {
                             PayOrderedProj(commutag.sGuid, commutag.sToken);
                         }
-                        return;
+                        // then kept with its order number below, which also ends the polling
                     }
 
                     string sOrderorderId = sGet[1];

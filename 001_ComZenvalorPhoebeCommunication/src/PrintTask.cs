@@ -932,6 +932,8 @@ namespace Com.Zenvalor.Phoebe.Communication
             PELVITIXCommunicationCallbackTag sendTag = responseData.DataRequestToResponse as PELVITIXCommunicationCallbackTag;
             if (sendTag != null)
             {
+                // the purchase-state poll asks with the user's token
+                m_sToken = sendTag.sToken;
                 // Same encoding as the anonymous path: URL-encode, then turn "+" into "%20" before
                 // the token goes into the query string.
                 sendTag.sToken = HttpUtility.UrlEncode(sendTag.sToken);

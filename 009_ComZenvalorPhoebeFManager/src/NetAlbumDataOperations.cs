@@ -621,7 +621,8 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// Photos of the album not yet synced to its bound folder or chose album.
+        /// Photos of the album not yet synced to its bound folder or chose album (one uploaded
+        /// from there, SYN_FILE_LOCAL, counts as synced).
         /// </summary>
         public static List<long> GetNetAlbumNewPhotos(long albumID)
         {
@@ -636,7 +637,8 @@ namespace Com.Zenvalor.Phoebe.FManager
                 foreach (long photoID in album.SortPhotoIDListAttribute)
                 {
                     NetPhotoObject photo = album.GetNetPhotoObject(photoID);
-                    if (photo != null && photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYNC_STATE_SYNCED)
+                    if (photo != null && photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYNC_STATE_SYNCED
+                        && photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYN_FILE_LOCAL)
                     {
                         list.Add(photoID);
                     }
@@ -748,7 +750,8 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// A bound album counts as synced when every photo of it is synced, else as not synced.
+        /// A bound album counts as synced when every photo of it is synced (SYNC_STATE_SYNCED or
+        /// SYN_FILE_LOCAL), else as not synced.
         /// An album bound to nothing keeps its state.
         /// </summary>
         public static void MaintainNetAlbumSynState(long albumID)
@@ -763,7 +766,8 @@ namespace Com.Zenvalor.Phoebe.FManager
                 SyncStatesEnum state = SyncStatesEnum.SYNC_STATE_SYNCED;
                 foreach (NetPhotoObject photo in album.Photos)
                 {
-                    if (photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYNC_STATE_SYNCED)
+                    if (photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYNC_STATE_SYNCED
+                        && photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYN_FILE_LOCAL)
                     {
                         state = SyncStatesEnum.NotSync;
                         break;

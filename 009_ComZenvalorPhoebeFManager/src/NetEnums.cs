@@ -41,23 +41,26 @@ namespace Com.Zenvalor.Phoebe.FManager
 
     /// <summary>
     /// Execution and order state of a print project, kept in the project as the int string.
+    /// PELVITIXCommunication.GetPrintProjectState sends a project in state 3 again and asks the
+    /// server only from 4 on, so the sent project (UploadZenvalorAddress) is 4 and the states it
+    /// passes through before are below.
     /// </summary>
     public enum PrintProjectExecuteStates
     {
         NoExcute = 0,
         UploadPrintPhoto = 1,
-        UploadZenvalorAddress = 2,
         SendXMLinfoAndPreviewToZenvalor = 3,
-        OrderWaitPuchase = 4,
-        OrderCompletePurchase = 5,
-        OrderTransFiniWaitPrint = 6,
-        OrderPrinting = 7,
-        OrderPrintFini = 8,
-        OrderShipped = 9,
-        Error = 10,
-        OrderCanceled = 11,
-        OrderNotExist = 12,
-        Delete = 13
+        UploadZenvalorAddress = 4,
+        OrderWaitPuchase = 5,
+        OrderCompletePurchase = 6,
+        OrderTransFiniWaitPrint = 7,
+        OrderPrinting = 8,
+        OrderPrintFini = 9,
+        OrderShipped = 10,
+        Error = 11,
+        OrderCanceled = 12,
+        OrderNotExist = 13,
+        Delete = 14
     }
 
     /// <summary>

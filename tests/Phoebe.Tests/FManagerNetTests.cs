@@ -149,6 +149,26 @@ namespace Phoebe.Tests
         }
 
         [Fact]
+        public void NetAlbumSync_PhotosUploadedFromTheFolderAreNotNewAndKeepTheAlbumSynced()
+        {
+            // A folder synced up to a new album, as the upload helper records it: the photos and
+            // the album in SYN_FILE_LOCAL; a photo uploaded to the album otherwise is UNSYN_FILE_LOCAL.
+            NetAlbumDataOperations.LoadXMLToInitNetAlbumDataSource("erin");
+            NetAlbumDataOperations.AddNetAlbumNodeSyn(8, "Home", "", 0, "folder-guid", SyncStatesEnum.Synchronizating, 1, 1, 1);
+            NetAlbumDataOperations.AddPhoto(8, 81, SyncStatesEnum.SYN_FILE_LOCAL, "a", "", "", "", @"C:\Home\a.jpg", "", "", 1, 1, "", "", 1);
+            NetAlbumDataOperations.AddPhoto(8, 82, SyncStatesEnum.SYN_FILE_LOCAL, "b", "", "", "", @"C:\Home\b.jpg", "", "", 1, 1, "", "", 1);
+            NetAlbumDataOperations.ModifyAlbumSynState(8, SyncStatesEnum.SYN_FILE_LOCAL);
+
+            // The net -> folder sync finds nothing to download, and its bookkeeping keeps the album synced.
+            Assert.Empty(NetAlbumDataOperations.GetNetAlbumNewPhotos(8));
+            NetAlbumDataOperations.MaintainNetAlbumSynState(8);
+            Assert.Equal((int)SyncStatesEnum.SYNC_STATE_SYNCED, NetAlbumDataOperations.GetAlbumSynState(8));
+
+            NetAlbumDataOperations.AddPhoto(8, 83, SyncStatesEnum.UNSYN_FILE_LOCAL, "c", "", "", "", @"C:\Other\c.jpg", "", "", 1, 1, "", "", 1);
+            Assert.Equal(new List<long> { 83 }, NetAlbumDataOperations.GetNetAlbumNewPhotos(8));
+        }
+
+        [Fact]
         public void PrintProject_PhotosSizesCountsAndStateSurviveReload()
         {
             PhotoPrintParamItem six = new PhotoPrintParamItem();

@@ -4,9 +4,12 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.FManager;
+using Com.Zenvalor.Phoebe.NetLink;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
+using Com.Zenvalor.Phoebe.ServerAPI;
 using Xunit;
 
 namespace Phoebe.Tests
@@ -119,6 +122,56 @@ namespace Phoebe.Tests
             Assert.Equal(1, project.TotalProductCount);
             Assert.Equal(2, project.TotalPrintCount);
             Assert.Equal(1.6, project.TotalPrice, 2);
+        }
+    }
+
+    /// <summary>
+    /// The purchase-state poll of a sent print project: PrintTask's timer tick, which the task
+    /// starts once the purchase page is open, against the stand-in.
+    /// </summary>
+    [Collection("Network")]
+    public class PrintTaskPollTests
+    {
+        private readonly NetworkFixture m_fixture;
+
+        public PrintTaskPollTests(NetworkFixture fixture)
+        {
+            m_fixture = fixture;
+        }
+
+        [Fact]
+        public void PurchaseStatePoll_AsksTheServerOnceTheProjectIsSent()
+        {
+            PhoebeGlobalTests.UseTempDataFolders();
+            PrintProjectOperationManager store = PrintProjectOperationManager.UniqueInstance;
+            string guid = Guid.NewGuid().ToString();
+            store.AddPrintPhoto(guid, @"C:\pics\a.jpg", 0, AlbumType.Local, 3000, 2000, PhotoSize.Type_SixInch, "");
+
+            // An anonymous identity, kept as PrintTask's AnonymouseResquest_Response keeps it.
+            ManualResetEvent answered = new ManualResetEvent(false);
+            PELVITIXCommunication.UniqueInstance.AnonymityAskToken(
+                delegate (Guid g, ResponseData r, string t) { store.SetCookies(ServerAPILib.DecodeGetAnonymousUser(r)); answered.Set(); },
+                delegate (Guid g, ErrorCode e, RequestData r, string t) { answered.Set(); });
+            Assert.True(answered.WaitOne(10000));
+
+            // The project as SendXmlStringbyAnony_Response leaves it when the purchase page opens
+            // (no browser starts here): its print-service id, sent anonymously, UploadZenvalorAddress.
+            // The id is one the service does not hold, so its answer is one the program stores.
+            store.UpdatePrintProjectPphoto(guid, "P0");
+            store.UpdatePrintProjectIsAnonywithPELVITIX(guid, ((int)AnonyNetUser.YES).ToString());
+            store.UpdatePrintProjectExcuteState(guid, PrintProjectExecuteStates.UploadZenvalorAddress);
+            PrintTask task = new PrintTask(null, store.GetProjectByID(guid));
+
+            typeof(PrintTask).GetMethod("m_tTime_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(task, new object[] { null, EventArgs.Empty });
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (store.GetUpdateState(guid) == PrintProjectExecuteStates.UploadZenvalorAddress && DateTime.Now < end)
+            {
+                Thread.Sleep(50);
+            }
+
+            // The server was asked: its reply "17###0" is stored with the order number.
+            Assert.Equal(PrintProjectExecuteStates.OrderNotExist, store.GetUpdateState(guid));
+            Assert.Equal("0", store.GetProjectByID(guid).OrderNumber);
         }
     }
 }
