@@ -255,6 +255,20 @@ namespace Phoebe.Tests
         }
 
         [Fact]
+        public void LockedCuratedAlbumIsMarkedForItsListAndJoinsTheLockedList()
+        {
+            // The curated list's item style hides a row marked locked.
+            string guid = ChoseAlbumDataOperations.AddChoseAlbum("Picks", "");
+            LockAlbumOperations.LockAlbum(guid, AlbumType.ChoseAlbum);
+            Assert.True(FileManager.UniqueInstance.ChoseAlbumDataSource.FindeChoseAlbumDataInfo(guid).IsLocked);
+            Assert.Equal(AlbumType.ChoseAlbum, FManagerDatas.s_LockedAlbumDataList.Data[0].AlbumType);
+
+            LockAlbumOperations.UnlockAlbum(FManagerDatas.s_LockedAlbumDataList.Data[0]);
+            Assert.False(FileManager.UniqueInstance.ChoseAlbumDataSource.FindeChoseAlbumDataInfo(guid).IsLocked);
+            Assert.Empty(FManagerDatas.s_LockedAlbumDataList.Data);
+        }
+
+        [Fact]
         public void BasketKeepsEachPhotoOnce()
         {
             PhotosBasketCollection basket = FManagerDatas.s_PhotosBasketDataSource;
