@@ -480,6 +480,8 @@ namespace Com.Zenvalor.Phoebe.Communication
                         return;
                     }
 
+                    // the task started for the payment polls in place of the one that asked
+                    TaskManager.UniqueInstance.StopGetProjectState(PELVITIXTag.sGuid);
                     //发起付款
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() =>
                     {

@@ -33,11 +33,12 @@ namespace Com.Zenvalor.Phoebe.Communication
 
     /// <summary>
     /// Whether a print project talks to the print service without a logged-in account; kept as
-    /// its int in the project's isAnonyCommuniwithPELVITIX.
+    /// its int in the project's isAnonyCommuniwithPELVITIX, where 1 is the logged-in account
+    /// (PrintProjectManager asks for its token) and an empty or "0" flag anonymous.
     /// </summary>
     public enum AnonyNetUser
     {
-        NO = 0,
-        YES = 1
+        YES = 0,
+        NO = 1
     }
 }

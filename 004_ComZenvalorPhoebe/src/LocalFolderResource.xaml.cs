@@ -899,7 +899,8 @@ namespace Com.Zenvalor.Phoebe
                     return;
                 }
 
-                (item as TreeViewItem).IsSelected = true;
+                // kept as the current value, so the item's IsSelected binding stays
+                (item as TreeViewItem).SetCurrentValue(TreeViewItem.IsSelectedProperty, true);
 
                 menu = (item as TreeViewItem).ContextMenu;
 

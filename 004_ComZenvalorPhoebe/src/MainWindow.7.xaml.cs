@@ -387,6 +387,12 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         public void SelectLastAlbum()
         {
+            // also called from the folder scan thread
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.BeginInvoke(new Action(SelectLastAlbum));
+                return;
+            }
             if (OptionsManager.DefaultSelectAlbum_AlbumType == AlbumType.Local)
             {
                 // A folder chosen in the tree is kept by its id, one chosen in the list by its row.

@@ -220,11 +220,14 @@ namespace Com.Zenvalor.Phoebe
         private void OnSectionExpanded(object sender, RoutedEventArgs args)
         {          
             // the locked albums open only after the album password (TryUnlock sets LOCKALBUM first)
-            if (args.OriginalSource == PART_EncryptAlbum && FManagerDatas.s_LockedAlbumDataList.Data.Count > 0
+            if (args.OriginalSource == PART_EncryptAlbum
                 && GlobalManager.g_MainWindow.MainWindowRightShowType != MainWindowRightShowTypeEnum.LOCKALBUM)
             {
                 PART_EncryptAlbum.IsExpanded = false;
-                GlobalManager.g_MainWindow.ShowPhotoViewEncrypt();
+                if (FManagerDatas.s_LockedAlbumDataList.Data.Count > 0)
+                {
+                    GlobalManager.g_MainWindow.ShowPhotoViewEncrypt();
+                }
             }
         }
 

@@ -153,7 +153,7 @@ namespace Com.Zenvalor.Phoebe
                 NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum((item.Content as NetAlbumDataInfo).NetAlbumIDProperty, out folderID, out location);
                 // An album that syncs into another album gets no local-folder menu items at all.
                 // Items 0 and 9 keep whatever state the previous opening left them in.
-                if (NetSynTo.Net == nst)
+                if (NetSynTo.CHOOSED == nst)
                 {
                     //本身是从本地文件夹同步到相册里的，就不能再次同步菜单项没有
                     return;
@@ -552,7 +552,7 @@ namespace Com.Zenvalor.Phoebe
             // holding the target. Every other state, including Local and not found, goes to the
             // local-folder flow with any bound folder ID.
             NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, out folderID, out path);
-            if (nst == (NetSynTo.Net))//同步到相册
+            if (nst == (NetSynTo.CHOOSED))//同步到相册
             {
                 GlobalManager.g_NetAlbumManage.NetALbumSynToChoseAlbum(point, path);
             }
@@ -583,7 +583,7 @@ namespace Com.Zenvalor.Phoebe
             string folderID = "";
             string path = "";
             NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, out folderID, out path);
-            if (nst == (NetSynTo.Net))
+            if (nst == (NetSynTo.CHOOSED))
             {
                 GlobalManager.g_NetAlbumManage.NetALbumSynToChoseAlbum(point, path);
             }
@@ -923,7 +923,7 @@ namespace Com.Zenvalor.Phoebe
             string folderID = string.Empty;
             string folderPath = string.Empty;
             NetSynTo nst = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(m_SelectedAlbumID, out folderID, out folderPath);
-            if (nst == (NetSynTo.Net))
+            if (nst == (NetSynTo.CHOOSED))
             {
                 GlobalManager.g_NetAlbumManage.NetALbumSynToChoseAlbum(pos, folderPath);
             }

@@ -57,7 +57,7 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// Rebuilds the list from the locked flags of both catalogues.
+        /// Brings the list in line with the locked flags of both catalogues.
         /// </summary>
         public void RefreshFromCatalogue()
         {
@@ -81,10 +81,31 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
             OwnerThread.Run(m_Dispatcher, delegate
             {
-                m_Data.Clear();
+                // listed rows keep their place and a newly locked album joins at the end, where
+                // the lock handlers select it
+                List<string> ids = new List<string>();
                 foreach (LockedAlbumData item in items)
                 {
-                    m_Data.Add(item);
+                    ids.Add(item.ID);
+                }
+                List<string> listed = new List<string>();
+                for (int i = m_Data.Count - 1; i >= 0; i--)
+                {
+                    if (ids.Contains(m_Data[i].ID))
+                    {
+                        listed.Add(m_Data[i].ID);
+                    }
+                    else
+                    {
+                        m_Data.RemoveAt(i);
+                    }
+                }
+                foreach (LockedAlbumData item in items)
+                {
+                    if (!listed.Contains(item.ID))
+                    {
+                        m_Data.Add(item);
+                    }
                 }
             });
         }

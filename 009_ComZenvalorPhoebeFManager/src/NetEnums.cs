@@ -20,7 +20,7 @@ namespace Com.Zenvalor.Phoebe.FManager
     }
 
     /// <summary>
-    /// What an online album is bound to. Net: it syncs into another album.
+    /// What an online album is bound to. CHOOSED: a chose (curated) album.
     /// sBothLocalFirst: bound to a local folder and a chose album, the folder first.
     /// </summary>
     public enum NetSynTo
@@ -28,7 +28,6 @@ namespace Com.Zenvalor.Phoebe.FManager
         NONE = 0,
         LOCAL,
         CHOOSED,
-        Net,
         sBothLocalFirst
     }
 

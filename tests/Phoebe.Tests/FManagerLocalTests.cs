@@ -255,7 +255,7 @@ namespace Phoebe.Tests
         }
 
         [Fact]
-        public void LockedCuratedAlbumIsMarkedForItsListAndJoinsTheLockedList()
+        public void LockedAlbumsJoinTheLockedListInTheOrderLocked()
         {
             // The curated list's item style hides a row marked locked.
             string guid = ChoseAlbumDataOperations.AddChoseAlbum("Picks", "");
@@ -263,9 +263,16 @@ namespace Phoebe.Tests
             Assert.True(FileManager.UniqueInstance.ChoseAlbumDataSource.FindeChoseAlbumDataInfo(guid).IsLocked);
             Assert.Equal(AlbumType.ChoseAlbum, FManagerDatas.s_LockedAlbumDataList.Data[0].AlbumType);
 
+            // A folder locked next joins at the end, the row the lock handlers select.
+            string folder = MakeFolderWithThreeJpegs();
+            LocalFolderDataOperations.StartImportFolder(folder, "", false);
+            string folderGuid = LocalFolderDataOperations.GetFolderGuidByFullPath(folder);
+            LockAlbumOperations.LockAlbum(folderGuid, AlbumType.Local);
+            Assert.Equal(folderGuid, FManagerDatas.s_LockedAlbumDataList.Data[1].ID);
+
             LockAlbumOperations.UnlockAlbum(FManagerDatas.s_LockedAlbumDataList.Data[0]);
             Assert.False(FileManager.UniqueInstance.ChoseAlbumDataSource.FindeChoseAlbumDataInfo(guid).IsLocked);
-            Assert.Empty(FManagerDatas.s_LockedAlbumDataList.Data);
+            Assert.Equal(folderGuid, FManagerDatas.s_LockedAlbumDataList.Data[0].ID);
         }
 
         [Fact]
