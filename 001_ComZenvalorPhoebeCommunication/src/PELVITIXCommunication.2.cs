@@ -409,14 +409,6 @@ namespace Com.Zenvalor.Phoebe.Communication
                         }
                         return;
                     }
-                    else if (projState == PrintProjectExecuteStates.OrderCompletePurchase)//已支付的话打开订单列表页面
-                    {
-                        if (commutag.UserCheckOpType == GetPrintProjectStateOpType.AutoGetState)
-                        {
-                            PayOrderedProj(commutag.sGuid, commutag.sToken);
-                        }
-                        // then kept with its order number below, which also ends the polling
-                    }
 
                     string sOrderorderId = sGet[1];
 
@@ -429,6 +421,15 @@ namespace Com.Zenvalor.Phoebe.Communication
                         TaskManager.UniqueInstance.StopGetProjectState(commutag.sGuid);
                     }
                     #endregion
+
+                    // a paid order is kept with its order number first, which also ends the polling
+                    if (projState == PrintProjectExecuteStates.OrderCompletePurchase)//已支付的话打开订单列表页面
+                    {
+                        if (commutag.UserCheckOpType == GetPrintProjectStateOpType.AutoGetState)
+                        {
+                            PayOrderedProj(commutag.sGuid, commutag.sToken);
+                        }
+                    }
                 }
                 catch (Exception e)
                 {

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
+using System.Net;
+using System.Text;
 using System.Threading;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.FManager;
@@ -140,7 +142,7 @@ namespace Phoebe.Tests
         }
 
         [Fact]
-        public void PurchaseStatePoll_AsksTheServerOnceTheProjectIsSent()
+        public void PurchaseStatePoll_KeepsAPaidOrderWithItsOrderNumber()
         {
             PhoebeGlobalTests.UseTempDataFolders();
             PrintProjectOperationManager store = PrintProjectOperationManager.UniqueInstance;
@@ -154,12 +156,29 @@ namespace Phoebe.Tests
                 delegate (Guid g, ErrorCode e, RequestData r, string t) { answered.Set(); });
             Assert.True(answered.WaitOne(10000));
 
-            // The project as SendXmlStringbyAnony_Response leaves it when the purchase page opens
-            // (no browser starts here): its print-service id, sent anonymously, UploadZenvalorAddress.
-            // The id is one the service does not hold, so its answer is one the program stores.
-            store.UpdatePrintProjectPphoto(guid, "P0");
+            // The project sent as SendXmlStringbyAnony sends it; its reply names the print-service id.
+            string sPphoto = null;
+            answered.Reset();
+            PELVITIXCommunicationParam commuData = new PELVITIXCommunicationParam();
+            commuData.sSendInfo = "<project/>";
+            commuData.sToken = store.GetCookies();
+            PELVITIXCommunication.UniqueInstance.SendProjectXMLInfobyAnony(
+                delegate (Guid g, ResponseData r, string t)
+                {
+                    string sResponse = Encoding.UTF8.GetString(PELVITIXCommunication.UniqueInstance.DecompressByteArray(r));
+                    sPphoto = sResponse.Substring(sResponse.IndexOf("=") + 1);
+                    answered.Set();
+                },
+                delegate (Guid g, ErrorCode e, RequestData r, string t) { answered.Set(); }, commuData);
+            Assert.True(answered.WaitOne(10000));
+            Assert.False(string.IsNullOrEmpty(sPphoto));
+
+            // The project as SendXmlStringbyAnony_Response leaves it when it opens the purchase page
+            // (no browser starts here), and the user pays on that page.
+            store.UpdatePrintProjectPphoto(guid, sPphoto);
             store.UpdatePrintProjectIsAnonywithPELVITIX(guid, ((int)AnonyNetUser.YES).ToString());
             store.UpdatePrintProjectExcuteState(guid, PrintProjectExecuteStates.UploadZenvalorAddress);
+            new WebClient().DownloadString(NetLinkManager.ServerAddress + "csmypurchase.do?action=view&pphoto=" + sPphoto);
             PrintTask task = new PrintTask(null, store.GetProjectByID(guid));
 
             typeof(PrintTask).GetMethod("m_tTime_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(task, new object[] { null, EventArgs.Empty });
@@ -169,9 +188,8 @@ namespace Phoebe.Tests
                 Thread.Sleep(50);
             }
 
-            // The server was asked: its reply "17###0" is stored with the order number.
-            Assert.Equal(PrintProjectExecuteStates.OrderNotExist, store.GetUpdateState(guid));
-            Assert.Equal("0", store.GetProjectByID(guid).OrderNumber);
+            Assert.Equal(PrintProjectExecuteStates.OrderCompletePurchase, store.GetUpdateState(guid));
+            Assert.False(string.IsNullOrEmpty(store.GetProjectByID(guid).OrderNumber));
         }
     }
 }
