@@ -750,9 +750,11 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// A bound album counts as synced when every photo of it is synced (SYNC_STATE_SYNCED or
-        /// SYN_FILE_LOCAL), else as not synced.
-        /// An album bound to nothing keeps its state.
+        /// A bound album whose photos are all synced (SYNC_STATE_SYNCED or SYN_FILE_LOCAL) gets
+        /// Synchronizating, as a finished download leaves it; else SYNC_STATE_SYNCING_LOCAL_TO_NET,
+        /// as a bound album holding photos its folder lacks is marked. The callers read an album's
+        /// 0 as bound to nothing and 2 as a binding not yet made. An album bound to nothing keeps
+        /// its state.
         /// </summary>
         public static void MaintainNetAlbumSynState(long albumID)
         {
@@ -763,13 +765,13 @@ namespace Com.Zenvalor.Phoebe.FManager
                 {
                     return;
                 }
-                SyncStatesEnum state = SyncStatesEnum.SYNC_STATE_SYNCED;
+                SyncStatesEnum state = SyncStatesEnum.Synchronizating;
                 foreach (NetPhotoObject photo in album.Photos)
                 {
                     if (photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYNC_STATE_SYNCED
                         && photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYN_FILE_LOCAL)
                     {
-                        state = SyncStatesEnum.NotSync;
+                        state = SyncStatesEnum.SYNC_STATE_SYNCING_LOCAL_TO_NET;
                         break;
                     }
                 }

@@ -138,10 +138,10 @@ namespace Phoebe.Tests
             Assert.Equal(NetSynTo.NONE, NetAlbumDataOperations.NetAlbumSynToWhichAlbum(6));
 
             NetAlbumDataOperations.MaintainNetAlbumSynState(5);
-            Assert.Equal((int)SyncStatesEnum.NotSync, NetAlbumDataOperations.GetAlbumSynState(5));
+            Assert.Equal((int)SyncStatesEnum.SYNC_STATE_SYNCING_LOCAL_TO_NET, NetAlbumDataOperations.GetAlbumSynState(5));
             NetAlbumDataOperations.ModifyPhotoSynState(52, SyncStatesEnum.SYNC_STATE_SYNCED);
             NetAlbumDataOperations.MaintainNetAlbumSynState(5);
-            Assert.Equal((int)SyncStatesEnum.SYNC_STATE_SYNCED, NetAlbumDataOperations.GetAlbumSynState(5));
+            Assert.Equal((int)SyncStatesEnum.Synchronizating, NetAlbumDataOperations.GetAlbumSynState(5));
 
             NetAlbumDataOperations.MovePhoto(5, 6, new List<long> { 52 });
             Assert.Equal(6, NetAlbumDataOperations.GetAlbumIDByPhotoID(52));
@@ -162,7 +162,7 @@ namespace Phoebe.Tests
             // The net -> folder sync finds nothing to download, and its bookkeeping keeps the album synced.
             Assert.Empty(NetAlbumDataOperations.GetNetAlbumNewPhotos(8));
             NetAlbumDataOperations.MaintainNetAlbumSynState(8);
-            Assert.Equal((int)SyncStatesEnum.SYNC_STATE_SYNCED, NetAlbumDataOperations.GetAlbumSynState(8));
+            Assert.Equal((int)SyncStatesEnum.Synchronizating, NetAlbumDataOperations.GetAlbumSynState(8));
 
             NetAlbumDataOperations.AddPhoto(8, 83, SyncStatesEnum.UNSYN_FILE_LOCAL, "c", "", "", "", @"C:\Other\c.jpg", "", "", 1, 1, "", "", 1);
             Assert.Equal(new List<long> { 83 }, NetAlbumDataOperations.GetNetAlbumNewPhotos(8));

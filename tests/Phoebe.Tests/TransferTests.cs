@@ -268,7 +268,7 @@ namespace Phoebe.Tests
             Assert.Equal(new string[] { synced }, ChoseAlbumDataOperations.GetChoseFileNodeAttributeArray(chose, XmlConstStringDefine.sChose_FileElement_FullPathAttribute));
             Assert.Equal("71", ChoseAlbumDataOperations.GetChoseFileNodeAttribute(synced, XmlConstStringDefine.sChose_FileElement_PhotoIDAttribute));
             Assert.Equal(((int)SyncStatesEnum.SYNC_STATE_SYNCED).ToString(), ChoseAlbumDataOperations.GetChoseAlbumNodeAttribute(chose, XmlConstStringDefine.sChose_AlbumElement_SynStateAttribute));
-            Assert.Equal((int)SyncStatesEnum.SYNC_STATE_SYNCED, NetAlbumDataOperations.GetAlbumSynState(7));
+            Assert.Equal((int)SyncStatesEnum.Synchronizating, NetAlbumDataOperations.GetAlbumSynState(7));
 
             // A photo dragged onto the album joins it as a new file, its net id not kept.
             done.Invoke(NetAlbumDownloadHelper.UniqueInstance, new object[] { Guid.NewGuid(),
