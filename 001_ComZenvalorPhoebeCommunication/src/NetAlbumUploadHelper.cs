@@ -2140,6 +2140,8 @@ namespace Com.Zenvalor.Phoebe.Communication
 		{
 			NetAlbumDataOperations.AddNetAlbumNode(albumID, args.m_sAlbumName, args.m_sDesc, args.m_Auth, 0, string.Empty, PhoebeGlobalUtil.GetTimeToLong(), PhoebeGlobalUtil.GetTimeToLong(), 1);
 			ChoseAlbumDataOperations.ModifyChoseAlbumNodeSyn(args.m_sFolderGuid, albumID, SyncStatesEnum.Synchronizating, true);
+			// the album's side of the binding, as a sync into an existing album sets it
+			NetAlbumDataOperations.ModifyNetAlbumNodeAttribute(albumID, XmlConstStringDefine.sNet_AlbumElement_SynChoseGuidAttribute, args.m_sFolderGuid);
 			NetAlbumNormalHelper.UniqueInstance.ModifyAlbumDesc(albumID, args.m_sDesc, ModifyAlbumDescEnum.OpSynModify);
 
 			ExecuteUploadPhotosToAlbum(new Guid(args.m_sOpGuid), albumID, new Guid(args.m_sFolderGuid), OperationType.NEWPHOTOFORSYNCHRONIZATIONFROMCHOSE);
