@@ -349,8 +349,9 @@ namespace Com.Zenvalor.Phoebe.Communication
         private void ProcessNetAlbumSynToLocalFolder(Guid photoGuid, DownloadRequestToResponseData data, string sDownLoadPhotoPath)
         {
             NetAlbumDataOperations.ModifyNetAlbumPhotoNodeAttribute(data.m_lPhotoID, XmlConstStringDefine.sNet_PhotoElement_OFCACHEAttribute, sDownLoadPhotoPath);
-            NetAlbumDataOperations.ModifyPhotoSynState(data.m_lPhotoID, SyncStatesEnum.Synchronizating);
-            LocalFolderDataOperations.AddFileToLocal(data.m_sTag, data.m_lPhotoID, sDownLoadPhotoPath, SyncStatesEnum.Synchronizating);
+            // downloaded, so synced on both sides, as a download into a curated album is marked
+            NetAlbumDataOperations.ModifyPhotoSynState(data.m_lPhotoID, SyncStatesEnum.SYNC_STATE_SYNCED);
+            LocalFolderDataOperations.AddFileToLocal(data.m_sTag, data.m_lPhotoID, sDownLoadPhotoPath, SyncStatesEnum.SYNC_STATE_SYNCED);
 
             //更新右侧的单张图片的同步状态
             if ((int)FManagerDatas.s_lstPhotosShow.AlbumType == (int)AlbumType.NetAlbum &&

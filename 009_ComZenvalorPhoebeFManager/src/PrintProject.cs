@@ -87,7 +87,7 @@ namespace Com.Zenvalor.Phoebe.FManager
     /// <summary>
     /// A print project as stored and as sent to the print service (serialised with XmlSerializer).
     /// ExcuteState is the int of PrintProjectExecuteStates as a string; isAnonyCommuniwithPELVITIX
-    /// is "1" when the project is ordered anonymously.
+    /// is "0" when the project is ordered anonymously, "1" for a logged-in account.
     /// </summary>
     public class PrintProjectXML
     {
