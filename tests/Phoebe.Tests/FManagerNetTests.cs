@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
@@ -18,10 +17,7 @@ namespace Phoebe.Tests
 
         public FManagerNetTests()
         {
-            m_sDataPath = Path.Combine(Path.GetTempPath(), "fmnet_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(m_sDataPath);
-            // GetAppDataPath keeps the folder it found first; the test sets that cache.
-            typeof(PhoebeGlobalUtil).GetField("s_AppDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_sDataPath);
+            m_sDataPath = PhoebeGlobalTests.UseTempDataFolders();
             // The main window hands its online album list over at start, as here.
             FileManager.UniqueInstance.NetAlbumDataSource = new NetAlbumDataCollection();
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.Reflection;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.PhotoEdit;
@@ -20,9 +19,7 @@ namespace Phoebe.Tests
 
         public PhotoEditTests()
         {
-            m_sDataPath = Path.Combine(Path.GetTempPath(), "photoedit_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(m_sDataPath);
-            typeof(PhoebeGlobalUtil).GetField("s_AppDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_sDataPath);
+            m_sDataPath = PhoebeGlobalTests.UseTempDataFolders();
         }
 
         public void Dispose()

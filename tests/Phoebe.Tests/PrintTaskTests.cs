@@ -26,9 +26,8 @@ namespace Phoebe.Tests
 
         public PrintTaskTests()
         {
-            m_sDataPath = Path.Combine(Path.GetTempPath(), "printtask_" + Guid.NewGuid().ToString("N"));
+            m_sDataPath = PhoebeGlobalTests.UseTempDataFolders();
             Directory.CreateDirectory(Path.Combine(m_sDataPath, "temp"));
-            typeof(PhoebeGlobalUtil).GetField("s_AppDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_sDataPath);
         }
 
         public void Dispose()

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Xunit;
@@ -15,9 +14,7 @@ namespace Phoebe.Tests
 
         public ShareTests()
         {
-            m_sDataPath = Path.Combine(Path.GetTempPath(), "share_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(m_sDataPath);
-            typeof(PhoebeGlobalUtil).GetField("s_AppDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_sDataPath);
+            m_sDataPath = PhoebeGlobalTests.UseTempDataFolders();
         }
 
         public void Dispose()
