@@ -889,6 +889,19 @@ namespace Com.Zenvalor.Phoebe
         }
 
         /// <summary>
+        /// Makes the row the online list's only selection, so SelectedItem is that row.
+        /// </summary>
+        private static void SelectRowOnly(ListBoxItem item)
+        {
+            ListBox list = GlobalManager.g_MainWindow.PART_MyAlbumsControl.NetAlbumListBox;
+            if (!item.IsSelected || list.SelectedItems.Count > 1)
+            {
+                list.UnselectAll();
+                item.IsSelected = true;
+            }
+        }
+
+        /// <summary>
         /// Clicking the per-item sync button first selects the list item that contains it. This
         /// makes the routing below act on that album rather than on a previous selection.
         /// </summary>
@@ -902,7 +915,7 @@ namespace Com.Zenvalor.Phoebe
                 if (obj is ListBoxItem)
                 {
                     var item = obj as ListBoxItem;
-                    item.IsSelected = true;
+                    SelectRowOnly(item);
                     m_SelectedAlbumID = GetSelectedAlbumID();
                     GlobalManager.g_NetAlbumManage.SelectedAlbumID = m_SelectedAlbumID;
                 }
@@ -946,7 +959,7 @@ namespace Com.Zenvalor.Phoebe
                 if (obj is ListBoxItem)
                 {
                     var item = obj as ListBoxItem;
-                    item.IsSelected = true;
+                    SelectRowOnly(item);
                     m_SelectedAlbumID = GetSelectedAlbumID();
                     GlobalManager.g_NetAlbumManage.SelectedAlbumID = m_SelectedAlbumID;
                 }

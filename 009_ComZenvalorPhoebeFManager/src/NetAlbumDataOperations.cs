@@ -621,12 +621,29 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// Photos of the album not yet synced to its bound folder or chose album (one uploaded
-        /// from there, SYN_FILE_LOCAL, counts as synced).
+        /// Photos of the album that no file of its bound folder (or, bound to a chose album only,
+        /// of that album) holds by photo id; all of them when it is bound to nothing.
         /// </summary>
         public static List<long> GetNetAlbumNewPhotos(long albumID)
         {
             List<long> list = new List<long>();
+            string folderGuid;
+            string choseGuid;
+            NetSynTo to = NetAlbumSynToWhichAlbum(albumID, out folderGuid, out choseGuid);
+            string[] heldIDs = null;
+            if (to == NetSynTo.LOCAL || to == NetSynTo.sBothLocalFirst)
+            {
+                heldIDs = FManagerDatas.m_LocalFolderXMLManage.GetArraysFileAttributeValuesByFolderGuid(folderGuid, XmlConstStringDefine.sLocal_FileElement_PhotoIDAttribute);
+            }
+            else if (to == NetSynTo.CHOOSED)
+            {
+                heldIDs = FManagerDatas.m_ChoseAlbumXMLManage.GetFileAttributes(choseGuid, XmlConstStringDefine.sChose_FileElement_PhotoIDAttribute);
+            }
+            List<long> held = new List<long>();
+            foreach (string id in heldIDs ?? new string[0])
+            {
+                held.Add(PhoebeGlobalUtil.StringToLong(id));
+            }
             lock (Manage.SyncRoot)
             {
                 NetAlbumObject album = GetAlbum(albumID);
@@ -636,9 +653,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                 }
                 foreach (long photoID in album.SortPhotoIDListAttribute)
                 {
-                    NetPhotoObject photo = album.GetNetPhotoObject(photoID);
-                    if (photo != null && photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYNC_STATE_SYNCED
-                        && photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYN_FILE_LOCAL)
+                    if (album.GetNetPhotoObject(photoID) != null && !held.Contains(photoID))
                     {
                         list.Add(photoID);
                     }
@@ -750,32 +765,15 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// A bound album whose photos are all synced (SYNC_STATE_SYNCED or SYN_FILE_LOCAL) gets
-        /// Synchronizating, as a finished download leaves it; else SYNC_STATE_SYNCING_LOCAL_TO_NET,
-        /// as a bound album holding photos its folder lacks is marked. The callers read an album's
-        /// 0 as bound to nothing and 2 as a binding not yet made. An album bound to nothing keeps
-        /// its state.
+        /// A bound album gets Synchronizating, as a finished download leaves it: the callers read
+        /// an album's 0 as bound to nothing, 1 as bound (the several-album sync takes it as bound
+        /// only then) and 2 as a binding not yet made. An album bound to nothing keeps its state.
         /// </summary>
         public static void MaintainNetAlbumSynState(long albumID)
         {
-            lock (Manage.SyncRoot)
+            if (NetAlbumSynToWhichAlbum(albumID) != NetSynTo.NONE)
             {
-                NetAlbumObject album = GetAlbum(albumID);
-                if (album == null || NetAlbumSynToWhichAlbum(albumID) == NetSynTo.NONE)
-                {
-                    return;
-                }
-                SyncStatesEnum state = SyncStatesEnum.Synchronizating;
-                foreach (NetPhotoObject photo in album.Photos)
-                {
-                    if (photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYNC_STATE_SYNCED
-                        && photo.NetPhotoBaseDataAttribute.synState != (int)SyncStatesEnum.SYN_FILE_LOCAL)
-                    {
-                        state = SyncStatesEnum.SYNC_STATE_SYNCING_LOCAL_TO_NET;
-                        break;
-                    }
-                }
-                album.NetAlbumDataAttribute.synState = (int)state;
+                ModifyAlbumSynState(albumID, SyncStatesEnum.Synchronizating);
             }
         }
 

@@ -119,7 +119,7 @@ namespace Phoebe.Tests
         }
 
         [Fact]
-        public void NetAlbumSync_BindingAndStateFollowThePhotos()
+        public void NetAlbumSync_BindingFollowsTheAlbum()
         {
             NetAlbumDataOperations.LoadXMLToInitNetAlbumDataSource("carol");
             NetAlbumDataOperations.AddNetAlbumNodeSyn(5, "Synced", "", 0, "folder-guid", SyncStatesEnum.Synchronizating, 1, 1, 1);
@@ -133,35 +133,45 @@ namespace Phoebe.Tests
             Assert.Equal("folder-guid", folderGuid);
             Assert.Equal(NetSynTo.NONE, NetAlbumDataOperations.NetAlbumSynToWhichAlbum(6));
 
-            NetAlbumDataOperations.MaintainNetAlbumSynState(5);
-            Assert.Equal((int)SyncStatesEnum.SYNC_STATE_SYNCING_LOCAL_TO_NET, NetAlbumDataOperations.GetAlbumSynState(5));
-            NetAlbumDataOperations.ModifyPhotoSynState(52, SyncStatesEnum.SYNC_STATE_SYNCED);
-            NetAlbumDataOperations.MaintainNetAlbumSynState(5);
-            Assert.Equal((int)SyncStatesEnum.Synchronizating, NetAlbumDataOperations.GetAlbumSynState(5));
-
             NetAlbumDataOperations.MovePhoto(5, 6, new List<long> { 52 });
             Assert.Equal(6, NetAlbumDataOperations.GetAlbumIDByPhotoID(52));
             Assert.Equal(new List<long> { 51 }, FManagerDatas.m_NetAlbumXMLManage.GetNetAlbumNodeByAlbumID(5).SortPhotoIDListAttribute);
         }
 
         [Fact]
-        public void NetAlbumSync_PhotosUploadedFromTheFolderAreNotNewAndKeepTheAlbumSynced()
+        public void NetAlbumSync_APhotoIsNewUntilAFileOfTheBoundFolderOrAlbumHoldsItsId()
         {
-            // A folder synced up to a new album, as the upload helper records it: the photos and
-            // the album in SYN_FILE_LOCAL; a photo uploaded to the album otherwise is UNSYN_FILE_LOCAL.
+            // The local catalogue as the start loads it, and a folder and a chose album bound to
+            // net albums as the syncs bind them.
+            FileManager.UniqueInstance.LocalParallelDataSource = new LocalFolderDataSource();
+            FileManager.UniqueInstance.InitXmlDocument();
             NetAlbumDataOperations.LoadXMLToInitNetAlbumDataSource("erin");
-            NetAlbumDataOperations.AddNetAlbumNodeSyn(8, "Home", "", 0, "folder-guid", SyncStatesEnum.Synchronizating, 1, 1, 1);
-            NetAlbumDataOperations.AddPhoto(8, 81, SyncStatesEnum.SYN_FILE_LOCAL, "a", "", "", "", @"C:\Home\a.jpg", "", "", 1, 1, "", "", 1);
-            NetAlbumDataOperations.AddPhoto(8, 82, SyncStatesEnum.SYN_FILE_LOCAL, "b", "", "", "", @"C:\Home\b.jpg", "", "", 1, 1, "", "", 1);
-            NetAlbumDataOperations.ModifyAlbumSynState(8, SyncStatesEnum.SYN_FILE_LOCAL);
+            string folder = Path.Combine(m_sDataPath, "Home");
+            string folderGuid = LocalFolderDataOperations.AddLocalFolder(folder, "", false, 8, SyncStatesEnum.NotSync);
+            NetAlbumDataOperations.AddNetAlbumNodeSyn(8, "Home", "", 0, folderGuid, SyncStatesEnum.Synchronizating, 1, 1, 1);
+            LocalFolderDataOperations.AddFileToLocal(folderGuid, 81, Path.Combine(folder, "a.jpg"), SyncStatesEnum.SYNC_STATE_SYNCED);
+            NetAlbumDataOperations.AddPhoto(8, 81, SyncStatesEnum.SYN_FILE_LOCAL, "a", "", "", "", "", "", "", 1, 1, "", "", 1);
+            // Put on the album elsewhere: the album list refresh records it as synced.
+            NetAlbumDataOperations.AddPhoto(8, 82, SyncStatesEnum.SYNC_STATE_SYNCED, "b", "", "", "", "", "", "", 1, 1, "", "", 1);
 
-            // The net -> folder sync finds nothing to download, and its bookkeeping keeps the album synced.
+            Assert.Equal(new List<long> { 82 }, NetAlbumDataOperations.GetNetAlbumNewPhotos(8));
+
+            // The download's file is listed by the folder watcher before its completion.
+            string b = Path.Combine(folder, "b.jpg");
+            LocalFolderDataOperations.AddFileToLocal(folderGuid, b, true);
+            LocalFolderDataOperations.AddFileToLocal(folderGuid, 82, b, SyncStatesEnum.SYNC_STATE_SYNCED);
+            Assert.Equal("82", LocalFolderDataOperations.GetFileNodeAttribute(folderGuid, b, XmlConstStringDefine.sLocal_FileElement_PhotoIDAttribute));
             Assert.Empty(NetAlbumDataOperations.GetNetAlbumNewPhotos(8));
-            NetAlbumDataOperations.MaintainNetAlbumSynState(8);
-            Assert.Equal((int)SyncStatesEnum.Synchronizating, NetAlbumDataOperations.GetAlbumSynState(8));
 
-            NetAlbumDataOperations.AddPhoto(8, 83, SyncStatesEnum.UNSYN_FILE_LOCAL, "c", "", "", "", @"C:\Other\c.jpg", "", "", 1, 1, "", "", 1);
-            Assert.Equal(new List<long> { 83 }, NetAlbumDataOperations.GetNetAlbumNewPhotos(8));
+            string choseGuid = ChoseAlbumDataOperations.AddChoseAlbum("Picks", "");
+            string c = Path.Combine(folder, "c.jpg");
+            ChoseAlbumDataOperations.AddChoseFileNode(choseGuid, c, false);
+            ChoseAlbumDataOperations.ModifyChoseFileSynInfo(choseGuid, c, 91, SyncStatesEnum.SYNC_STATE_SYNCED, false);
+            NetAlbumDataOperations.AddNetAlbumNode(9, "Picks", "", 0, 0, "", 1, 1, 1);
+            NetAlbumDataOperations.ModifyNetAlbumNodeAttribute(9, XmlConstStringDefine.sNet_AlbumElement_SynChoseGuidAttribute, choseGuid);
+            NetAlbumDataOperations.AddPhoto(9, 91, SyncStatesEnum.NotSync, "c", "", "", "", "", "", "", 1, 1, "", "", 1);
+            NetAlbumDataOperations.AddPhoto(9, 92, SyncStatesEnum.SYNC_STATE_SYNCED, "d", "", "", "", "", "", "", 1, 1, "", "", 1);
+            Assert.Equal(new List<long> { 92 }, NetAlbumDataOperations.GetNetAlbumNewPhotos(9));
         }
 
         [Fact]
