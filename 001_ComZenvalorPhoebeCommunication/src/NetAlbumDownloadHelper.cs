@@ -349,7 +349,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         private void ProcessNetAlbumSynToLocalFolder(Guid photoGuid, DownloadRequestToResponseData data, string sDownLoadPhotoPath)
         {
             NetAlbumDataOperations.ModifyNetAlbumPhotoNodeAttribute(data.m_lPhotoID, XmlConstStringDefine.sNet_PhotoElement_OFCACHEAttribute, sDownLoadPhotoPath);
-            // downloaded, so synced on both sides, as a download into a curated album is marked
+            // downloaded: synced on both sides
             NetAlbumDataOperations.ModifyPhotoSynState(data.m_lPhotoID, SyncStatesEnum.SYNC_STATE_SYNCED);
             LocalFolderDataOperations.AddFileToLocal(data.m_sTag, data.m_lPhotoID, sDownLoadPhotoPath, SyncStatesEnum.SYNC_STATE_SYNCED);
 

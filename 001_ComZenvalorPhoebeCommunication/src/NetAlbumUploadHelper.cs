@@ -1995,8 +1995,8 @@ namespace Com.Zenvalor.Phoebe.Communication
 					{
                         PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, DispatcherPriority.Send, (ThreadStart)delegate()
 						{
-							// a curated album's view holds the same photo ids: it keeps its photo
-							if (bLocal || FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
+							// only the net album's view gets the photo back (UpdatePhotoToRight)
+							if (FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetAlbum)
 							{
 								FManagerDatas.s_lstPhotosShow.DeletePhotoByPhotoID(args.m_sPhotoID.ToString());
 							}

@@ -8,8 +8,7 @@ namespace Com.Zenvalor.Phoebe
 {
     /// <summary>
     /// Shown after an unhandled error, once the data and options are saved: close the program or
-    /// start it again (/restart alone, which skips the single-instance check; a second argument
-    /// would be read as a viewer action at start).
+    /// start it again (/restart, which skips the single-instance check).
     /// </summary>
     public partial class CrashWindow : Window
     {

@@ -388,9 +388,9 @@ namespace Com.Zenvalor.Phoebe
         public void SelectLastAlbum()
         {
             // also called from the folder scan thread
-            if (!Dispatcher.CheckAccess())
+            if (!CheckAccess())
             {
-                Dispatcher.BeginInvoke(new Action(SelectLastAlbum));
+                Dispatcher.BeginInvoke(new ThreadStart(SelectLastAlbum));
                 return;
             }
             if (OptionsManager.DefaultSelectAlbum_AlbumType == AlbumType.Local)

@@ -355,7 +355,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
                 if(m_printInfoDataSourceTemp != null)
                 {
-                    // Every row is a size: the brand's unit price label goes on the data source.
+                    // the brand's unit price label
                     m_printInfoDataSourceTemp.PhotoPaper = PhoebeGlobalUtil.GetStringByID(paperType == PaperType.Type_Kodak ? "SID_Print_UnitPrice_Kodak" : "SID_Print_UnitPrice_Fuji");
                     m_printInfoDataSourceTemp.TotalPrice = string.Format("{0}{1}", price, PhoebeGlobalUtil.GetStringByID("SID_Print_Yuan"));
                 }

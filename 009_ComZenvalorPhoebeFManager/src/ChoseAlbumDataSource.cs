@@ -136,7 +136,7 @@ namespace Com.Zenvalor.Phoebe.FManager
         public void RefreshFromCatalogue()
         {
             System.Collections.Generic.List<string> guids = FManagerDatas.m_ChoseAlbumXMLManage.GetAllAlbumGuids();
-            // not waited for: at start the UI thread waits for the thread that loads the catalogues
+            // Not waited for: at start the UI thread waits for the thread that loads the catalogues
             OwnerThread.Post(m_Dispatcher, delegate
             {
                 for (int i = Count - 1; i >= 0; i--)

@@ -324,6 +324,11 @@ namespace Com.Zenvalor.Phoebe.FManager
                 return -3;
             }
             int ret = Xml.AddFileNode(folderGuid, filePath, photoID, synState);
+            if (ret == 0 && photoID > 0)
+            {
+                // A download's completion after the folder watcher listed the file.
+                MofidyLocalFileSynInfo(folderGuid, filePath, photoID, synState, false, bShowIfShown);
+            }
             if (ret != 1)
             {
                 return ret;

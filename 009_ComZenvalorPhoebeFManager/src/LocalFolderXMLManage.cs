@@ -222,9 +222,7 @@ namespace Com.Zenvalor.Phoebe.FManager
         #region files
 
         /// <summary>
-        /// 1 added, 0 already listed (a listed file takes a given photo id and state, as a
-        /// download's completion gives them after the folder watcher listed the file), -1 no such
-        /// folder.
+        /// 1 added, 0 already listed, -1 no such folder.
         /// </summary>
         public int AddFileNode(string folderGuid, string filePath, long photoID, SyncStatesEnum synState)
         {
@@ -235,14 +233,8 @@ namespace Com.Zenvalor.Phoebe.FManager
                 {
                     return -1;
                 }
-                XmlElement listed = FindFile(folder, filePath);
-                if (listed != null)
+                if (FindFile(folder, filePath) != null)
                 {
-                    if (photoID > 0)
-                    {
-                        listed.SetAttribute(XmlConstStringDefine.sLocal_FileElement_PhotoIDAttribute, photoID.ToString());
-                        listed.SetAttribute(XmlConstStringDefine.sLocal_FileElement_SynStateAttribute, ((int)synState).ToString());
-                    }
                     return 0;
                 }
                 XmlElement file = m_XmlDoc.CreateElement(sFileElement);

@@ -81,7 +81,7 @@ namespace Com.Zenvalor.Phoebe.FManager
             }
             OwnerThread.Run(m_Dispatcher, delegate
             {
-                // listed rows keep their place and a newly locked album joins at the end, where
+                // Listed rows keep their place and a newly locked album joins at the end, where
                 // the lock handlers select it
                 List<string> ids = new List<string>();
                 foreach (LockedAlbumData item in items)

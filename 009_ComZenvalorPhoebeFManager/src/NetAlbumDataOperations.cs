@@ -622,44 +622,16 @@ namespace Com.Zenvalor.Phoebe.FManager
 
         /// <summary>
         /// Photos of the album that no file of its bound folder (or, bound to a chose album only,
-        /// of that album) holds by photo id; all of them when it is bound to nothing.
+        /// of that album) holds by photo id.
         /// </summary>
         public static List<long> GetNetAlbumNewPhotos(long albumID)
         {
-            List<long> list = new List<long>();
             string folderGuid;
             string choseGuid;
-            NetSynTo to = NetAlbumSynToWhichAlbum(albumID, out folderGuid, out choseGuid);
-            string[] heldIDs = null;
-            if (to == NetSynTo.LOCAL || to == NetSynTo.sBothLocalFirst)
-            {
-                heldIDs = FManagerDatas.m_LocalFolderXMLManage.GetArraysFileAttributeValuesByFolderGuid(folderGuid, XmlConstStringDefine.sLocal_FileElement_PhotoIDAttribute);
-            }
-            else if (to == NetSynTo.CHOOSED)
-            {
-                heldIDs = FManagerDatas.m_ChoseAlbumXMLManage.GetFileAttributes(choseGuid, XmlConstStringDefine.sChose_FileElement_PhotoIDAttribute);
-            }
-            List<long> held = new List<long>();
-            foreach (string id in heldIDs ?? new string[0])
-            {
-                held.Add(PhoebeGlobalUtil.StringToLong(id));
-            }
-            lock (Manage.SyncRoot)
-            {
-                NetAlbumObject album = GetAlbum(albumID);
-                if (album == null)
-                {
-                    return list;
-                }
-                foreach (long photoID in album.SortPhotoIDListAttribute)
-                {
-                    if (album.GetNetPhotoObject(photoID) != null && !held.Contains(photoID))
-                    {
-                        list.Add(photoID);
-                    }
-                }
-            }
-            return list;
+            ArrayList ids = NetAlbumSynToWhichAlbum(albumID, out folderGuid, out choseGuid) == NetSynTo.CHOOSED
+                ? ChoseAlbumDataOperations.GetDelFileListChoseSynToNet(choseGuid, albumID)
+                : LocalFolderDataOperations.GetDelFileList(folderGuid, albumID);
+            return new List<long>((long[])ids.ToArray(typeof(long)));
         }
 
         /// <summary>
@@ -752,6 +724,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                     album.NetAlbumDataAttribute.synState = (int)synState;
                 }
             }
+            RefreshDataInfo(albumID, -1);
         }
 
         public static void ModifyPhotoSynState(long photoID, SyncStatesEnum synState)
@@ -765,9 +738,8 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// A bound album gets Synchronizating, as a finished download leaves it: the callers read
-        /// an album's 0 as bound to nothing, 1 as bound (the several-album sync takes it as bound
-        /// only then) and 2 as a binding not yet made. An album bound to nothing keeps its state.
+        /// A bound album is marked Synchronizating (1), the state the several-album sync reads as
+        /// bound; an album bound to nothing keeps its state.
         /// </summary>
         public static void MaintainNetAlbumSynState(long albumID)
         {

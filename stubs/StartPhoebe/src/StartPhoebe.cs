@@ -40,7 +40,7 @@ namespace StartPhoebe
             string sPhoebeArgs = BuildPhoebeArgs(args, files);
             if (files.Count > 0)
             {
-                WriteFileList(files);
+                File.WriteAllLines(Path.Combine(Path.GetTempPath(), c_sFileListName), files.ToArray(), Encoding.Unicode);
                 IntPtr hwnd = FindWindow(null, c_sPhoebeWindowTitle);
                 if (hwnd != IntPtr.Zero)
                 {
@@ -73,7 +73,7 @@ namespace StartPhoebe
         /// Arguments naming an existing file go to the upload list (full paths); the others are
         /// switches passed on to Phoebe.
         /// </summary>
-        public static string BuildPhoebeArgs(string[] args, List<string> files)
+        private static string BuildPhoebeArgs(string[] args, List<string> files)
         {
             StringBuilder sb = new StringBuilder();
             foreach (string sArg in args)
@@ -88,11 +88,6 @@ namespace StartPhoebe
                 }
             }
             return sb.ToString().Trim();
-        }
-
-        public static void WriteFileList(List<string> files)
-        {
-            File.WriteAllLines(Path.Combine(Path.GetTempPath(), c_sFileListName), files.ToArray(), Encoding.Unicode);
         }
     }
 
