@@ -197,8 +197,8 @@ namespace Com.Zenvalor.Phoebe.Communication
                    TranJobsManager.UniqueInstanceUp.IsAddMonitorJobProperty = true;
                    // Undoes the surplus added to NumberTotal before the loop: a file that is
                    // missing, has no thumbnail, or was stopped got counted there but never reached
-                   // the monitor. Example: 5 requested, 4 queued, 3 shown gives 5 + (3 - 4) = 4.
-                   TranJobsManager.UniqueInstanceUp.NumberTotal += (monitorCount - opTranDataManager.TranDataCount);
+                   // the monitor. Example: 5 requested, 4 queued, 3 shown gives 5 + (3 - 5) = 3.
+                   TranJobsManager.UniqueInstanceUp.NumberTotal += (monitorCount - m_PrintUploadObjects.Count);
                    TranJobsManager.UniqueInstanceUp.IsAddMonitorJobProperty = false;
                 }));
             }
