@@ -359,7 +359,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     }
 
                 }
-                if (s_PhotoViewSynThread.ThreadState != ThreadState.Aborted && s_PhotoViewSynThread.ThreadState != ThreadState.Stopped)
+                if ((s_PhotoViewSynThread.ThreadState & (ThreadState.Aborted | ThreadState.Stopped)) == 0)
                 {
                     return false;
                 }

@@ -34,6 +34,18 @@ namespace Phoebe.Tests
         }
 
         [Fact]
+        public void SyncUpkeep_StartedAgainWhileRunning_TheNewOneRuns()
+        {
+            // A sync start hands its album state upkeep to BeginSynMaintain while the last one
+            // may still run; that one is stopped and the new one started.
+            ManualResetEvent second = new ManualResetEvent(false);
+            Assert.True(CommunicationUtil.BeginSynMaintain(delegate { Thread.Sleep(60000); }));
+            Thread.Sleep(200);
+            Assert.True(CommunicationUtil.BeginSynMaintain(delegate { second.Set(); }));
+            Assert.True(second.WaitOne(10000));
+        }
+
+        [Fact]
         public void Login_RightPasswordFillsTheAccount_WrongIsRefusedWithTheStatusTheDialogShows()
         {
             AccountInfo.CleanAll();
