@@ -606,7 +606,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         /*1.注销已经登陆的用户
                          * 2.用新用户登陆*/
-                        if (CommunicationAccessPhoebe.m_AccountUserLogoutDelegate() && !IsRightAccountLogin(username, authType))
+                        if (!CommunicationAccessPhoebe.m_AccountUserLogoutDelegate() || !IsRightAccountLogin(username, authType))
                         {
                             return false;
                         }
