@@ -164,6 +164,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 // m_sPsw arrives in plain text. Encrypting it here keeps m_sSavedPasswd in the
                 // same encrypted form that the other paths store.
                 m_sSavedPasswd = StringEncryptHelper.StringEncrypt(m_sPsw, m_sUserName);
+                passwordBox.Password = s_sDefaultPasswd;
             }
         }
 
