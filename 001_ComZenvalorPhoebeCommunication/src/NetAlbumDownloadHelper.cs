@@ -420,8 +420,6 @@ namespace Com.Zenvalor.Phoebe.Communication
                     return;
                 }
 
-                InitDownloadTranJonManage(photoIDList.Count);
-
                 List<string> URLList = new List<string>();
                 List<long> photoIDInList = new List<long>();
                 for (int i = 0; i < photoIDList.Count; i++)
@@ -439,6 +437,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 }
                 if (URLList.Count > 0)
                 {
+                    InitDownloadTranJonManage(URLList.Count);
                     Guid currentTranJobGuid = Guid.NewGuid();
                     PrepareDownloadMonitorDataList dataList = PrepareDownloadMonitorData(currentTranJobGuid, URLList, photoIDInList, albumID, targetPath, operationType, infoTag);
                     PrepareDownloadRequestData(dataList, albumID, targetPath,operationType, infoTag);
@@ -482,12 +481,12 @@ namespace Com.Zenvalor.Phoebe.Communication
         }
         public void DownLoadPhotoFromAlbum(List<string> URLList, OperationType operationType, long albumID, List<long> photoIDList, string folderPath, string tag)
         {
-            InitDownloadJobMonitor();
-            InitDownloadTranJonManage(URLList.Count);
             if (!NetAlbumDownloadHelperBase.DownloadTagetPath(folderPath))
             {
                 return;
             }
+            InitDownloadJobMonitor();
+            InitDownloadTranJonManage(URLList.Count);
 
             if (URLList.Count > 0)
             {
