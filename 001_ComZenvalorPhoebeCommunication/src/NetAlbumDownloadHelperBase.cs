@@ -67,13 +67,14 @@ namespace Com.Zenvalor.Phoebe.Communication
         {
             sDesc = NetAlbumNormalHelper.ReplaceReturnKeySymbol(PhoebeGlobalUtil.ReplaceValidCharacter(sDesc));
 
-            int nDotIndex = sURL.LastIndexOf(".");
+            string sUrlPath = sURL.Split('?', '#')[0];
+            int nDotIndex = sUrlPath.LastIndexOf(".");
             string sExtensionName = ".jpg";
-            // The extension keeps everything from the last dot, so a URL with a query after the
-            // dot carries that text too. With no dot, ".jpg" is used.
-            if (nDotIndex > 0 && sURL.Length > 4)
+            // The extension keeps everything from the last dot of the file name, without any
+            // query. With no dot in the file name, ".jpg" is used.
+            if (nDotIndex > 0 && nDotIndex > sUrlPath.LastIndexOf("/") && sURL.Length > 4)
             {
-                sExtensionName = sURL.Substring(nDotIndex, sURL.Length - nDotIndex);
+                sExtensionName = sUrlPath.Substring(nDotIndex, sUrlPath.Length - nDotIndex);
             }
 
             sTargetFolderPath = PhoebeGlobalUtil.GetExtractDirPath(sTargetFolderPath);
