@@ -55,6 +55,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 
         #region 用于增量更新索引使用
         private List<long> m_AlbumsList = new List<long>();
+        private readonly object lockAlbumsList = new object();
         private static readonly object lockPhotoListProcess = new object();
         private static readonly object lockAddPhoto = new object();
         private static bool m_IsCompleted = false;
@@ -221,6 +222,17 @@ namespace Com.Zenvalor.Phoebe.Communication
                 return ;
             }
 
+            // The list is cleared and the flag reset before the index request is queued. The
+            // response comes back on another thread and fills m_AlbumsList through
+            // AddSortAlbumInfo and AddSingleAlbumInfo. The entry 0 stands for the album list
+            // itself, so a photo list answered while the albums are still being added cannot
+            // empty the list; GetIndexCompleted(0) removes it once the list is walked or fails.
+            lock (lockAlbumsList)
+            {
+                m_AlbumsList.Clear();
+                m_AlbumsList.Add(0);
+                m_IsCompleted = false;
+            }
             indexRequestData.ResponseUsingFile = false;
             ThreadsManager.ThreadsManager.OtherAPI(indexRequestData);
 
@@ -228,11 +240,6 @@ namespace Com.Zenvalor.Phoebe.Communication
 
             #region 3、清空相册JS列表，并重置m_IsCompleted
 
-            // The list is cleared and the flag reset only after the index request has been queued.
-            // The response comes back on another thread and fills m_AlbumsList through
-            // AddSortAlbumInfo and AddSingleAlbumInfo.
-            m_AlbumsList.Clear();
-            m_IsCompleted = false;
             PhoebeGlobalTrace.WriteMsgLog("GetAlbumIndex->Finished", false);
 
             #endregion
@@ -242,7 +249,8 @@ namespace Com.Zenvalor.Phoebe.Communication
         {
             string strLog = "CreateAlbumIndex error, ErrorCode is " + errCode.ToString();
             NetAlbumErrorManage.GetAlbumIndexError(strLog);
-            // Passing 0 matches no album. The call only ends the index if nothing is pending.
+            // Passing 0 removes the album list's entry. The call only ends the index if nothing
+            // else is pending.
             GetIndexCompleted(0);
         }
 
@@ -299,10 +307,11 @@ namespace Com.Zenvalor.Phoebe.Communication
             }
             else
             {
-                // A decode failure here does not call GetIndexCompleted, so IsIndexCompleted stays
-                // false for this run.
+                // A decode failure here ends the index through GetIndexCompleted, as the other
+                // top-level error paths do.
                 string strLog = "Cannot Get Album list From Sever status is" + albumListResult.decodeJsStatus;
                 NetAlbumErrorManage.GetAlbumIndexError(strLog);
+                GetIndexCompleted(0);
             }
         }
 
@@ -343,6 +352,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 CurrentShowAlbum = ProcessSortAlbum(albumListResult);
             }
+            GetIndexCompleted(0);
 
             if (Application.Current != null)
             {
@@ -517,10 +527,16 @@ namespace Com.Zenvalor.Phoebe.Communication
             // The ID is added before the write so that a pending entry exists while the photo-list
             // request runs. If the write fails, no request is sent, so the entry is removed again.
             // Otherwise GetIndexCompleted could never see an empty list.
-            m_AlbumsList.Add(info.Id);
+            lock (lockAlbumsList)
+            {
+                m_AlbumsList.Add(info.Id);
+            }
             if (!WriteSortNetAlbumInfo(info, position))
             {
-                m_AlbumsList.Remove(info.Id);
+                lock (lockAlbumsList)
+                {
+                    m_AlbumsList.Remove(info.Id);
+                }
                 return;
             }
             
@@ -532,10 +548,16 @@ namespace Com.Zenvalor.Phoebe.Communication
         {
             // Same pending-entry rule as AddSortAlbumInfo. The ID must be in m_AlbumsList before
             // GetPhotoJSURLByAlbum can complete it.
-            m_AlbumsList.Add(info.Id);
+            lock (lockAlbumsList)
+            {
+                m_AlbumsList.Add(info.Id);
+            }
             if (!WriteNetAlbumInfo(info))
             {
-                m_AlbumsList.Remove(info.Id);
+                lock (lockAlbumsList)
+                {
+                    m_AlbumsList.Remove(info.Id);
+                }
                 return;
             }
             GetPhotoJSURLByAlbum(info);
@@ -624,8 +646,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 return;
             }
 
-            // On success, GetPhotoList takes over. The GetIndexCompleted call below still fires
-            // for this album ID.
+            // On success, GetPhotoList takes over and its callbacks complete this album ID.
             if ((int)ServerAPIStatus.SUCCESS == (int)photoIndexResult.Status)
             {
                 GetPhotoList(photoIndexResult.PhotoJs, args.m_lAlbumID, OperationType.None);
@@ -634,10 +655,10 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 string strLog = "GetPrivateAndPassAlbumJSURL status is " + photoIndexResult.Status.ToString();
                 NetAlbumErrorManage.GetAlbumListError(args.m_lAlbumID, strLog);
+                // When the args are missing, the early return above skips this, and that album
+                // stays pending.
+                GetIndexCompleted(args.m_lAlbumID);
             }
-            // This runs on both success and failure. When the args are missing, the early return
-            // above skips it, and that album stays pending.
-            GetIndexCompleted(args.m_lAlbumID);
         }
 
         private void GetPrivatePhotoIndexErrorCallBack(Guid GID, ErrorCode errCode, RequestData requestData, string stag)
@@ -749,10 +770,14 @@ namespace Com.Zenvalor.Phoebe.Communication
 
             // A NOJSON error means the public photo index could not be fetched. The album is
             // retried through the private-index call, which completes the album itself. Other
-            // transport errors only log here.
+            // transport errors complete the album here.
             if (errCode == ErrorCode.PROT_CODE_GET_JSON_NOJSON)
             {
                 GetPrivateAndPassAlbumJSURL(args.m_lAlbumID);
+            }
+            else
+            {
+                GetIndexCompleted(args.m_lAlbumID);
             }
         }
 
@@ -1049,21 +1074,29 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// </summary>
         private void GetIndexCompleted(long albumID)
         {
-            try
+            bool bFinish = false;
+            lock (lockAlbumsList)
             {
-                // List.Remove returns false when the ID is absent and does not throw. Passing 0,
-                // as the top-level index error paths do, therefore only triggers the empty-list
-                // check.
-                m_AlbumsList.Remove(albumID);
+                try
+                {
+                    // List.Remove returns false when the ID is absent and does not throw. Passing 0,
+                    // as the album list's own paths do, removes the list's entry and then only
+                    // triggers the empty-list check.
+                    m_AlbumsList.Remove(albumID);
+                }
+                catch (Exception)
+                {
+                }
+                // If CreateAlbumIndex is never called, m_IsCompleted stays false. The first callback
+                // that finds an empty list then finishes the index.
+                if (m_AlbumsList.Count == 0 && false == m_IsCompleted)
+                {
+                    m_IsCompleted = true;
+                    bFinish = true;
+                }
             }
-            catch (Exception)
+            if (bFinish)
             {
-            }
-            // If CreateAlbumIndex is never called, m_IsCompleted stays false. The first callback
-            // that finds an empty list then finishes the index.
-            if (m_AlbumsList.Count == 0 && false == m_IsCompleted)
-            {
-                m_IsCompleted = true;
                 NetAlbumDataOperations.SaveNetAlbumXML();
                 if (Application.Current != null)
                 {
@@ -1355,8 +1388,8 @@ namespace Com.Zenvalor.Phoebe.Communication
                 return;
             }
 
-            // The callback tag picks the error report. The name tag has no branch here or in the
-            // response handler, so name-only edits report nothing and update nothing locally.
+            // The callback tag picks the error report. The name tag has no error branch here or in
+            // the response handler, so failed name-only edits report nothing.
             if (stag == "all")
             {
                 NetAlbumErrorManage.ModifyAlbumPropertyErrorByTrans(GID, errCode, args);
@@ -1401,6 +1434,10 @@ namespace Com.Zenvalor.Phoebe.Communication
                                 else if (stag == "auth")
                                 {
                                     ModifyAlbumAuthProperty(args, GID);
+                                }
+                                else if (stag == "name")
+                                {
+                                    ModifyAlbumNameProperty(args, GID);
                                 }
                             }));
                 }
