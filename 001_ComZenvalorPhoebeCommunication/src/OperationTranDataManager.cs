@@ -13,8 +13,8 @@ using Com.Zenvalor.Phoebe.PhoebeGlobal;
 namespace Com.Zenvalor.Phoebe.Communication
 {
     /// <summary>
-    /// A process-wide registry of transfer operations keyed by operation guid. Add, Remove and
-    /// RemoveAll take OperationTranDataObject, but Find does not.
+    /// A process-wide registry of transfer operations keyed by operation guid. Add, Find, Remove
+    /// and RemoveAll take OperationTranDataObject.
     /// </summary>
     public class GlobalTranDataManager
     {
@@ -94,7 +94,10 @@ namespace Com.Zenvalor.Phoebe.Communication
 
             OperationTranDataManager tran = null;
 
-            OperationTranDataDic.TryGetValue(guid, out tran);
+            lock (OperationTranDataObject)
+            {
+                OperationTranDataDic.TryGetValue(guid, out tran);
+            }
 
             return tran;
 
