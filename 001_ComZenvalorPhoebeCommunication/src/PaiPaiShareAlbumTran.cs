@@ -91,7 +91,6 @@ namespace Com.Zenvalor.Phoebe.Communication
             // not reflected in the m_ThemeType of the returned groups.
             if (picTypeList != null && picTypeList.Count > 0)
             {
-                request.DataRequestToResponse = new PaiPaiGetGroupIndexArgs(guid, (int)picTypeList[0]);
                 reqData = request;
 
                 if (reqData == null)
@@ -99,6 +98,8 @@ namespace Com.Zenvalor.Phoebe.Communication
                     PhoebeGlobalTrace.WriteMsgLog("Build PaipaiPhotoGroupRequest error", true);
                     return;
                 }
+
+                reqData.DataRequestToResponse = new PaiPaiGetGroupIndexArgs(guid, (int)picTypeList[0]);
 
                 // The list reply is small and is decoded from memory rather than from a file.
                 reqData.ResponseUsingFile = false;
