@@ -1283,9 +1283,13 @@ namespace Com.Zenvalor.Phoebe.Communication
                     if (NetAlbumUploadHelper.UniqueInstance.IsUploadFileFarmatRight(tranJob.m_UploadTranDataInfo) == false)
                     {
                         iFormatOrSizeErrorCount++;
-                        // A format failure adds to NumberFailed, but a length failure below does
-                        // not.
-                        tranJobsManager.NumberFailed += 1;
+                        // A bad extension adds to NumberFailed here. A missing file is counted by
+                        // IsUploadFileFarmatRight, and a length failure below by
+                        // IsUploadFileLengthRight.
+                        if (System.IO.File.Exists(tranJob.FilePathProperty))
+                        {
+                            tranJobsManager.NumberFailed += 1;
+                        }
                         IsUploadJobFailed = true;
                         continue;
                     }
@@ -1398,7 +1402,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 return false;
             }
-            if (file.Length > 15 * 1024 * 1024)
+            if (file.Exists && file.Length > 15 * 1024 * 1024)
             {
                 return true;
             }
