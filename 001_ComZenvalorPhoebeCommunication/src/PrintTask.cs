@@ -175,7 +175,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     // done first.
                     AddUploadFile(m_printSetupWinData.UploadOriPhoto);
                     // When no photo needs uploading, the task goes straight to the preview and XML
-                    // step as a logged-in user, even if no one is logged in.
+                    // step, as a logged-in or anonymous user.
                     if (m_UploadPhotoPathList.Count > 0)
                     {
                         if (m_printSetupWinData.printUploadDest == PrintUploadDest.QU_DONT_UPLOAD)
@@ -211,7 +211,22 @@ namespace Com.Zenvalor.Phoebe.Communication
                     }
                     else
                     {
-                        UploadPreviewPhoto(false, AccountInfo.m_sFullusername, AccountInfo.token);
+                        if (AccountInfo.IsLoginIn())
+                        {
+                            UploadPreviewPhoto(false, AccountInfo.m_sFullusername, AccountInfo.token);
+                        }
+                        else
+                        {
+                            string sCookies = PrintProjectOperationManager.UniqueInstance.GetCookies();
+                            if (string.IsNullOrEmpty(sCookies))
+                            {
+                                AnonymityAskToken();
+                            }
+                            else
+                            {
+                                UploadPreviewPhoto(true, PELVITIXCommunication.UniqueInstance.m_sAnonyTempName, sCookies);
+                            }
+                        }
                     }
                 }
             }
@@ -483,8 +498,10 @@ namespace Com.Zenvalor.Phoebe.Communication
                     }
                     else
                     {
-                        m_excuteState = PrintProjectExecuteStates.SendXMLinfoAndPreviewToZenvalor;
+                        m_excuteState = PrintProjectExecuteStates.NoExcute;
                         PrintProjectOperationManager.UniqueInstance.UpdatePrintProjectExcuteState(m_printphotolist.guid, PrintProjectExecuteStates.NoExcute);
+                        bIsFinished = true;
+                        OnFinished();
                     }
                 }
             }

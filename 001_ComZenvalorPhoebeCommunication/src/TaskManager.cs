@@ -130,8 +130,9 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 if (ProcessingTasks.Count > 0)
                 {
-                    foreach (PrintTask task in ProcessingTasks)
+                    for (int i = ProcessingTasks.Count - 1; i >= 0; i--)
                     {
+                        PrintTask task = ProcessingTasks[i];
                         if (task.PrintTaskExcuteState <= FManager.PrintProjectExecuteStates.UploadPrintPhoto)
                         {
                             task.DeletePhotobyUser(path);

@@ -124,6 +124,27 @@ namespace Phoebe.Tests
             Assert.Equal(2, project.TotalPrintCount);
             Assert.Equal(1.6, project.TotalPrice, 2);
         }
+
+        [Fact]
+        public void DroppingTheLastPhoto_EndsTheTaskUnsent()
+        {
+            PrintProjectXML project = new PrintProjectXML();
+            project.guid = Guid.NewGuid().ToString();
+            PrintPhotoCart cart = new PrintPhotoCart();
+            cart.size = (int)PhotoSize.Type_SixInch;
+            cart.m_printphotoproducts.Add(Product(@"C:\pics\only.jpg", 2, string.Empty));
+            project.Carts = new PrintPhotoCart[] { cart };
+            project.UpdateTotals();
+            PrintTask task = Prepare(project);
+            bool bFinished = false;
+            task.PrintTaskFinish += delegate (PrintTaskEventArgs ev) { bFinished = true; };
+
+            // The print monitor's cancel of the photo, through TaskManager.DeleteUploadPhoto.
+            task.DeletePhotobyUser(@"C:\pics\only.jpg");
+
+            Assert.True(bFinished);
+            Assert.Equal(PrintProjectExecuteStates.NoExcute, task.PrintTaskExcuteState);
+        }
     }
 
     /// <summary>
