@@ -37,15 +37,21 @@ namespace Com.Zenvalor.Phoebe.Communication
 
         public void AddTaskData(TaskDataBase taskData)
         {
-            m_TaskDataList.Add(taskData);
+            lock (m_lock)
+            {
+                m_TaskDataList.Add(taskData);
+            }
         }
 
         public void RemoveTaskData(Guid guid)
         {
-            TaskDataBase taskData = FindTaskData(guid);
-            if (taskData != null)
+            lock (m_lock)
             {
-                m_TaskDataList.Remove(taskData);
+                TaskDataBase taskData = FindTaskData(guid);
+                if (taskData != null)
+                {
+                    m_TaskDataList.Remove(taskData);
+                }
             }
         }
 
