@@ -61,8 +61,8 @@ namespace Com.Zenvalor.Phoebe.Communication
         //中断单个线程
         public static void StopThead(bool IsMonitor, Guid guid)
         {
-            // FindThread reads the map without the lock, so a lookup can race with Add or Remove
-            // on another thread.
+            // FindThread reads the map under the lock, but the entry may change on another thread
+            // before it is removed below.
             Thread thread = FindThread(IsMonitor, guid);
             if (thread == null)
                 return;
@@ -104,13 +104,13 @@ namespace Com.Zenvalor.Phoebe.Communication
             if (IsMonitor == true)
             {
                 Thread thread = null;
-                m_MonitorThread.TryGetValue(guid, out thread);
+                lock (threadObject) { m_MonitorThread.TryGetValue(guid, out thread); }
                 return thread;
             }
             else
             {
                 Thread thread = null;
-                m_RequestThread.TryGetValue(guid, out thread);
+                lock (threadObject) { m_RequestThread.TryGetValue(guid, out thread); }
                 return thread;
             }
         }
