@@ -57,6 +57,9 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                             // AddThread counts the new worker as running before its thread starts,
                             // so RunningThreads already includes it.
                             m_clThreadsArrayList.Add(m_clThreadsPoolItem.AddThread());
+                            ThreadsPoolItem threadsPoolItem = ((ThreadsPoolItem)m_clThreadsArrayList[Count - 1]);
+                            while ((threadsPoolItem.m_clThreadPoint.ThreadState & System.Threading.ThreadState.WaitSleepJoin) == 0)
+                                System.Threading.Thread.Sleep(100);
                             RequestData requestData = (RequestData)m_clTasksQueue[0];
                             m_clTasksQueue.RemoveAt(0);
                             ((ThreadsPoolItem)m_clThreadsArrayList[Count - 1]).resume(requestData);
@@ -215,14 +218,16 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
         /// </summary>
         public void PoolAdd()
         {
-            // Drains the queue into idle or new workers until the running count reaches MaxThreads
-            // or the queue empties. The manager loop calls it after each worker finishes.
+            // Drains the queue into idle or new workers until the running count reaches MaxThreads,
+            // the queue empties or no worker shows free yet. The manager loop calls it after each
+            // worker finishes.
             lock (m_clTasksQueue.SyncRoot)
             {
                 while (RunningThreads < MaxThreads && m_clTasksQueue.Count > 0)
                 {
                     if (RunningThreads < Count)
                     {
+                        bool bHanded = false;
                         for (int i = 0; i < m_clThreadsArrayList.Count; i++)
                         {
                             if (((ThreadsPoolItem)m_clThreadsArrayList[i]).m_bFree)
@@ -232,13 +237,19 @@ namespace Com.Zenvalor.Phoebe.ThreadsManager
                                 ((ThreadsPoolItem)m_clThreadsArrayList[i]).resume(requestData);
                                 // Hands out one request per pass of the while loop, so the limit
                                 // and queue checks are made again before the next one.
+                                bHanded = true;
                                 break;
                             }
                         }
+                        if (!bHanded)
+                            break;
                     }
                     else
                     {
                         m_clThreadsArrayList.Add(m_clThreadsPoolItem.AddThread());
+                        ThreadsPoolItem threadsPoolItem = ((ThreadsPoolItem)m_clThreadsArrayList[Count - 1]);
+                        while ((threadsPoolItem.m_clThreadPoint.ThreadState & System.Threading.ThreadState.WaitSleepJoin) == 0)
+                            System.Threading.Thread.Sleep(100);
                         RequestData requestData = (RequestData)m_clTasksQueue[0];
                         m_clTasksQueue.RemoveAt(0);
                         ((ThreadsPoolItem)m_clThreadsArrayList[Count - 1]).resume(requestData);
