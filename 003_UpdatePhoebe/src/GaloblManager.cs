@@ -11,22 +11,23 @@ namespace UpdatePhoebe
     {
         /// <summary>
         /// Merges updateStringid.xaml from the executable's folder into the application resources.
-        /// If the reader cannot be created, the error is logged and nothing is merged.
+        /// If the file cannot be read or parsed, the error is logged and nothing is merged.
         /// </summary>
         public static void LoadResources()
         {
             string dicPath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\" + "updateStringid.xaml";
             XmlTextReader reader = null;
+            object loadResDic = null;
             try
             {
                 reader = new XmlTextReader(dicPath);
+                loadResDic = XamlReader.Load(reader);
             }
             catch (Exception e)
             {
                 PhoebeGlobalTrace.WriteMsgLog("[ERROR Occurred When Read UpdateStringid.xaml]: " + e.ToString(), true);
                 return;
             }
-            object loadResDic = XamlReader.Load(reader);
             if (loadResDic != null && (loadResDic is ResourceDictionary))
             {
                 Application.Current.Resources.MergedDictionaries.Add((ResourceDictionary)loadResDic);
