@@ -602,7 +602,7 @@ namespace Com.Zenvalor.Phoebe.Common
                         tVale = "tiff";
                         break;
                     case ".psd":
-                        tVale = ".psd";
+                        tVale = "psd";
                         break;
                     case ".cr2":
                         tVale = "cr2";
@@ -683,6 +683,11 @@ namespace Com.Zenvalor.Phoebe.Common
                 RegistryKey myRoot = null;
 
                 string fileExt = sFileExt.ToLower();
+
+                if (!CheckPhoebeBinding(fileExt))
+                {
+                    return true;
+                }
 
                 // This call also deletes and recreates UserChoice, because bIsforGetValue is
                 // false.
