@@ -62,9 +62,10 @@ namespace Com.Zenvalor.Phoebe.Common
             key.SetValue("TileWallpaper", tileWallpaper.ToString());
             key.SetValue("WallpaperStyle", wallpaperStyle.ToString());
 
+            System.Drawing.Bitmap bitmap = null;
             try
             {
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(imagePath);
+                bitmap = new System.Drawing.Bitmap(imagePath);
                 if(!Directory.Exists(s_sPhoebeFolderPath))
                 {
                     Directory.CreateDirectory(s_sPhoebeFolderPath);
@@ -74,6 +75,10 @@ namespace Com.Zenvalor.Phoebe.Common
                 // saved over itself.
                 if (imagePath.ToLower() != uname.ToLower())
                 {
+                    if (File.Exists(uname))
+                    {
+                        File.SetAttributes(uname, File.GetAttributes(uname) & ~FileAttributes.Hidden);
+                    }
                     bitmap.Save(uname, System.Drawing.Imaging.ImageFormat.Bmp);
                 }
                 // SPI_SETDESKWALLPAPER = 20
@@ -88,6 +93,11 @@ namespace Com.Zenvalor.Phoebe.Common
             }
             catch(System.Exception )
             {
+            }
+            finally
+            {
+                if (bitmap != null)
+                    bitmap.Dispose();
             }
         }
 
