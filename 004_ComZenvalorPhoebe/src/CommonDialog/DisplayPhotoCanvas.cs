@@ -668,9 +668,8 @@ namespace Com.Zenvalor.Phoebe.CommonDialog
 
         public void DisplayCursor(Point point, double imageContentWidth, double imageContentHeight)
         {
-            // The test uses the full canvas size, while the mouse-down test uses the frame
-            // rectangle.
-            if (imageContentWidth > this.m_iCanvasWidth || imageContentHeight > m_iCanvasHeight)
+            // The test uses the frame rectangle, as the mouse-down test does.
+            if (imageContentWidth > this.m_dRectangleWidth || imageContentHeight > this.m_dRectangleHeight)
             {
                 if (point.X < this.m_iCanvasWidth / 5)
                 {
