@@ -717,15 +717,21 @@ namespace Com.Zenvalor.Phoebe
         }
 
         /// <summary>
-        /// Any running rotation is stopped first. A new rotation starts only from a whole multiple
-        /// of 90°, so presses during an unfinished turn are ignored.
+        /// Presses during an unfinished turn are ignored. The last turn's storyboard is stopped and
+        /// its end angle kept as the base value, so the next turn starts from it.
         /// </summary>
         private void RotatePhotoAnimation(double angle)
         {
+             double dCurrentAngle = PhotoDisplayAngleTransform.Angle;
+             if (dCurrentAngle % 90 != 0)
+             {
+                 return;
+             }
              if (m_RotateStoryboard.Children.Count > 0)
              {
                  m_RotateStoryboard.Stop(this);
                  m_RotateStoryboard.Children.Clear();
+                 PhotoDisplayAngleTransform.Angle = dCurrentAngle;
              }
              
             // Each turn animates from the current angle to ±90° away. Angles accumulate, for
@@ -980,7 +986,7 @@ namespace Com.Zenvalor.Phoebe
 	        PhotoZoomFactorTransform.ScaleX = CalculateScaleX(currentScale);
 	        PhotoZoomFactorTransform.ScaleY = PhotoZoomFactorTransform.ScaleX;
             ShowZoomScaleTextBlock(currentScale);
-            DisplayPhotoCanvas.DisplayZoomOutPhoto(m_dCurrentScale);
+            DisplayPhotoCanvas.DisplayZoomOutPhoto(currentScale);
         }
 
         /// <summary>
@@ -1717,6 +1723,7 @@ namespace Com.Zenvalor.Phoebe
             if (m_bIsFirstSliderShow)
             {
                 m_bIsFirstSliderShow = false;
+                m_bIsSliderLeftMouseDown = false;
                 return;
             }
             else
