@@ -63,7 +63,7 @@ namespace Com.Zenvalor.Phoebe
                 {
                     if (value == false)
                     {
-                        ResumeScanFolderThead();
+                        ResumeImportFolderThead();
                     }
                 }
                 lock (m_suspendlockStack)
@@ -212,6 +212,7 @@ namespace Com.Zenvalor.Phoebe
         public void InitScanFolder()
         {
             m_bScanIsStop = false;
+            ImportNewFoldersList = null;
             Queue<string> folderGuidQueue = new Queue<string>();
             string[] rootdirsGuid;
             rootdirsGuid = FManagerDatas.m_LocalFolderXMLManage.GetRootDirs();
@@ -257,21 +258,24 @@ namespace Com.Zenvalor.Phoebe
                 {
                     SuspendScanFolderThead();
                 }
+                if (m_bScanIsStop)
+                {
+                    return;
+                }
                 string currentFolderGuid = folderGuidQueue.Dequeue();
 
                 string folderFullPath = FManagerDatas.m_LocalFolderXMLManage.GetFolderNodeAttributeValueByGuid(currentFolderGuid,
                     XmlConstStringDefine.sLocal_FolderElement_FullPathAttribute);
                 if (string.IsNullOrEmpty(folderFullPath))
                 {                    
-                    // An empty path for any queued folder ends the whole scan at once. The
-                    // remaining queue, the catalogue save, EndScanFolder and the new-folder offer
-                    // are all skipped.
-                    return;
+                    // An empty path skips this folder and its subfolders. The walk goes on with
+                    // the rest of the queue.
+                    continue;
                 }
 
                 scanFileResult = ScanFileInCertainFolder(currentFolderGuid, "");
                 // -4 comes from AddFileToLocal. The catalogue is saved and EndScanFolder is
-                // scheduled right away, but the walk still continues with the next folder.
+                // scheduled right away; the walk continues until EndScanFolder has run.
                 if (scanFileResult == -4)
                 {
                     try
@@ -606,8 +610,8 @@ namespace Com.Zenvalor.Phoebe
                 //新文件夹且文件夹中包含图片，需要提示
                 if (string.IsNullOrEmpty(folderGuid) && CheckFolderHavePic(todayFolder))
                 {
-                    // The list is created lazily here, and nothing in this class ever clears it.
-                    // Folders found by earlier scans therefore remain in it and are offered again.
+                    // The list is created lazily here, and each scan starts with a new one, so
+                    // only folders found by the current scan are offered.
                     if (null == ImportNewFoldersList)
                     {
                         ImportNewFoldersList = new List<FolderOperationNode>();
@@ -746,10 +750,9 @@ namespace Com.Zenvalor.Phoebe
         {
             if (!m_bImportIsStop)
             {
-                if (!m_bImportIsSuspended)
+                if (m_bImportIsSuspended)
                 {
-                    ImportSuspend = true;
-                    m_clScanResumeResetEvent.WaitOne();
+                    m_clImportResumeResetEvent.WaitOne();
                     m_clImportResumeResetEvent.Reset();
                 }
             }
