@@ -130,6 +130,7 @@ namespace Com.Zenvalor.Phoebe
         {
             m_sFolderName = name;
             m_sFolderFullPath = "";
+            m_bIsImported = bIsImported;
             ImageFlag = imageFlag;
 
             // A null parent makes this a root node. Parent is assigned through the field, so no
