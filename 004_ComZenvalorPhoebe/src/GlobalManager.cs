@@ -181,7 +181,7 @@ namespace Com.Zenvalor.Phoebe
                 }
                 // If the thread is still running after the wait, the reference is kept and false
                 // is returned, so a later call tries again.
-                if (s_PhotoViewLoadThread.ThreadState == ThreadState.Aborted || s_PhotoViewLoadThread.ThreadState == ThreadState.Stopped)
+                if ((s_PhotoViewLoadThread.ThreadState & (ThreadState.Aborted | ThreadState.Stopped)) != 0)
                 {
                     s_PhotoViewLoadThread = null;
                     return true;
