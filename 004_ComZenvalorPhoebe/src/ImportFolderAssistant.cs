@@ -102,7 +102,8 @@ namespace Com.Zenvalor.Phoebe
 
                         // A ticked imported node is also added to the parallel list, so that list
                         // starts out matching the tree.
-                        if (tempNode.IsChecked == true && m_folderParalDataSource != null)
+                        if (tempNode.IsChecked == true && m_folderParalDataSource != null
+                            && !m_folderParalDataSource.FoldersCollection.Any(f => f.FolderPath.Equals(tempNode.FullFolderPath)))
                         {
                             FolderInfo rFolder = new FolderInfo();
                             rFolder.FolderName = tempNode.FolderName;
@@ -599,12 +600,12 @@ namespace Com.Zenvalor.Phoebe
             // The tick state comes from the stored import paths: true when imported, null when
             // only a subfolder is.
             bool? bIsSelected = IsCheckedByFolderPath(sFullPath);
-            return AddFolderViewModelNode(sCaption, PhoebeGlobalUtil.GetExtractDirPath(sFullPath), parentFolderViewModel, bIsSelected, IconFlag.FolderFlag, true);
+            return AddFolderViewModelNode(sCaption, PhoebeGlobalUtil.GetExtractDirPath(sFullPath), parentFolderViewModel, bIsSelected, IconFlag.FolderFlag, IsExistFolderInImportPathList(sFullPath));
         }
 
         public FolderViewModel CreateDiskNode(string diskName)
         {
-            return AddDiskFolderViewModelNode(diskName, PhoebeGlobalUtil.GetExtractDirPath(diskName), m_TreefolderList, IconFlag.DiskFlag, true);
+            return AddDiskFolderViewModelNode(diskName, PhoebeGlobalUtil.GetExtractDirPath(diskName), m_TreefolderList, IconFlag.DiskFlag, IsExistFolderInImportPathList(diskName));
         }
 
         public FolderViewModel AddFolderViewModelNode(string caption, string folderPath, FolderViewModel parentViewModel, bool? IsSelected, IconFlag iconFlag, bool bIsImported)
