@@ -1371,8 +1371,8 @@ namespace Com.Zenvalor.Phoebe
                         else            //已经存在的情况
                         {
                             // If the bound album is gone from the server, the binding is cancelled
-                            // and the folder is uploaded again as a new album. The method then
-                            // returns, so any folders left in the dictionary are not processed.
+                            // and the folder is uploaded again as a new album. The loop then
+                            // goes on with the remaining folders in the dictionary.
                             if (!NetAlbumUploadHelper.UniqueInstance.IsAlbumExist(item.Value, false))
                             {
                                 // 服务器上的相册已不存在，解除绑定后重新上传
@@ -1380,7 +1380,7 @@ namespace Com.Zenvalor.Phoebe
                                     item.Value, SyncStatesEnum.CancelBind, true);
 
                                 NotExistSynLocalFolderToNetAlbum(item.Key, true);
-                                return;
+                                continue;
                             }
 
                             ExistSynLocalFolderToNetAlbum(item.Value, item.Key, true);
