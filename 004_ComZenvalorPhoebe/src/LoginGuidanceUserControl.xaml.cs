@@ -153,7 +153,7 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         private void showChooseBox()
         {
-            if (chooseBox.Visibility == Visibility.Collapsed)
+            if (chooseBox.Visibility != Visibility.Visible)
             {
                 chooseBox.Visibility = Visibility.Visible;
             }
