@@ -956,8 +956,16 @@ namespace Com.Zenvalor.Phoebe
             strTemp = strTemp + (FManagerDatas.s_lstPhotosShow).ID + ";";
             strTemp = strTemp + "0";
 
-            Clipboard.Clear();
-            Clipboard.SetData("LocalPasteType", strTemp);
+            try
+            {
+                Clipboard.Clear();
+                Clipboard.SetData("LocalPasteType", strTemp);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex.ToString());
+                return;
+            }
             m_bIsHavePaste = true;
         }
 
@@ -976,7 +984,15 @@ namespace Com.Zenvalor.Phoebe
             // until restart.
             s_ClipboardLock = true;//锁定拷贝剪切操作
 
-            string strDatas = Clipboard.GetData("LocalPasteType") as string;
+            string strDatas = null;
+            try
+            {
+                strDatas = Clipboard.GetData("LocalPasteType") as string;
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex.ToString());
+            }
 
             if (strDatas == null)
             {
@@ -1308,7 +1324,14 @@ namespace Com.Zenvalor.Phoebe
 
                 PhoebeGlobalUtil.Invoke_s(Application.Current.Dispatcher, System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.ThreadStart(() =>
                 {
-                    System.Windows.Clipboard.Clear();
+                    try
+                    {
+                        System.Windows.Clipboard.Clear();
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Debug.WriteLine(ex.ToString());
+                    }
                 }));
                 m_bIsHavePaste = false;
             }
