@@ -161,7 +161,7 @@ namespace Com.Zenvalor.Phoebe
                 if (sc.RealHeader != null && sc.RealHeader.IsVisible)
                 {
                     FirstLevelHeaderButton fb = sc.RealHeader as FirstLevelHeaderButton;
-                    if (fb.ShadowHeader == button && (GetShadowVisibleOffsetList(i) != -1) && (ContentScrollViewer.VerticalOffset >= GetShadowVisibleOffsetList(i)))
+                    if (fb != null && fb.ShadowHeader == button && (GetShadowVisibleOffsetList(i) != -1) && (ContentScrollViewer.VerticalOffset >= GetShadowVisibleOffsetList(i)))
                     {
                         ContentScrollViewer.TargetVerticalOffset = GetShadowVisibleOffsetList(i);
                     }
