@@ -416,14 +416,12 @@ namespace Com.Zenvalor.Phoebe
                 NetAlbumNormalHelper.UniqueInstance.ModifyNetAlbum(albumID, newAlbumNameProperty, newAlbumDesc, dlgNetAlbumAuthProperty, pass);
                 if (window.IsReleaseSynRelation)
                 {
-                    string dstLocalFolderName = "";
+                    string folderGuid = "";
                     string choseGuid = "";
-                    // A local binding is stored as a folder path, so it is mapped back to the
-                    // folder guid. A picked-selection binding already carries its guid.
-                    NetSynTo syncTarget = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(albumID, out dstLocalFolderName, out choseGuid);
+                    NetSynTo syncTarget = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(albumID, out folderGuid, out choseGuid);
                     if (NetSynTo.LOCAL == syncTarget)
                     {
-                        SynCommonUtil.ReleaseSynBindingRelation(albumID, LocalFolderDataOperations.GetFolderGuidByFullPath(dstLocalFolderName), syncTarget);
+                        SynCommonUtil.ReleaseSynBindingRelation(albumID, folderGuid, syncTarget);
                     }
                     else if (NetSynTo.CHOOSED == syncTarget)
                     {
@@ -756,9 +754,9 @@ namespace Com.Zenvalor.Phoebe
                 NetAlbumDataOperations.GetOFURLListByPhotoIDList(netAlbumID, photoIDs, out photoURLs);
                 if (photoURLs.Count > 0)
                 {
-                    string dstLocalFolderName = "";
                     string folderGuid = "";
-                    NetAlbumDataOperations.NetAlbumSynToWhichAlbum(netAlbumID, out dstLocalFolderName, out folderGuid);
+                    string choseGuid = "";
+                    NetAlbumDataOperations.NetAlbumSynToWhichAlbum(netAlbumID, out folderGuid, out choseGuid);
                     if (string.IsNullOrEmpty(folderGuid))
                     {
                         PhoebeGlobalTrace.WriteMsgLog("The local folder guid is empty when NetAlbum syn to local folder by right operation in function RightSelectedPhotoSynToLocalFolder", true);
