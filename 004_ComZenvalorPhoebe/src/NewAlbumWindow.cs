@@ -304,8 +304,8 @@ namespace Com.Zenvalor.Phoebe
                 if (OrginNetAlbumNameProperty != DlgNetAlbumNameProperty)
                 {
                     // Only a rename of an existing album reaches this branch. Only sLocal and
-                    // sBothLocalFirst ask the user; any other sync state leaves IsOKButtonProperty
-                    // unset, so the window closes as if not confirmed.
+                    // sBothLocalFirst ask the user; any other sync state confirms the rename
+                    // directly.
                     NetSynTo syn = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(AlbumIDProperty);
 
                     // 当前位置
@@ -344,6 +344,10 @@ namespace Com.Zenvalor.Phoebe
 
                         // 释放与本地相册的关系
                         IsReleaseSynRelation = true;
+                        this.IsOKButtonProperty = true;
+                    }
+                    else
+                    {
                         this.IsOKButtonProperty = true;
                     }
                 }
@@ -534,6 +538,10 @@ namespace Com.Zenvalor.Phoebe
         void ProcessKeyDown(TextBox tTextBox, string sID, KeyEventArgs e, int maxLength)
         {
             string str = tTextBox.Text;
+            if (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl)
+            {
+                IsCtrlKeyPress = true;
+            }
             // 字符数超出了限制
             if (str.Length >= maxLength &&
                 tTextBox.SelectedText.Length == 0)
@@ -542,24 +550,24 @@ namespace Com.Zenvalor.Phoebe
                 {
                     IsCtrlKeyPress = true;
                 }
-                else if (e.Key != Key.Back && e.Key != Key.Right && e.Key != Key.Left && e.Key != Key.Delete && !IsCtrlKeyPress)
+                else if (e.Key != Key.Back && e.Key != Key.Right && e.Key != Key.Left && e.Key != Key.Delete
+                    && e.Key != Key.Tab && e.Key != Key.Home && e.Key != Key.End && e.Key != Key.Up && e.Key != Key.Down
+                    && e.Key != Key.LeftShift && e.Key != Key.RightShift && !IsCtrlKeyPress)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID(sID), tTextBox);
                     e.Handled = true;
                 }
             }
 
-            // IsCtrlKeyPress is set only by the check above, which runs only when the box is full.
-            // In a shorter box a Ctrl+V paste is not checked here.
             if (IsCtrlKeyPress && e.Key == Key.V)
             {
                 string input = string.Empty;
                 try
                 {
-                    // The check adds the clipboard text to the whole current text and ignores any
-                    // selection it would replace. For example, with 20 chars in the name and 10 on
-                    // the clipboard, 30 >= 30 blocks the paste.
-                    input = tTextBox.Text + Clipboard.GetText();
+                    // The check takes the text as it would be after the paste replaces the
+                    // selection. For example, with 20 chars in the name and 11 on the clipboard,
+                    // 31 > 30 blocks the paste.
+                    input = tTextBox.Text.Remove(tTextBox.SelectionStart, tTextBox.SelectionLength) + Clipboard.GetText();
                 }
                 catch (Exception)
                 {
@@ -567,7 +575,7 @@ namespace Com.Zenvalor.Phoebe
                     // goes ahead unchecked.
                     return;
                 }
-                if (input.Length >= maxLength)
+                if (input.Length > maxLength)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID(sID), tTextBox);
                     e.Handled = true;
