@@ -311,6 +311,7 @@ namespace Com.Zenvalor.Phoebe.PrintPhotoControl
         #region 拖拽
         private void PrintProject_Drop(object sender, DragEventArgs e)
         {
+            m_Dragdata = null;
             if (e.Data.GetDataPresent(typeof(List<RightShowPhoto>)))
             {
                 m_Dragdata = e.Data.GetData(typeof(List<RightShowPhoto>)) as List<RightShowPhoto>;
