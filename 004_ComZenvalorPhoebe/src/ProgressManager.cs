@@ -87,6 +87,10 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                PhoebeGlobalTrace.WriteMsgLog("[ERROR][XmlUpdate]: " + e.Error.Message, true);
+            }
             OnComplete(EventArgs.Empty);
         }
 
