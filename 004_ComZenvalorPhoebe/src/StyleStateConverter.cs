@@ -45,11 +45,11 @@ namespace Com.Zenvalor.Phoebe
                 return true;
             }
 
-            // The state named "Cannot" returns true (enabled) before the encrypted-album and
+            // The state named "Cannot" returns false (disabled) before the encrypted-album and
             // per-button rules.
             if (state == PhotosBasketStates.PhotosBasketOperateButton_Cannot)
             {
-                return true;
+                return false;
             }
 
             //锁定相簿
