@@ -1077,20 +1077,23 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         
         /// <summary>
         /// The attached image is drawn stretched into the rectangle (l, t, w, h) on the source, and
-        /// the result is saved to sSavePath. Neither loaded image is disposed here. A source loaded
+        /// the result is saved to sSavePath. Both loaded images are disposed before returning. A source loaded
         /// with FromFile keeps its file locked, so sSavePath should differ from sSrcPath.
         /// </summary>
         public static bool MergeBitmaps(string sSrcPath, string sAttatchPath, string sSavePath, int l, int t, int w, int h)
         {
+            Bitmap srcImg = null;
+            Bitmap srcImgAttatch = null;
+            System.Drawing.Graphics graphics = null;
             try
             {
-                Bitmap srcImg = (Bitmap) System.Drawing.Image.FromFile(sSrcPath);
-                Bitmap srcImgAttatch = (Bitmap) System.Drawing.Image.FromFile(sAttatchPath);
+                srcImg = (Bitmap) System.Drawing.Image.FromFile(sSrcPath);
+                srcImgAttatch = (Bitmap) System.Drawing.Image.FromFile(sAttatchPath);
                 if ((srcImg == null) || (srcImgAttatch == null))
                 {
                     return false;
                 }
-                System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(srcImg);
+                graphics = System.Drawing.Graphics.FromImage(srcImg);
                 // A portrait attachment is turned 270 degrees so it is always drawn landscape.
                 if (srcImgAttatch.Height > srcImgAttatch.Width)
                 {
@@ -1104,6 +1107,21 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                if (graphics != null)
+                {
+                    graphics.Dispose();
+                }
+                if (srcImgAttatch != null)
+                {
+                    srcImgAttatch.Dispose();
+                }
+                if (srcImg != null)
+                {
+                    srcImg.Dispose();
+                }
             }
             return true;
         }
