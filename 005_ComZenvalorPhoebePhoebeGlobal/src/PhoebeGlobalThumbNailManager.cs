@@ -656,9 +656,17 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
                 return false;
             }
 
-            // GetPropertyItem throws rather than returning null when the tag is absent, and it is
-            // not caught here.
-            System.Drawing.Imaging.PropertyItem propItem = bmp.GetPropertyItem(ORIENTATION_DATA);
+            // GetPropertyItem throws rather than returning null when the tag is absent. That case
+            // counts as no usable orientation property.
+            System.Drawing.Imaging.PropertyItem propItem = null;
+            try
+            {
+                propItem = bmp.GetPropertyItem(ORIENTATION_DATA);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
 
             int nImgAngle = 0;
             if (propItem != null)
@@ -789,6 +797,10 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
             // The embedded preview comes back as a BitmapSource that is decoded lazily from its
             // own byte array. It does not depend on the stream closed above.
             BitmapSource thuBitmap = GetThumbnailBmpFromPropertyItem(propItem);
+            if (thuBitmap == null)
+            {
+                return false;
+            }
 
             Int32Rect cropBitmapRect = Int32Rect.Empty;
             double ratioTransWidth = iScaleWidth;
@@ -1237,7 +1249,10 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
 
                 // The folder is deleted only when no .pbd remains. A recursive delete also removes
                 // any leftover .jpg files in it.
-                if (Directory.GetFiles(sParentPath, "*.pbd").Length == 0)
+                if (!string.Equals(System.IO.Path.GetFullPath(sParentPath).TrimEnd('\\'),
+                                   System.IO.Path.GetFullPath(PhoebeGlobalUtil.GetPublicAppDataPath() + "\\thumbnail").TrimEnd('\\'),
+                                   StringComparison.OrdinalIgnoreCase)
+                    && Directory.GetFiles(sParentPath, "*.pbd").Length == 0)
                 {
                     Directory.Delete(sParentPath, true);
                 }
