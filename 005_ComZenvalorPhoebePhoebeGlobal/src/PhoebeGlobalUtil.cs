@@ -589,9 +589,9 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         public static readonly object s_SaveXmlLock = new object();
         /// <summary>
         /// Saves into a temp file under the app data folder first, then replaces the destination. A
-        /// failed save therefore never deletes the old file, because the delete happens only after
-        /// Save succeeds. Every error is swallowed. The lock serialises callers, since they share
-        /// temp names built from the target file name.
+        /// failed save therefore never deletes the old file, because the old file is overwritten
+        /// only after Save succeeds. Every error is logged and swallowed. The lock serialises
+        /// callers, since they share temp names built from the target file name.
         /// </summary>
         public static void SaveXml_s(XmlDocument xmlDoc, string destPath)
         {
@@ -615,15 +615,11 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
 
                     xmlDoc.Save(srcFile);
 
-                    if (File.Exists(destPath))
-                    {
-                        File.Delete(destPath);
-                    }
-
-                    File.Copy(srcFile, destPath);
+                    File.Copy(srcFile, destPath, true);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    PhoebeGlobalTrace.WriteMsgLog("[ERROR][SaveXml_s]: " + ex.Message, true);
                 }
             }
         }
@@ -1152,7 +1148,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
         }
 
         /// <summary>
-        /// Copies the pixels of a WPF BitmapSource into a managed buffer and wraps that buffer in a
+        /// Copies the pixels of a WPF BitmapSource into a managed buffer and copies that buffer into a
         /// GDI+ Bitmap, copying the palette across for indexed formats. Returns null when GDI+
         /// rejects the size, stride or format. Pixel formats with no GDI+ match map to Undefined
         /// and end up in that null path.
@@ -1173,15 +1169,19 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
             byte[] bytes = new byte[stride * source.PixelHeight];
             source.CopyPixels(bytes, stride, 0);
 
-            // The buffer is pinned only inside this block, but the Bitmap built from the pointer
-            // keeps using that memory after the block ends.
+            // The pixels are copied into memory owned by the Bitmap, so it stays valid after the
+            // block ends.
             fixed (byte* ptr = bytes)
             {
-                var intPtr = new IntPtr(ptr);
                 Bitmap bmp;
                 try
                 {
-                    bmp = new Bitmap(source.PixelWidth, source.PixelHeight, stride, ConvertWPFPixelFormatToGDI(source.Format), intPtr);
+                    bmp = new Bitmap(source.PixelWidth, source.PixelHeight, ConvertWPFPixelFormatToGDI(source.Format));
+                    var data = bmp.LockBits(new System.Drawing.Rectangle(0, 0, source.PixelWidth, source.PixelHeight), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
+                    int rowBytes = Math.Min(stride, Math.Abs(data.Stride));
+                    for (int y = 0; y < source.PixelHeight; y++)
+                        Marshal.Copy(bytes, y * stride, new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), rowBytes);
+                    bmp.UnlockBits(data);
                 }
                 catch (Exception)
                 {
