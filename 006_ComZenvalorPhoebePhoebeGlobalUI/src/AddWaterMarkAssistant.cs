@@ -83,6 +83,10 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
            lock (m_waterMarkLock)
            {
                string path = GetUsedWaterTextPath(sLoginName);
+               if (string.IsNullOrEmpty(path))
+               {
+                   return;
+               }
                // FileMode.Create truncates, so the file always mirrors the whole in-memory list.
                FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None);
                StreamWriter sw = new StreamWriter(fs);
