@@ -45,6 +45,11 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         private bool m_IsNeedCalculateWaterMarkExample = true;
 
         /// <summary>
+        /// Text used for the last generated watermark sample
+        /// </summary>
+        private string m_sExampleWaterMarkText = null;
+
+        /// <summary>
         /// 登录账户名称
         /// </summary>
         public string LoginAccountName
@@ -149,8 +154,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
 
         /// <summary>
         /// Blocks new input once the box holds 36 or more characters and nothing is selected.
-        /// Typing over a selection, Back, Delete and the arrow keys still pass. Longer text entered
-        /// while Ctrl is held is caught later by JudegWaterMarkTextLength.
+        /// Typing over a selection, Back, Delete, Tab, Home, End, Shift and the arrow keys still
+        /// pass. Longer text entered while Ctrl is held is caught later by JudegWaterMarkTextLength.
         /// </summary>
         private void WaterMarkText_PreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -173,6 +178,13 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 e.Key != Key.Right &&
                 e.Key != Key.Left &&
                 e.Key != Key.Delete &&
+                e.Key != Key.Tab &&
+                e.Key != Key.Home &&
+                e.Key != Key.End &&
+                e.Key != Key.Up &&
+                e.Key != Key.Down &&
+                e.Key != Key.LeftShift &&
+                e.Key != Key.RightShift &&
                 !m_IsCtrlKeyPress)
             {
                 ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_AddWaterMarkControl_AddWaterMarkTextLength"), editTxtBox); //最多输入18个汉字（或36个字符）
@@ -257,17 +269,18 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             {
                 return;
             }
-            // The sample is regenerated only when the box text differs from WaterMarkText.
+            // The sample is regenerated only when the box text differs from the text of the last sample.
             // Otherwise the WaterMark.jpg made on an earlier hover is reused.
             if (editTxtBox != null)
             {
-                if (this.WaterMarkText == editTxtBox.Text)
+                if (m_sExampleWaterMarkText == editTxtBox.Text)
                 {
                     m_IsNeedCalculateWaterMarkExample = false;
                 }
                 else
                 {
                     this.WaterMarkText = editTxtBox.Text;
+                    m_sExampleWaterMarkText = editTxtBox.Text;
                     m_IsNeedCalculateWaterMarkExample = true;
                 }
             }
