@@ -112,7 +112,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 }
                 else if(imageUri.Authority == "siteoforigin:,,,")
                 {
-                    bytes = System.IO.File.ReadAllBytes(PhoebeGlobalUtil.GetAppPath() + imageUri.AbsolutePath);
+                    bytes = System.IO.File.ReadAllBytes(PhoebeGlobalUtil.GetAppPath() + Uri.UnescapeDataString(imageUri.AbsolutePath));
                     m_GifStream = new System.IO.MemoryStream(bytes);
                 }
                 else
