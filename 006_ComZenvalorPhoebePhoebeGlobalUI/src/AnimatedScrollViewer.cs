@@ -163,9 +163,11 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             // handlers twice.
             PreviewMouseWheel += new MouseWheelEventHandler(AnimatedScrollViewer_PreviewMouseWheel);
 
-            // Runs even when the template part was not found. In that case m_VerticalScrollBar is
-            // still null and this line throws.
-            m_VerticalScrollBar.ValueChanged += new RoutedPropertyChangedEventHandler<double>(m_VerticalScrollBar_ValueChanged);
+            // Attached only when the template part was found.
+            if (m_VerticalScrollBar != null)
+            {
+                m_VerticalScrollBar.ValueChanged += new RoutedPropertyChangedEventHandler<double>(m_VerticalScrollBar_ValueChanged);
+            }
         }
 
         /// <summary>
@@ -179,7 +181,10 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             // Keeps the scroll bar in step when the view scrolls by other means, such as the
             // keyboard or ScrollIntoView. The ValueChanged handler then sees the offsets already
             // equal and does nothing.
-            m_VerticalScrollBar.Value = e.VerticalOffset;
+            if (m_VerticalScrollBar != null)
+            {
+                m_VerticalScrollBar.Value = e.VerticalOffset;
+            }
         }
 
         /// <summary>
