@@ -153,10 +153,16 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
 
                         // Looks one level deeper so leaf folders lose the placeholder and show no
                         // expander. This costs one extra directory read per child.
-                        string[] temp = Directory.GetDirectories(subDir);
-                        if (temp.Length == 0)
+                        try
                         {
-                            subItem.Items.Remove(dummyNode);
+                            string[] temp = Directory.GetDirectories(subDir);
+                            if (temp.Length == 0)
+                            {
+                                subItem.Items.Remove(dummyNode);
+                            }
+                        }
+                        catch (Exception)
+                        {
                         }
                     }
                 }
@@ -396,6 +402,10 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 // "C:\A\B", the prefixes are "C:\", then "C:\A", then "C:\A\B".
                 do
                 {
+                    if (item_collection.Count == 0)
+                    {
+                        return;
+                    }
                     opint = SelectedImagePath.IndexOf("\\",opint) + 1;
                     for (int i = 0; i < item_collection.Count; i++)
                     {
