@@ -265,8 +265,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         /// <param name="e"></param>
         void listView_PreviewkeyDown(object sender, KeyEventArgs e)
         {
-            // Only Left and Right are handled. Focus moves to the neighbouring container while the
-            // selection is left alone, and the list's own arrow handling is suppressed.
+            // Only Left and Right are handled. Selection and focus move to the neighbouring
+            // container, and the list's own arrow handling is suppressed.
             if ((Keyboard.GetKeyStates(Key.Left) & KeyStates.Down) > 0 || (Keyboard.GetKeyStates(Key.Right) & KeyStates.Down) > 0)
             {
                 Key key=e.Key;
@@ -306,6 +306,11 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 }
                 if (index >= 0 && index < itemsSource.Count)
                 {
+                    // Another key pressed while an arrow is held leaves the selection as it is.
+                    if (m_listView.SelectedIndex != index)
+                    {
+                        m_listView.SelectedIndex = index;
+                    }
                     item = GetListViewItem(index);
                     if (item != null)
                     {
@@ -322,6 +327,14 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             bool bHit = IsHitScrollbar(m_ptMouseDown) | IsHitScrollbar(Mouse.GetPosition(sender as FrameworkElement));
             if (bHit)
             {
+                if (m_listView.IsMouseCaptureWithin)
+                {
+                    m_listView.ReleaseMouseCapture();
+                }
+                if (m_nOptFlag == 2)
+                {
+                    EndMultiSelect();
+                }
                 return;
             }
             //tell the listview we finish the capturing
@@ -807,16 +820,14 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             // the source list alone.
             if (lv != null && lv.Name == "PART_PhotosBasketLisViewControl")
             {
-                // On the basket manager ItemType is BasketPhoto, so this only finds data when the
-                // drag payload is a List<BasketPhoto>.
-                List<ItemType> al = e.Data.GetData(typeof(List<ItemType>)) as List<ItemType>;
+                // The drag payload from the main grid is a List<RightShowPhoto>.
+                List<RightShowPhoto> al = e.Data.GetData(typeof(List<RightShowPhoto>)) as List<RightShowPhoto>;
                 if (al == null || al.Count == 0)
                 {
                     return;
                 }
-                foreach (ItemType item in al)
+                foreach (RightShowPhoto photo in al)
                 {
-                    RightShowPhoto photo = item as RightShowPhoto;
                     if (photo != null)
                     {
                         FManagerDatas.s_PhotosBasketDataSource.AddPhotoToBasket(new BasketPhoto(photo.PhotoProperty));
