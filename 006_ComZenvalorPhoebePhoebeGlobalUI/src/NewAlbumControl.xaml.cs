@@ -250,6 +250,11 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         {
             string sTemp = tTextBox.Text;
 
+            if (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl)
+            {
+                IsCtrlKeyPress = true;
+            }
+
             //长度大于最大长度 并且 输入了非删除键 并 没有按CTRL
             if (sTemp.Length >= maxLength && tTextBox.SelectedText.Length == 0)
             {
@@ -260,7 +265,9 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                     IsCtrlKeyPress = true;
                 }
                 else if (e.Key != Key.Back && e.Key != Key.Right
-                    && e.Key != Key.Left && e.Key != Key.Delete && !IsCtrlKeyPress)
+                    && e.Key != Key.Left && e.Key != Key.Delete && e.Key != Key.Tab && e.Key != Key.Home
+                    && e.Key != Key.End && e.Key != Key.Up && e.Key != Key.Down
+                    && e.Key != Key.LeftShift && e.Key != Key.RightShift && !IsCtrlKeyPress)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID(sID), tTextBox);
                     e.Handled = true;
@@ -275,16 +282,16 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 {
                     // If reading the clipboard throws, the key is not handled and the paste goes
                     // ahead unchecked.
-                    strLength = tTextBox.Text + Clipboard.GetText();
+                    strLength = tTextBox.Text.Remove(tTextBox.SelectionStart, tTextBox.SelectionLength) + Clipboard.GetText();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                // Current text plus clipboard text is compared with the limit, ignoring any
-                // selection. With the 30-character limit, 20 typed plus 10 on the clipboard is
+                // The text as it would be after the paste replaces the selection is compared with
+                // the limit. With the 30-character limit, 20 typed plus 11 on the clipboard is
                 // refused.
-                if (strLength.Length >= maxLength)
+                if (strLength.Length > maxLength)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID(sID), tTextBox);
                     e.Handled = true;
