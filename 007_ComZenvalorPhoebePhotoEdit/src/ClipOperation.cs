@@ -31,9 +31,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             bool bRes = false;
             if (m_pDstBitmap != null && m_pSrcBitmap != null)
             {
+                System.Drawing.Imaging.BitmapData srcBitmapData = null;
                 try
                 {
-                    System.Drawing.Imaging.BitmapData srcBitmapData = m_pSrcBitmap.LockBits(new Rectangle(0, 0, m_pSrcBitmap.Width, m_pSrcBitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                    srcBitmapData = m_pSrcBitmap.LockBits(new Rectangle(0, 0, m_pSrcBitmap.Width, m_pSrcBitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                     // The destination passed to the constructor is replaced here by a new m_iWidth
                     // x m_iHeight 32bpp bitmap, so it only has to be non-null. A zero or negative
                     // width or height makes the Bitmap constructor throw, and the catch below then
@@ -46,11 +47,17 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     // top-left corner of the clip within the source.
                     bRes = AlgorithmImportWrapper.Clip(srcBitmapData.Scan0, srcBitmapData.Height * srcBitmapData.Stride, srcBitmapData.Width, 32, dstBitmapData.Scan0, dstBitmapData.Height * dstBitmapData.Stride, dstBitmapData.Width, m_iX, m_iY);
                     m_pDstBitmap.UnlockBits(dstBitmapData);
-                    m_pSrcBitmap.UnlockBits(srcBitmapData);
                 }
                 catch(Exception)
                 {
                     bRes = false;
+                }
+                finally
+                {
+                    if (srcBitmapData != null)
+                    {
+                        m_pSrcBitmap.UnlockBits(srcBitmapData);
+                    }
                 }
             }
             return bRes;
