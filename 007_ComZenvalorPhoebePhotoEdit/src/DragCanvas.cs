@@ -414,7 +414,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             double x = 0;
             double y = 0;
 
-            if (Children[0] != null && ElementBeingDragged != null)
+            if (Children.Count > 0 && Children[0] != null && ElementBeingDragged != null)
             {
                 if (!Double.IsNaN(Canvas.GetTop(ElementBeingDragged)))
                     y = Canvas.GetTop(Children[0]);
