@@ -135,7 +135,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <param name="operationCommand">操作命令</param>
         public void Add(OperationCommand operationCommand)
         {
-            // Only the undo stack changes here; whatever is on the redo stack stays there.
+            // A new command makes the undone commands stale, so the redo stack is cleared.
+            m_ReDoStack.Clear();
             m_UnDoStack.Push(operationCommand);
         }
 
