@@ -56,8 +56,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             m_QuickSetEffectListBox = this.FindName("QuickSetEffectListBox") as ListBox;
 
 
-            // Each OnApplyTemplate call adds a further Loaded handler, and each Loaded event
-            // appends six more presets.
+            // Only one Loaded handler is kept, and each Loaded event rebuilds the six presets.
+            this.Loaded -= new RoutedEventHandler(OnLoaded);
             this.Loaded += new RoutedEventHandler(OnLoaded);
 
 
@@ -94,6 +94,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             if (m_QuickSetEffectListBox != null&&Phoebe.FManager.FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto!=null
                 &&Phoebe.FManager.FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto.PhotoProperty!=null)
             {
+                m_QuickSetEffectListBox.Items.Clear();
                 // All presets preview the same image; EffectType alone distinguishes them.
                 QuickColorSetDataSource quickColorSetDataSource =new QuickColorSetDataSource();
                 quickColorSetDataSource.EffectType = QuickColorEnum.CLOUDY;
