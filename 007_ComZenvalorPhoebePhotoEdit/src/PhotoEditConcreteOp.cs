@@ -86,6 +86,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             m_QuickSetListBox = this.FindName("QuickSetListBox") as System.Windows.Controls.ListBox;
             
 
+            base.Loaded -= new RoutedEventHandler(OnLoaded);
             base.Loaded += new RoutedEventHandler(OnLoaded);
 
             if (m_ApplyBtn != null && m_CancelBtn != null)
@@ -117,6 +118,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             if (m_QuickSetListBox != null && FManager.FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto != null 
                 && FManager.FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto.PhotoProperty != null)
             {
+                m_QuickSetListBox.Items.Clear();
                 QuickLightSetDataSource itemdatasource = new QuickLightSetDataSource();
                 itemdatasource.EffectType = QuickLightEnum.FIRST;
                 itemdatasource.EffectImg = FManager.FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto.PhotoProperty.PhotoImage;
