@@ -59,9 +59,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
             m_QuickSetListBox = this.FindName("QuickSetEffectListBox") as ListBox;
 
-            // Every call to OnApplyTemplate adds another Loaded handler, and every Loaded event
-            // appends six more items to the list box, so repeated template application or
-            // reloading duplicates the entries.
+            // A single Loaded handler is kept across repeated template application, and every
+            // Loaded event rebuilds the six items of the list box.
+            this.Loaded -= new RoutedEventHandler(OnLoaded);
             this.Loaded += new RoutedEventHandler(OnLoaded);
 
             // Both buttons must be found before either is wired; if only one exists, neither gets
@@ -100,6 +100,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             if (m_QuickSetListBox != null && Phoebe.FManager.FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto != null
                 && Phoebe.FManager.FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto.PhotoProperty != null)
             {
+                m_QuickSetListBox.Items.Clear();
+
                 // Every preset shares the same source image; the effect named by EffectType is
                 // what tells the previews apart.
                 QuickPhotoEffectSetDataSource quickXorFlagsDataSource = new QuickPhotoEffectSetDataSource();
