@@ -159,8 +159,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 }
             }
             hsl.m_dh = Math.Round(l);
-            hsl.m_ds = h / 255;
-            hsl.m_dl = s / 255;
+            hsl.m_ds = s / 255;
+            hsl.m_dl = h / 255;
 
             return hsl;
         }
