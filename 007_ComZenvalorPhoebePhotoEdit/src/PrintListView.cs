@@ -463,6 +463,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 {
                     return;
                 }
+                // Photos dragged from another size list are not reordered here.
+                if (!this.Items.Contains(crptoList[0]))
+                {
+                    return;
+                }
 
 
                 // The dragged photos are removed before the target index is read, so the index
@@ -597,8 +602,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
         /// <summary>
         /// Acts only while Left or Right is physically down. The event is marked handled so
-        /// ListView's own navigation does not run. Focus stops at the first and last items instead
-        /// of wrapping.
+        /// ListView's own navigation does not run. Selection and focus stop at the first and last
+        /// items instead of wrapping.
         /// </summary>
         private void listView_PreviewkeyDown(object sender, KeyEventArgs e)
         {
@@ -644,6 +649,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
                 if (currentSelected >= 0 && currentSelected < this.Items.Count)
                 {
+                    // Another key pressed while an arrow is held leaves the selection as it is.
+                    if (this.SelectedIndex != currentSelected)
+                    {
+                        this.SelectedIndex = currentSelected;
+                    }
                     // This is null while containers are generating or when the neighbour has no
                     // container, and then focus stays where it is.
                     ListViewItem selectedItem = GetListViewItem(currentSelected);
