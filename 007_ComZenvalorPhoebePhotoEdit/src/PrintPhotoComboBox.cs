@@ -696,15 +696,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         }
 
         /// <summary>
-        /// Only top-row and keypad digits, Backspace, Left, Right and Delete get through. Every
-        /// other key, including Tab and Enter, is marked handled.
+        /// Only top-row and keypad digits, Backspace, Left, Right, Up, Down and Delete get through.
+        /// Every other key, including Tab and Enter, is marked handled.
         /// </summary>
         private void EditableTextBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             //数字键盘
             if (!(e.Key >= Key.D0 && e.Key <= Key.D9) && !(e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
             {
-                if (e.Key != Key.Back && e.Key != Key.Right && e.Key != Key.Left && e.Key != Key.Delete)
+                if (e.Key != Key.Back && e.Key != Key.Right && e.Key != Key.Left && e.Key != Key.Delete && e.Key != Key.Up && e.Key != Key.Down)
                 {
                     e.Handled = true;
                 }
@@ -719,8 +719,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         }
         public static readonly RoutedEvent ZeroValueEvent;
         /// <summary>
-        /// Empty text is replaced with "1", which re-enters this handler once. Any other text must
-        /// parse as an Int32, or Convert.ToInt32 throws. A value of 0 raises ZeroValue.
+        /// Empty text is replaced with "1", which re-enters this handler once. Any other text that
+        /// does not parse as an Int32 is left alone. A value of 0 raises ZeroValue.
         /// </summary>
         private void EditableTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -730,7 +730,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 textBox.Text = 1.ToString();
                 return;
             }
-            int curVal = Convert.ToInt32(textBox.Text);
+            int curVal;
+            if (!int.TryParse(textBox.Text, out curVal))
+            {
+                return;
+            }
 
             if (curVal == 0)
             {
