@@ -241,8 +241,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             PrintSetupNewAlbumControl.DefaultAlbumNameProperty = sDefaultAlbumName;
             PrintSetupNewAlbumControl.PublicAuthRadioButtonObject.IsChecked = true;
             ExistAlbumCombox.Items.Clear();
-            // Set right after Clear, before any item exists; the first item added afterwards does
-            // not become selected by this line.
+            // No effect on the empty list; the first item is selected once the list is filled.
             ExistAlbumCombox.SelectedIndex = 0;
 
             ComboBoxItem cbi;
@@ -282,6 +281,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 }
                 cbi.Tag = FManagerDatas.s_NetAlbumDataSource.DataSource[i].NetAlbumIDProperty;
                 ExistAlbumCombox.Items.Add(cbi);
+            }
+            if (ExistAlbumCombox.Items.Count > 0)
+            {
+                ExistAlbumCombox.SelectedIndex = 0;
             }
         }
 
