@@ -222,6 +222,10 @@ namespace Com.Zenvalor.Phoebe
                 return;
             }
             string text = tbx.Text;
+            if (e.Key == System.Windows.Input.Key.LeftCtrl || e.Key == System.Windows.Input.Key.RightCtrl)
+            {
+                IsCtrlKeyPress = true;
+            }
 
             // The length limit applies only when the box is full and nothing is selected. With a
             // selection, typing replaces text, so it is allowed through.
@@ -237,6 +241,13 @@ namespace Com.Zenvalor.Phoebe
                     && e.Key != System.Windows.Input.Key.Right
                     && e.Key !=System.Windows.Input.Key.Left
                     && e.Key != System.Windows.Input.Key.Delete
+                    && e.Key != System.Windows.Input.Key.Tab
+                    && e.Key != System.Windows.Input.Key.Home
+                    && e.Key != System.Windows.Input.Key.End
+                    && e.Key != System.Windows.Input.Key.Up
+                    && e.Key != System.Windows.Input.Key.Down
+                    && e.Key != System.Windows.Input.Key.LeftShift
+                    && e.Key != System.Windows.Input.Key.RightShift
                     && !IsCtrlKeyPress)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_NetAlbum_DescTooLong"), tbx);
@@ -244,8 +255,8 @@ namespace Com.Zenvalor.Phoebe
                 }
             }
 
-            // The paste is measured as the whole current text plus the clipboard text, without
-            // subtracting any selection that the paste would replace.
+            // The paste is measured as the text it would leave, the selection replaced by the
+            // clipboard text.
             if (IsCtrlKeyPress && e.Key == System.Windows.Input.Key.V)
             {
                 string text1 = string.Empty;
@@ -253,15 +264,13 @@ namespace Com.Zenvalor.Phoebe
                 // key is not blocked.
                 try
                 {
-                    text1 = tbx.Text + System.Windows.Clipboard.GetText();
+                    text1 = tbx.Text.Remove(tbx.SelectionStart, tbx.SelectionLength) + System.Windows.Clipboard.GetText();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                // The test uses >=, so a paste that would land exactly on m_MaxDesc characters is
-                // also refused.
-                if (text1.Length >= m_MaxDesc)
+                if (text1.Length > m_MaxDesc)
                 {
                     ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_ErrorTip_NetAlbum_DescTooLong"), tbx);
                     e.Handled = true;
