@@ -84,6 +84,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             m_QuickSetSkinListBox = this.FindName("QuickSetSkinListBox") as ListBox;
             // The presets are built on Loaded rather than here because they read the current
             // photo, which may change between showings.
+            this.Loaded -= OnLoaded;
             this.Loaded += OnLoaded;
             // Events are wired only when every control in a group was found; if one is missing the
             // whole group stays unwired.
@@ -121,8 +122,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             // while the control is on stage.
             m_contentLoaded = true;
 
-            // Items are appended without clearing, so each Loaded event adds another six entries
-            // to the list.
+            // The list is cleared and the presets rebuilt on each Loaded.
             InitQuickSetEffectList();
         }
 
@@ -136,6 +136,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             if (m_QuickSetSkinListBox != null && FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto != null &&
                 FManagerDatas.s_EditBrowsePhotoDataSource.CurrentPhoto.PhotoProperty != null)
             {
+                m_QuickSetSkinListBox.Items.Clear();
                 //原图
                 QuickSkinSetDataSource firstItem = new QuickSkinSetDataSource();
                 firstItem.EffectType = QuickSkinEnum.FIRST;
