@@ -114,6 +114,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
             // The lists are filled on Loaded, not here, because the control lookups above must
             // already be done.
+            this.Loaded -= new RoutedEventHandler(OnLoaded);
             this.Loaded += new RoutedEventHandler(OnLoaded);
 
 
@@ -142,8 +143,6 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
              m_contentLoaded = true;
-             // Each of these methods adds items without clearing first. If Loaded fires again, the
-             // lists gain a second copy.
              InitializeArtFontList();
              InitializeFontFamilyList();
              InitializeFontSizeList();
@@ -155,6 +154,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
             if(m_ArtTextsListBox != null)
             {
+                m_ArtTextsListBox.Items.Clear();
                 ArtFontDisplayDataSource item;
                 item = new ArtFontDisplayDataSource();
                 // The seven samples are fixed by name. A missing file still adds a list item, with
@@ -207,6 +207,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 Array.Sort(ffArr);
                 if (m_TextTypeComb != null)
                 {
+                    m_TextTypeComb.Items.Clear();
                     foreach (FontFamilyListItem li in ffArr)
                     {
                         m_TextTypeComb.Items.Add(li);
@@ -219,6 +220,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
             if (m_TextSizeComb != null)
             {
+                m_TextSizeComb.Items.Clear();
                 double x;
                 foreach (double i in CommonlyUsedFontSizes)
                 {
@@ -239,6 +241,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
             if (m_TextColorComb != null)
             {
+                m_TextColorComb.Items.Clear();
                 byte r;
                 byte g;
                 byte b;
