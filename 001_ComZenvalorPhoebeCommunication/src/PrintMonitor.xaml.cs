@@ -1375,7 +1375,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 }
                 // An oversized file counts as an unrecoverable error in the same way as a bad
                 // format.
-                if (IsUploadFileLengthRight(tranJob.FilePathProperty))
+                if (IsUploadFileTooLarge(tranJob.FilePathProperty))
                 {
                     iFormatOrSizeErrorCount++;
                 }
@@ -1388,10 +1388,10 @@ namespace Com.Zenvalor.Phoebe.Communication
         }
 
         /// <summary>
-        /// Despite the name, this returns true when the file is larger than 15 MB (15 × 1024 × 1024
-        /// = 15,728,640 bytes); a path that FileInfo rejects gives false.
+        /// True when the file is larger than 15 MB (15 × 1024 × 1024 = 15,728,640 bytes); a path
+        /// that FileInfo rejects gives false.
         /// </summary>
-        private bool IsUploadFileLengthRight(string filePath)
+        private bool IsUploadFileTooLarge(string filePath)
         {
             System.IO.FileInfo file = null;
             try
