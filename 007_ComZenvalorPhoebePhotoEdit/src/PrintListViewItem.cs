@@ -31,17 +31,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             base.OnApplyTemplate();
 
             PART_PixelNotEnoughTip = Template.FindName("PixelNotEnoughTipControl", this) as Control;
-            PART_PixelNotEnoughTip.PreviewMouseDoubleClick += Pixel_PreviewMouseLeftButtonDown;
+            PART_PixelNotEnoughTip.PreviewMouseDoubleClick += Pixel_PreviewMouseDoubleClick;
         }
         #endregion
 
 
         /// <summary>
-        /// Despite its name, this is attached to PreviewMouseDoubleClick. It shows the photo's
-        /// PixelEnoughTipText in a modal dialog owned by the main window. Exceptions raised while
-        /// the dialog is shown are caught and ignored.
+        /// Shows the photo's PixelEnoughTipText in a modal dialog owned by the main window.
+        /// Exceptions raised while the dialog is shown are caught and ignored.
         /// </summary>
-        private void Pixel_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void Pixel_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             ListViewItem viewItem = PhoebeGloablUIUtil.TryFindParent<ListViewItem>(sender as Control);
             CropPhoto photo = viewItem.DataContext as CropPhoto;
