@@ -534,9 +534,9 @@ namespace Com.Zenvalor.Phoebe
             if (args is DelegateDownloadMFToSetWallPaperArgs)
             {
                 DelegateDownloadMFToSetWallPaperArgs dArgs = args as DelegateDownloadMFToSetWallPaperArgs;
-                // When m_IsError is true, the file path is taken as the wallpaper source and
+                // When m_IsSucceeded is true, the file path is taken as the wallpaper source and
                 // applied. The copy tip is then hidden and the cursor is reset.
-                if (dArgs.m_IsError == true)
+                if (dArgs.m_IsSucceeded == true)
                 {
                     SetWallpaperNetAlbumPhotoHelper.UniqueInstance.s_sWallpaperPath = dArgs.m_sFilePath;
 
