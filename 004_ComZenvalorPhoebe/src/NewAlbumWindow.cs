@@ -112,7 +112,6 @@ namespace Com.Zenvalor.Phoebe
             NetAlbumName.Focus();
         }
 
-        // bug27265
         public string OrginNetAlbumNameProperty
         {
             get
@@ -175,7 +174,7 @@ namespace Com.Zenvalor.Phoebe
             AlbumIDProperty = albumID;
             DlgNetAlbumNameProperty = albumName;
             DlgNetAlbumDescProperty = albumDesc;
-            OrginNetAlbumNameProperty = albumName; // bug27265
+            OrginNetAlbumNameProperty = albumName;
 
             // The text box is set directly as well as through the binding, so the name shows even
             // before the binding updates.
@@ -267,7 +266,7 @@ namespace Com.Zenvalor.Phoebe
 
         private int m_iNetAlbumAuth = 0;
         private long m_lAlbumID = 0;
-        public bool IsReleaseSynRelation = false; // bug27265
+        public bool IsReleaseSynRelation = false;
 
         void CreateNewAlbumButton_Click(object sender, RoutedEventArgs args)
         {
@@ -300,7 +299,6 @@ namespace Com.Zenvalor.Phoebe
             }
             else
             {
-                // bug27265
                 if (OrginNetAlbumNameProperty != DlgNetAlbumNameProperty)
                 {
                     // Only a rename of an existing album reaches this branch. Only sLocal and
