@@ -106,7 +106,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             LoginDoneTag tag = responseData.DataRequestToResponse as LoginDoneTag;
             if( tag != null)
             {
-                if ((int)loginResult.Status == 999)
+                if (loginResult.Status == ServerAPIStatus.SUCCESS)
                 {
                     AccountInfo.SetIsLoginIn(true);
                     AccountInfo.m_clManualResetEvent.Set();

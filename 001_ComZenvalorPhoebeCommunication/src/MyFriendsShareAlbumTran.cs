@@ -130,7 +130,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 {
                     // The response counts as successful only when the status equals 999. Any other
                     // status is still delivered, with the success flag set to false.
-                    if ((int)getAlbumIndextResult.Status == 999)
+                    if (getAlbumIndextResult.Status == ServerAPIStatus.SUCCESS)
                     {
                         m_AddFriendIndexResponse(new AddFriendIndexResponseArgs(getAlbumIndextResult, true, (responseData.DataRequestToResponse as FriendAccountArgs).m_sAccountName));
                     }
@@ -407,7 +407,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             }
 
             // 999 is the only status treated as success here, matching the add-friend check.
-            if ((int)getPrivatePhotoIndexResult.Status == 999)
+            if (getPrivatePhotoIndexResult.Status == ServerAPIStatus.SUCCESS)
             {
                 // Reuses whatever delegates are stored when the reply comes in. These may belong
                 // to a newer GetPhotoIndex call than the one that hit the overdue link.

@@ -311,7 +311,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 				return;
 			}
 			// Status 999 is the success code here; any other status goes to server-error handling.
-			if( (int)result.Status == 999 )
+			if( result.Status == ServerAPIStatus.SUCCESS )
 			{
 				if( stag == "FolderSynToNet" )
 					SynAddPhotoToAlbumByNewAlbum( result.Id , argsResult , GID );
@@ -1405,7 +1405,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 				return;
 			}
 
-			if (999 == (int)result.Status)
+			if (ServerAPIStatus.SUCCESS == result.Status)
 			{
 				AddPhotoProcess(GID, responseData , result , uploadPhotoArg , stag);
 				return;
@@ -1948,7 +1948,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 				return;
 			}
 
-			if (999 == (int)result.Status)
+			if (ServerAPIStatus.SUCCESS == result.Status)
 			{
 				SynModifyPhotoProcessSuccess(GID , result , uploadPhotoArg);
 				return;
