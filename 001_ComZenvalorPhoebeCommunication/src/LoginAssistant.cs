@@ -476,7 +476,7 @@ namespace Com.Zenvalor.Phoebe.Communication
             ContextMenu menu = Application.Current.MainWindow.Resources["TrayIconContextMenu"] as ContextMenu;
             if (menu != null)
             {
-                (menu.Items[2] as MenuItem).IsEnabled = isEnable;
+                (menu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = isEnable;
             }
         }
         #endregion
@@ -672,7 +672,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     ContextMenu menu = Application.Current.MainWindow.Resources["TrayIconContextMenu"] as ContextMenu;
                     if (menu != null)
                     {
-                        (menu.Items[2] as MenuItem).IsEnabled = false;
+                        (menu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = false;
                     }
                     CommunicationAccessPhoebe.m_LoginObbeTiaButtonEnableDelegate(false);
 
@@ -689,7 +689,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         CommunicationAccessPhoebe.m_LoginObbeTiaButtonEnableDelegate(true);
                         if (menu != null)
                         {
-                            (menu.Items[2] as MenuItem).IsEnabled = true;
+                            (menu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = true;
                         }
                         bResult = false;
                     }
@@ -727,7 +727,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     ContextMenu menu = Application.Current.MainWindow.Resources["TrayIconContextMenu"] as ContextMenu;
                     if (menu != null)
                     {
-                        (menu.Items[2] as MenuItem).IsEnabled = false;
+                        (menu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = false;
                     }
                     CommunicationAccessPhoebe.m_LoginObbeTiaButtonEnableDelegate(false);
 
@@ -744,7 +744,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         CommunicationAccessPhoebe.m_LoginObbeTiaButtonEnableDelegate(true);
                         if (menu != null)
                         {
-                            (menu.Items[2] as MenuItem).IsEnabled = true;
+                            (menu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = true;
                         }
                         bResult = false;
                     }
@@ -783,7 +783,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     ContextMenu menu = Application.Current.MainWindow.Resources["TrayIconContextMenu"] as ContextMenu;
                     if (menu != null)
                     {
-                        (menu.Items[2] as MenuItem).IsEnabled = false;
+                        (menu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = false;
                     }
                     CommunicationAccessPhoebe.m_LoginObbeTiaButtonEnableDelegate(false);
 
@@ -800,7 +800,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         CommunicationAccessPhoebe.m_LoginObbeTiaButtonEnableDelegate(true);
                         if (menu != null)
                         {
-                            (menu.Items[2] as MenuItem).IsEnabled = true;
+                            (menu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = true;
                         }
                         bResult = false;
                     }

@@ -426,7 +426,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 
                     if (mainIconContextMenu != null)
                     {
-                        (mainIconContextMenu.Items[2] as MenuItem).IsEnabled = true;
+                        (mainIconContextMenu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = true;
                     }
                 }
 

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Threading;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
+using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.ServerAPI;
 using System.Windows.Controls;
@@ -77,7 +78,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                     ContextMenu contextmenu = Application.Current.MainWindow.Resources["TrayIconContextMenu"] as ContextMenu;
                     if (contextmenu != null)
                     {
-                        (contextmenu.Items[2] as MenuItem).IsEnabled = false;
+                        (contextmenu.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = false;
                     }
                     LoginAssistant.InitLoginControls(true);
                 }));

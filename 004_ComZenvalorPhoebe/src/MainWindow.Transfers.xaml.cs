@@ -94,12 +94,12 @@ namespace Com.Zenvalor.Phoebe
                 ContextMenu cm = (ContextMenu)this.FindResource("TrayIconContextMenu");
                 if (cm != null)
                 {
-                    (cm.Items[2] as MenuItem).IsEnabled = false;
+                    (cm.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = false;
                 }
                 bool result = LoginAssistant.DoLogin();
                 if (!result && cm != null)
                 {
-                    (cm.Items[2] as MenuItem).IsEnabled = true;
+                    (cm.Items[(int)TranMenuItems.Login] as MenuItem).IsEnabled = true;
                 }
             }
         }
