@@ -876,38 +876,36 @@ namespace Com.Zenvalor.Phoebe.Communication
                 return;
             }
 
-            // Menu indices follow the ContextMenu resource: 0 View photo, 1 Open in browser, 2
-            // Delete, 3 Separator, 4 Open with, 5 Show in folder. Reordering the XAML items breaks
-            // every index below.
+            // TranJobMenuItems follows the order of the ContextMenu resource's items.
             if (tranJob.Progress > 0)
             {
-                (menu.Items[2] as MenuItem).IsEnabled = false;
+                (menu.Items[(int)TranJobMenuItems.Delete] as MenuItem).IsEnabled = false;
             }
             else
             {
-                (menu.Items[2] as MenuItem).IsEnabled = true;
+                (menu.Items[(int)TranJobMenuItems.Delete] as MenuItem).IsEnabled = true;
             }
 
             if (tranJob is UploadTranJob)
             {
                 if (tranJob.Progress >= 100)
                 {
-                    (menu.Items[1] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)TranJobMenuItems.OpenInWebBrowser] as MenuItem).Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    (menu.Items[1] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)TranJobMenuItems.OpenInWebBrowser] as MenuItem).Visibility = Visibility.Collapsed;
                 }
 
                 // An upload with PhotoID 0 has no online copy yet, so "Open in browser" is shown
                 // but disabled.
                 if ((tranJob as UploadTranJob).m_UploadTranDataInfo.PhotoIDProperty == 0)
                 {
-                    (menu.Items[1] as MenuItem).IsEnabled = false;
+                    (menu.Items[(int)TranJobMenuItems.OpenInWebBrowser] as MenuItem).IsEnabled = false;
                 }
                 else
                 {
-                    (menu.Items[1] as MenuItem).IsEnabled = true;
+                    (menu.Items[(int)TranJobMenuItems.OpenInWebBrowser] as MenuItem).IsEnabled = true;
                 }
             }
 
@@ -917,29 +915,29 @@ namespace Com.Zenvalor.Phoebe.Communication
                 // folder) only once the file is complete at Progress 100.
                 if (tranJob.Progress >= 100)
                 {
-                    (menu.Items[1] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[1] as MenuItem).IsEnabled = true;
+                    (menu.Items[(int)TranJobMenuItems.OpenInWebBrowser] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)TranJobMenuItems.OpenInWebBrowser] as MenuItem).IsEnabled = true;
 
-                    (menu.Items[0] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[3] as Separator).Visibility = Visibility.Visible;
-                    (menu.Items[4] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[5] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)TranJobMenuItems.ViewPhoto] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)TranJobMenuItems.Separator] as Separator).Visibility = Visibility.Visible;
+                    (menu.Items[(int)TranJobMenuItems.OpenBy] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)TranJobMenuItems.OpenInExplorer] as MenuItem).Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    (menu.Items[1] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[1] as MenuItem).IsEnabled = true;
-                    (menu.Items[0] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[3] as Separator).Visibility = Visibility.Collapsed;
-                    (menu.Items[4] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[5] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)TranJobMenuItems.OpenInWebBrowser] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)TranJobMenuItems.OpenInWebBrowser] as MenuItem).IsEnabled = true;
+                    (menu.Items[(int)TranJobMenuItems.ViewPhoto] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)TranJobMenuItems.Separator] as Separator).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)TranJobMenuItems.OpenBy] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)TranJobMenuItems.OpenInExplorer] as MenuItem).Visibility = Visibility.Collapsed;
                 }
             }
-            (menu.Items[0] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)TranJobMenuItems.ViewPhoto] as MenuItem).Visibility = Visibility.Collapsed;
 
             // The "Open with" submenu is rebuilt on every opening because the menu is created per
             // row (x:Shared="False") and the file type can differ between jobs.
-            OpenWithByUpdate(menu.Items[4] as MenuItem, tranJob);
+            OpenWithByUpdate(menu.Items[(int)TranJobMenuItems.OpenBy] as MenuItem, tranJob);
         }
 
         private void OpenWithByUpdate(MenuItem openWithList, TranJob tranJob)

@@ -36,8 +36,8 @@ namespace Com.Zenvalor.Phoebe
             // view, so it must be assigned before any handler runs.
             NEListViewManager<BasketPhoto>.BasketListViewUniqueInstance.InnerListView = PART_PhotosBasketLisViewControl;
 
-            ((MenuItem)(PART_PhotosBasketLisViewControl.ContextMenu.Items[0])).Click += new System.Windows.RoutedEventHandler(Menu_Remove_Click);
-            ((MenuItem)(PART_PhotosBasketLisViewControl.ContextMenu.Items[1])).Click += new System.Windows.RoutedEventHandler(Menu_Clear_Click);
+            ((MenuItem)(PART_PhotosBasketLisViewControl.ContextMenu.Items[(int)BasketMenuItems.Remove])).Click += new System.Windows.RoutedEventHandler(Menu_Remove_Click);
+            ((MenuItem)(PART_PhotosBasketLisViewControl.ContextMenu.Items[(int)BasketMenuItems.Clear])).Click += new System.Windows.RoutedEventHandler(Menu_Clear_Click);
         }
 
 
@@ -73,11 +73,11 @@ namespace Com.Zenvalor.Phoebe
             BasketPhoto Photo_instance = NEListViewManager<BasketPhoto>.BasketListViewUniqueInstance.GetItemAtLocation(MouseUtilities.GetMousePosition(PART_PhotosBasketLisViewControl));
             if (Photo_instance == null)
             {
-                ((MenuItem)(PART_PhotosBasketLisViewControl.ContextMenu.Items[0])).IsEnabled = false;
+                ((MenuItem)(PART_PhotosBasketLisViewControl.ContextMenu.Items[(int)BasketMenuItems.Remove])).IsEnabled = false;
             }
             else
             {
-                ((MenuItem)(PART_PhotosBasketLisViewControl.ContextMenu.Items[0])).IsEnabled = true;
+                ((MenuItem)(PART_PhotosBasketLisViewControl.ContextMenu.Items[(int)BasketMenuItems.Remove])).IsEnabled = true;
             }
         }
 
