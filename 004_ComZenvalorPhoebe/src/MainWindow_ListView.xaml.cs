@@ -57,125 +57,123 @@ namespace Com.Zenvalor.Phoebe
                 }
             }
 
-            // Item indexes are fixed positions in the XAML menu: separators at 17, 25, 27 and 30,
-            // menu items elsewhere. Inserting or reordering a menu entry shifts every index used
-            // here. All type-specific items are collapsed first, and each album type then shows
-            // its own.
+            // PhotoListMenuItems follows the order of the XAML menu's items. All type-specific
+            // items are collapsed first, and each album type then shows its own.
             ContextMenu menu = (sender as Grid).ContextMenu;
 
-            (menu.Items[1] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[4] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[5] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[10] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[11] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[12] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[13] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[14] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[18] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[19] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[20] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[21] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[22] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[24] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.DownloadPhoto] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.UploadPhoto] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.SynPhotoToNet] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.CopyToNetAlbum] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.MoveToNetAlbum] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.CopyToChoseAlbum] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.MoveToChoseAlbum] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.AddToChoseAlbum] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.DoShear] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.DoCopy] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.DoPaste] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.DelFromNetAlbum] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.DelFromChoseAlbum] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.DelFromDisk] as MenuItem).Visibility = Visibility.Collapsed;
 
-            (menu.Items[28] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[29] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.OpenWithProg] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.OpenWithExplorer] as MenuItem).Visibility = Visibility.Collapsed;
 
-            (menu.Items[23] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[31] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[32] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.SetAsNetAlbumCover] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.CheckinBrowser] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.CopyUrl] as MenuItem).Visibility = Visibility.Collapsed;
 
-            (menu.Items[17] as Separator).Visibility = Visibility.Collapsed;
-            (menu.Items[27] as Separator).Visibility = Visibility.Collapsed;
-            (menu.Items[30] as Separator).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.Separator2] as Separator).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.Separator4] as Separator).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.Separator5] as Separator).Visibility = Visibility.Collapsed;
 
-            (menu.Items[6] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.ViewPhoto] as MenuItem).Visibility = Visibility.Collapsed;
 
             //根据photolist类型更新menu
             switch ((FManagerDatas.s_lstPhotosShow).AlbumType)
             {
                 case AlbumType.NetAlbum:
-                    (menu.Items[1] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[10] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[11] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.DownloadPhoto] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.CopyToNetAlbum] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.MoveToNetAlbum] as MenuItem).Visibility = Visibility.Visible;
 
-                    (menu.Items[21] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[23] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[15] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[16] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.DelFromNetAlbum] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.SetAsNetAlbumCover] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.ClockwiseRotation] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.CounterclockwiseRotation] as MenuItem).Visibility = Visibility.Collapsed;
 
-                    (menu.Items[31] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[32] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.CheckinBrowser] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.CopyUrl] as MenuItem).Visibility = Visibility.Visible;
 
 
-                    (menu.Items[25] as Separator).Visibility = Visibility.Visible;
-                    (menu.Items[27] as Separator).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.Separator3] as Separator).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.Separator4] as Separator).Visibility = Visibility.Visible;
 
                     // Single-photo actions (cover, links, browser view) are hidden when the
                     // selection is not exactly one.
                     if (NEListViewManager<RightShowPhoto>.ListViewUniqueInstance.InnerListView.SelectedItems.Count != 1)
                     {
-                        (menu.Items[26] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SetAsBackground] as MenuItem).Visibility = Visibility.Collapsed;
 
-                        (menu.Items[25] as Separator).Visibility = Visibility.Collapsed;
-                        (menu.Items[23] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.Separator3] as Separator).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SetAsNetAlbumCover] as MenuItem).Visibility = Visibility.Collapsed;
 
-                        (menu.Items[31] as MenuItem).Visibility = Visibility.Collapsed;
-                        (menu.Items[32] as MenuItem).Visibility = Visibility.Collapsed;       
-                        (menu.Items[27] as Separator).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.CheckinBrowser] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.CopyUrl] as MenuItem).Visibility = Visibility.Collapsed;       
+                        (menu.Items[(int)PhotoListMenuItems.Separator4] as Separator).Visibility = Visibility.Collapsed;
                         
                     }
                     else
                     {
-                        (menu.Items[26] as MenuItem).Visibility = Visibility.Visible;
+                        (menu.Items[(int)PhotoListMenuItems.SetAsBackground] as MenuItem).Visibility = Visibility.Visible;
                     }
 
                     break;
                 case AlbumType.ChoseAlbum:
-                    (menu.Items[4] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[12] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[13] as MenuItem).Visibility = Visibility.Visible;
-                    ChoseAlbumMenuUpdate(menu.Items[12] as MenuItem, PhotoListMenuItems.CopyToChoseAlbum);
-                    ChoseAlbumMenuUpdate(menu.Items[13] as MenuItem, PhotoListMenuItems.MoveToChoseAlbum);
+                    (menu.Items[(int)PhotoListMenuItems.UploadPhoto] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.CopyToChoseAlbum] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.MoveToChoseAlbum] as MenuItem).Visibility = Visibility.Visible;
+                    ChoseAlbumMenuUpdate(menu.Items[(int)PhotoListMenuItems.CopyToChoseAlbum] as MenuItem, PhotoListMenuItems.CopyToChoseAlbum);
+                    ChoseAlbumMenuUpdate(menu.Items[(int)PhotoListMenuItems.MoveToChoseAlbum] as MenuItem, PhotoListMenuItems.MoveToChoseAlbum);
 
-                    (menu.Items[22] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[24] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[28] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.DelFromChoseAlbum] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.DelFromDisk] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.OpenWithProg] as MenuItem).Visibility = Visibility.Visible;
 
-                    (menu.Items[29] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.OpenWithExplorer] as MenuItem).Visibility = Visibility.Visible;
                     break;
                 case AlbumType.Local:
-                    (menu.Items[4] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[18] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[19] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[20] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.UploadPhoto] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.DoShear] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.DoCopy] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.DoPaste] as MenuItem).Visibility = Visibility.Visible;
 
-                    (menu.Items[24] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[28] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[29] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.DelFromDisk] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.OpenWithProg] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.OpenWithExplorer] as MenuItem).Visibility = Visibility.Visible;
 
-                    (menu.Items[17] as Separator).Visibility = Visibility.Visible;
-                    (menu.Items[27] as Separator).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.Separator2] as Separator).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.Separator4] as Separator).Visibility = Visibility.Visible;
 
-                    (menu.Items[15] as MenuItem).Visibility = Visibility.Visible;
-                    (menu.Items[16] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.ClockwiseRotation] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.CounterclockwiseRotation] as MenuItem).Visibility = Visibility.Visible;
 
-                    (menu.Items[6] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.ViewPhoto] as MenuItem).Visibility = Visibility.Visible;
 
                     if (NEListViewManager<RightShowPhoto>.ListViewUniqueInstance.InnerListView.SelectedItems.Count != 1)
                     {
-                        (menu.Items[26] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SetAsBackground] as MenuItem).Visibility = Visibility.Collapsed;
 
-                        (menu.Items[25] as Separator).Visibility = Visibility.Collapsed;
-                        (menu.Items[23] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.Separator3] as Separator).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SetAsNetAlbumCover] as MenuItem).Visibility = Visibility.Collapsed;
 
-                        (menu.Items[31] as MenuItem).Visibility = Visibility.Collapsed;
-                        (menu.Items[32] as MenuItem).Visibility = Visibility.Collapsed;       
+                        (menu.Items[(int)PhotoListMenuItems.CheckinBrowser] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.CopyUrl] as MenuItem).Visibility = Visibility.Collapsed;       
                     }
                     else
                     {
-                        (menu.Items[26] as MenuItem).Visibility = Visibility.Visible;
+                        (menu.Items[(int)PhotoListMenuItems.SetAsBackground] as MenuItem).Visibility = Visibility.Visible;
                     }
 
                     break;
@@ -190,8 +188,8 @@ namespace Com.Zenvalor.Phoebe
                 }
                 else if ((FManagerDatas.s_lstPhotosShow).AlbumType == AlbumType.NetAlbum)
                 {
-                    NetAlbumMenuUpdate(menu.Items[10] as MenuItem);
-                    NetAlbumMenuUpdate(menu.Items[11] as MenuItem);
+                    NetAlbumMenuUpdate(menu.Items[(int)PhotoListMenuItems.CopyToNetAlbum] as MenuItem);
+                    NetAlbumMenuUpdate(menu.Items[(int)PhotoListMenuItems.MoveToNetAlbum] as MenuItem);
                     // A non-numeric or zero ID is taken as no online album, and the sync entries
                     // keep their collapsed state.
                     long netAlbumId = PhoebeGlobalUtil.StringToLong((FManagerDatas.s_lstPhotosShow).ID);
@@ -224,19 +222,19 @@ namespace Com.Zenvalor.Phoebe
                 }
             }
 
-            (menu.Items[14] as MenuItem).Visibility = Visibility.Collapsed;
-            (menu.Items[20] as MenuItem).IsEnabled = m_bIsHavePaste;
+            (menu.Items[(int)PhotoListMenuItems.AddToChoseAlbum] as MenuItem).Visibility = Visibility.Collapsed;
+            (menu.Items[(int)PhotoListMenuItems.DoPaste] as MenuItem).IsEnabled = m_bIsHavePaste;
 
             // Rename-style entries 15 and 16 are disabled for multi-selections.
             if (NEListViewManager<RightShowPhoto>.ListViewUniqueInstance.InnerListView.SelectedItems.Count > 1)
             {
-                (menu.Items[15] as MenuItem).IsEnabled = false;
-                (menu.Items[16] as MenuItem).IsEnabled = false;
+                (menu.Items[(int)PhotoListMenuItems.ClockwiseRotation] as MenuItem).IsEnabled = false;
+                (menu.Items[(int)PhotoListMenuItems.CounterclockwiseRotation] as MenuItem).IsEnabled = false;
             }
 
             if (m_photoOnClick != null)
             {
-                OpenWithListUpdate(menu.Items[28] as MenuItem);
+                OpenWithListUpdate(menu.Items[(int)PhotoListMenuItems.OpenWithProg] as MenuItem);
             }
         }
         private void ShowLocalFolderSynToNetAlbumMenu(ContextMenu menu)
@@ -253,16 +251,16 @@ namespace Com.Zenvalor.Phoebe
                 }
                 else
                 {
-                    (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[5] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToNet] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
                 }
             }
             else//若正在同步中，则菜单不可用
             {
-                (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-                (menu.Items[5] as MenuItem).Visibility = Visibility.Collapsed;
-                (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToNet] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
             }
         }
         private void ShowChoseAlbumSynToNetAlbumMenu(ContextMenu menu)
@@ -279,16 +277,16 @@ namespace Com.Zenvalor.Phoebe
                 }
                 else
                 {
-                    (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[5] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToNet] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
                 }
             }
             else//若正在同步中，则菜单不可用
             {
-                (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-                (menu.Items[5] as MenuItem).Visibility = Visibility.Collapsed;
-                (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToNet] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
                 
             }
         }
@@ -328,34 +326,34 @@ namespace Com.Zenvalor.Phoebe
                 {
                     if (to == NetSynTo.CHOOSED)
                     {
-                        (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-                        (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
                     }
                     else if (to == NetSynTo.NONE)
                     {
-                        (menu.Items[2] as MenuItem).Visibility = Visibility.Visible;
-                        (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Visible;
+                        (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
                     }
                     else
                     {
-                        (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-                        (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+                        (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
                     }
                     
-                    (menu.Items[5] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToNet] as MenuItem).Visibility = Visibility.Collapsed;
                 }
                 else
                 {
-                    (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[5] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)PhotoListMenuItems.SynPhotoToNet] as MenuItem).Visibility = Visibility.Visible;
                 }
             }
             else
             {
-                (menu.Items[3] as MenuItem).Visibility = Visibility.Collapsed;
-                (menu.Items[2] as MenuItem).Visibility = Visibility.Collapsed;
-                (menu.Items[5] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToChose] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToLocal] as MenuItem).Visibility = Visibility.Collapsed;
+                (menu.Items[(int)PhotoListMenuItems.SynPhotoToNet] as MenuItem).Visibility = Visibility.Collapsed;
             }
         }
         private void NetAlbumMenuUpdate(MenuItem netAlbumMenu)

@@ -88,24 +88,24 @@ namespace Com.Zenvalor.Phoebe
             // are hidden along with their separators.
             if (isMultiSelect) //如果是多选
             {
-                (contextMenu.Items[6] as MenuItem).IsEnabled = false;
-                (contextMenu.Items[5] as MenuItem).IsEnabled = false;
-                (contextMenu.Items[9] as MenuItem).Visibility = Visibility.Collapsed;
-                (contextMenu.Items[11] as MenuItem).Visibility = Visibility.Collapsed;
-                (contextMenu.Items[12] as MenuItem).Visibility = Visibility.Collapsed;
-                (contextMenu.Items[8] as Separator).Visibility = Visibility.Collapsed;
-                (contextMenu.Items[10] as Separator).Visibility = Visibility.Collapsed;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).IsEnabled = false;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.Modify] as MenuItem).IsEnabled = false;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.OpenDisk] as MenuItem).Visibility = Visibility.Collapsed;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.CheckinBrowser] as MenuItem).Visibility = Visibility.Collapsed;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.CopyUrl] as MenuItem).Visibility = Visibility.Collapsed;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.Seperator1] as Separator).Visibility = Visibility.Collapsed;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.Seperator2] as Separator).Visibility = Visibility.Collapsed;
                 // Item 8 is left collapsed here. Only the single-select path decides whether to
                 // show it again.
                 MultiSelectedSynMenuItem(contextMenu);
             }
             else
             {
-                (contextMenu.Items[11] as MenuItem).Visibility = Visibility.Visible;
-                (contextMenu.Items[12] as MenuItem).Visibility = Visibility.Visible;
-                (contextMenu.Items[6] as MenuItem).IsEnabled = true;
-                (contextMenu.Items[5] as MenuItem).IsEnabled = true;
-                (contextMenu.Items[10] as Separator).Visibility = Visibility.Visible;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.CheckinBrowser] as MenuItem).Visibility = Visibility.Visible;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.CopyUrl] as MenuItem).Visibility = Visibility.Visible;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).IsEnabled = true;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.Modify] as MenuItem).IsEnabled = true;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.Seperator2] as Separator).Visibility = Visibility.Visible;
                 SingleSelectedSynMenuItem(contextMenu, item);
             }//如果是一个相册
 
@@ -114,27 +114,27 @@ namespace Com.Zenvalor.Phoebe
             int albumAuth = NetAlbumDataOperations.GetAlbumAuth(albumID);
             if (albumAuth == 0) //如果相册是公开的
             {
-                ((contextMenu.Items[6] as MenuItem).Items[0] as MenuItem).IsChecked = true;
-                ((contextMenu.Items[6] as MenuItem).Items[1] as MenuItem).IsChecked = false;
-                ((contextMenu.Items[6] as MenuItem).Items[2] as MenuItem).IsChecked = false;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[0] as MenuItem).IsChecked = true;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[1] as MenuItem).IsChecked = false;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[2] as MenuItem).IsChecked = false;
             }
             else if (1 == albumAuth)//如果相册是密码
             {
-                ((contextMenu.Items[6] as MenuItem).Items[0] as MenuItem).IsChecked = false;
-                ((contextMenu.Items[6] as MenuItem).Items[1] as MenuItem).IsChecked = true;
-                ((contextMenu.Items[6] as MenuItem).Items[2] as MenuItem).IsChecked = false;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[0] as MenuItem).IsChecked = false;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[1] as MenuItem).IsChecked = true;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[2] as MenuItem).IsChecked = false;
             }
             else if (2 == albumAuth)//如果相册是私有
             {
-                ((contextMenu.Items[6] as MenuItem).Items[0] as MenuItem).IsChecked = false;
-                ((contextMenu.Items[6] as MenuItem).Items[1] as MenuItem).IsChecked = false;
-                ((contextMenu.Items[6] as MenuItem).Items[2] as MenuItem).IsChecked = true;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[0] as MenuItem).IsChecked = false;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[1] as MenuItem).IsChecked = false;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[2] as MenuItem).IsChecked = true;
             }
             else //可能albumAuth 为-1 时
             {
-                ((contextMenu.Items[6] as MenuItem).Items[0] as MenuItem).IsChecked = true;//默认为公开,作为保险
-                ((contextMenu.Items[6] as MenuItem).Items[1] as MenuItem).IsChecked = false;
-                ((contextMenu.Items[6] as MenuItem).Items[2] as MenuItem).IsChecked = false;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[0] as MenuItem).IsChecked = true;//默认为公开,作为保险
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[1] as MenuItem).IsChecked = false;
+                ((contextMenu.Items[(int)NetAlbumContextMenuItems.ChangePrivacy] as MenuItem).Items[2] as MenuItem).IsChecked = false;
             }
         }
 
@@ -161,26 +161,26 @@ namespace Com.Zenvalor.Phoebe
                 else if (NetSynTo.LOCAL == nst)
                 {
                     //第一个菜单项:打开同步文件夹
-                    (menu.Items[0] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)NetAlbumContextMenuItems.SynToLocal] as MenuItem).Visibility = Visibility.Visible;
                     // Item 0 is enabled only while the album's IsNotSyn flag is set, even though
                     // the album is bound to a folder.
                     if ((item.Content as NetAlbumDataInfo).IsNotSyn)
                     {
-                        (menu.Items[0] as MenuItem).IsEnabled = true;
+                        (menu.Items[(int)NetAlbumContextMenuItems.SynToLocal] as MenuItem).IsEnabled = true;
                     }
                     else
                     {
-                        (menu.Items[0] as MenuItem).IsEnabled = false;
+                        (menu.Items[(int)NetAlbumContextMenuItems.SynToLocal] as MenuItem).IsEnabled = false;
                     }
                     //第2个菜单项:取消同步
-                    (menu.Items[9] as MenuItem).Visibility = Visibility.Visible;
+                    (menu.Items[(int)NetAlbumContextMenuItems.OpenDisk] as MenuItem).Visibility = Visibility.Visible;
                 }
                 else
                 {
                     //可能字典找不到，可能是设值出问题
-                    (menu.Items[0] as MenuItem).IsEnabled = true;
-                    (menu.Items[9] as MenuItem).Visibility = Visibility.Collapsed;
-                    (menu.Items[8] as Separator).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)NetAlbumContextMenuItems.SynToLocal] as MenuItem).IsEnabled = true;
+                    (menu.Items[(int)NetAlbumContextMenuItems.OpenDisk] as MenuItem).Visibility = Visibility.Collapsed;
+                    (menu.Items[(int)NetAlbumContextMenuItems.Seperator1] as Separator).Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -190,7 +190,7 @@ namespace Com.Zenvalor.Phoebe
         /// </summary>
         public void MultiSelectedSynMenuItem(ContextMenu contextMenu)
         {
-            (contextMenu.Items[0] as MenuItem).Visibility = Visibility.Visible;
+            (contextMenu.Items[(int)NetAlbumContextMenuItems.SynToLocal] as MenuItem).Visibility = Visibility.Visible;
             int SynedCount = 0;//已经同步到本地文件夹的相册个数
             NetAlbumDataInfo album = null;
             for (int i = 0; i < GlobalManager.g_MainWindow.PART_MyAlbumsControl.NetAlbumListBox.SelectedItems.Count; i++)
@@ -205,11 +205,11 @@ namespace Com.Zenvalor.Phoebe
             }
             if (SynedCount == GlobalManager.g_MainWindow.PART_MyAlbumsControl.NetAlbumListBox.SelectedItems.Count)
             {
-                (contextMenu.Items[0] as MenuItem).IsEnabled = false;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.SynToLocal] as MenuItem).IsEnabled = false;
             }
             else
             {
-                (contextMenu.Items[0] as MenuItem).IsEnabled = true;
+                (contextMenu.Items[(int)NetAlbumContextMenuItems.SynToLocal] as MenuItem).IsEnabled = true;
             }
         }
 
