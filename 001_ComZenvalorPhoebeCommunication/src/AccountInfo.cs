@@ -67,7 +67,7 @@ namespace Com.Zenvalor.Phoebe.Communication
         public static void ResponseCallback(Guid GID, ResponseData responseData, string stag)
         {
             LoginResult clLoginResult = ServerAPILib.DecodeLogin(responseData);
-            if (clLoginResult.Status == NELStatusCodeGet.LoginSuccess)
+            if (clLoginResult.Status == ServerAPIStatus.SUCCESS)
             {
                 token = clLoginResult.Token;
             }

@@ -69,9 +69,9 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
                 return;
             }
-            // Signed in (999): the third tray-menu item, a MenuItem, is disabled and the window
-            // shows the account and its albums.
-            if ((int)LoginStatus.EStatus_IPChange == (int)largs.m_status)
+            // Signed in: the tray menu's log-in item is disabled and the window shows the account
+            // and its albums.
+            if (ServerAPIStatus.SUCCESS == largs.m_status)
             {
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send, new ThreadStart(delegate
                 {

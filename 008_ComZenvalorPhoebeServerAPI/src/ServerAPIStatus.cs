@@ -83,11 +83,6 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
         Ok = 999
     }
 
-    public static class NELStatusCodeGet
-    {
-        public const ServerAPIStatus LoginSuccess = ServerAPIStatus.SUCCESS;
-    }
-
     public enum EditType
     {
         EDIT_NAME = 0,
@@ -116,10 +111,5 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
     {
         public int width;
         public int height;
-    }
-
-    public enum LoginStatus
-    {
-        EStatus_IPChange = 999
     }
 }
