@@ -46,7 +46,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 {
                     // The photo is added only when the open view is this download's temporary
                     // folder. Otherwise the file is still saved, but it is not shown.
-                    if (folderGuid == (FManagerDatas.s_lstPhotosShow as PhotoList).ID && ((FManagerDatas.s_lstPhotosShow as PhotoList)).AlbumType == AlbumType.NetDownLoadTmp)
+                    if (folderGuid == FManagerDatas.s_lstPhotosShow.ID && FManagerDatas.s_lstPhotosShow.AlbumType == AlbumType.NetDownLoadTmp)
                     {
                         FManagerDatas.s_lstPhotosShow.AddPhoto(new RightShowPhoto(photoPath, syn, AlbumType.NetDownLoadTmp, photoID));
                     }
