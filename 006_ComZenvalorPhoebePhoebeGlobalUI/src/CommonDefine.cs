@@ -33,8 +33,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
     public enum TranMenuItems
     {
         /// <summary>
-        /// The values are item positions in the tray menu. The gaps (1, 4, 7) are presumably taken
-        /// by separators, so the numbers must change whenever the menu's item order does.
+        /// The values are item positions in the tray menu. The gaps (1, 4, 7) are its separators,
+        /// so the numbers must change whenever the menu's item order does.
         /// </summary>
         OpenMainWindow = 0,
         Login = 2,
