@@ -257,7 +257,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             for (int i = FManagerDatas.s_NetAlbumDataSource.DataSource.Count - 1; i >= 0; i--)
             {
                 cbi = new ComboBoxItem();
-                int albumType = FManagerDatas.s_NetAlbumDataSource.DataSource[i].AuthrityProperty;
+                int albumAuth = FManagerDatas.s_NetAlbumDataSource.DataSource[i].AuthrityProperty;
 
                 string sbName = FManagerDatas.s_NetAlbumDataSource.DataSource[i].NetAlbumNameProperty;
                 // Names of 13 or more characters are cut to 10 characters plus "...", so a
@@ -267,11 +267,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     sbName = sbName.Substring(0, 10) + "...";
                 }
 
-                if (albumType == 0)
+                if (albumAuth == 0)
                 {
                     cbi.Content = sbName + PhoebeGlobalUtil.GetStringByID("SID_UploadPhoto_AlbumNameSuffix_Public");
                 }
-                else if (albumType == 1)
+                else if (albumAuth == 1)
                 {
                     cbi.Content = sbName + PhoebeGlobalUtil.GetStringByID("SID_UploadPhoto_AlbumNameSuffix_Passwd");
                 }
