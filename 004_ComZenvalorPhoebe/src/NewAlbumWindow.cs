@@ -301,7 +301,7 @@ namespace Com.Zenvalor.Phoebe
             {
                 if (OrginNetAlbumNameProperty != DlgNetAlbumNameProperty)
                 {
-                    // Only a rename of an existing album reaches this branch. Only sLocal and
+                    // Only a rename of an existing album reaches this branch. Only LOCAL and
                     // sBothLocalFirst ask the user; any other sync state confirms the rename
                     // directly.
                     NetSynTo syn = NetAlbumDataOperations.NetAlbumSynToWhichAlbum(AlbumIDProperty);
