@@ -217,15 +217,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                         }
                         else
                         {
-                            string sCookies = PrintProjectOperationManager.UniqueInstance.GetCookies();
-                            if (string.IsNullOrEmpty(sCookies))
-                            {
-                                AnonymityAskToken();
-                            }
-                            else
-                            {
-                                UploadPreviewPhoto(true, PELVITIXCommunication.UniqueInstance.m_sAnonyTempName, sCookies);
-                            }
+                            UploadPreviewPhotobyAnony();
                         }
                     }
                 }
@@ -250,6 +242,23 @@ namespace Com.Zenvalor.Phoebe.Communication
         /// <summary>
         /// 发送匿名请求获取token(此时cookies)
         /// </summary>
+        /// <summary>
+        /// With no stored cookies, an anonymous token is requested first. Its success callback
+        /// saves the cookies and then uploads the preview.
+        /// </summary>
+        private void UploadPreviewPhotobyAnony()
+        {
+            string sCookies = PrintProjectOperationManager.UniqueInstance.GetCookies();
+            if (string.IsNullOrEmpty(sCookies))
+            {
+                AnonymityAskToken();
+            }
+            else
+            {
+                UploadPreviewPhoto(true, PELVITIXCommunication.UniqueInstance.m_sAnonyTempName, sCookies);
+            }
+        }
+
         private void AnonymityAskToken()
         {
             PELVITIXCommunication.UniqueInstance.AnonymityAskToken(new NetCallBackDelegate_Response(AnonymouseResquest_Response),
@@ -466,21 +475,10 @@ namespace Com.Zenvalor.Phoebe.Communication
                     {
                         if (!AccountInfo.IsLoginIn())
                         {
-                            string sCookies = PrintProjectOperationManager.UniqueInstance.GetCookies();
                             //更新并持久化打印工程的执行状态
                             m_excuteState = PrintProjectExecuteStates.SendXMLinfoAndPreviewToZenvalor;
                             PrintProjectOperationManager.UniqueInstance.UpdatePrintProjectExcuteState(m_printphotolist.guid, (PrintProjectExecuteStates)m_excuteState);
-                            
-                            // With no stored cookies, an anonymous token is requested first. Its
-                            // success callback saves the cookies and then uploads the preview.
-                            if (string.IsNullOrEmpty(sCookies))
-                            {
-                                AnonymityAskToken();
-                            }
-                            else
-                            {
-                                UploadPreviewPhoto(true, PELVITIXCommunication.UniqueInstance.m_sAnonyTempName, sCookies);
-                            }
+                            UploadPreviewPhotobyAnony();
                         }
                         else
                         {
