@@ -279,10 +279,8 @@ namespace Com.Zenvalor.Phoebe
                     friendPhotoData.m_lPhotoID = photoListResult.PhotoInfos[index].Id;
 
 
-                    // Ow is stored as height and Oh as width; any consumer relies on this mapping
-                    // as it stands.
-                    friendPhotoData.m_dOPHeight = photoListResult.PhotoInfos[index].Ow;
-                    friendPhotoData.m_dOPWidth = photoListResult.PhotoInfos[index].Oh;
+                    friendPhotoData.m_dOPHeight = photoListResult.PhotoInfos[index].Oh;
+                    friendPhotoData.m_dOPWidth = photoListResult.PhotoInfos[index].Ow;
 
                     friendPhotoData.m_sPhotoDesc =
                         NetAlbumNormalHelper.ReplaceReturnKeySymbol(photoListResult.PhotoInfos[index].Desc);

@@ -52,10 +52,6 @@ namespace Com.Zenvalor.Phoebe
 
         private void Stop_Click(object sender, RoutedEventArgs e)
         {
-            // Cleared before the confirmation is shown, so it stays cleared even if the user
-            // cancels.
-            LocalFolderDataOperations.sCurrentImportGuid = string.Empty;
-
             CloseImportFolder();
         }//end Stop_Click(object sender, RoutedEventArgs e)
 
@@ -76,6 +72,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else
             {
+                LocalFolderDataOperations.sCurrentImportGuid = string.Empty;
                 FileProcessAssistant.UniqueInstance.StopImportFolderThread();
             }
         }//end CloseImportFolder()

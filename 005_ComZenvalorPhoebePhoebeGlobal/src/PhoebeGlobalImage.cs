@@ -343,9 +343,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobal
                         int stride = ((pixelWidth * depth) + 7) / 8;
                         if (pixelFormat == System.Windows.Media.PixelFormats.Indexed4)
                         {
-                            // Indexed4 rows use a divisor of 4 here rather than 8. With 4-bit
-                            // depth and 10 pixels, this gives 10 bytes per row instead of 5.
-                            stride = ((pixelWidth * depth) + 3) / 4;
+                            // With 4-bit depth and 10 pixels, this gives 5 bytes per row.
+                            stride = ((pixelWidth * depth) + 7) / 8;
                         }
                         // The whole file buffer is passed as pixel data. The raw pixels begin at
                         // byte 0, and the header after them is past the last row.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
@@ -147,9 +148,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         {
             if (e.LeftButton == MouseButtonState.Pressed )
             {
-                // Hit-tests the stored start point against this manager rather than the ListBox.
-                // It returns true unless the hit is a ScrollViewer or an Image, so only presses
-                // that land on those can start a drag.
+                // A press that began on a scroll bar starts no drag.
                 if (IsHitScrollbar() == true)
                 {
                     return;
@@ -232,21 +231,23 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         /// <returns></returns>
         private bool IsHitScrollbar()
         {
-            Point startPoint = (Point)this.GetValue(StartPointProperty);
+            Point startPoint = (Point)this.m_listbox.GetValue(StartPointProperty);
             HitTestResult pointResult = VisualTreeHelper.HitTest(this.m_listbox, startPoint);
             if (pointResult == null)
             {
                 return false;
             }
             DependencyObject uieHit = pointResult.VisualHit;
-            if (uieHit != null)
+            // The hit is a part inside the scroll bar, so the walk goes up to the ListBox.
+            while (uieHit != null && uieHit != this.m_listbox)
             {
-                if (uieHit is ScrollViewer||uieHit is Image)
+                if (uieHit is ScrollBar)
                 {
-                    return false;
+                    return true;
                 }
+                uieHit = VisualTreeHelper.GetParent(uieHit);
             }
-            return true;
+            return false;
         }
 
         /// <summary>

@@ -523,8 +523,8 @@ namespace Com.Zenvalor.Phoebe.CommonDialog
             }
             else
             {
-                // Here the shadow is kept unswapped when angle plus 90 is a multiple of 180, while
-                // CalculateShowSliderGrid tests the angle itself.
+                // Called as a quarter turn begins, while the angle still holds its start value, so
+                // the shadow is placed for the angle the turn ends at, 90 further.
                 if ((GlobalManager.g_MainWindow.RightDisplayPhotoControl.PhotoDisplayAngleTransform.Angle + 90) % 180 == 0)
                 {
                     this.ProcessDisplayPhotoShadowSlideGrid(left, top, this.m_Image.Width * this.m_OldScale + 1, this.m_Image.Height * this.m_OldScale + 1);
