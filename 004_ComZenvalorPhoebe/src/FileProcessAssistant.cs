@@ -669,12 +669,13 @@ namespace Com.Zenvalor.Phoebe
         /// <param name="ImportFolderList"></param>
         public void StartFolderImport(List<FolderOperationNode> ImportFolderList, bool bIsJustDel)
         {
-            // An import thread still walks m_ImportFolderList, so it is left to finish; the import
-            // buttons are disabled meanwhile, and new folders are offered again at the next start.
+            // No import starts while a thread still walks m_ImportFolderList. The import buttons
+            // are disabled meanwhile, and new folders are offered again at the next start.
             if (m_ImportScanThread != null && m_ImportScanThread.IsAlive)
             {
                 return;
             }
+
             // The background scan is paused for the whole import. The last line of
             // DoFolderImportThread sets ScanSuspend back to false. The early return on low disk
             // space leaves the scan paused.

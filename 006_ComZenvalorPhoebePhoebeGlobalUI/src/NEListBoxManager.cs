@@ -238,7 +238,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                 return false;
             }
             DependencyObject uieHit = pointResult.VisualHit;
-            // The hit is a part inside the scroll bar, so the walk goes up to the ListBox.
+            // The hit is the innermost part, such as the thumb's border, so the walk goes up
+            // towards the ListBox looking for a ScrollBar.
             while (uieHit != null && uieHit != this.m_listbox)
             {
                 if (uieHit is ScrollBar)
